@@ -51,6 +51,12 @@ public class IAPController : MonoBehaviour
         RRAdNetworkMediationManager.houseAdIAPSuccess += HandlehouseAdIAPSuccess;
     }
 
+    void OnDestroy()
+    {
+        RRIAP.OnProductPurchasedEvent -= purchaseSuccessful;
+        RRAdNetworkMediationManager.houseAdIAPSuccess -= HandlehouseAdIAPSuccess;
+    }
+
     void HandlehouseAdIAPSuccess(string obj)
     {
         purchaseSuccessful(obj, 1, ePurchaseSuccessReason.IAP);

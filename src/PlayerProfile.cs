@@ -91,6 +91,7 @@ public class PlayerProfile
             if (hash != currentHash)
             {
                 Money = 0;
+                money = 0;
                 Debug.LogWarning("Cheat Money!!!!");
             }
             money = Mathf.Clamp(money, 0, CONST.MAX_CASH_LIMIT);

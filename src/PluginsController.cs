@@ -85,7 +85,7 @@ public class PluginsController : MonoBehaviour
 		if( !hasInitialized )
 		{
 			// Init as full for the full version
-			if (CONST.APP_TYPE == BUILD_TYPE.FULL)
+			if (CONST.APP_TYPE == eAppType.full)
 				RRMediationController.IsFullVersion = true;
 
 			// Sets the baseline so the first product-list retry waits a full interval after
@@ -99,7 +99,7 @@ public class PluginsController : MonoBehaviour
 
             // Ad mediation is configured and started only on devices that are neither Google TV
             // nor Amazon TV.
-            if(!RREtcetera.IsGoogleTV() && !RREtcetera.IsAmazonTV()) {
+            if(!RREtcetera.IsGoogleTV() && !RREtcetera.IsAmazonFireTV()) {
 				// Configure ad mediation mediators
 				RRMediationController mediationController = RRPlugins.GetInstance().MediationController;
 				
@@ -141,7 +141,7 @@ public class PluginsController : MonoBehaviour
 
 	void ShowAskForReview()
 	{
-		if(!RREtcetera.IsAmazonTV() && !RREtcetera.IsGoogleTV())
+		if(!RREtcetera.IsAmazonFireTV() && !RREtcetera.IsGoogleTV())
 		{
 			EtceteraAndroid.askForReviewNow (Language.Get ("popup_rate_title"), Language.Get ("popup_rate_message"), false);
 		}

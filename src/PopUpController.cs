@@ -324,7 +324,7 @@ public class PopUpController : UIBase
     }
 
 
-    public void ShowInfoPopup(string titleText, string bodyText, MonoBehaviour callBackScript, string onDone, bool hideClose = false)
+    public void ShowInfoPopup(string titleText, string bodyText, MonoBehaviour callBackScript = null, string onDone = null, bool hideClose = false)
     {
         isActive = true;
         isLocked = true;
@@ -391,7 +391,7 @@ public class PopUpController : UIBase
         }
     }
 
-    public void ShowYesNoPopup(string titleText, string bodyText, MonoBehaviour callBackScript, string onYes, string onNo,
+    public void ShowYesNoPopup(string titleText, string bodyText, MonoBehaviour callBackScript, string onYes, string onNo = null,
                                 int price = 0, bool hasPrice = false, bool yesPrority = true)
     {
         isActive = true;
@@ -602,7 +602,7 @@ public class PopUpController : UIBase
         }
     }
 
-    public void ShowConfirmPopup(string titleText, string bodyText, MonoBehaviour callBackScript, string onConfirm, string onCancel, string confirmText = null)
+    public void ShowConfirmPopup(string titleText, string bodyText, MonoBehaviour callBackScript, string onConfirm, string onCancel = null, string confirmText = null)
     {
         isActive = true;
         isLocked = true;

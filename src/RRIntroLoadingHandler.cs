@@ -93,7 +93,7 @@ public class RRIntroLoadingHandler : UIBase
 		
 		RRPlugin.RRPlugins.GetInstance().VersionCheck.CheckVersion(CONST.APP_PLATFORM, CONST.APP_VERSION_TYPE, KEYS.VERSION_URL_DEV);
 		
-		GameUtil.LogEventWithParameter("DeviceClassGroup", "DeviceClass", DEVICE.DEVICE_CLASS.ToString());
+		GameUtil.LogEventWithParameter("DeviceClassGroup", "DeviceClass", CONST.DEVICE_CLASS.ToString());
 
 		InitAndroid();
 	}
@@ -256,7 +256,7 @@ public class RRIntroLoadingHandler : UIBase
 	/// </summary>
 	void InitAndroid()
 	{
-		if (RREtcetera.isLargeDevice())
+		if (RREtcetera.IsLargeDevice())
 		{
 			GameUtil.LogEventWithParameter("Device Type", "Type", "Tablet");
 		}

@@ -19,9 +19,9 @@ public abstract class UIBase : MonoBehaviour
 
 		switch (c_UIResourceLoaderType)
 		{
-			case eUIResourceLoader.ASSET:
+			case eUIResourceLoader.LocalAssetBundleDirectory:
 				break;
-			case eUIResourceLoader.RESOURCE:
+			case eUIResourceLoader.ResourcesDirectory:
 				CreateFromResources();
 				break;
 		}
@@ -897,7 +897,7 @@ public abstract class UIBase : MonoBehaviour
 
 	protected virtual RRMediation.eSceneAdSize GetBannerTypeForScene()
 	{
-		return RRMediation.eSceneAdSize.Banner;
+		return RRMediation.eSceneAdSize.BANNER_TYPE_320x50;
 	}
 
 	#endregion Rich Media Support
@@ -962,7 +962,7 @@ public abstract class UIBase : MonoBehaviour
 		{
 			if (didTVCheck == false)
 			{
-				cachedIsTV = RREtcetera.IsAmazonTV() || RREtcetera.IsGoogleTV();
+				cachedIsTV = RREtcetera.IsAmazonFireTV() || RREtcetera.IsGoogleTV();
 				didTVCheck = true;
 			}
 

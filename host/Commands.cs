@@ -1,0 +1,110 @@
+/*
+ * The host's commands, one a line: tap <control name or path>, key <KeyCode>,
+ * hold <KeyCode> <seconds>, wait <seconds>, look, quit.
+ */
+using System;
+using System.Globalization;
+using System.IO;
+using System.Text;
+using UnityEngine;
+
+public static class Commands
+{
+	public static void Run(TextReader input, TextWriter output)
+	{
+		string line;
+		while ((line = input.ReadLine()) != null)
+		{
+			line = line.Trim();
+			if (line.Length == 0)
+			{
+				continue;
+			}
+			output.WriteLine("$ " + line);
+			if (!Execute(line, output))
+			{
+				return;
+			}
+		}
+	}
+
+	// Runs one command; false on quit.
+	public static bool Execute(string line, TextWriter output)
+	{
+		string[] words = line.Split(new[] { ' ' }, 2);
+		string arg = words.Length > 1 ? words[1].Trim() : string.Empty;
+		switch (words[0])
+		{
+			case "tap":
+				output.WriteLine(UIManager.Tap(arg) ? "tapped " + arg : "refused " + arg);
+				EngineHost.Frame();
+				break;
+			case "key":
+				EngineHost.PressKey(ParseKey(arg));
+				EngineHost.Frames(3);
+				break;
+			case "hold":
+				string[] hold = arg.Split(' ');
+				KeyCode key = ParseKey(hold[0]);
+				EngineHost.HoldKey(key, true);
+				EngineHost.Seconds(ParseSeconds(hold[1]));
+				EngineHost.HoldKey(key, false);
+				EngineHost.Frames(2);
+				break;
+			case "wait":
+				EngineHost.Seconds(ParseSeconds(arg));
+				break;
+			case "look":
+				output.Write(Look());
+				break;
+			case "quit":
+				return false;
+			default:
+				output.WriteLine("unknown command: " + words[0]);
+				break;
+		}
+		return true;
+	}
+
+	// The scene's name, then the visible texts and buttons.
+	public static string Look()
+	{
+		StringBuilder sb = new StringBuilder();
+		sb.AppendLine("scene: " + Application.loadedLevelName);
+		foreach (SpriteText text in UnityEngine.Object.FindObjectsOfType<SpriteText>())
+		{
+			if (text.gameObject.activeInHierarchy && !text.IsHidden() && !string.IsNullOrEmpty(text.Text))
+			{
+				sb.AppendLine("text: " + PathOf(text.transform) + " = " + text.Text);
+			}
+		}
+		foreach (UIButton button in UnityEngine.Object.FindObjectsOfType<UIButton>())
+		{
+			if (button.gameObject.activeInHierarchy && !button.IsHidden())
+			{
+				sb.AppendLine("button: " + PathOf(button.transform));
+			}
+		}
+		return sb.ToString();
+	}
+
+	public static string PathOf(Transform t)
+	{
+		string path = t.name;
+		for (Transform p = t.parent; p != null; p = p.parent)
+		{
+			path = p.name + "/" + path;
+		}
+		return path;
+	}
+
+	static KeyCode ParseKey(string name)
+	{
+		return (KeyCode)Enum.Parse(typeof(KeyCode), name, true);
+	}
+
+	static float ParseSeconds(string s)
+	{
+		return float.Parse(s, CultureInfo.InvariantCulture);
+	}
+}

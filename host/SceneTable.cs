@@ -1,0 +1,71 @@
+/*
+ * The scene table: plays the part of the engine's scene files and prefabs, which are absent.
+ * For each scene it names the game's components that the scene holds (each on an object of its
+ * own) and the blank objects that the code looks up in it; for each prefab, the components that
+ * the code expects on it but does not add itself. The host and the tests register it the same way.
+ */
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+public static class SceneTable
+{
+	public const string INTRO = "intro";
+
+	// Scene name -> the game's components that sit in it.
+	static readonly Dictionary<string, Type[]> s_scenes = new Dictionary<string, Type[]>
+	{
+		{ INTRO, new[] { typeof(PluginsController), typeof(UISoundController), typeof(RRIntroController) } },
+		{ ksConstManager.INTRO_LOADING, new[] { typeof(RRIntroLoadingHandler) } },
+		{ ksConstManager.DUMMY_SCENE, new[] { typeof(RRDummyLoader) } },
+		{ ksConstManager.MAIN_MENU, new[] { typeof(LevelLoading), typeof(IAPController) } },
+		{ "tutorial", new Type[0] },
+	};
+
+	// Blank objects that every scene holds and the code finds by name.
+	static readonly string[] s_cameras = { "Main Camera", "UICamera" };
+
+	public static void Register()
+	{
+		EngineHost.SceneBuilder = Build;
+		EngineHost.PrefabBuilder = BuildPrefab;
+	}
+
+	public static bool Has(string scene)
+	{
+		return s_scenes.ContainsKey(scene);
+	}
+
+	static void Build(string scene)
+	{
+		foreach (string name in s_cameras)
+		{
+			GameObject cam = new GameObject(name);
+			cam.AddComponent<Camera>();
+		}
+
+		Type[] parts;
+		if (!s_scenes.TryGetValue(scene, out parts))
+		{
+			Debug.LogWarning("Scene table: no scene named " + scene);
+			return;
+		}
+		foreach (Type part in parts)
+		{
+			new GameObject(part.Name).AddComponent(part);
+		}
+	}
+
+	static void BuildPrefab(string path, GameObject instance)
+	{
+		string name = path.Substring(path.LastIndexOf('/') + 1);
+		if (name.StartsWith("LOADER_"))
+		{
+			// The loader prefab holds its camera and the loading screen controller.
+			GameObject cam = new GameObject("LOADER_CAM");
+			cam.AddComponent<Camera>();
+			cam.transform.parent = instance.transform;
+			instance.AddComponent<RRLoadingScreenController>();
+		}
+	}
+}

@@ -1,0 +1,141 @@
+/*
+ * The cars: their unlock order, their fully upgraded figures, which of them are unlocked, the
+ * current car and each car's acceleration tuning, saved through PlayerPrefsExt. An index is a
+ * position in the unlock order. A fresh career has only the first car unlocked.
+ */
+using UnityEngine;
+
+public class CAR_SPECS
+{
+	private const string KEY_CAR_UNLOCKED = "CAR_UNLOCKED_";
+	private const string KEY_CURRENT_CAR_INDEX = "CURRENT_CAR_INDEX";
+	private const string KEY_CAR_ACCELERATION = "CAR_ACCELERATION_";
+
+	/// <summary>
+	/// The figures of the car that races next: its stock figures (initCarProperty), then those with
+	/// the player's upgrades (initCarStats).
+	/// </summary>
+	public static CarStats CAR_STATS;
+
+	private static readonly eCarType[] ar_carUnlockOrder = new eCarType[]
+	{
+		eCarType.car_tomahawk_600gt,
+		eCarType.car_intenza_gs,
+		eCarType.car_mizuchi_srz,
+		eCarType.car_radia_helix,
+		eCarType.car_kodora_turbo,
+		eCarType.car_oceana_lx,
+		eCarType.car_wada_r2,
+		eCarType.car_rohr_turbo,
+		eCarType.car_elixa_m12,
+		eCarType.car_stinger_gts,
+		eCarType.car_kommando_gto,
+		eCarType.car_avaneo_turbo,
+		eCarType.car_combusta_ls,
+		eCarType.car_tensio_gtx,
+		eCarType.car_hydra_gsr,
+		eCarType.car_tomahawk_69,
+		eCarType.car_vampire_svx,
+		eCarType.car_kunna_zxr,
+		eCarType.car_macero_gt,
+		eCarType.car_namazu_gts,
+		eCarType.car_vulture
+	};
+
+	/// <summary>
+	/// Fully upgraded figures per eCarType: acceleration, top speed, handling, braking.
+	/// </summary>
+	private static readonly CarStats[] ar_carMaxStats = new CarStats[]
+	{
+		new CarStats(0.40f, 0.42f, 0.45f, 0.40f),	// tomahawk_600gt
+		new CarStats(0.42f, 0.44f, 0.46f, 0.42f),	// intenza_gs
+		new CarStats(0.44f, 0.45f, 0.48f, 0.43f),	// mizuchi_srz
+		new CarStats(0.45f, 0.47f, 0.47f, 0.45f),	// radia_helix
+		new CarStats(0.47f, 0.48f, 0.50f, 0.46f),	// kodora_turbo
+		new CarStats(0.48f, 0.50f, 0.51f, 0.48f),	// oceana_lx
+		new CarStats(0.52f, 0.53f, 0.54f, 0.51f),	// wada_r2
+		new CarStats(0.54f, 0.55f, 0.55f, 0.53f),	// rohr_turbo
+		new CarStats(0.55f, 0.57f, 0.57f, 0.55f),	// elixa_m12
+		new CarStats(0.57f, 0.58f, 0.59f, 0.56f),	// stinger_gts
+		new CarStats(0.59f, 0.60f, 0.58f, 0.58f),	// kommando_gto
+		new CarStats(0.60f, 0.62f, 0.61f, 0.60f),	// avaneo_turbo
+		new CarStats(0.62f, 0.63f, 0.63f, 0.61f),	// combusta_ls
+		new CarStats(0.66f, 0.67f, 0.66f, 0.65f),	// tensio_gtx
+		new CarStats(0.68f, 0.69f, 0.68f, 0.67f),	// hydra_gsr
+		new CarStats(0.70f, 0.71f, 0.69f, 0.68f),	// tomahawk_69
+		new CarStats(0.72f, 0.73f, 0.71f, 0.70f),	// vampire_svx
+		new CarStats(0.74f, 0.75f, 0.73f, 0.72f),	// kunna_zxr
+		new CarStats(0.76f, 0.77f, 0.75f, 0.74f),	// macero_gt
+		new CarStats(0.78f, 0.79f, 0.77f, 0.76f),	// namazu_gts
+		new CarStats(0.85f, 0.85f, 0.82f, 0.80f)	// vulture
+	};
+
+	public static int GetProgressTotal()
+	{
+		return ar_carUnlockOrder.Length;
+	}
+
+	public static eCarType GetCarUnlockOrder(int index)
+	{
+		return ar_carUnlockOrder[index];
+	}
+
+	public static int GetCarIndex(eCarType car)
+	{
+		return System.Array.IndexOf(ar_carUnlockOrder, car);
+	}
+
+	public static bool IsCarLocked(int index)
+	{
+		return !PlayerPrefsExt.GetBool(KEY_CAR_UNLOCKED + index, false);
+	}
+
+	public static void UnlockCar(int index)
+	{
+		PlayerPrefsExt.SetBool(KEY_CAR_UNLOCKED + index, true);
+	}
+
+	public static void LockCar(int index)
+	{
+		PlayerPrefsExt.SetBool(KEY_CAR_UNLOCKED + index, false);
+	}
+
+	public static int GetCurrentCarIndex()
+	{
+		return PlayerPrefsExt.GetInt(KEY_CURRENT_CAR_INDEX, 0);
+	}
+
+	public static void SetCurrentCarIndex(int index)
+	{
+		PlayerPrefsExt.SetInt(KEY_CURRENT_CAR_INDEX, index);
+	}
+
+	public static eCarType GetCurrentCar()
+	{
+		return GetCarUnlockOrder(GetCurrentCarIndex());
+	}
+
+	public static CarStats GetCarMaxStats(eCarType car)
+	{
+		return ar_carMaxStats[(int)car];
+	}
+
+	/// <summary>
+	/// The acceleration tuning slider, 0 (top speed) to 1 (acceleration); 0.5 until the player moves
+	/// it.
+	/// </summary>
+	public static float GetAcceleration(eCarType car)
+	{
+		return Mathf.Clamp01(PlayerPrefsExt.GetFloat(KEY_CAR_ACCELERATION + car, 0.5f));
+	}
+
+	public static void initCarProperty()
+	{
+		CAR_STATS = GetCarMaxStats(CONST.CAR_TYPE);
+	}
+
+	public static void initCarStats(CarStats stats)
+	{
+		CAR_STATS = stats;
+	}
+}

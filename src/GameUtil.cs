@@ -1,0 +1,127 @@
+/*
+ * Small helpers the screens share: the device id, analytics events, player names, and keeping the
+ * purchases (the licence data) across a profile reset.
+ */
+using System.Collections.Generic;
+using System.Text;
+using RRPlugin;
+using UnityEngine;
+
+public class GameUtil
+{
+	private const string KEY_UUID = "UUID";
+	private const int MAX_NAME_LENGTH = 12;
+
+	/// <summary>
+	/// What the player has paid for, besides the full version: the entitlement keys of PlayerProfile.
+	/// </summary>
+	private static readonly string[] LICENSE_ITEM_KEYS = new string[]
+	{
+		"DOUBLE_CASH",
+		"QUAD_CASH",
+		"UNLIMITED_CASH",
+		"UNLOCK_ALL_TRACKS",
+		"UNLOCK_ALL_CARS",
+		"UNLOCK_ALL_UPGRADES"
+	};
+
+	private static eAppType s_licenseAppType;
+	private static bool[] s_licenseItems = null;
+
+	/// <summary>
+	/// The device's id, kept in the saved data from the first launch on.
+	/// </summary>
+	public static string GetUUID()
+	{
+		string uuid = PlayerPrefsExt.GetString(KEY_UUID, string.Empty);
+		if (string.IsNullOrEmpty(uuid))
+		{
+			uuid = RRSystemInfo.deviceUniqueIdentifier;
+			PlayerPrefsExt.SetString(KEY_UUID, uuid);
+			PlayerPrefsExt.Save();
+		}
+		return uuid;
+	}
+
+	public static void LogEventWithParameter(string eventName, string parameter, string value)
+	{
+		Dictionary<string, string> parameters = new Dictionary<string, string>();
+		parameters.Add(parameter, value);
+		RRPlugins.GetInstance().Analytics.LogEventWithParameters(eventName, parameters);
+	}
+
+	/// <summary>
+	/// Marks a profile reset in the log.
+	/// </summary>
+	public static void MarkGreen()
+	{
+		Debug.Log("<color=green>Profile reset</color>");
+	}
+
+	/// <summary>
+	/// After the saved data changed under them, refreshes the values kept in memory (the steering
+	/// type) and writes the data out.
+	/// </summary>
+	public static void UpdateCache()
+	{
+		_ = GAME_SETTINGS.SteeringType;	// reading it refreshes GAME_SETTINGS.SteeringType_Cached
+		PlayerPrefsExt.Save();
+	}
+
+	/// <summary>
+	/// Keeps letters, digits, spaces and _ - . of a name, trimmed to 12 characters.
+	/// </summary>
+	public static string ValidateName(string name)
+	{
+		if (name == null)
+		{
+			return string.Empty;
+		}
+		StringBuilder valid = new StringBuilder();
+		foreach (char c in name)
+		{
+			if (char.IsLetterOrDigit(c) || c == ' ' || c == '_' || c == '-' || c == '.')
+			{
+				valid.Append(c);
+			}
+		}
+		string result = valid.ToString().Trim();
+		if (result.Length > MAX_NAME_LENGTH)
+		{
+			result = result.Substring(0, MAX_NAME_LENGTH).Trim();
+		}
+		return result;
+	}
+
+	/// <summary>
+	/// Remembers the purchases before the saved data is wiped.
+	/// </summary>
+	public static void SaveLicenseInfo()
+	{
+		s_licenseAppType = GAME_SETTINGS.AppType;
+		s_licenseItems = new bool[LICENSE_ITEM_KEYS.Length];
+		for (int i = 0; i < LICENSE_ITEM_KEYS.Length; i++)
+		{
+			s_licenseItems[i] = PlayerPrefsExt.GetBool(LICENSE_ITEM_KEYS[i], false);
+		}
+	}
+
+	/// <summary>
+	/// Writes the remembered purchases back and applies the unlocks they include.
+	/// </summary>
+	public static void RestoreLicenseInfo()
+	{
+		if (s_licenseItems == null)
+		{
+			return;
+		}
+		GAME_SETTINGS.AppType = s_licenseAppType;
+		for (int i = 0; i < LICENSE_ITEM_KEYS.Length; i++)
+		{
+			PlayerPrefsExt.SetBool(LICENSE_ITEM_KEYS[i], s_licenseItems[i]);
+		}
+		s_licenseItems = null;
+		PlayerProfile.SyncIAPUnlocks();
+		PlayerPrefsExt.Save();
+	}
+}

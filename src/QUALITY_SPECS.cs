@@ -1,0 +1,26 @@
+/*
+ * What the device class allows. Slow devices load the low-resolution version of a track scene and
+ * large-screen devices the large one; every other class, a desktop included, the plain scene.
+ */
+public class QUALITY_SPECS
+{
+	public static string GetTrackQualitySuffix()
+	{
+		switch (CONST.DEVICE_CLASS)
+		{
+			case eDeviceClassDMO.AndroidSlowDevice:
+			case eDeviceClassDMO.AndroidSlowLargeDevice:
+			case eDeviceClassDMO.SlowDevice:
+			case eDeviceClassDMO.WP8LowDevice:
+			case eDeviceClassDMO.MetroRTDevice:
+				return "_lowres";
+			case eDeviceClassDMO.AndroidMediLargeDevice:
+			case eDeviceClassDMO.AndroidFastLargeDevice:
+			case eDeviceClassDMO.MediumDevice_Large:
+			case eDeviceClassDMO.FastDevice_Large:
+				return "_large";
+			default:
+				return string.Empty;
+		}
+	}
+}

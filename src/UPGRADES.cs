@@ -1,0 +1,93 @@
+/*
+ * The upgrade rules: each upgrade's panel (category) and the figure it improves (type), how much of
+ * a car's figure the upgrades can add, and how that share is split over the upgrades and stages.
+ * When every stage of every upgrade of a type is bought, the car reaches its full figure.
+ */
+public class UPGRADES
+{
+	/// <summary>
+	/// How far the acceleration tuning slider moves acceleration and top speed, at either end.
+	/// </summary>
+	public const float SLIDER_ACCEL_TS_VALUE = 0.05f;
+
+	/// <summary>
+	/// The figure each eUpgrade improves.
+	/// </summary>
+	private static readonly eUpgradeType[] ar_upgradeType = new eUpgradeType[]
+	{
+		eUpgradeType.Acceleration,	// AirFilter
+		eUpgradeType.TopSpeed,		// Exhaust
+		eUpgradeType.TopSpeed,		// ECU
+		eUpgradeType.Acceleration,	// EngineOil
+		eUpgradeType.Acceleration,	// Clutch
+		eUpgradeType.TopSpeed,		// Lubricants
+		eUpgradeType.TopSpeed,		// Transmission
+		eUpgradeType.Acceleration,	// Flywheel
+		eUpgradeType.Handling,		// Tires
+		eUpgradeType.Handling,		// Suspension
+		eUpgradeType.Braking,		// Handbrake
+		eUpgradeType.Braking		// WeightReduction
+	};
+
+	/// <summary>
+	/// The share of a figure that the upgrades add, per eUpgradeType; the rest is the stock car.
+	/// </summary>
+	private static readonly float[] ar_upgradeMaxValue = new float[] { 0.30f, 0.25f, 0.30f, 0.30f };
+
+	/// <summary>
+	/// How one upgrade's share is split over its stages, per eUpgradeStage (None adds nothing).
+	/// </summary>
+	private static readonly float[] ar_stageShare = new float[] { 0f, 0.15f, 0.20f, 0.30f, 0.35f };
+
+	/// <summary>
+	/// Per upgrade and stage, the part of its type's upgrade share; filled by InitValues.
+	/// </summary>
+	private static float[,] ar_upgradeValueRatio = new float[(int)eUpgrade.qty, (int)eUpgradeStage.qty];
+
+	/// <summary>
+	/// Splits each type's share evenly over the upgrades of that type.
+	/// </summary>
+	public static void InitValues()
+	{
+		int[] upgradesPerType = new int[ar_upgradeMaxValue.Length];
+		for (int i = 0; i < (int)eUpgrade.qty; i++)
+		{
+			upgradesPerType[(int)ar_upgradeType[i]]++;
+		}
+		for (int i = 0; i < (int)eUpgrade.qty; i++)
+		{
+			for (int j = 0; j < (int)eUpgradeStage.qty; j++)
+			{
+				ar_upgradeValueRatio[i, j] = ar_stageShare[j] / upgradesPerType[(int)ar_upgradeType[i]];
+			}
+		}
+	}
+
+	public static eUpgradeCategory GetUpgradeCategory(eUpgrade upgrade)
+	{
+		if (upgrade < eUpgrade.Clutch)
+		{
+			return eUpgradeCategory.Performance;
+		}
+		if (upgrade < eUpgrade.Tires)
+		{
+			return eUpgradeCategory.DriveTrain;
+		}
+		return eUpgradeCategory.Handling;
+	}
+
+	public static eUpgradeType GetUpgradeType(eUpgrade upgrade)
+	{
+		return ar_upgradeType[(int)upgrade];
+	}
+
+	public static float GetCarUpgradeMaxValue(eCarType car, eUpgradeType type)
+	{
+		return ar_upgradeMaxValue[(int)type];
+	}
+
+	public static float GetUpgradeValueRatio(eUpgrade upgrade, eUpgradeStage stage)
+	{
+		return ar_upgradeValueRatio[(int)upgrade, (int)stage];
+	}
+}

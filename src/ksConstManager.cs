@@ -1,0 +1,193 @@
+/*
+ * The game's constants and run-wide values (used as CONST): scene names, save keys, the money limit,
+ * the app and device type, where the UI prefabs are loaded from and how they are scaled to the
+ * screen. InitGlobal does the global setup once per run: it counts the run, measures the screen,
+ * picks the device class, reads the app type and loads the profile through GameManager. Session
+ * (used as SESSION) holds the values of the current play session.
+ */
+using UnityEngine;
+
+public class ksConstManager
+{
+	// Scenes
+	public const string INTRO_LOADING = "intro_loading";
+	public const string MAIN_MENU = "main_menu";
+	public const string DUMMY_SCENE = "dummy_loader";
+
+	// Save keys
+	public const string KEY_LOADING_INDEX = "LOADING_INDEX";
+	public const string KEY_PREV_SCENE = "PREV_SCENE";
+	public const string KEY_CURRENT_SCENE = "CURRENT_SCENE";
+	public const string KEY_GAME_PROGRESS = "GAME_PROGRESS";
+	public const string KEY_PROFILE_NAME = "PROFILE_NAME";
+	public const string KEY_PLAYER_MONEY = "PLAYER_MONEY";
+	public const string KEY_PLAYER_HAS_CAR = "PLAYER_HAS_CAR";
+	public const string KEY_APP_RUN_COUNT = "APP_RUN_COUNT";
+
+	// Money: the stored amount is hashed with this key, and never exceeds the limit.
+	public const string CASH_SECRET_KEY = "ks_drift_cash";
+	public const int MAX_CASH_LIMIT = 99999999;
+
+	/// <summary>
+	/// The run on which the game asks for a review.
+	/// </summary>
+	public const int SHOW_POP_UP_AFTER = 5;
+
+	public const string APP_PLATFORM = "android";
+	public const string APP_VERSION_TYPE = "release";
+
+	public static bool isGlobalInit = false;
+	/// <summary>
+	/// 1 on the first launch.
+	/// </summary>
+	public static int APP_RUN_COUNT = 0;
+	public static eAppType APP_TYPE = eAppType.full;
+	public static eDeviceClassDMO DEVICE_CLASS = eDeviceClassDMO.None;
+
+	// Race set-up, overridable by CHEATS.
+	public static eCarType CAR_TYPE = eCarType.car_tomahawk_600gt;
+	public static eCarStage CAR_STAGE = eCarStage.CARSTAGE_BASIC;
+	/// <summary>
+	/// Length of a race, in seconds.
+	/// </summary>
+	public static float RACE_TIME = 120f;
+
+	// Chase camera of the current camera mode (InitCameraProperty).
+	public static float CAMERA_HEIGHT = 2.0f;
+	public static float CAMERA_DIST = 5.5f;
+	public static float CAMERA_INIT_FOV = 60f;
+	/// <summary>
+	/// Height, distance and field of view per selectable eCameraMode (Low, Medium, High, first_person).
+	/// </summary>
+	private static readonly float[,] ar_cameraProperties = new float[,]
+	{
+		{ 1.2f, 5.0f, 60f },
+		{ 2.0f, 5.5f, 60f },
+		{ 3.0f, 6.5f, 55f },
+		{ 0.0f, 0.0f, 70f }
+	};
+
+	// UI prefabs
+	public static readonly eUIResourceLoader UI_LOADER_TYPE = eUIResourceLoader.ResourcesDirectory;
+	public const string UI_PREFAB_BASE_RESOURCES_PATH = "UI/";
+	public static string UI_PREFAB_BASE_LOCAL_PATH { get { return Application.persistentDataPath + "/UI/"; } }
+	public static string UI_PREFAB_BASE_STREAMING_PATH { get { return "file://" + Application.persistentDataPath + "/UI/"; } }
+
+	/// <summary>
+	/// The UI prefabs' scale: the screen against the design size of the prefabs it gets.
+	/// </summary>
+	public static float WIDTH_RATIO = 1f;
+	public static float HEIGHT_RATIO = 1f;
+
+	public class Session
+	{
+		public class STAT
+		{
+			/// <summary>
+			/// Races lost this session; each eases the AI a little.
+			/// </summary>
+			public static int TIMES_LOST = 0;
+		}
+	}
+
+	public static void InitGlobal()
+	{
+		if (isGlobalInit)
+		{
+			return;
+		}
+		isGlobalInit = true;
+
+		APP_RUN_COUNT = PlayerPrefsExt.GetInt(KEY_APP_RUN_COUNT, 0) + 1;
+		PlayerPrefsExt.SetInt(KEY_APP_RUN_COUNT, APP_RUN_COUNT);
+		PlayerPrefsExt.Save();
+
+		RefreshScreenRatio();
+
+		// A class forced beforehand (CHEATS) is kept.
+		if (DEVICE_CLASS == eDeviceClassDMO.None)
+		{
+			DEVICE_CLASS = PickDeviceClass();
+		}
+
+		APP_TYPE = GAME_SETTINGS.AppType;
+
+		GameManager.Instance.Initialize();
+	}
+
+	/// <summary>
+	/// Phones and tablets are sorted into classes by their hardware; this build runs on a desktop
+	/// machine, which counts as a high-end device.
+	/// </summary>
+	private static eDeviceClassDMO PickDeviceClass()
+	{
+		return eDeviceClassDMO.HighEndDevice;
+	}
+
+	public static void InitCameraProperty(eCameraMode mode)
+	{
+		if (mode < eCameraMode.Low || mode > eCameraMode.first_person)
+		{
+			return;
+		}
+		CAMERA_HEIGHT = ar_cameraProperties[(int)mode, 0];
+		CAMERA_DIST = ar_cameraProperties[(int)mode, 1];
+		CAMERA_INIT_FOV = ar_cameraProperties[(int)mode, 2];
+	}
+
+	public static void RefreshScreenRatio()
+	{
+		string resolution = GetResolutionText(UIType.UIInvalid);
+		float designWidth = 1280f;
+		float designHeight = 720f;
+		switch (resolution)
+		{
+			case "960": designWidth = 960f; designHeight = 640f; break;
+			case "1024": designWidth = 1024f; designHeight = 768f; break;
+			case "1136": designWidth = 1136f; designHeight = 640f; break;
+		}
+		WIDTH_RATIO = Mathf.Max(Screen.width, Screen.height) / designWidth;
+		HEIGHT_RATIO = Mathf.Min(Screen.width, Screen.height) / designHeight;
+	}
+
+	/// <summary>
+	/// The resolution class in the UI prefabs' names: "960" (3:2), "1024" (4:3), "1136" (iPhone 5) or
+	/// "1280" (any other screen). UIInvalid gives the class of the current screen.
+	/// </summary>
+	public static string GetResolutionText(UIType type)
+	{
+		switch (type)
+		{
+			case UIType.UIRetina:
+				return "960";
+			case UIType.UIIpad:
+			case UIType.UIIpadRetina:
+				return "1024";
+			case UIType.UIIphone5:
+				return "1136";
+		}
+
+		float ratio = (float)Mathf.Max(Screen.width, Screen.height) / Mathf.Max(1, Mathf.Min(Screen.width, Screen.height));
+		if (Mathf.Abs(ratio - 1.5f) < 0.01f)
+		{
+			return "960";
+		}
+		if (Mathf.Abs(ratio - 4f / 3f) < 0.01f)
+		{
+			return "1024";
+		}
+		if (Mathf.Abs(ratio - 1.775f) < 0.002f)
+		{
+			return "1136";
+		}
+		return "1280";
+	}
+
+	/// <summary>
+	/// The resource path of a UI prefab for a resolution class.
+	/// </summary>
+	public static string GetPrefabNameComplete(UIType type, string prefabName)
+	{
+		return UI_PREFAB_BASE_RESOURCES_PATH + prefabName + "_" + GetResolutionText(type) + GAME_SETTINGS.PrefabLanguageSuffix;
+	}
+}

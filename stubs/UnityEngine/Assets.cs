@@ -1,0 +1,230 @@
+// Stands in for the engine's asset loading (Resources, AssetBundle, WWW) and asset types
+// (AudioClip, Texture, Texture2D, Material, Shader, TextAsset). The game's assets are absent:
+// prefabs load as placeholder GameObjects, other assets as blank instances, text as missing.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public sealed class Resources
+    {
+        static readonly Dictionary<string, Object> s_cache = new Dictionary<string, Object>();
+
+        /// <summary>The placeholder prefab for a path (one per path, as the engine returns one asset).</summary>
+        internal static GameObject Prefab(string path)
+        {
+            Object asset;
+            if (!s_cache.TryGetValue("prefab:" + path, out asset))
+            {
+                asset = GameObject.CreatePlaceholderAsset(path);
+                s_cache["prefab:" + path] = asset;
+            }
+            return (GameObject)asset;
+        }
+
+        internal static void Clear() { s_cache.Clear(); }
+        public static Object Load(string path) { return Load(path, typeof(Object)); }
+        public static T Load<T>(string path) where T : Object { return (T)Load(path, typeof(T)); }
+
+        /// <summary>
+        /// A placeholder prefab for GameObject (or no type); the prefab's component for a component
+        /// type; null for TextAsset (the game's text data is absent); else a blank asset of the type.
+        /// </summary>
+        public static Object Load(string path, Type systemTypeInstance)
+        {
+            Type type = systemTypeInstance;
+            if (type == null || type == typeof(Object) || type == typeof(GameObject))
+                return Prefab(path);
+            if (typeof(Component).IsAssignableFrom(type))
+                return Prefab(path).GetComponent(type);
+            if (type == typeof(TextAsset))
+                return null;
+            if (type == typeof(Texture))
+                type = typeof(Texture2D);
+            if (type.IsAbstract || !typeof(Object).IsAssignableFrom(type))
+                return null;
+            string key = type.FullName + ":" + path;
+            Object asset;
+            if (!s_cache.TryGetValue(key, out asset))
+            {
+                asset = (Object)Activator.CreateInstance(type, true);
+                int slash = path.LastIndexOf('/');
+                asset.name = slash >= 0 ? path.Substring(slash + 1) : path;
+                s_cache[key] = asset;
+            }
+            return asset;
+        }
+
+        public static Object[] LoadAll(string path) { return new Object[0]; }
+        public static Object[] LoadAll(string path, Type systemTypeInstance) { return (Object[])Array.CreateInstance(systemTypeInstance, 0); }
+        public static T[] LoadAll<T>(string path) where T : Object { return new T[0]; }
+        public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation(); }
+        public static void UnloadAsset(Object assetToUnload) { }
+    }
+
+    public class AssetBundle : Object
+    {
+        readonly string m_path;
+
+        internal AssetBundle(string path)
+        {
+            m_path = path.EndsWith(".unity3d") ? path.Substring(0, path.Length - ".unity3d".Length) : path;
+            name = m_path;
+        }
+
+        public static AssetBundle LoadFromFile(string path) { return new AssetBundle(path); }
+
+        /// <summary>A placeholder prefab whose resource path is the bundle path without ".unity3d".</summary>
+        public Object mainAsset { get { return Resources.Prefab(m_path); } }
+        public void Unload(bool unloadAllLoadedObjects) { }
+    }
+
+    /// <summary>Done at once. A local file (an asset bundle) gives its bundle; a remote url reaches no network.</summary>
+    public class WWW : IDisposable
+    {
+        readonly bool m_remote;
+        AssetBundle m_bundle;
+
+        public WWW(string url)
+        {
+            this.url = url;
+            m_remote = url.StartsWith("http://") || url.StartsWith("https://");
+            if (m_remote)
+            {
+                error = "Cannot connect to destination host";
+                Debug.Log("WWW: " + url + " (no network in the stand-in)");
+            }
+        }
+
+        public string url { get; private set; }
+        public string error { get; private set; }
+        public bool isDone { get { return true; } }
+        public float progress { get { return 1f; } }
+        public string text { get { return string.Empty; } }
+        public byte[] bytes { get { return new byte[0]; } }
+
+        public AssetBundle assetBundle
+        {
+            get
+            {
+                if (m_bundle == null && !m_remote)
+                    m_bundle = new AssetBundle(url);
+                return m_bundle;
+            }
+        }
+
+        public void Dispose() { }
+    }
+
+    public class TextAsset : Object
+    {
+        public string text { get { return string.Empty; } }
+        public byte[] bytes { get { return new byte[0]; } }
+    }
+
+    public sealed class AudioClip : Object
+    {
+        AudioClip()
+        {
+        }
+
+        public float length { get { return 0f; } }
+        public int samples { get { return 0; } }
+        public int channels { get { return 1; } }
+        public int frequency { get { return 44100; } }
+    }
+
+    public class Texture : Object
+    {
+        protected Texture() { }
+        public int width { get; set; }
+        public int height { get; set; }
+    }
+
+    public class Texture2D : Texture
+    {
+        Color[] m_pixels = new Color[0];
+
+        Texture2D()
+        {
+        }
+
+        public Texture2D(int width, int height)
+        {
+            this.width = width;
+            this.height = height;
+            m_pixels = new Color[width * height];
+        }
+
+        public void SetPixels(Color[] colors) { m_pixels = (Color[])colors.Clone(); }
+
+        public void SetPixel(int x, int y, Color color)
+        {
+            if (x >= 0 && y >= 0 && x < width && y < height)
+                m_pixels[y * width + x] = color;
+        }
+
+        public Color GetPixel(int x, int y)
+        {
+            return x >= 0 && y >= 0 && x < width && y < height && m_pixels.Length == width * height ? m_pixels[y * width + x] : Color.clear;
+        }
+
+        public void Apply() { }
+    }
+
+    public class Shader : Object
+    {
+        Shader()
+        {
+        }
+
+        public static Shader Find(string name)
+        {
+            Shader shader = new Shader();
+            shader.name = name;
+            return shader;
+        }
+    }
+
+    /// <summary>Keeps its shader, name, texture, color and the properties set on it.</summary>
+    public class Material : Object
+    {
+        readonly Dictionary<string, object> m_properties = new Dictionary<string, object>();
+
+        Material()
+        {
+        }
+
+        public Material(Shader shader) { this.shader = shader; }
+
+        public Material(Material source)
+        {
+            shader = source.shader;
+            name = source.name;
+            foreach (KeyValuePair<string, object> p in source.m_properties)
+            {
+                m_properties[p.Key] = p.Value;
+            }
+        }
+
+        public Shader shader { get; set; }
+
+        public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
+
+        public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
+
+        public bool HasProperty(string propertyName) { return m_properties.ContainsKey(propertyName); }
+        public void SetTexture(string propertyName, Texture texture) { m_properties[propertyName] = texture; }
+        public Texture GetTexture(string propertyName) { return Get(propertyName, (Texture)null); }
+        public void SetColor(string propertyName, Color color) { m_properties[propertyName] = color; }
+        public Color GetColor(string propertyName) { return Get(propertyName, Color.white); }
+        public void SetFloat(string propertyName, float value) { m_properties[propertyName] = value; }
+        public float GetFloat(string propertyName) { return Get(propertyName, 0f); }
+
+        T Get<T>(string propertyName, T fallback)
+        {
+            object v;
+            return m_properties.TryGetValue(propertyName, out v) && v is T ? (T)v : fallback;
+        }
+    }
+}

@@ -1,0 +1,156 @@
+// Stands in for the engine's player loop and scene manager. Not an engine class: the handle the
+// host and the tests drive the stand-in engine with (frames, scenes, input, reset).
+using System;
+using System.Collections.Generic;
+using System.IO;
+
+namespace UnityEngine
+{
+    public static class EngineHost
+    {
+        /// <summary>Called when a scene loads (old scene gone, loadedLevelName set) to make its objects.</summary>
+        public static Action<string> SceneBuilder;
+
+        /// <summary>Called on each Instantiate of a placeholder prefab with (resource path, new instance).</summary>
+        public static Action<string, GameObject> PrefabBuilder;
+
+        static string s_prefsFolder;
+
+        /// <summary>GAME_PREFS_DIR if set, else ~/.local/share/driftgame; also Application.persistentDataPath.</summary>
+        public static string PrefsFolder
+        {
+            get
+            {
+                if (!string.IsNullOrEmpty(s_prefsFolder))
+                    return s_prefsFolder;
+                string env = Environment.GetEnvironmentVariable("GAME_PREFS_DIR");
+                if (!string.IsNullOrEmpty(env))
+                    return env;
+                return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".local", "share", "driftgame");
+            }
+            set { s_prefsFolder = value; }
+        }
+
+        internal static bool s_inFrame;
+        internal static bool s_inEndOfFrame;
+        internal static string s_pendingScene;
+        internal static readonly List<AsyncOperation> s_sceneOperations = new List<AsyncOperation>();
+
+        /// <summary>
+        /// One frame: pending Starts, FixedUpdate, Update, coroutines and Invoke timers, LateUpdate,
+        /// OnGUI, then the end of frame (WaitForEndOfFrame, Destroy, a pending scene load) and the
+        /// clock's step of 1/30 s (times timeScale for game time).
+        /// </summary>
+        public static void Frame()
+        {
+            s_inFrame = true;
+            try
+            {
+                Input.BeginFrame();
+                Engine.RunPendingStarts();
+                Engine.Broadcast("FixedUpdate");
+                Scheduler.RunFixed();
+                Engine.Broadcast("Update");
+                Scheduler.RunFrame();
+                Engine.Broadcast("LateUpdate");
+                Engine.Broadcast("OnGUI");
+                s_inEndOfFrame = true;
+                Scheduler.RunEndOfFrame();
+                Engine.ProcessDestroys();
+                if (s_pendingScene != null)
+                    LoadScene(s_pendingScene);
+            }
+            finally
+            {
+                s_inEndOfFrame = false;
+                s_inFrame = false;
+            }
+            Time.Advance();
+        }
+
+        public static void Frames(int n)
+        {
+            for (int i = 0; i < n; i++)
+            {
+                Frame();
+            }
+        }
+
+        /// <summary>Runs frames until s seconds of unscaled time have passed.</summary>
+        public static void Seconds(float s)
+        {
+            double end = Time.s_unscaledTime + s;
+            while (Time.s_unscaledTime < end - Time.Epsilon)
+            {
+                Frame();
+            }
+        }
+
+        /// <summary>Loads a scene at once: roots not kept by DontDestroyOnLoad go, then SceneBuilder makes the new ones.</summary>
+        public static void LoadScene(string name)
+        {
+            s_pendingScene = null;
+            Engine.DestroyScene(false);
+            Application.SetLoadedLevel(name);
+            Time.s_levelLoadTime = Time.s_time;
+            foreach (AsyncOperation op in s_sceneOperations)
+            {
+                op.m_done = true;
+            }
+            s_sceneOperations.Clear();
+            if (SceneBuilder != null)
+            {
+                try
+                {
+                    SceneBuilder(name);
+                }
+                catch (Exception e)
+                {
+                    Debug.LogException(e);
+                }
+            }
+        }
+
+        /// <summary>Destroys every object, clears the engine's statics and reloads PlayerPrefs from its file.</summary>
+        public static void Reset()
+        {
+            Scheduler.Clear();
+            Engine.Clear();
+            Scheduler.Clear(); // again: OnDisable/OnDestroy may have scheduled more
+            Object.ResetIds();
+            s_pendingScene = null;
+            s_sceneOperations.Clear();
+            s_inFrame = false;
+            s_inEndOfFrame = false;
+            Time.Reset();
+            Input.Reset();
+            Application.Reset();
+            Screen.Reset();
+            Random.seed = 0;
+            Resources.Clear();
+            PlayerPrefs.Reload();
+        }
+
+        #region input
+
+        /// <summary>One press and release: down from the next frame, up the frame after.</summary>
+        public static void PressKey(KeyCode k) { Input.s_presses.Add(k); }
+
+        public static void HoldKey(KeyCode k, bool down)
+        {
+            if (down)
+            {
+                Input.s_held.Add(k);
+            }
+            else
+            {
+                Input.s_held.Remove(k);
+            }
+        }
+
+        public static void SetAxis(string name, float v) { Input.s_axes[name] = v; }
+        public static void SetJoystickNames(string[] names) { Input.s_joystickNames = names ?? new string[0]; }
+
+        #endregion
+    }
+}

@@ -1,0 +1,96 @@
+/*
+ * Test start: each test begins as a fresh launch of the program would. The game and its
+ * stand-ins keep statics, so they are put back to the values they had before the first test ran
+ * (collections and arrays copied, so later changes to them do not reach the saved values), the
+ * saves point at a new empty folder, and the host's scene table is registered.
+ */
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+public static class Fresh
+{
+	const BindingFlags STATICS = BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
+
+	static readonly Dictionary<FieldInfo, object> s_firstValues = TakeFirstValues();
+
+	static Dictionary<FieldInfo, object> TakeFirstValues()
+	{
+		Assembly game = typeof(GameManager).Assembly;
+		// A generic type's statics live in each closed use of it: the ones the game declares as bases.
+		IEnumerable<Type> types = new[] { game, typeof(EngineHost).Assembly }
+			.SelectMany(a => a.GetTypes())
+			.Where(t => !t.ContainsGenericParameters)
+			.Concat(game.GetTypes().Select(t => t.BaseType).Where(b => b != null && b.IsConstructedGenericType && !b.ContainsGenericParameters))
+			.Distinct();
+		Dictionary<FieldInfo, object> values = new Dictionary<FieldInfo, object>();
+		foreach (Type t in types)
+		{
+			RuntimeHelpers.RunClassConstructor(t.TypeHandle);
+			foreach (FieldInfo f in t.GetFields(STATICS).Where(f => !f.IsLiteral && !f.IsInitOnly))
+			{
+				values[f] = Copy(f.GetValue(null));
+			}
+		}
+		return values;
+	}
+
+	static object Copy(object value)
+	{
+		if (value is Array array)
+		{
+			return array.Clone();
+		}
+		Type type = value == null ? null : value.GetType();
+		if (type != null && type.IsGenericType && value is IEnumerable && !(value is string))
+		{
+			return Activator.CreateInstance(type, value);
+		}
+		return value;
+	}
+
+	/// <summary>A fresh launch with empty saves; returns the saves folder.</summary>
+	public static string Launch()
+	{
+		string prefs = Path.Combine(Path.GetTempPath(), "drift-test-" + Guid.NewGuid().ToString("N"));
+		Directory.CreateDirectory(prefs);
+		return Relaunch(prefs);
+	}
+
+	/// <summary>A fresh launch that keeps the saves in the given folder (a restart of the program).</summary>
+	public static string Relaunch(string prefs)
+	{
+		Environment.SetEnvironmentVariable("GAME_PREFS_DIR", prefs);
+		foreach (KeyValuePair<FieldInfo, object> first in s_firstValues)
+		{
+			first.Key.SetValue(null, Copy(first.Value));
+		}
+		EngineHost.Reset();
+		SceneTable.Register();
+		return prefs;
+	}
+
+	/// <summary>Starts the program as the host does and runs until the scene is loaded.</summary>
+	public static void StartTo(string scene, float maxSeconds = 40f)
+	{
+		EngineHost.LoadScene(SceneTable.INTRO);
+		RunUntil(() => Application.loadedLevelName == scene, maxSeconds);
+	}
+
+	public static void RunUntil(Func<bool> done, float maxSeconds = 20f)
+	{
+		for (int i = 0; i < maxSeconds * 30 && !done(); i++)
+		{
+			EngineHost.Frame();
+		}
+		Assert.True(done(), "not reached within " + maxSeconds + " s; scene " + Application.loadedLevelName);
+	}
+}
