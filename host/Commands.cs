@@ -1,6 +1,6 @@
 /*
  * The host's commands, one a line: tap <control name or path>, key <KeyCode>,
- * hold <KeyCode> <seconds>, wait <seconds>, look, quit.
+ * hold <KeyCode> <seconds>, wait <seconds>, look, quit, load <scene> (loads a scene at once).
  */
 using System;
 using System.Globalization;
@@ -56,6 +56,10 @@ public static class Commands
 				break;
 			case "look":
 				output.Write(Look());
+				break;
+			case "load":
+				EngineHost.LoadScene(arg);
+				EngineHost.Frame();
 				break;
 			case "quit":
 				return false;

@@ -124,4 +124,21 @@ public class GameUtil
 		PlayerProfile.SyncIAPUnlocks();
 		PlayerPrefsExt.Save();
 	}
+
+	/// <summary>
+	/// The screen rectangle (pixels) that a UI shape covers: width by height around its centre,
+	/// scaled by scaleX and scaleY, seen through the camera (no camera: the shape's units are pixels).
+	/// </summary>
+	public static Rect CreateRectAroundUIShape(Vector3 center, float width, float height, float scaleX, float scaleY, Camera camera)
+	{
+		Vector3 halfSize = new Vector3(width * scaleX / 2, height * scaleY / 2, 0);
+		Vector3 min = center - halfSize;
+		Vector3 max = center + halfSize;
+		if (camera != null)
+		{
+			min = camera.WorldToScreenPoint(min);
+			max = camera.WorldToScreenPoint(max);
+		}
+		return new Rect(min.x, min.y, max.x - min.x, max.y - min.y);
+	}
 }

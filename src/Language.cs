@@ -24,6 +24,14 @@ public class Language
 		return key;
 	}
 
+	/// <summary>
+	/// The language the texts are in: the language setting.
+	/// </summary>
+	public static LanguageCode CurrentLanguage()
+	{
+		return GAME_SETTINGS.Language;
+	}
+
 	private static Dictionary<string, string> GetTable()
 	{
 		LanguageCode language = GAME_SETTINGS.Language;

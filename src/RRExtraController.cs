@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using RRPlugin;
-using RRPlugin.Tracking;
 
 public class RRExtraController : UIBase
 {
@@ -564,7 +563,7 @@ public class RRExtraController : UIBase
 	}
 	
 	void OnLogo1(){
-		if(RREtcetera.IsAmazonTV () || RREtcetera.IsGoogleTV()) return;
+		if(RREtcetera.IsAmazonFireTV () || RREtcetera.IsGoogleTV()) return;
 		
 		PlaySoundById(UISound.EXTRA_SOUND);
 
@@ -580,7 +579,7 @@ public class RRExtraController : UIBase
 	string sponsor = string.Empty;
 
 	void OnLogo2(){
-		if(RREtcetera.IsAmazonTV () || RREtcetera.IsGoogleTV()) return;
+		if(RREtcetera.IsAmazonFireTV () || RREtcetera.IsGoogleTV()) return;
 		sponsor = "ROYAL PURPLE";
 		m_selectedURL = "http://partners.example/partner2/";
 		PopUpController.INSTANCE.ShowConfirmPopup(Language.Get("pause_confirm"), Language.Get("text_leave_game"), this, "OnCreditURL");
@@ -590,7 +589,7 @@ public class RRExtraController : UIBase
 	}
 	
 	void OnLogo3(){
-		if(RREtcetera.IsAmazonTV () || RREtcetera.IsGoogleTV()) return;
+		if(RREtcetera.IsAmazonFireTV () || RREtcetera.IsGoogleTV()) return;
 		sponsor = "WHITELINE";
 		m_selectedURL = "http://partners.example/partner3/";
 		PopUpController.INSTANCE.ShowConfirmPopup(Language.Get("pause_confirm"), Language.Get("text_leave_game"), this, "OnCreditURL");
@@ -600,7 +599,7 @@ public class RRExtraController : UIBase
 	}
 	
 	void OnLogo4(){
-		if(RREtcetera.IsAmazonTV () || RREtcetera.IsGoogleTV()) return;
+		if(RREtcetera.IsAmazonFireTV () || RREtcetera.IsGoogleTV()) return;
 		sponsor = "CENTERFORCE";
 		m_selectedURL = "http://partners.example/partner4/";
 		PopUpController.INSTANCE.ShowConfirmPopup(Language.Get("pause_confirm"), Language.Get("text_leave_game"), this, "OnCreditURL");
@@ -610,7 +609,7 @@ public class RRExtraController : UIBase
 	}
 	
 	void OnLogo5(){
-		if(RREtcetera.IsAmazonTV () || RREtcetera.IsGoogleTV()) return;
+		if(RREtcetera.IsAmazonFireTV () || RREtcetera.IsGoogleTV()) return;
 		sponsor = "MISHIMOTO";
 		m_selectedURL = "http://partners.example/partner5/";
 		PopUpController.INSTANCE.ShowConfirmPopup(Language.Get("pause_confirm"), Language.Get("text_leave_game"), this, "OnCreditURL");
@@ -620,8 +619,8 @@ public class RRExtraController : UIBase
 	}
 	
 	void OnLogo6(){
-		if(RREtcetera.IsAmazonTV () || RREtcetera.IsGoogleTV()) return;
-		if(RREtcetera.IsAmazonTV () || RREtcetera.IsGoogleTV()) return;
+		if(RREtcetera.IsAmazonFireTV () || RREtcetera.IsGoogleTV()) return;
+		if(RREtcetera.IsAmazonFireTV () || RREtcetera.IsGoogleTV()) return;
 		sponsor = "K&N";
 		m_selectedURL = "http://partners.example/partner6/";
 		PopUpController.INSTANCE.ShowConfirmPopup(Language.Get("pause_confirm"), Language.Get("text_leave_game"), this, "OnCreditURL");
@@ -635,7 +634,7 @@ public class RRExtraController : UIBase
 		if(PopUpController.INSTANCE.IsPopupActive(false)) {
 			PopupType popupType = PopUpController.INSTANCE.currentPopUp;
 			switch(popupType) {
-				case PopupType.YESNO:
+				case PopupType.QueryPopUp:
 					PopUpController.INSTANCE.OnDone();
 					break;
 				default:
@@ -701,7 +700,7 @@ public class RRExtraController : UIBase
 	
 	private void OnBand1Click()
 	{
-		if(RREtcetera.IsAmazonTV () || RREtcetera.IsGoogleTV()) return;
+		if(RREtcetera.IsAmazonFireTV () || RREtcetera.IsGoogleTV()) return;
 		Dictionary <string, string> screenAttributes = new Dictionary<string, string>();
 		screenAttributes.Add(eLocalyticsKey.BandName.ToString(),"Curbside");
 		RRPlugins.GetInstance().Analytics.LogEventWithParameters(eLocalyticsEventTag.SoundTrack.ToString(),screenAttributes);
@@ -713,7 +712,7 @@ public class RRExtraController : UIBase
 	
 	private void OnBand2Click()
 	{
-		if(RREtcetera.IsAmazonTV () || RREtcetera.IsGoogleTV()) return;
+		if(RREtcetera.IsAmazonFireTV () || RREtcetera.IsGoogleTV()) return;
 		Dictionary <string, string> screenAttributes = new Dictionary<string, string>();
 		screenAttributes.Add(eLocalyticsKey.BandName.ToString(),"Baliztic");
 		RRPlugins.GetInstance().Analytics.LogEventWithParameters(eLocalyticsEventTag.SoundTrack.ToString(),screenAttributes);
@@ -725,7 +724,7 @@ public class RRExtraController : UIBase
 	
 	private void OnBand3Click()
 	{
-		if(RREtcetera.IsAmazonTV () || RREtcetera.IsGoogleTV()) return;
+		if(RREtcetera.IsAmazonFireTV () || RREtcetera.IsGoogleTV()) return;
 		Dictionary <string, string> screenAttributes = new Dictionary<string, string>();
 		screenAttributes.Add(eLocalyticsKey.BandName.ToString(),"Morgan Hale");
 		RRPlugins.GetInstance().Analytics.LogEventWithParameters(eLocalyticsEventTag.SoundTrack.ToString(),screenAttributes);
@@ -738,7 +737,7 @@ public class RRExtraController : UIBase
 	
 	private void OnBand4Click()
 	{
-		if(RREtcetera.IsAmazonTV () || RREtcetera.IsGoogleTV()) return;
+		if(RREtcetera.IsAmazonFireTV () || RREtcetera.IsGoogleTV()) return;
 		Dictionary <string, string> screenAttributes = new Dictionary<string, string>();
 		screenAttributes.Add(eLocalyticsKey.BandName.ToString(),"Templetonpek");
 		RRPlugins.GetInstance().Analytics.LogEventWithParameters(eLocalyticsEventTag.SoundTrack.ToString(),screenAttributes);

@@ -1,8 +1,8 @@
 /*
  * The game's input hub, one per run (created by RRCore, kept across scenes). It creates the input
  * controllers this platform has, updates them each frame, makes the one that shows activity the
- * current controller, and passes the controllers' events (navigate, ok, cancel, start, focus) to
- * the handlers the screens bind here. It also tells its listeners when a controller shows activity
+ * current controller, and passes the controllers' events (navigate, ok, cancel, start, focus,
+ * device back) to the handlers the screens bind here. It also tells its listeners when a controller shows activity
  * and when a touch or mouse press begins.
  */
 using System;
@@ -73,6 +73,7 @@ public class RRInput : MonoBehaviour
 	private RRControllerBase.RRControllerEvent m_onStart = null;
 	private RRControllerBase.RRControllerEvent m_onUpdate = null;
 	private RRControllerBase.RRControllerBoolEvent m_onFocus = null;
+	private RRControllerBase.RRControllerEvent m_onDeviceBack = null;
 	private Action<bool> m_onActivity = null;
 	private Action m_onTouch = null;
 
@@ -123,6 +124,7 @@ public class RRInput : MonoBehaviour
 		controller.onCancel += RaiseCancel;
 		controller.onStart += RaiseStart;
 		controller.onFocusChange += RaiseFocus;
+		controller.onDeviceBack += RaiseDeviceBack;
 		m_controllers.Add(controller);
 	}
 
@@ -226,6 +228,14 @@ public class RRInput : MonoBehaviour
 		}
 	}
 
+	private void RaiseDeviceBack()
+	{
+		if (m_onDeviceBack != null)
+		{
+			m_onDeviceBack();
+		}
+	}
+
 	private void RaiseFocus(bool focus)
 	{
 		if (m_onFocus != null)
@@ -282,6 +292,9 @@ public class RRInput : MonoBehaviour
 	/// </summary>
 	public void BindUpdateEvent(RRControllerBase.RRControllerEvent handler) { m_onUpdate += handler; }
 	public void UnbindUpdateEvent(RRControllerBase.RRControllerEvent handler) { m_onUpdate -= handler; }
+
+	public void BindDeviceBackEvent(RRControllerBase.RRControllerEvent handler) { m_onDeviceBack += handler; }
+	public void UnbindDeviceBackEvent(RRControllerBase.RRControllerEvent handler) { m_onDeviceBack -= handler; }
 
 	public void BindFocusEvent(RRControllerBase.RRControllerBoolEvent handler) { m_onFocus += handler; }
 	public void UnbindFocusEvent(RRControllerBase.RRControllerBoolEvent handler) { m_onFocus -= handler; }

@@ -38,3 +38,13 @@ public enum NavigationAction : int
 	HighLightItem = 0,
 	SelectItem
 }
+
+/// <summary>
+/// The extra screen's tabs.
+/// </summary>
+public enum eExtraStat : int
+{
+	credit = 0,
+	partner,
+	sound
+}

@@ -5,4 +5,18 @@
 public class ksKeyManager
 {
 	public const string VERSION_URL_DEV = "http://localhost/driftgame/version_dev";
+
+	// The soundtrack's bands' pages, in the order of the extra screen's BAND1..BAND4.
+	private static readonly string[] BAND_URLS = new string[]
+	{
+		"http://localhost/driftgame/bands/1",
+		"http://localhost/driftgame/bands/2",
+		"http://localhost/driftgame/bands/3",
+		"http://localhost/driftgame/bands/4"
+	};
+
+	public static string GetBandURL(int index)
+	{
+		return BAND_URLS[index];
+	}
 }

@@ -28,6 +28,14 @@ namespace UnityEngine
         public int pixelWidth { get { return Screen.width; } }
         public int pixelHeight { get { return Screen.height; } }
 
+        /// <summary>Pixels from the screen's lower left corner; z is the distance in front of the camera.</summary>
+        public Vector3 WorldToScreenPoint(Vector3 position)
+        {
+            Vector3 p = transform.InverseTransformPoint(position);
+            float halfHeight = orthographic ? orthographicSize : p.z * Mathf.Tan(fieldOfView * Mathf.Deg2Rad / 2f);
+            return new Vector3((p.x / (halfHeight * aspect) + 1f) / 2f * pixelWidth, (p.y / halfHeight + 1f) / 2f * pixelHeight, p.z);
+        }
+
         /// <summary>Enabled cameras on active objects.</summary>
         public static Camera[] allCameras
         {

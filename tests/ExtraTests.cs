@@ -1,0 +1,147 @@
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+public class ExtraTests
+{
+	// The extra screen, reached from the main menu as its Bonus button does: through LevelLoading.
+	static void Extra()
+	{
+		Fresh.Launch();
+		GAME_SETTINGS.ShowTutorial = 1;
+		Fresh.StartTo(ksConstManager.MAIN_MENU);
+		LevelLoading.INSTANCE.StartCoroutine(LevelLoading.INSTANCE.LoadLevelByName("extra"));
+		Fresh.RunUntil(() => Application.loadedLevelName == "extra" && UnityEngine.Object.FindObjectOfType<RRExtraController>().isInit, 3);
+	}
+
+	static void Tap(string path)
+	{
+		Assert.True(UIManager.Tap(path), "tap " + path);
+		EngineHost.Frame();
+	}
+
+	// What the program writes to its log (hand-offs to the device) while it runs.
+	static string Logged(Action run)
+	{
+		TextWriter console = Console.Out;
+		StringWriter log = new StringWriter();
+		Console.SetOut(log);
+		try
+		{
+			run();
+		}
+		finally
+		{
+			Console.SetOut(console);
+		}
+		return log.ToString();
+	}
+
+	static Transform Screen()
+	{
+		return GameObject.Find("EXTRA_1280(Clone)").transform;
+	}
+
+	static void AssertTab(string tab, string title)
+	{
+		foreach (string root in new[] { "CREDITS_TAB", "PARTNERS_TAB", "SOUND_TAB" })
+		{
+			Assert.Equal(root == tab, Screen().Find(root).gameObject.activeSelf);
+		}
+		Assert.Equal(title, Screen().Find("UICommonLayer/UITextLayer/UITitleText").GetComponent<SpriteText>().Text);
+	}
+
+	static string ToggleState(string button)
+	{
+		return Screen().Find("UIButtonLayer/" + button).GetComponent<UIStateToggleBtn>().StateName;
+	}
+
+	[Fact]
+	public void TabsShowOnlyTheChosenPanelWithItsTitle()
+	{
+		Extra();
+		AssertTab("PARTNERS_TAB", "text_partners");
+
+		Tap("UIButtonLayer/UICreditsBtn");
+		AssertTab("CREDITS_TAB", "text_credit");
+		Assert.Equal("ON", ToggleState("UICreditsBtn"));
+		Assert.Equal("OFF", ToggleState("UIPartnerBtn"));
+
+		Tap("UIButtonLayer/UISoundBtn");
+		AssertTab("SOUND_TAB", "soundtrack_title");
+		Assert.Equal("OFF", ToggleState("UICreditsBtn"));
+		Assert.Equal("ON", ToggleState("UISoundBtn"));
+	}
+
+	[Fact]
+	public void TheChosenTabTappedAgainStaysOn()
+	{
+		Extra();
+		Tap("UIButtonLayer/UIPartnerBtn");
+		Assert.Equal("ON", ToggleState("UIPartnerBtn"));
+		AssertTab("PARTNERS_TAB", "text_partners");
+	}
+
+	[Fact]
+	public void APartnerLogoAsksThenHandsItsLinkToTheDeviceAndCancelDoesNothing()
+	{
+		Extra();
+		PopUpController popups = PopUpController.INSTANCE;
+
+		string log = Logged(() => Tap("PARTNERS_TAB/LOGOS/LOGO1"));
+		Assert.True(popups.IsPopupActive());
+		Assert.Contains("RRAnalytics: Partners {Sponsors=MAGNAFLOW}", log);
+		Assert.DoesNotContain("Application.OpenURL", log);
+		log = Logged(() => Tap("UIButtonLayer/UIRightBtn"));
+		Assert.Contains("Application.OpenURL: http://partners.example/partner1/", log);
+		Assert.False(popups.IsPopupActive());
+
+		Tap("PARTNERS_TAB/LOGOS/LOGO4");
+		log = Logged(() => Tap("UIButtonLayer/UILeftBtn"));
+		Assert.DoesNotContain("Application.OpenURL", log);
+		Assert.False(popups.IsPopupActive());
+		Assert.Equal("extra", Application.loadedLevelName);
+	}
+
+	[Fact]
+	public void EachBandAsksThenHandsItsOwnLinkToTheDevice()
+	{
+		Extra();
+		Tap("UIButtonLayer/UISoundBtn");
+		for (int band = 1; band <= 4; band++)
+		{
+			Tap("SOUND_TAB/BANDS/BAND" + band);
+			Assert.Equal(PopupType.QueryPopUp, PopUpController.INSTANCE.currentPopUp);
+			string log = Logged(() => Tap("UIButtonLayer/UIRightBtn"));
+			Assert.Contains("Application.OpenURL: " + ksKeyManager.GetBandURL(band - 1) + Environment.NewLine, log);
+		}
+	}
+
+	[Fact]
+	public void BackLoadsTheMainMenu()
+	{
+		Extra();
+		Tap("UICommonLayer/UIBotBar/UILeftArrowBtn");
+		Fresh.RunUntil(() => Application.loadedLevelName == ksConstManager.MAIN_MENU, 3);
+		Assert.Equal(eGameState.gamestate_main_menu, GameManager.Instance.GameState);
+	}
+
+	[Fact]
+	public void TheBackKeyFirstClosesAnOpenPopupWithoutTheLink()
+	{
+		Extra();
+		Tap("PARTNERS_TAB/LOGOS/LOGO2");
+		string log = Logged(() =>
+		{
+			EngineHost.PressKey(KeyCode.Backspace);
+			EngineHost.Frames(3);
+		});
+		Assert.False(PopUpController.INSTANCE.IsPopupActive());
+		Assert.DoesNotContain("Application.OpenURL", log);
+		Assert.Equal("extra", Application.loadedLevelName);
+
+		EngineHost.PressKey(KeyCode.Backspace);
+		Fresh.RunUntil(() => Application.loadedLevelName == ksConstManager.MAIN_MENU, 3);
+	}
+}
