@@ -68,5 +68,12 @@ public static class SceneTable
 			cam.transform.parent = instance.transform;
 			instance.AddComponent<RRLoadingScreenController>();
 		}
+		if (name.StartsWith("EXTRA_"))
+		{
+			// The credits' first two rows, which the extra screen finds by name and spaces its rows by.
+			Transform rows = instance.transform.Find("CREDITS_TAB/UIDevelopedPanel/UITextLayer");
+			rows.Find("1_CREDIT");
+			rows.Find("2_CREDIT").localPosition = new Vector3(0f, -40f, 0f);
+		}
 	}
 }

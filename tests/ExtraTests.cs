@@ -84,6 +84,23 @@ public class ExtraTests
 	}
 
 	[Fact]
+	public void TheCreditsScrollByThemselvesOnceIdle()
+	{
+		Extra();
+		Tap("UIButtonLayer/UICreditsBtn");
+		// The rows from the prefab are the templates: hidden once the credits are built.
+		Assert.True(GameObject.Find("1_CREDIT") == null && GameObject.Find("2_CREDIT") == null);
+		Transform credits = Screen().Find("CREDITS_TAB/UIDevelopedPanel/UITextLayer/CREDITS_ROOT");
+		float start = credits.position.y;
+
+		// At the top the scroll turns at once, so it waits its three idle seconds twice.
+		EngineHost.Seconds(5.5f);
+		Assert.True(credits.position.y <= start);
+		EngineHost.Seconds(1.5f);
+		Assert.True(credits.position.y > start);
+	}
+
+	[Fact]
 	public void APartnerLogoAsksThenHandsItsLinkToTheDeviceAndCancelDoesNothing()
 	{
 		Extra();
