@@ -9,7 +9,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 
-using RRInput;
+using static RRInput;
 
 
 public class RRControllerXperia : RRControllerBase

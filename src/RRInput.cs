@@ -1,9 +1,10 @@
 /*
  * The game's input hub, one per run (created by RRCore, kept across scenes). It creates the input
  * controllers this platform has, updates them each frame, makes the one that shows activity the
- * current controller, and passes the controllers' events (navigate, ok, cancel, start, focus) to
- * the handlers the screens bind here. It also tells its listeners when a controller shows activity
- * and when a touch or mouse press begins.
+ * current controller, and passes the controllers' events (navigate, ok, cancel, start, device back,
+ * focus) to the handlers the screens bind here. A device that arrives or leaves reports it
+ * (SetController, SetAnotherController) and the current controller follows. It also tells its
+ * listeners when a controller shows activity and when a touch or mouse press begins.
  */
 using System;
 using System.Collections.Generic;
@@ -71,6 +72,8 @@ public class RRInput : MonoBehaviour
 	private RRControllerBase.RRControllerEvent m_onOk = null;
 	private RRControllerBase.RRControllerEvent m_onCancel = null;
 	private RRControllerBase.RRControllerEvent m_onStart = null;
+	private RRControllerBase.RRControllerEvent m_onDeviceBack = null;
+	private int m_deviceBackFrame = -1;
 	private RRControllerBase.RRControllerEvent m_onUpdate = null;
 	private RRControllerBase.RRControllerBoolEvent m_onFocus = null;
 	private Action<bool> m_onActivity = null;
@@ -80,6 +83,11 @@ public class RRInput : MonoBehaviour
 	{
 		get { return m_currentController; }
 	}
+
+	/// <summary>
+	/// Set while a slide-out pad is open: touches then reach no listener.
+	/// </summary>
+	public bool TouchBlocked { get; set; }
 
 	void Awake()
 	{
@@ -97,11 +105,29 @@ public class RRInput : MonoBehaviour
 	}
 
 	/// <summary>
-	/// The one place where the platform's controllers are created: the keyboard here; pads and the
-	/// other devices are added beside it.
+	/// The one place where the platform's controllers are created. Android has the Xperia Play's
+	/// slide-out pad (the controller checks the model itself) and one joystick class: the Amazon pad
+	/// on a Fire TV, a HID pad elsewhere; other platforms have the standard joystick. The pads come
+	/// before the keyboard, so a pad that shows activity wins over it.
 	/// </summary>
 	private void CreateControllers()
 	{
+		if (Application.platform == RuntimePlatform.Android)
+		{
+			AddController(new RRControllerXperia());
+			if (RRPlugin.RREtcetera.IsAmazonFireTV())
+			{
+				AddController(new RRControllerAmazon());
+			}
+			else
+			{
+				AddController(new RRControllerHIDJoystick());
+			}
+		}
+		else
+		{
+			AddController(new RRControllerJoystick());
+		}
 		AddController(new RRControllerKeyboard());
 
 		// Until a controller shows activity, the first available one is current, so its buttons
@@ -122,6 +148,7 @@ public class RRInput : MonoBehaviour
 		controller.onOk += RaiseOk;
 		controller.onCancel += RaiseCancel;
 		controller.onStart += RaiseStart;
+		controller.onDeviceBack += RaiseDeviceBack;
 		controller.onFocusChange += RaiseFocus;
 		m_controllers.Add(controller);
 	}
@@ -135,7 +162,7 @@ public class RRInput : MonoBehaviour
 			controller.Update();
 		}
 
-		if (HasTouchBegun())
+		if (!TouchBlocked && HasTouchBegun())
 		{
 			if (m_onTouch != null)
 			{
@@ -184,6 +211,52 @@ public class RRInput : MonoBehaviour
 		return Input.GetMouseButtonDown(0);
 	}
 
+	/// <summary>
+	/// Makes the controller of this type current: a pad was plugged in or slid out.
+	/// </summary>
+	public void SetController(eControllerType type)
+	{
+		RRControllerBase controller = GetController(type);
+		if (controller != null)
+		{
+			m_currentController = controller;
+		}
+	}
+
+	/// <summary>
+	/// The device of this type has gone: if it was current, the first other available controller
+	/// takes its place, or none (touch only).
+	/// </summary>
+	public void SetAnotherController(eControllerType type)
+	{
+		if (m_currentController == null || m_currentController.Type() != type)
+		{
+			return;
+		}
+
+		m_currentController = null;
+		foreach (RRControllerBase controller in m_controllers)
+		{
+			if (controller.Type() != type && controller.IsAvailable())
+			{
+				m_currentController = controller;
+				break;
+			}
+		}
+	}
+
+	public RRControllerBase GetController(eControllerType type)
+	{
+		foreach (RRControllerBase controller in m_controllers)
+		{
+			if (controller.Type() == type)
+			{
+				return controller;
+			}
+		}
+		return null;
+	}
+
 	void OnApplicationFocus(bool focus)
 	{
 		RaiseFocus(focus);
@@ -223,6 +296,19 @@ public class RRInput : MonoBehaviour
 		if (m_onStart != null)
 		{
 			m_onStart();
+		}
+	}
+
+	/// <summary>
+	/// The device's back key (Escape) reaches every pad controller: the handlers hear it once a
+	/// frame.
+	/// </summary>
+	private void RaiseDeviceBack()
+	{
+		if (m_onDeviceBack != null && m_deviceBackFrame != Time.frameCount)
+		{
+			m_deviceBackFrame = Time.frameCount;
+			m_onDeviceBack();
 		}
 	}
 
@@ -276,6 +362,9 @@ public class RRInput : MonoBehaviour
 
 	public void BindStartEvent(RRControllerBase.RRControllerEvent handler) { m_onStart += handler; }
 	public void UnbindStartEvent(RRControllerBase.RRControllerEvent handler) { m_onStart -= handler; }
+
+	public void BindDeviceBackEvent(RRControllerBase.RRControllerEvent handler) { m_onDeviceBack += handler; }
+	public void UnbindDeviceBackEvent(RRControllerBase.RRControllerEvent handler) { m_onDeviceBack -= handler; }
 
 	/// <summary>
 	/// Called once a frame, after the controllers' update.

@@ -122,6 +122,7 @@ namespace UnityEngine
             s_loadedLevel = -1;
             s_sceneIndex.Clear();
             platform = RuntimePlatform.Android;
+            SystemInfo.deviceModel = SystemInfo.StandInModel;
             internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
             systemLanguage = SystemLanguage.English;
             targetFrameRate = -1;
@@ -156,7 +157,9 @@ namespace UnityEngine
     public sealed class SystemInfo
     {
         public static string deviceUniqueIdentifier { get { return "standin-device-0000000000000001"; } }
-        public static string deviceModel { get { return "Stand-in Android Device"; } }
+        internal const string StandInModel = "Stand-in Android Device";
+        /// <summary>The stand-in device's model unless EngineHost.SetDevice names another.</summary>
+        public static string deviceModel { get; internal set; } = StandInModel;
         public static string deviceName { get { return "stand-in"; } }
         public static string operatingSystem { get { return "Android OS (stand-in)"; } }
         public static bool supportsGyroscope { get { return false; } }

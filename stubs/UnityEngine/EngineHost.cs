@@ -124,6 +124,7 @@ namespace UnityEngine
             s_inEndOfFrame = false;
             Time.Reset();
             Input.Reset();
+            AndroidJavaObject.s_navigationHidden = 0;
             Application.Reset();
             Screen.Reset();
             Random.seed = 0;
@@ -150,6 +151,16 @@ namespace UnityEngine
 
         public static void SetAxis(string name, float v) { Input.s_axes[name] = v; }
         public static void SetJoystickNames(string[] names) { Input.s_joystickNames = names ?? new string[0]; }
+
+        /// <summary>The platform and device model the game runs on (reset: Android, the stand-in model).</summary>
+        public static void SetDevice(RuntimePlatform platform, string model)
+        {
+            Application.platform = platform;
+            SystemInfo.deviceModel = model;
+        }
+
+        /// <summary>Android's Configuration.navigationHidden: 1 a slide-out pad is open, 2 it is shut (reset: 0).</summary>
+        public static void SetNavigationHidden(int value) { AndroidJavaObject.s_navigationHidden = value; }
 
         #endregion
     }
