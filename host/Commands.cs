@@ -66,11 +66,15 @@ public static class Commands
 		return true;
 	}
 
-	// The scene's name, then the visible texts and buttons.
+	// The scene's name, the current input controller, then the visible texts and buttons.
 	public static string Look()
 	{
 		StringBuilder sb = new StringBuilder();
 		sb.AppendLine("scene: " + Application.loadedLevelName);
+		if (RRInput.Instance != null && RRInput.Instance.CurrentController != null)
+		{
+			sb.AppendLine("input: " + RRInput.Instance.CurrentController.Name() + (RRInput.AnyActiveController() ? " (in use)" : ""));
+		}
 		foreach (SpriteText text in UnityEngine.Object.FindObjectsOfType<SpriteText>())
 		{
 			if (text.gameObject.activeInHierarchy && !text.IsHidden() && !string.IsNullOrEmpty(text.Text))
@@ -82,7 +86,7 @@ public static class Commands
 		{
 			if (button.gameObject.activeInHierarchy && !button.IsHidden())
 			{
-				sb.AppendLine("button: " + PathOf(button.transform));
+				sb.AppendLine("button: " + PathOf(button.transform) + (button.controlState == UIButton.CONTROL_STATE.OVER ? " (highlighted)" : ""));
 			}
 		}
 		return sb.ToString();
