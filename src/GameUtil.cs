@@ -1,6 +1,6 @@
 /*
- * Small helpers the screens share: the device id, analytics events, player names, and keeping the
- * purchases (the licence data) across a profile reset.
+ * Small helpers the screens share: the device id, analytics events, player names, finding a child
+ * object by name, and keeping the purchases (the licence data) across a profile reset.
  */
 using System.Collections.Generic;
 using System.Text;
@@ -91,6 +91,27 @@ public class GameUtil
 			result = result.Substring(0, MAX_NAME_LENGTH).Trim();
 		}
 		return result;
+	}
+
+	/// <summary>
+	/// The child of root named name, searched through all its descendants; null when there is none.
+	/// </summary>
+	public static GameObject FindChildByName(GameObject root, string name)
+	{
+		Transform child = root.transform.Find(name);
+		if (child != null)
+		{
+			return child.gameObject;
+		}
+		foreach (Transform t in root.transform)
+		{
+			GameObject found = FindChildByName(t.gameObject, name);
+			if (found != null)
+			{
+				return found;
+			}
+		}
+		return null;
 	}
 
 	/// <summary>

@@ -1,9 +1,9 @@
 /*
  * The game's input hub, one per run (created by RRCore, kept across scenes). It creates the input
  * controllers this platform has, updates them each frame, makes the one that shows activity the
- * current controller, and passes the controllers' events (navigate, ok, cancel, start, focus) to
- * the handlers the screens bind here. It also tells its listeners when a controller shows activity
- * and when a touch or mouse press begins.
+ * current controller, and passes the controllers' events (navigate, ok, cancel, start, device back,
+ * focus) to the handlers the screens bind here. It also tells its listeners when a controller shows
+ * activity and when a touch or mouse press begins.
  */
 using System;
 using System.Collections.Generic;
@@ -71,6 +71,7 @@ public class RRInput : MonoBehaviour
 	private RRControllerBase.RRControllerEvent m_onOk = null;
 	private RRControllerBase.RRControllerEvent m_onCancel = null;
 	private RRControllerBase.RRControllerEvent m_onStart = null;
+	private RRControllerBase.RRControllerEvent m_onDeviceBack = null;
 	private RRControllerBase.RRControllerEvent m_onUpdate = null;
 	private RRControllerBase.RRControllerBoolEvent m_onFocus = null;
 	private Action<bool> m_onActivity = null;
@@ -122,6 +123,7 @@ public class RRInput : MonoBehaviour
 		controller.onOk += RaiseOk;
 		controller.onCancel += RaiseCancel;
 		controller.onStart += RaiseStart;
+		controller.onDeviceBack += RaiseDeviceBack;
 		controller.onFocusChange += RaiseFocus;
 		m_controllers.Add(controller);
 	}
@@ -226,6 +228,14 @@ public class RRInput : MonoBehaviour
 		}
 	}
 
+	private void RaiseDeviceBack()
+	{
+		if (m_onDeviceBack != null)
+		{
+			m_onDeviceBack();
+		}
+	}
+
 	private void RaiseFocus(bool focus)
 	{
 		if (m_onFocus != null)
@@ -276,6 +286,9 @@ public class RRInput : MonoBehaviour
 
 	public void BindStartEvent(RRControllerBase.RRControllerEvent handler) { m_onStart += handler; }
 	public void UnbindStartEvent(RRControllerBase.RRControllerEvent handler) { m_onStart -= handler; }
+
+	public void BindDeviceBackEvent(RRControllerBase.RRControllerEvent handler) { m_onDeviceBack += handler; }
+	public void UnbindDeviceBackEvent(RRControllerBase.RRControllerEvent handler) { m_onDeviceBack -= handler; }
 
 	/// <summary>
 	/// Called once a frame, after the controllers' update.

@@ -33,6 +33,11 @@ public class ksConstManager
 	/// </summary>
 	public const int SHOW_POP_UP_AFTER = 5;
 
+	/// <summary>
+	/// Seconds a store purchase may take before the screen stops waiting and unlocks its input.
+	/// </summary>
+	public const float IAP_TIME_OUT = 10f;
+
 	public const string APP_PLATFORM = "android";
 	public const string APP_VERSION_TYPE = "release";
 

@@ -1,8 +1,11 @@
 // Stands in for the UI toolkit's sprites: SpriteRoot, the base of every sprite-drawn object
 // (the controls derive from it, so GetComponent<SpriteRoot>() finds a button), and PackedSprite.
 // Nothing is drawn: a sprite keeps what the game sets on it (hidden, color, size, offset, anchor).
+// As in the toolkit, a sprite comes with the renderer that would draw it (whose material the game
+// may tint).
 using UnityEngine;
 
+[RequireComponent(typeof(MeshRenderer))]
 public class SpriteRoot : MonoBehaviour
 {
 	// Only the anchor the game names.

@@ -1,0 +1,15 @@
+/*
+ * The analytics events the game logs (eLocalyticsEventTag) and the keys of their parameters
+ * (eLocalyticsKey); their names are sent as they are written.
+ */
+public enum eLocalyticsEventTag : int
+{
+	SpeedShop
+}
+
+public enum eLocalyticsKey : int
+{
+	IAPSelected,
+	IAPPurchased,
+	IAPFailed
+}
