@@ -20,6 +20,7 @@ public static class SceneTable
 		{ ksConstManager.DUMMY_SCENE, new[] { typeof(RRDummyLoader) } },
 		{ ksConstManager.MAIN_MENU, new[] { typeof(LevelLoading), typeof(IAPController) } },
 		{ "tutorial", new Type[0] },
+		{ "shop", new[] { typeof(LevelLoading), typeof(IAPController), typeof(RRShopController) } },
 	};
 
 	// Blank objects that every scene holds and the code finds by name.

@@ -653,7 +653,7 @@ public class RRShopController : UIBase
         if (PopUpController.INSTANCE.IsPopupActive())
         {
             PopupType currentPopUp = PopUpController.INSTANCE.currentPopUp;
-            if (currentPopUp != PopupType.INFO)
+            if (currentPopUp != PopupType.InfoPopup)
             {
                 PopUpController.INSTANCE.OnCancel();
             }
@@ -679,7 +679,7 @@ public class RRShopController : UIBase
     /// </summary>
     private void OnPackage1()
     {
-        this.PurchaseExp(IAPKeys.ProductKeys.EXP_SPARECHANGE);
+        this.PurchaseExp(IAPKeys.ProductKeys.spareChange);
     }
 
     /// <summary>
@@ -687,7 +687,7 @@ public class RRShopController : UIBase
     /// </summary>
     private void OnPackage2()
     {
-        this.PurchaseExp(IAPKeys.ProductKeys.EXP_PIGGYBANK);
+        this.PurchaseExp(IAPKeys.ProductKeys.piggyBank);
     }
 
     /// <summary>
@@ -695,7 +695,7 @@ public class RRShopController : UIBase
     /// </summary>
     private void OnPackage3()
     {
-        this.PurchaseExp(IAPKeys.ProductKeys.EXP_POCKETMONEY);
+        this.PurchaseExp(IAPKeys.ProductKeys.pocketMoney);
     }
 
     /// <summary>
@@ -703,7 +703,7 @@ public class RRShopController : UIBase
     /// </summary>
     private void OnPackage4()
     {
-        this.PurchaseExp(IAPKeys.ProductKeys.EXP_STOCKCASH);
+        this.PurchaseExp(IAPKeys.ProductKeys.stackOfCash);
     }
 
     /// <summary>
@@ -711,7 +711,7 @@ public class RRShopController : UIBase
     /// </summary>
     private void OnPackage5()
     {
-        this.PurchaseExp(IAPKeys.ProductKeys.EXP_BAGOFCASH);
+        this.PurchaseExp(IAPKeys.ProductKeys.bagOfCash);
     }
 
     /// <summary>
@@ -719,7 +719,7 @@ public class RRShopController : UIBase
     /// </summary>
     private void OnPackage6()
     {
-        this.PurchaseExp(IAPKeys.ProductKeys.EXP_BRIFCASE);
+        this.PurchaseExp(IAPKeys.ProductKeys.briefcase);
     }
 
     /// <summary>
@@ -727,7 +727,7 @@ public class RRShopController : UIBase
     /// </summary>
     private void OnPackage7()
     {
-        this.PurchaseExp(IAPKeys.ProductKeys.EXP_BANKVAULT);
+        this.PurchaseExp(IAPKeys.ProductKeys.bankVault);
     }
 
     /// <summary>
@@ -735,7 +735,7 @@ public class RRShopController : UIBase
     /// </summary>
     private void OnPackage8()
     {
-        this.PurchaseExp(IAPKeys.ProductKeys.EXP_UNLIMITED);
+        this.PurchaseExp(IAPKeys.ProductKeys.millionaire);
     }
 
     /// <summary>
@@ -749,7 +749,7 @@ public class RRShopController : UIBase
         }
         else
         {
-            PurchaseProduct(IAPKeys.ProductKeys.EXP_2XSUBSCRIPTION);
+            PurchaseProduct(IAPKeys.ProductKeys.doublecash_item);
         }
     }
 
@@ -764,7 +764,7 @@ public class RRShopController : UIBase
         }
         else
         {
-            PurchaseProduct(IAPKeys.ProductKeys.EXP_4XSUBSCRIPTION);
+            PurchaseProduct(IAPKeys.ProductKeys.quadcash_item);
         }
     }
 
@@ -779,7 +779,7 @@ public class RRShopController : UIBase
         }
         else
         {
-            PurchaseProduct(IAPKeys.ProductKeys.EXP_UNLIMITEDSUBSCRIPTION);
+            PurchaseProduct(IAPKeys.ProductKeys.unlimitedcash_item);
         }
     }
 
@@ -794,7 +794,7 @@ public class RRShopController : UIBase
         }
         else
         {
-            PurchaseProduct(IAPKeys.ProductKeys.UNLOCK_ALL_TRACKS);
+            PurchaseProduct(IAPKeys.ProductKeys.unlocktracks_item);
         }
     }
 
@@ -809,7 +809,7 @@ public class RRShopController : UIBase
         }
         else
         {
-            PurchaseProduct(IAPKeys.ProductKeys.UNLOCK_ALL_CARS);
+            PurchaseProduct(IAPKeys.ProductKeys.unlockcars_item);
         }
     }
 
@@ -824,7 +824,7 @@ public class RRShopController : UIBase
         }
         else
         {
-            PurchaseProduct(IAPKeys.ProductKeys.UNLOCK_ALL_UPGRADES);
+            PurchaseProduct(IAPKeys.ProductKeys.maxout_item);
         }
     }
 
