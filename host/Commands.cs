@@ -1,6 +1,7 @@
 /*
  * The host's commands, one a line: tap <control name or path>, key <KeyCode>,
- * hold <KeyCode> <seconds>, wait <seconds>, look, quit.
+ * hold <KeyCode> <seconds>, wait <seconds>, look, quit; load <scene> (as a screen of the game
+ * loads one: through LevelLoading, else at once) and net on|off (the device's connection).
  */
 using System;
 using System.Globalization;
@@ -53,6 +54,20 @@ public static class Commands
 				break;
 			case "wait":
 				EngineHost.Seconds(ParseSeconds(arg));
+				break;
+			case "load":
+				if (LevelLoading.INSTANCE != null && PopUpController.INSTANCE != null)
+				{
+					PopUpController.INSTANCE.StartCoroutine(PopUpController.INSTANCE.LoadLevelByName(arg));
+				}
+				else
+				{
+					EngineHost.LoadScene(arg);
+				}
+				EngineHost.Frame();
+				break;
+			case "net":
+				Application.internetReachability = arg == "off" ? NetworkReachability.NotReachable : NetworkReachability.ReachableViaLocalAreaNetwork;
 				break;
 			case "look":
 				output.Write(Look());
