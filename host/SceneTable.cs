@@ -21,6 +21,7 @@ public static class SceneTable
 		{ ksConstManager.MAIN_MENU, new[] { typeof(LevelLoading), typeof(IAPController) } },
 		{ "tutorial", new Type[0] },
 		{ "extra", new[] { typeof(LevelLoading), typeof(RRExtraController) } },
+		{ "shop", new[] { typeof(LevelLoading), typeof(IAPController), typeof(RRShopController) } },
 	};
 
 	// Blank objects that every scene holds and the code finds by name.

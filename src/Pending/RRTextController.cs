@@ -1,11 +1,13 @@
 /*
  * Temporary: stands for src/RRTextController.cs, which joins the build with the text layout
- * (issue 11). The extra screen names it only in its credits scroll, which nothing starts yet.
- * Delete this file when RRTextController.cs compiles.
+ * (issue 11). The shop greys its buttons' labels through SetColor, which on a plain label (no
+ * gradient, no glow) sets the colour of the label's material. The real class requires a TextMesh,
+ * whose renderer draws the label. The extra screen's credits lay out their rows (UpdateText) and
+ * fade them by TextHeight. Delete this file when RRTextController.cs compiles.
  */
 using UnityEngine;
 
-public class RRTextController : MonoBehaviour
+[RequireComponent(typeof(MeshRenderer))][RequireComponent(typeof(SpriteText))]public class RRTextController : MonoBehaviour
 {
 	public float TextHeight
 	{
@@ -18,5 +20,6 @@ public class RRTextController : MonoBehaviour
 
 	public void SetColor(Color color)
 	{
+		GetComponent<Renderer>().material.SetColor("_Color", color);
 	}
 }
