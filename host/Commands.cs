@@ -1,6 +1,6 @@
 /*
  * The host's commands, one a line: tap <control name or path>, key <KeyCode>,
- * hold <KeyCode> <seconds>, wait <seconds>, look, quit.
+ * hold <KeyCode> <seconds>, wait <seconds>, look, pause, quit.
  */
 using System;
 using System.Globalization;
@@ -53,6 +53,13 @@ public static class Commands
 				break;
 			case "wait":
 				EngineHost.Seconds(ParseSeconds(arg));
+				break;
+			case "pause":
+				// The app goes to the background and comes back.
+				EngineHost.ApplicationPause(true);
+				EngineHost.Frame();
+				EngineHost.ApplicationPause(false);
+				EngineHost.Frame();
 				break;
 			case "look":
 				output.Write(Look());

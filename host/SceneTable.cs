@@ -18,7 +18,7 @@ public static class SceneTable
 		{ INTRO, new[] { typeof(PluginsController), typeof(UISoundController), typeof(RRIntroController) } },
 		{ ksConstManager.INTRO_LOADING, new[] { typeof(RRIntroLoadingHandler) } },
 		{ ksConstManager.DUMMY_SCENE, new[] { typeof(RRDummyLoader) } },
-		{ ksConstManager.MAIN_MENU, new[] { typeof(LevelLoading), typeof(IAPController) } },
+		{ ksConstManager.MAIN_MENU, new[] { typeof(LevelLoading), typeof(IAPController), typeof(RRMainMenuController) } },
 		{ "tutorial", new Type[0] },
 	};
 
@@ -67,5 +67,28 @@ public static class SceneTable
 			cam.transform.parent = instance.transform;
 			instance.AddComponent<RRLoadingScreenController>();
 		}
+		else if (name.StartsWith("MAIN_MENU_"))
+		{
+			LabelledButton(instance, "UIButtonLayer/UIMultiplayerBtn");
+		}
+		else if (name.StartsWith("PROFILE_INPUT_"))
+		{
+			LabelledButton(instance, "UIButtonLayer/UICancelBtn");
+			LabelledButton(instance, "UIButtonLayer/UIConfirmBtn");
+		}
+		else if (name == "road_mainmenu")
+		{
+			// The main menu's road holds the car's place, under the object that plays its animation.
+			instance.transform.Find("road_animation/car_ROOT");
+		}
+	}
+
+	// A button whose label the code sets through UIButtonExtention: button, label and extension.
+	static void LabelledButton(GameObject prefab, string path)
+	{
+		GameObject button = prefab.transform.Find(path).gameObject;
+		button.AddComponent<UIButton>();
+		button.AddComponent<SpriteText>();
+		button.AddComponent<UIButtonExtention>();
 	}
 }

@@ -1,7 +1,9 @@
 /*
  * Each car's costume, saved through PlayerPrefsExt one part per key (the car's name and the part's
- * name). A fresh career has every car in its stock look: every part 0.
+ * name). A fresh career has every car in its stock look: every part 0. Also paints a car's parts.
  */
+using UnityEngine;
+
 public class CAR_CUSTOMIZATION
 {
 	private const string PART_BODY_KIT = "BodyKit";
@@ -26,6 +28,32 @@ public class CAR_CUSTOMIZATION
 		costume.windowColor = PlayerPrefsExt.GetInt(GetKey(car, PART_WINDOW_TINT), 0);
 		costume.spoiler = PlayerPrefsExt.GetInt(GetKey(car, PART_SPOILER_KIT), 0);
 		return costume;
+	}
+
+	/// <summary>
+	/// The car's body paint: an index into CAR_SPECS.GetCarSpecs(car).Colors.
+	/// </summary>
+	public static int GetPlayerCarColorIndex(eCarType car)
+	{
+		return GetCarCostume(car).bodyColor;
+	}
+
+	/// <summary>
+	/// Paints one part of a car ("car" the body, "wheel" the wheels, "window" the glass): the mask
+	/// colour of each of the car's materials named after that part.
+	/// </summary>
+	public static void CustomizeMaskColor(ref GameObject car, Color color, string part)
+	{
+		foreach (Renderer renderer in car.GetComponentsInChildren<Renderer>(true))
+		{
+			foreach (Material material in renderer.materials)
+			{
+				if (material.name.StartsWith(part))
+				{
+					material.SetColor("_MaskColor", color);
+				}
+			}
+		}
 	}
 
 	public static void SetCarCostume(eCarType car, CarCostume costume)

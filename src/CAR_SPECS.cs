@@ -1,7 +1,8 @@
 /*
  * The cars: their unlock order, their fully upgraded figures, which of them are unlocked, the
  * current car and each car's acceleration tuning, saved through PlayerPrefsExt. An index is a
- * position in the unlock order. A fresh career has only the first car unlocked.
+ * position in the unlock order. A fresh career has only the first car unlocked. Also each car's
+ * engine sound set and paints, and the showroom car that the menus show, built with its costume.
  */
 using UnityEngine;
 
@@ -10,6 +11,81 @@ public class CAR_SPECS
 	private const string KEY_CAR_UNLOCKED = "CAR_UNLOCKED_";
 	private const string KEY_CURRENT_CAR_INDEX = "CURRENT_CAR_INDEX";
 	private const string KEY_CAR_ACCELERATION = "CAR_ACCELERATION_";
+
+	// The showroom car prefab, its parts' object names and the wheel models.
+	private const string SHOWROOM_CAR_PATH = "Prefabs/Cars/Showroom/";
+	private const string WHEEL_MODEL_PATH = "Prefabs/Cars/Wheels/wheel_";
+	private const string MAIN_MENU_SMOKE_PATH = "Prefabs/UI/Effects/tiresmoke_mainmenu";
+	private const string BODY_KIT_NAME = "bodykit_";
+	private const string SPOILER_NAME = "spoiler_";
+	private const int SPOILER_COUNT = 4;
+
+	/// <summary>
+	/// What the car sounds like and the paints it comes in.
+	/// </summary>
+	public class Specs
+	{
+		public eCarSoundType CarSoundType;
+		public Color[] Colors;
+	}
+
+	/// <summary>
+	/// The object names of the wheels, per eCarWheel.
+	/// </summary>
+	private static readonly string[] ar_wheelNames = new string[] { "wheel_FL", "wheel_FR", "wheel_RL", "wheel_RR" };
+
+	/// <summary>
+	/// The body paints, the same for every car.
+	/// </summary>
+	private static readonly Color[] ar_bodyColors = new Color[]
+	{
+		new Color(0.80f, 0.80f, 0.80f),	// silver
+		new Color(0.95f, 0.95f, 0.95f),	// white
+		new Color(0.08f, 0.08f, 0.08f),	// black
+		new Color(0.40f, 0.40f, 0.42f),	// gunmetal
+		new Color(0.75f, 0.05f, 0.05f),	// red
+		new Color(0.45f, 0.02f, 0.05f),	// maroon
+		new Color(0.95f, 0.40f, 0.05f),	// orange
+		new Color(0.95f, 0.80f, 0.05f),	// yellow
+		new Color(0.55f, 0.85f, 0.10f),	// lime
+		new Color(0.05f, 0.45f, 0.15f),	// green
+		new Color(0.05f, 0.60f, 0.60f),	// teal
+		new Color(0.30f, 0.65f, 0.95f),	// sky blue
+		new Color(0.05f, 0.20f, 0.75f),	// blue
+		new Color(0.05f, 0.08f, 0.30f),	// navy
+		new Color(0.45f, 0.15f, 0.70f),	// purple
+		new Color(0.95f, 0.35f, 0.65f),	// pink
+		new Color(0.85f, 0.70f, 0.45f),	// gold
+		new Color(0.45f, 0.30f, 0.15f)	// bronze
+	};
+
+	/// <summary>
+	/// The engine sound set per eCarType.
+	/// </summary>
+	private static readonly eCarSoundType[] ar_carSoundTypes = new eCarSoundType[]
+	{
+		eCarSoundType.Engine1,	// tomahawk_600gt
+		eCarSoundType.Engine1,	// intenza_gs
+		eCarSoundType.Engine1,	// mizuchi_srz
+		eCarSoundType.Engine1,	// radia_helix
+		eCarSoundType.Engine2,	// kodora_turbo
+		eCarSoundType.Engine2,	// oceana_lx
+		eCarSoundType.Engine2,	// wada_r2
+		eCarSoundType.Engine2,	// rohr_turbo
+		eCarSoundType.Engine3,	// elixa_m12
+		eCarSoundType.Engine3,	// stinger_gts
+		eCarSoundType.Engine4,	// kommando_gto
+		eCarSoundType.Engine3,	// avaneo_turbo
+		eCarSoundType.Engine3,	// combusta_ls
+		eCarSoundType.Engine3,	// tensio_gtx
+		eCarSoundType.Engine4,	// hydra_gsr
+		eCarSoundType.Engine4,	// tomahawk_69
+		eCarSoundType.Engine4,	// vampire_svx
+		eCarSoundType.Engine4,	// kunna_zxr
+		eCarSoundType.Engine5,	// macero_gt
+		eCarSoundType.Engine5,	// namazu_gts
+		eCarSoundType.Engine5	// vulture
+	};
 
 	/// <summary>
 	/// The figures of the car that races next: its stock figures (initCarProperty), then those with
@@ -137,5 +213,73 @@ public class CAR_SPECS
 	public static void initCarStats(CarStats stats)
 	{
 		CAR_STATS = stats;
+	}
+
+	public static Specs GetCarSpecs(eCarType car)
+	{
+		Specs specs = new Specs();
+		specs.CarSoundType = ar_carSoundTypes[(int)car];
+		specs.Colors = ar_bodyColors;
+		return specs;
+	}
+
+	public static string GetWheelName(eCarWheel wheel)
+	{
+		return ar_wheelNames[(int)wheel];
+	}
+
+	/// <summary>
+	/// The car as the menus show it: its showroom prefab with the costume's body kit, spoiler
+	/// (0 is none) and wheel model on each wheel. With applyColors it is also painted: the body in
+	/// bodyColor, the wheels and windows in the costume's colours.
+	/// </summary>
+	public static GameObject CreateShowRoomCar(eCarType car, CarCostume costume, bool applyColors = false, int bodyColor = 0)
+	{
+		GameObject carGO = Object.Instantiate(Resources.Load(SHOWROOM_CAR_PATH + car)) as GameObject;
+		for (int kit = 0; kit < (int)eCarStage.qty; kit++)
+		{
+			carGO.transform.Find(BODY_KIT_NAME + kit).gameObject.SetActive(kit == costume.bodyKit);
+		}
+		for (int spoiler = 1; spoiler < SPOILER_COUNT; spoiler++)
+		{
+			carGO.transform.Find(SPOILER_NAME + spoiler).gameObject.SetActive(spoiler == costume.spoiler);
+		}
+		for (int i = 0; i < ar_wheelNames.Length; i++)
+		{
+			GameObject model = Object.Instantiate(Resources.Load(WHEEL_MODEL_PATH + costume.wheel)) as GameObject;
+			model.transform.parent = carGO.transform.Find(ar_wheelNames[i]);
+			model.transform.localPosition = Vector3.zero;
+		}
+
+		if (applyColors)
+		{
+			CAR_CUSTOMIZATION.CustomizeMaskColor(ref carGO, ar_bodyColors[bodyColor], "car");
+			CAR_CUSTOMIZATION.CustomizeMaskColor(ref carGO, WHEEL_SPECS.GetWheelColors()[costume.wheelColor], "wheel");
+			CAR_CUSTOMIZATION.CustomizeMaskColor(ref carGO, WINDOW_SPECS.GetWindowColors()[costume.windowColor], "window");
+		}
+		return carGO;
+	}
+
+	/// <summary>
+	/// Gives the car its sound controller. The player's own car keeps its pitch; the other drivers'
+	/// cars are heard with the Doppler shift as they pass.
+	/// </summary>
+	public static CarSoundController SetupSound(ref GameObject car, eCarDriver driver)
+	{
+		CarSoundController sound = car.AddComponent<CarSoundController>();
+		sound.SetDopplerEffect(driver == eCarDriver.player ? 0f : 1f);
+		return sound;
+	}
+
+	/// <summary>
+	/// The tyre smoke of the main menu's car, between its rear wheels.
+	/// </summary>
+	public static ParticleSystem SetupMainMenuParticles(ref GameObject car)
+	{
+		GameObject smoke = Object.Instantiate(Resources.Load(MAIN_MENU_SMOKE_PATH)) as GameObject;
+		smoke.transform.parent = car.transform;
+		smoke.transform.localPosition = (car.transform.Find(GetWheelName(eCarWheel.RearLeft)).localPosition
+			+ car.transform.Find(GetWheelName(eCarWheel.RearRight)).localPosition) / 2f;
+		return smoke.GetComponent<ParticleSystem>();
 	}
 }

@@ -137,3 +137,24 @@ public enum eUpgradeCategory : int
 	Handling,
 	TurboCharger = Performance
 }
+
+/// <summary>
+/// A car's four wheels; CAR_SPECS.GetWheelName gives each one's object name.
+/// </summary>
+public enum eCarWheel : int
+{
+	FrontLeft = 0,
+	FrontRight,
+	RearLeft,
+	RearRight
+}
+
+/// <summary>
+/// Who drives a car: the player, the AI opponent or an online opponent.
+/// </summary>
+public enum eCarDriver : int
+{
+	player = 0,
+	ai,
+	remote
+}

@@ -94,6 +94,42 @@ public class GameUtil
 	}
 
 	/// <summary>
+	/// Binds the button at that path below parent to a method of script; returns the button's
+	/// transform, or null when the path leads nowhere.
+	/// </summary>
+	public static Transform TrySetButtonCallback(Transform parent, string path, MonoBehaviour script, string method)
+	{
+		Transform child = parent.Find(path);
+		if (child != null)
+		{
+			UIButton button = child.GetComponent<UIButton>();
+			button.scriptWithMethodToInvoke = script;
+			button.methodToInvoke = method;
+		}
+		return child;
+	}
+
+	/// <summary>
+	/// The first object of that name below root, at any depth; null when there is none.
+	/// </summary>
+	public static GameObject FindChildByName(GameObject root, string name)
+	{
+		foreach (Transform child in root.transform)
+		{
+			if (child.name == name)
+			{
+				return child.gameObject;
+			}
+			GameObject found = FindChildByName(child.gameObject, name);
+			if (found != null)
+			{
+				return found;
+			}
+		}
+		return null;
+	}
+
+	/// <summary>
 	/// Remembers the purchases before the saved data is wiped.
 	/// </summary>
 	public static void SaveLicenseInfo()

@@ -71,6 +71,7 @@ public class RRInput : MonoBehaviour
 	private RRControllerBase.RRControllerEvent m_onOk = null;
 	private RRControllerBase.RRControllerEvent m_onCancel = null;
 	private RRControllerBase.RRControllerEvent m_onStart = null;
+	private RRControllerBase.RRControllerEvent m_onDeviceBack = null;
 	private RRControllerBase.RRControllerEvent m_onUpdate = null;
 	private RRControllerBase.RRControllerBoolEvent m_onFocus = null;
 	private Action<bool> m_onActivity = null;
@@ -122,6 +123,7 @@ public class RRInput : MonoBehaviour
 		controller.onOk += RaiseOk;
 		controller.onCancel += RaiseCancel;
 		controller.onStart += RaiseStart;
+		controller.onDeviceBack += RaiseDeviceBack;
 		controller.onFocusChange += RaiseFocus;
 		m_controllers.Add(controller);
 	}
@@ -226,6 +228,14 @@ public class RRInput : MonoBehaviour
 		}
 	}
 
+	private void RaiseDeviceBack()
+	{
+		if (m_onDeviceBack != null)
+		{
+			m_onDeviceBack();
+		}
+	}
+
 	private void RaiseFocus(bool focus)
 	{
 		if (m_onFocus != null)
@@ -248,6 +258,21 @@ public class RRInput : MonoBehaviour
 	public static bool AnyActiveController()
 	{
 		return Instance != null && Instance.IsInputAvailable() && Instance.m_currentController.HadActivity();
+	}
+
+	/// <summary>
+	/// The controller of that type, or null when this platform has none.
+	/// </summary>
+	public RRControllerBase GetController(eControllerType type)
+	{
+		foreach (RRControllerBase controller in m_controllers)
+		{
+			if (controller.Type() == type)
+			{
+				return controller;
+			}
+		}
+		return null;
 	}
 
 	public bool GetKey(eKey key)
@@ -273,6 +298,9 @@ public class RRInput : MonoBehaviour
 
 	public void BindCancelEvent(RRControllerBase.RRControllerEvent handler) { m_onCancel += handler; }
 	public void UnbindCancelEvent(RRControllerBase.RRControllerEvent handler) { m_onCancel -= handler; }
+
+	public void BindDeviceBackEvent(RRControllerBase.RRControllerEvent handler) { m_onDeviceBack += handler; }
+	public void UnbindDeviceBackEvent(RRControllerBase.RRControllerEvent handler) { m_onDeviceBack -= handler; }
 
 	public void BindStartEvent(RRControllerBase.RRControllerEvent handler) { m_onStart += handler; }
 	public void UnbindStartEvent(RRControllerBase.RRControllerEvent handler) { m_onStart -= handler; }

@@ -136,7 +136,7 @@ public class RRMainMenuController : UIBase
         button.methodToInvoke = "OnMore";
         GameObject btnOne = btn;
         
-        if (RREtcetera.IsAmazonTV() || RREtcetera.IsGoogleTV())
+        if (RREtcetera.IsAmazonFireTV() || RREtcetera.IsGoogleTV())
         {
             btnOne.SetActive(false);
         }
@@ -211,7 +211,7 @@ public class RRMainMenuController : UIBase
                 btn = Instantiate(pLevel) as GameObject;
                 Update3DBackground();
                 CreateMainMenuCar();
-                if (RREtcetera.IsAmazonTV())
+                if (RREtcetera.IsAmazonFireTV())
                 {
                     GameUtil.FindChildByName(m_mainMenuCar, "car_shadow").gameObject.SetActive(false);
                 }
@@ -633,7 +633,7 @@ public class RRMainMenuController : UIBase
 
     private void purchaseSuccessful(string productIdentifier)
     {
-        if (productIdentifier == PluginDatabase.Instance.GetProductDefinition(IAPKeys.ProductKeys.DRIFT_RAT_CAR).ProductKey)
+        if (productIdentifier == PluginDatabase.Instance.GetProductDefinition(IAPKeys.ProductKeys.full_version_upgrade).ProductKey)
         {
             GameObject btn = prefabGO.transform.FindChild("UIButtonLayer/UIMultiplayerBtn").gameObject;
             UIButtonExtention button = btn.GetComponent<UIButtonExtention>();

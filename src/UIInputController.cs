@@ -1,5 +1,5 @@
 using UnityEngine;
-using RRInput;
+using static RRInput;
 using Time = UnityEngine.Time;
 using Math = System.Math;
 
@@ -57,7 +57,7 @@ public class UIInputController : UIBase {
         if(prefabGO == null) {
             var loaderType = CONST.UI_LOADER_TYPE;
             switch(loaderType) {
-                case eUIResourceLoader.Resources:
+                case eUIResourceLoader.ResourcesDirectory:
                     CreateFromResources();
                     break;
                 default:
@@ -317,6 +317,13 @@ public class UIInputController : UIBase {
     }
 
     public void ShowInputHandler(string cancelText, string confirmText) {
+        // Letters are typed while the prompt is open, so only the arrows navigate (OnCancel and
+        // OnConfirm give WASD back).
+        RRControllerKeyboard controllerReference = RRInput.Instance.GetController(eControllerType.Keyboard) as RRControllerKeyboard;
+        if(controllerReference != null)
+        {
+            controllerReference.OnlyNavWithArrows = true;
+        }
 
         m_cancelBtnExt.SetTextByForce(cancelText.ToUpper());
         m_confirmBtnExt.SetTextByForce(confirmText.ToUpper());

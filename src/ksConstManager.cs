@@ -51,6 +51,14 @@ public class ksConstManager
 	/// Length of a race, in seconds.
 	/// </summary>
 	public static float RACE_TIME = 120f;
+	/// <summary>
+	/// The tournament's AI car and track are picked already; false makes the next battle pick them.
+	/// </summary>
+	public static bool AI_HAS_COSTUME = false;
+	/// <summary>
+	/// The scene that the upgrade screen goes on to.
+	/// </summary>
+	public static string NEXT_LOADING = string.Empty;
 
 	// Chase camera of the current camera mode (InitCameraProperty).
 	public static float CAMERA_HEIGHT = 2.0f;
@@ -78,6 +86,10 @@ public class ksConstManager
 	/// </summary>
 	public static float WIDTH_RATIO = 1f;
 	public static float HEIGHT_RATIO = 1f;
+	/// <summary>
+	/// The screen's shape against the prefabs' design shape (WIDTH_RATIO / HEIGHT_RATIO).
+	/// </summary>
+	public static float DELTA_RATIO = 1f;
 
 	public class Session
 	{
@@ -148,6 +160,7 @@ public class ksConstManager
 		}
 		WIDTH_RATIO = Mathf.Max(Screen.width, Screen.height) / designWidth;
 		HEIGHT_RATIO = Mathf.Min(Screen.width, Screen.height) / designHeight;
+		DELTA_RATIO = WIDTH_RATIO / HEIGHT_RATIO;
 	}
 
 	/// <summary>

@@ -1,11 +1,21 @@
 /*
  * Temporary: stands for src/RRLeaderboardsController.cs, which joins the build with the
  * leaderboards (issue 12). UIBase asks it for a game-network board id, which is only used where
- * the game network is implemented (not on this platform). Delete this file when
+ * the game network is implemented (not on this platform); the main menu asks it for the career
+ * board's index, which opens the leaderboards scene. Delete this file when
  * RRLeaderboardsController.cs compiles.
  */
 public class RRLeaderboardsController
 {
+	// The career board comes after the tracks' boards and the best-combo board.
+	public static int LB_CAREER_INDEX
+	{
+		get
+		{
+			return TRACKS.GetProgressTotal() + 1;
+		}
+	}
+
 	public static string GetLBID(int index)
 	{
 		return string.Empty;

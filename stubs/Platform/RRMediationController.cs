@@ -1,6 +1,7 @@
 // Stands in for the ad networks and their mediation (banners, interstitials, rewarded videos,
 // offer walls). None is available: the controller is not implemented, no video or offer ever
-// loads (requests get the failure events), no reward is pending, and banners are only logged.
+// loads (requests get the failure events), no reward is pending (only test code may leave one,
+// through PendingReward), and banners are only logged.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -36,6 +37,11 @@ namespace RRMediation
         public static RRMediationController INSTANCE = null;
 
         public static bool IsFullVersion = false;
+
+        /// <summary>
+        /// Test hook: a reward that an ad network paid while the game was away; none by default.
+        /// </summary>
+        public static int PendingReward = 0;
 
         public event Func<eSceneAdSize> getBannerTypeForScene;
         public event Action<int> rewardReceivedEvent;
@@ -103,7 +109,9 @@ namespace RRMediation
 
         public int ConsumePendingReward()
         {
-            return 0;
+            int reward = PendingReward;
+            PendingReward = 0;
+            return reward;
         }
 
         public void RequestRichMedia(bool aShowWhenLoaded)

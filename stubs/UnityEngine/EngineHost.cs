@@ -131,6 +131,12 @@ namespace UnityEngine
             PlayerPrefs.Reload();
         }
 
+        /// <summary>The app goes to the background (true) or comes back (false): OnApplicationPause to every live object.</summary>
+        public static void ApplicationPause(bool pause)
+        {
+            Engine.Send(new List<GameObject>(Engine.Objects), "OnApplicationPause", pause, true, SendMessageOptions.DontRequireReceiver);
+        }
+
         #region input
 
         /// <summary>One press and release: down from the next frame, up the frame after.</summary>
