@@ -360,11 +360,11 @@ public class RRInput : MonoBehaviour
 	public void BindCancelEvent(RRControllerBase.RRControllerEvent handler) { m_onCancel += handler; }
 	public void UnbindCancelEvent(RRControllerBase.RRControllerEvent handler) { m_onCancel -= handler; }
 
-	public void BindStartEvent(RRControllerBase.RRControllerEvent handler) { m_onStart += handler; }
-	public void UnbindStartEvent(RRControllerBase.RRControllerEvent handler) { m_onStart -= handler; }
-
 	public void BindDeviceBackEvent(RRControllerBase.RRControllerEvent handler) { m_onDeviceBack += handler; }
 	public void UnbindDeviceBackEvent(RRControllerBase.RRControllerEvent handler) { m_onDeviceBack -= handler; }
+
+	public void BindStartEvent(RRControllerBase.RRControllerEvent handler) { m_onStart += handler; }
+	public void UnbindStartEvent(RRControllerBase.RRControllerEvent handler) { m_onStart -= handler; }
 
 	/// <summary>
 	/// Called once a frame, after the controllers' update.

@@ -9,8 +9,7 @@ public class ExtraTests
 	static void Extra()
 	{
 		Fresh.Launch();
-		GAME_SETTINGS.ShowTutorial = 1;
-		Fresh.StartTo(ksConstManager.MAIN_MENU);
+		Fresh.StartToMainMenu();
 		LevelLoading.INSTANCE.StartCoroutine(LevelLoading.INSTANCE.LoadLevelByName("extra"));
 		Fresh.RunUntil(() => Application.loadedLevelName == "extra" && UnityEngine.Object.FindObjectOfType<RRExtraController>().isInit, 3);
 	}

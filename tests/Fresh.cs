@@ -85,6 +85,16 @@ public static class Fresh
 		RunUntil(() => Application.loadedLevelName == scene, maxSeconds);
 	}
 
+	/// <summary>Starts past the tutorial to the main menu and closes the day's reward popup there.</summary>
+	public static void StartToMainMenu()
+	{
+		GAME_SETTINGS.ShowTutorial = 1;
+		StartTo(ksConstManager.MAIN_MENU);
+		RunUntil(() => PopUpController.INSTANCE.IsPopupActive(), 1);
+		PopUpController.INSTANCE.OnDone();
+		EngineHost.Frame();
+	}
+
 	public static void RunUntil(Func<bool> done, float maxSeconds = 20f)
 	{
 		for (int i = 0; i < maxSeconds * 30 && !done(); i++)

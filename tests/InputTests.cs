@@ -20,8 +20,8 @@ public class InputTests
 	{
 		Fresh.Launch();
 		EngineHost.SetDevice(platform, model);
-		GAME_SETTINGS.ShowTutorial = 1;
-		Fresh.StartTo(ksConstManager.MAIN_MENU);
+		// The first launch's tutorial scene: no screen there answers the keys but the popups.
+		Fresh.StartTo("tutorial");
 		RRInput input = RRInput.Instance;
 		input.BindNavigateEvent(d => heard.Add(d.ToString()));
 		input.BindOkEvent(() => heard.Add("ok"));

@@ -17,8 +17,7 @@ public class PopupTests
 	static PopUpController Popups()
 	{
 		Fresh.Launch();
-		GAME_SETTINGS.ShowTutorial = 1;
-		Fresh.StartTo(ksConstManager.MAIN_MENU);
+		Fresh.StartToMainMenu();
 		return PopUpController.INSTANCE;
 	}
 

@@ -33,9 +33,8 @@ public class SettingsSoundKeyboardTests
 	public void SoundsAndMusicPlayByIdWithTheSettingsVolumes()
 	{
 		Fresh.Launch();
-		GAME_SETTINGS.ShowTutorial = 1;
 		GAME_SETTINGS.SoundFxVolume = 0.8f;
-		Fresh.StartTo(ksConstManager.MAIN_MENU);
+		Fresh.StartTo("tutorial");
 		UISoundController sound = UISoundController.Instance;
 
 		sound.PlaySoundById(UISound.NAVIGATION_SOUND);
@@ -58,8 +57,7 @@ public class SettingsSoundKeyboardTests
 	public void KeyboardKeysRaiseTheEventsThatTheScreensBind()
 	{
 		Fresh.Launch();
-		GAME_SETTINGS.ShowTutorial = 1;
-		Fresh.StartTo(ksConstManager.MAIN_MENU);
+		Fresh.StartToMainMenu();
 		List<string> events = new List<string>();
 		RRInput.Instance.BindOkEvent(() => events.Add("ok"));
 		RRInput.Instance.BindCancelEvent(() => events.Add("cancel"));
@@ -78,8 +76,7 @@ public class SettingsSoundKeyboardTests
 	public void ArrowsMoveThePopupHighlightAndReturnAnswersIt()
 	{
 		Fresh.Launch();
-		GAME_SETTINGS.ShowTutorial = 1;
-		Fresh.StartTo(ksConstManager.MAIN_MENU);
+		Fresh.StartToMainMenu();
 		PopupTests.Caller caller = new GameObject("caller").AddComponent<PopupTests.Caller>();
 
 		// The first arrow press wakes the keyboard as the active controller.

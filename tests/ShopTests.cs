@@ -12,8 +12,7 @@ public class ShopTests
 	static void OpenShop()
 	{
 		Fresh.Launch();
-		GAME_SETTINGS.ShowTutorial = 1;
-		Fresh.StartTo(ksConstManager.MAIN_MENU);
+		Fresh.StartToMainMenu();
 		PopUpController screen = PopUpController.INSTANCE;
 		screen.StartCoroutine(screen.LoadLevelByName(SHOP));
 		Fresh.RunUntil(() => Application.loadedLevelName == SHOP, 2);
@@ -153,7 +152,7 @@ public class ShopTests
 		{
 			Tap(item);
 			Tap("UIRightBtn");
-			Assert.True(IsGrey("UIItemButtons/" + item));
+			Assert.True(IsGrey("UIItemButtons/" + item), item);
 			Tap("UICloseBtn");
 			Tap(item);
 			Assert.False(PopUpController.INSTANCE.IsPopupActive());

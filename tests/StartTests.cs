@@ -35,8 +35,7 @@ public class StartTests
 	public void LevelLoadingPassesThroughTheLoaderAndTheDummyScene()
 	{
 		Fresh.Launch();
-		GAME_SETTINGS.ShowTutorial = 1;
-		Fresh.StartTo(ksConstManager.MAIN_MENU);
+		Fresh.StartToMainMenu();
 		Assert.True(LevelLoading.INSTANCE != null);
 
 		PopUpController screen = PopUpController.INSTANCE;
