@@ -1,9 +1,11 @@
 /*
- * Small helpers the screens share: the device id, analytics events, player names, finding a child
- * object by name, and keeping the purchases (the licence data) across a profile reset.
+ * Small helpers the screens share: the device id, analytics events, player names and e-mail
+ * addresses, finding a child object by name, and keeping the purchases (the licence data) across a
+ * profile reset.
  */
 using System.Collections.Generic;
 using System.Text;
+using System.Text.RegularExpressions;
 using RRPlugin;
 using UnityEngine;
 
@@ -91,6 +93,29 @@ public class GameUtil
 			result = result.Substring(0, MAX_NAME_LENGTH).Trim();
 		}
 		return result;
+	}
+
+	/// <summary>
+	/// An address of the form name@domain.tld, without spaces.
+	/// </summary>
+	public static bool IsValidEmail(string email)
+	{
+		return Regex.IsMatch(email, @"^[^@\s]+@[^@\s]+\.[^@\s]+$");
+	}
+
+	/// <summary>
+	/// True when every character of the text is plain ASCII (no accented or non-Latin letters).
+	/// </summary>
+	public static bool ContainsOnlyASCIICharacter(string text)
+	{
+		foreach (char c in text)
+		{
+			if (c > 127)
+			{
+				return false;
+			}
+		}
+		return true;
 	}
 
 	/// <summary>

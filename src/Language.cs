@@ -1,7 +1,9 @@
 /*
  * The game's texts. Each language has a table, a text resource "Languages/<code>" of lines
  * "key=value" (\n in a value is a line break), loaded when first needed and again when the
- * language setting changes. A key the table lacks, or a missing table, gives the key itself.
+ * language changes. A key the table lacks, or a missing table, gives the key itself. The texts are
+ * in the language setting's language from the start, and in the one SwitchLanguage names after it
+ * (kept here, so a profile reset that clears the setting can write it back).
  */
 using System.Collections.Generic;
 using UnityEngine;
@@ -12,6 +14,8 @@ public class Language
 
 	private static Dictionary<string, string> s_table = null;
 	private static LanguageCode s_tableLanguage;
+	private static bool s_switched = false;
+	private static LanguageCode s_language;
 
 	public static string Get(string key)
 	{
@@ -25,16 +29,22 @@ public class Language
 	}
 
 	/// <summary>
-	/// The language the texts are in: the language setting.
+	/// The language the texts are in.
 	/// </summary>
 	public static LanguageCode CurrentLanguage()
 	{
-		return GAME_SETTINGS.Language;
+		return s_switched ? s_language : GAME_SETTINGS.Language;
+	}
+
+	public static void SwitchLanguage(LanguageCode code)
+	{
+		s_language = code;
+		s_switched = true;
 	}
 
 	private static Dictionary<string, string> GetTable()
 	{
-		LanguageCode language = GAME_SETTINGS.Language;
+		LanguageCode language = CurrentLanguage();
 		if (s_table != null && s_tableLanguage == language)
 		{
 			return s_table;

@@ -1,9 +1,22 @@
 /*
  * What the device class allows. Slow devices load the low-resolution version of a track scene and
  * large-screen devices the large one; every other class, a desktop included, the plain scene.
+ * Slow devices also draw no glow under the texts and filter the fonts' textures by point.
  */
+using UnityEngine;
+
 public class QUALITY_SPECS
 {
+	public static bool HasIngameGlow()
+	{
+		return GetTrackQualitySuffix() != "_lowres";
+	}
+
+	public static FilterMode GetFontFilterMode()
+	{
+		return HasIngameGlow() ? FilterMode.Bilinear : FilterMode.Point;
+	}
+
 	public static string GetTrackQualitySuffix()
 	{
 		switch (CONST.DEVICE_CLASS)

@@ -14,7 +14,6 @@ using System.Collections.Generic;
 using Prime31;
 using RRPlugin;
 using RRPlugin.RRPattern;
-using RRPlugin.RRTutorail;
 
 /// <summary>
 /// Buttons, gesture options, sliders and navigation entries all find their handlers by string
@@ -200,7 +199,7 @@ public class RRGameSettingsController : UIBase {
             m_forceLanguageSelectTab = false;
             // Each language button is named after its LanguageCode, so the current language's
             // ToString locates it.
-            GameObject enObj = m_languageSettings.transform.FindChild(Language.CurrentLanguage().ToString()).gameObject;
+            GameObject enObj = m_languageSettings.transform.FindChild(Language.CurrentLanguage().ToString().ToUpper()).gameObject;
             SetNavBy(enObj);
         } else
         if (GAME_SETTINGS.ShowSettingsTip == 0) {
@@ -227,9 +226,9 @@ public class RRGameSettingsController : UIBase {
     /// </summary>
     protected override RRMediation.eSceneAdSize GetBannerTypeForScene() {
         if (CONST.GetResolutionText(UIType.UIInvalid) == "960") {
-            return RRMediation.eSceneAdSize.AdTile_728x90;
+            return RRMediation.eSceneAdSize.BANNER_TYPE_728x90;
         }
-        return RRMediation.eSceneAdSize.BannerTile_640x100;
+        return RRMediation.eSceneAdSize.BANNER_TYPE_640x100;
     }
 
     /// <summary>
@@ -325,8 +324,6 @@ public class RRGameSettingsController : UIBase {
         RRIAP.OnProductRestoreFailedEvent -= queryInventoryFailedEvent;
 
         RRInput.Instance.UnbindNavigateEvent(OnChangeNavigation);
-        RRInput.Instance.UnbindActiveEvent(OnGamePadOpen);
-        RRInput.Instance.UnbindInactiveEvent(OnGamePadClose);
         RRInput.Instance.UnbindOkEvent(OnItemSelect);
         RRInput.Instance.UnbindUpdateEvent(OnXperiaUpdate);
 
@@ -376,7 +373,7 @@ public class RRGameSettingsController : UIBase {
                 base.OnGamePadClose(); 
             } else
             if (currentNav.callBack.ToLower().Contains("switchto")) {
-                if (toggle.name != Language.CurrentLanguage().ToString()) {
+                if (toggle.name != Language.CurrentLanguage().ToString().ToUpper()) {
                     base.OnGamePadClose();
                 }
             }
@@ -401,7 +398,7 @@ public class RRGameSettingsController : UIBase {
                 if (gesture) {
                     // On the TV platforms the steering option is not cycled; the locked sound
                     // plays instead.
-                    if (RREtcetera.IsAmazonTV() || RREtcetera.IsGoogleTV()) {
+                    if (RREtcetera.IsAmazonFireTV() || RREtcetera.IsGoogleTV()) {
                         if (gesture.gameObject.name.Contains("UISteeringMid")) {
                             PlaySoundById(UISound.LOCKED_UPGRADE);
                         } else {
@@ -459,7 +456,7 @@ public class RRGameSettingsController : UIBase {
                     // When focus leaves a language toggle that is not the current language, that
                     // toggle is switched OFF again, because it was only lit to show focus.
                     if (currentNav.callBack.ToLower().Contains("switchto")) {
-                        if (currToggle.name != Language.CurrentLanguage().ToString()) {
+                        if (currToggle.name != Language.CurrentLanguage().ToString().ToUpper()) {
                             currToggle.SetToggleState("OFF");
                         }
                     }
@@ -485,7 +482,7 @@ public class RRGameSettingsController : UIBase {
                     // stays marked.
                     if (currentNav.callBack.ToLower().Contains("switchto")) {
                         newToggle.SetToggleState("ON");
-                        if (currToggle != null && currToggle.name == Language.CurrentLanguage().ToString()) {
+                        if (currToggle != null && currToggle.name == Language.CurrentLanguage().ToString().ToUpper()) {
                             currToggle.SetToggleState("ON");
                         }
                     }
@@ -720,7 +717,7 @@ public class RRGameSettingsController : UIBase {
         GameObject termsNav = buttonGO;
         // Terms and our-games are hidden on the TV platforms; SwitchToGameSettings hides them
         // again each time the panel opens.
-        if (RREtcetera.IsAmazonTV() || RREtcetera.IsGoogleTV()) {
+        if (RREtcetera.IsAmazonFireTV() || RREtcetera.IsGoogleTV()) {
             termsNav.SetActive(false);
         }
 
@@ -730,7 +727,7 @@ public class RRGameSettingsController : UIBase {
         buttonComponent.methodToInvoke = "OnOurGames";
 
         GameObject ourGamesNav = buttonGO;
-        if (RREtcetera.IsAmazonTV() || RREtcetera.IsGoogleTV()) {
+        if (RREtcetera.IsAmazonFireTV() || RREtcetera.IsGoogleTV()) {
             ourGamesNav.SetActive(false);
         }
 
@@ -1057,7 +1054,7 @@ public class RRGameSettingsController : UIBase {
         AddNavButton(m_languageZH, new GameObject[]{ m_backGO }, new GameObject[]{ m_languageJA }, new GameObject[]{ m_languagePT }, new GameObject[]{ m_backGO }, "SwitchToChinese", NavigationAction.HighLightItem, NavigationAction.HighLightItem);
         AddNavButton(m_languageJA, new GameObject[]{ m_languageZH }, null, new GameObject[]{ m_languageKO }, new GameObject[]{ m_backGO }, "SwitchToJap", NavigationAction.HighLightItem, NavigationAction.HighLightItem);
 
-        GameObject enObj = m_languageSettings.transform.FindChild(Language.CurrentLanguage().ToString()).gameObject;
+        GameObject enObj = m_languageSettings.transform.FindChild(Language.CurrentLanguage().ToString().ToUpper()).gameObject;
         buttonComponent = enObj.GetComponent<UIStateToggleBtn>();
         buttonComponent.SetToggleState("ON");
         UIToggleExtension toggleExtension = enObj.GetComponent<UIToggleExtension>();
@@ -1072,7 +1069,7 @@ public class RRGameSettingsController : UIBase {
     void OnBack() {
         if (PopUpController.INSTANCE.IsPopupActive()) {
             switch (PopUpController.INSTANCE.currentPopUp) {
-            case PopupType.PopupInfo:
+            case PopupType.InfoPopup:
                 PopUpController.INSTANCE.OnDone();
                 break;
             default:
@@ -1440,43 +1437,43 @@ public class RRGameSettingsController : UIBase {
     /// method. Each passes its LanguageCode to SwitchLanguage.
     /// </summary>
     void SwitchToRussian() {
-        SwitchLanguage( LanguageCode.RU );
+        SwitchLanguage( LanguageCode.ru );
     }
 
     void SwitchToChinese() {
-        SwitchLanguage(LanguageCode.ZH );
+        SwitchLanguage(LanguageCode.zh );
     }
 
     void SwitchToDutch(){
-        SwitchLanguage(LanguageCode.DE );
+        SwitchLanguage(LanguageCode.de );
     }
 
     void SwitchToEnglish() {
-        SwitchLanguage( LanguageCode.EN );
+        SwitchLanguage( LanguageCode.en );
     }
 
     void SwitchToEspano() {
-        SwitchLanguage(LanguageCode.ES );
+        SwitchLanguage(LanguageCode.es );
     }
 
     void SwitchToFrench() {
-        SwitchLanguage( LanguageCode.FR );
+        SwitchLanguage( LanguageCode.fr );
     }
 
     void SwitchToItalian() {
-        SwitchLanguage( LanguageCode.IT );
+        SwitchLanguage( LanguageCode.it );
     }
 
     void SwitchToJap() {
-        SwitchLanguage( LanguageCode.JA );
+        SwitchLanguage( LanguageCode.ja );
     }
 
     void SwitchToKorean() {
-        SwitchLanguage( LanguageCode.KO );
+        SwitchLanguage( LanguageCode.ko );
     }
 
     void SwitchToPortugues() {
-        SwitchLanguage(LanguageCode.PT );
+        SwitchLanguage(LanguageCode.pt );
     }
 
     /// <summary>
@@ -1493,7 +1490,7 @@ public class RRGameSettingsController : UIBase {
         
         PlaySoundById(UISound.TOGGLE_SOUND);
         
-        GameObject languageBtn = m_languageSettings.transform.FindChild(Language.CurrentLanguage().ToString()).gameObject;
+        GameObject languageBtn = m_languageSettings.transform.FindChild(Language.CurrentLanguage().ToString().ToUpper()).gameObject;
         
         UIStateToggleBtn buttonComponent = languageBtn.GetComponent<UIStateToggleBtn>();
         UIToggleExtension toggleExtension = languageBtn.GetComponent<UIToggleExtension>();
@@ -1510,7 +1507,7 @@ public class RRGameSettingsController : UIBase {
             // for the new language.
             GAME_SETTINGS.UnitType = GAME_SETTINGS.GetUnitTypeLanguage();
             
-            languageBtn = m_languageSettings.transform.FindChild(Language.CurrentLanguage().ToString()).gameObject;
+            languageBtn = m_languageSettings.transform.FindChild(Language.CurrentLanguage().ToString().ToUpper()).gameObject;
             buttonComponent = languageBtn.GetComponent<UIStateToggleBtn>();
             toggleExtension = languageBtn.GetComponent<UIToggleExtension>();
             toggleExtension.SetHover();
@@ -1971,7 +1968,7 @@ public class RRGameSettingsController : UIBase {
         if (RRInput.AnyActiveController()) {
             PushNavBy(m_gameBtn.gameObject);
         }
-        if (RREtcetera.IsAmazonTV() || RREtcetera.IsGoogleTV()) {
+        if (RREtcetera.IsAmazonFireTV() || RREtcetera.IsGoogleTV()) {
             GameObject m_ourGamesNav;
             GameObject m_termsNav;
             m_ourGamesNav = m_gameSettings.transform.FindChild("UIOurGamesBtn").gameObject;
@@ -2030,7 +2027,7 @@ public class RRGameSettingsController : UIBase {
             PushNavBy(m_languageBtn.gameObject);
         }
         
-        GameObject enObj = m_languageSettings.transform.FindChild(Language.CurrentLanguage().ToString()).gameObject;
+        GameObject enObj = m_languageSettings.transform.FindChild(Language.CurrentLanguage().ToString().ToUpper()).gameObject;
         UIStateToggleBtn buttonComponent = enObj.GetComponent<UIStateToggleBtn>();
         UIToggleExtension toggleExtension = enObj.GetComponent<UIToggleExtension>();
         

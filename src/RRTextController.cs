@@ -126,7 +126,7 @@ using RRPlugin;
 	// Amazon TV and GoogleTV uses a better glow shader...
 	private bool CanUseBigScreenGlow()
 	{
-		return (RREtcetera.IsAmazonTV() || RREtcetera.IsGoogleTV());
+		return (RREtcetera.IsAmazonFireTV() || RREtcetera.IsGoogleTV());
 	}
 	
 	public void OnDestroy() 

@@ -16,4 +16,15 @@ public class RRUtils
 			child.gameObject.SetActive(active);
 		}
 	}
+
+	/// <summary>
+	/// Outlines a box in the editor (the game's layout aids; nothing is drawn in the game).
+	/// </summary>
+	public static void DrawGizmoBox(float left, float right, float top, float bottom)
+	{
+		Gizmos.DrawLine(new Vector3(left, top, 0f), new Vector3(right, top, 0f));
+		Gizmos.DrawLine(new Vector3(right, top, 0f), new Vector3(right, bottom, 0f));
+		Gizmos.DrawLine(new Vector3(right, bottom, 0f), new Vector3(left, bottom, 0f));
+		Gizmos.DrawLine(new Vector3(left, bottom, 0f), new Vector3(left, top, 0f));
+	}
 }

@@ -100,11 +100,15 @@ public enum eSpeedUnit : int
 	kph
 }
 
+/// <summary>
+/// The default board the options screen offers: local or online. friendsOnly, the settings' default,
+/// is the board that is not public: the local one.
+/// </summary>
 public enum eLBType : int
 {
 	local = 0,
 	online,
-	friendsOnly
+	friendsOnly = local
 }
 
 public enum eControlType : int
@@ -136,4 +140,15 @@ public enum eTournamentStage : int
 	semi_final,
 	final,
 	qty
+}
+
+/// <summary>
+/// The options screen's tabs.
+/// </summary>
+public enum eOptionState : int
+{
+	GameSettingsState = 0,
+	AudioSettingsState,
+	ProfileState,
+	LanguageState
 }

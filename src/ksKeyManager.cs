@@ -5,6 +5,9 @@
 public class ksKeyManager
 {
 	public const string VERSION_URL_DEV = "http://localhost/driftgame/version_dev";
+	public const string EMAIL_URL_LIVE = "http://localhost/driftgame/email";
+	// Signs the records sent to the e-mail list (md5 of the device id and this key).
+	public const string SERVER_HASH_KEY = "YOUR_SERVER_HASH_KEY";
 
 	// The soundtrack's bands' pages, in the order of the extra screen's BAND1..BAND4.
 	private static readonly string[] BAND_URLS = new string[]

@@ -1,5 +1,7 @@
 // Stands in for the UI toolkit's text label, SpriteText. It keeps its text, anchor, limits and
 // hidden flag, and tells its listeners (delOnTextEdit) each time the text is set. No font here.
+// In the studio's version of the toolkit a label may be drawn by a TextMesh beside it: the text
+// set goes to that TextMesh first.
 using UnityEngine;
 
 public class SpriteText : MonoBehaviour
@@ -34,6 +36,11 @@ public class SpriteText : MonoBehaviour
 		set
 		{
 			text = value ?? "";
+			TextMesh mesh = GetComponent<TextMesh>();
+			if (mesh != null)
+			{
+				mesh.text = text;
+			}
 			if (delOnTextEdit != null)
 			{
 				delOnTextEdit();
@@ -41,9 +48,14 @@ public class SpriteText : MonoBehaviour
 		}
 	}
 
+	// The width of what is drawn: by the TextMesh when there is one.
 	public float TotalWidth
 	{
-		get { return text.Length * c_charWidth; }
+		get
+		{
+			TextMesh mesh = GetComponent<TextMesh>();
+			return mesh != null ? mesh.GetComponent<Renderer>().bounds.size.x : text.Length * c_charWidth;
+		}
 	}
 
 	public void SetAnchor(Anchor_Pos a)

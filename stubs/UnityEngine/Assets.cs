@@ -1,5 +1,5 @@
-// Stands in for the engine's asset loading (Resources, AssetBundle, WWW) and asset types
-// (AudioClip, Texture, Texture2D, Material, Shader, TextAsset). The game's assets are absent:
+// Stands in for the engine's asset loading (Resources, AssetBundle, WWW, WWWForm) and asset
+// types (AudioClip, Texture, Texture2D, Material, Shader, TextAsset). The game's assets are absent:
 // prefabs load as placeholder GameObjects, other assets as blank instances, text as missing.
 using System;
 using System.Collections.Generic;
@@ -79,17 +79,34 @@ namespace UnityEngine
         public void Unload(bool unloadAllLoadedObjects) { }
     }
 
-    /// <summary>Done at once. A local file (an asset bundle) gives its bundle; a remote url reaches no network.</summary>
+    /// <summary>
+    /// Done at once. A local file (an asset bundle) gives its bundle; an address on this machine
+    /// (the game's web server, see WebServer) gets the server stand-in's answer; any other remote
+    /// url reaches no network.
+    /// </summary>
     public class WWW : IDisposable
     {
         readonly bool m_remote;
+        readonly string m_text = string.Empty;
         AssetBundle m_bundle;
 
-        public WWW(string url)
+        public WWW(string url) : this(url, null) { }
+
+        public WWW(string url, WWWForm form)
         {
             this.url = url;
             m_remote = url.StartsWith("http://") || url.StartsWith("https://");
-            if (m_remote)
+            if (m_remote && WebServer.Serves(url))
+            {
+                m_text = WebServer.Request(url, form != null ? form.m_fields : null);
+                Debug.Log("WWW: " + url + " (web server stand-in: " + (m_text ?? "404 Not Found") + ")");
+                if (m_text == null)
+                {
+                    m_text = string.Empty;
+                    error = "404 Not Found";
+                }
+            }
+            else if (m_remote)
             {
                 error = "Cannot connect to destination host";
                 Debug.Log("WWW: " + url + " (no network in the stand-in)");
@@ -100,7 +117,7 @@ namespace UnityEngine
         public string error { get; private set; }
         public bool isDone { get { return true; } }
         public float progress { get { return 1f; } }
-        public string text { get { return string.Empty; } }
+        public string text { get { return m_text; } }
         public byte[] bytes { get { return new byte[0]; } }
 
         public AssetBundle assetBundle
@@ -114,6 +131,14 @@ namespace UnityEngine
         }
 
         public void Dispose() { }
+    }
+
+    /// <summary>The fields of a form posted with WWW.</summary>
+    public class WWWForm
+    {
+        internal readonly Dictionary<string, string> m_fields = new Dictionary<string, string>();
+
+        public void AddField(string fieldName, string value) { m_fields[fieldName] = value; }
     }
 
     public class TextAsset : Object
@@ -134,11 +159,19 @@ namespace UnityEngine
         public int frequency { get { return 44100; } }
     }
 
+    public enum FilterMode
+    {
+        Point,
+        Bilinear,
+        Trilinear
+    }
+
     public class Texture : Object
     {
         protected Texture() { }
         public int width { get; set; }
         public int height { get; set; }
+        public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
     }
 
     public class Texture2D : Texture

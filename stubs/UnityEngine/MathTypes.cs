@@ -1,5 +1,5 @@
 // Stands in for the engine's math types: Vector2, Vector3, Quaternion (the engine's conventions:
-// left-handed, Euler order Z, X, Y), Mathf, Color and Rect.
+// left-handed, Euler order Z, X, Y), Mathf, Color, Rect and Bounds.
 using System;
 
 namespace UnityEngine
@@ -465,5 +465,21 @@ namespace UnityEngine
         {
             return "(x:" + x.ToString("F2") + ", y:" + y.ToString("F2") + ", width:" + width.ToString("F2") + ", height:" + height.ToString("F2") + ")";
         }
+    }
+
+    public struct Bounds
+    {
+        public Vector3 center;
+        public Vector3 extents;
+
+        public Bounds(Vector3 center, Vector3 size)
+        {
+            this.center = center;
+            extents = size * 0.5f;
+        }
+
+        public Vector3 size { get { return extents * 2f; } }
+        public Vector3 min { get { return center - extents; } }
+        public Vector3 max { get { return center + extents; } }
     }
 }

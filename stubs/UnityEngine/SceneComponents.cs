@@ -1,5 +1,5 @@
 // Stands in for the engine's scene components that only keep their values: Camera, Renderer
-// (materials) and AudioSource (plays nothing, keeps its state).
+// (materials, and the bounds of the text it draws) and AudioSource (plays nothing, keeps its state).
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -74,12 +74,24 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>Keeps its materials; material and sharedMaterial are the same objects here.</summary>
+    /// <summary>
+    /// Keeps its materials; material and sharedMaterial are the same objects here. Its bounds are
+    /// the box of the text it draws (a TextMesh beside it), else an empty box at its position.
+    /// </summary>
     public class Renderer : Component
     {
         Material[] m_materials = new Material[0];
 
         public bool enabled { get; set; } = true;
+
+        public Bounds bounds
+        {
+            get
+            {
+                TextMesh text = GetComponent<TextMesh>();
+                return text != null ? text.Measure() : new Bounds(transform.position, Vector3.zero);
+            }
+        }
 
         public Material[] materials
         {

@@ -1,6 +1,7 @@
 // Stands in for the device's on-screen keyboard. None is shown on this machine: while it is open,
 // the letter and digit keys that the host feeds type into it (lower case, as without shift), and
-// Return closes it (done). Keys pressed in the frame it opens belong to what was before.
+// so do @ . - _ (for e-mail addresses); Return closes it (done). Keys pressed in the frame it opens
+// belong to what was before.
 namespace UnityEngine
 {
     public enum TouchScreenKeyboardType
@@ -54,6 +55,11 @@ namespace UnityEngine
             {
                 if (Input.GetKeyDown(k))
                     m_text += (char)('0' + (k - KeyCode.Alpha0));
+            }
+            foreach (KeyCode k in new[] { KeyCode.At, KeyCode.Period, KeyCode.Minus, KeyCode.Underscore })
+            {
+                if (Input.GetKeyDown(k))
+                    m_text += (char)k;
             }
             if (Input.GetKeyDown(KeyCode.Return))
                 m_done = true;

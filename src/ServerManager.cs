@@ -1,0 +1,61 @@
+/*
+ * Talks to the studio's web server over WWW: posts a record to an address of KEYS with the
+ * service's key and password, and hands the answer, with the time it took, to the caller's
+ * callback (when there is one). It lives for the whole run, made on first use.
+ */
+using System;
+using System.Collections;
+using UnityEngine;
+
+public struct sServerResponse
+{
+	public float m_responseTime;
+	public WWW m_requestedWWW;
+}
+
+public class ServerManager : MonoBehaviour
+{
+	private static ServerManager s_instance;
+
+	public static ServerManager INSTANCE
+	{
+		get
+		{
+			if (s_instance == null)
+			{
+				GameObject go = new GameObject("ServerManager");
+				DontDestroyOnLoad(go);
+				s_instance = go.AddComponent<ServerManager>();
+			}
+			return s_instance;
+		}
+	}
+
+	/// <summary>
+	/// Sends the e-mail record (uuid#email#facebook e-mail#hash#date) to the e-mail list.
+	/// </summary>
+	public void UpdateEmail(string content, Action<sServerResponse> callback, string url, string key, string pwd)
+	{
+		StartCoroutine(Post(content, callback, url, key, pwd));
+	}
+
+	private IEnumerator Post(string content, Action<sServerResponse> callback, string url, string key, string pwd)
+	{
+		WWWForm form = new WWWForm();
+		form.AddField("key", key);
+		form.AddField("pwd", pwd);
+		form.AddField("data", content);
+
+		float startTime = Time.realtimeSinceStartup;
+		WWW www = new WWW(url, form);
+		yield return www;
+
+		if (callback != null)
+		{
+			sServerResponse response = new sServerResponse();
+			response.m_responseTime = Time.realtimeSinceStartup - startTime;
+			response.m_requestedWWW = www;
+			callback(response);
+		}
+	}
+}
