@@ -1,6 +1,6 @@
 /*
  * The host's commands, one a line: tap <control name or path>, key <KeyCode>,
- * hold <KeyCode> <seconds>, wait <seconds>, look, quit.
+ * hold <KeyCode> <seconds>, wait <seconds>, look, quit; slide <slider name or path> <value 0..1>.
  */
 using System;
 using System.Globalization;
@@ -37,6 +37,12 @@ public static class Commands
 		{
 			case "tap":
 				output.WriteLine(UIManager.Tap(arg) ? "tapped " + arg : "refused " + arg);
+				EngineHost.Frame();
+				break;
+			case "slide":
+				int space = arg.LastIndexOf(' ');
+				string slider = arg.Substring(0, Math.Max(space, 0));
+				output.WriteLine(UIManager.SetSliderValue(slider, ParseSeconds(arg.Substring(space + 1))) ? "slid " + arg : "refused " + arg);
 				EngineHost.Frame();
 				break;
 			case "key":
@@ -79,7 +85,18 @@ public static class Commands
 		{
 			if (text.gameObject.activeInHierarchy && !text.IsHidden() && !string.IsNullOrEmpty(text.Text))
 			{
-				sb.AppendLine("text: " + PathOf(text.transform) + " = " + text.Text);
+				sb.AppendLine("text: " + PathOf(text.transform) + " = " + Drawn(text));
+			}
+		}
+		foreach (UIControl control in UnityEngine.Object.FindObjectsOfType<UIControl>())
+		{
+			if (control.gameObject.activeInHierarchy && !control.IsHidden() && control is UIStateToggleBtn)
+			{
+				sb.AppendLine("toggle: " + PathOf(control.transform) + " = " + ((UIStateToggleBtn)control).StateName);
+			}
+			else if (control.gameObject.activeInHierarchy && !control.IsHidden() && control is UISlider)
+			{
+				sb.AppendLine("slider: " + PathOf(control.transform) + " = " + ((UISlider)control).Value.ToString("0.00", CultureInfo.InvariantCulture));
 			}
 		}
 		foreach (UIButton button in UnityEngine.Object.FindObjectsOfType<UIButton>())
@@ -90,6 +107,19 @@ public static class Commands
 			}
 		}
 		return sb.ToString();
+	}
+
+	// A label's text; for one drawn by a TextMesh, what it draws (lines joined by "\n"), where
+	// and how big.
+	static string Drawn(SpriteText text)
+	{
+		TextMesh mesh = text.GetComponent<TextMesh>();
+		if (mesh == null)
+		{
+			return text.Text;
+		}
+		return mesh.text.Replace("\n", "\\n") + string.Format(CultureInfo.InvariantCulture, "  (x {0:0.00}, y {1:0.00}, size {2}, scale {3:0.00})",
+			text.transform.position.x, text.transform.position.y, mesh.fontSize, text.transform.lossyScale.x);
 	}
 
 	public static string PathOf(Transform t)

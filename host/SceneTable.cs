@@ -22,6 +22,7 @@ public static class SceneTable
 		{ "tutorial", new Type[0] },
 		{ "extra", new[] { typeof(LevelLoading), typeof(RRExtraController) } },
 		{ "shop", new[] { typeof(LevelLoading), typeof(IAPController), typeof(RRShopController) } },
+		{ "game_options", new[] { typeof(LevelLoading), typeof(IAPController), typeof(RRGameSettingsController) } },
 	};
 
 	// Blank objects that every scene holds and the code finds by name.
@@ -84,12 +85,52 @@ public static class SceneTable
 		{
 			LabelledButton(instance, "UIButtonLayer/UICancelBtn");
 			LabelledButton(instance, "UIButtonLayer/UIConfirmBtn");
+			// The typed text shows its end when it is longer than the field.
+			GameObject field = LaidOutLabel(instance, "UITextLayer/UITextInput", 5f, 0f);
+			field.GetComponent<RRTextController>().m_wrapMode = RRTextController.eWrapMode.cutbeginning;
+			field.SetActive(true);
+		}
+		else if (name.StartsWith("OPTIONS_"))
+		{
+			// The language buttons: toggles with the studio's hover extension, named by language.
+			foreach (string code in new[] { "RU", "ZH", "DE", "EN", "ES", "FR", "IT", "JA", "KO", "PT" })
+			{
+				instance.transform.Find("LANGUAGE_SELECT/" + code).gameObject.AddComponent<UIToggleExtension>();
+			}
+			// The title, sized and moved for the non-Latin languages, and the first progress row,
+			// whose value follows its name.
+			GameObject title = LaidOutLabel(instance, "UICommonLayer/UITextLayer/UITitleText", 12f, 1f);
+			RRTextLanguageSize size = title.AddComponent<RRTextLanguageSize>();
+			size.m_arLanguages = GAME_SETTINGS.arNonLatinSupportedLanguages;
+			size.m_sizes = new[] { 40, 40, 44, 40 };
+			RRTextLanguageOffset offset = title.AddComponent<RRTextLanguageOffset>();
+			offset.m_arLanguages = GAME_SETTINGS.arNonLatinSupportedLanguages;
+			offset.m_offsets = new[] { Vector3.down, Vector3.down, Vector3.down, Vector3.down };
+			title.SetActive(true);
+			GameObject rowName = LaidOutLabel(instance, "PROFILE_MANAGER/UIGameProgressLayer/UITextLayer/1_CAREER_TOTAL/ATTRIB", 5f, 1f);
+			rowName.SetActive(true);
+			GameObject value = LaidOutLabel(instance, "PROFILE_MANAGER/UIGameProgressLayer/UITextLayer/1_CAREER_TOTAL/VALUE", 0f, 0f);
+			value.AddComponent<AlignAfterLabel>().m_refLabelGO = rowName;
+			value.SetActive(true);
 		}
 		else if (name == "road_mainmenu")
 		{
 			// The main menu's road holds the car's place, under the object that plays its animation.
 			instance.transform.Find("road_animation/car_ROOT");
 		}
+	}
+
+	// A label drawn by a TextMesh and laid out by the text controller (within maxWidth, shrunk to
+	// maxHeight; 0: no limit). It is left inactive so that the components added to it are set up
+	// before they wake, as a prefab's are.
+	static GameObject LaidOutLabel(GameObject prefab, string path, float maxWidth, float maxHeight)
+	{
+		GameObject label = prefab.transform.Find(path).gameObject;
+		label.SetActive(false);
+		label.AddComponent<RRTextController>();
+		label.GetComponent<SpriteText>().maxWidth = maxWidth;
+		label.GetComponent<SpriteText>().maxHeight = maxHeight;
+		return label;
 	}
 
 	// A button whose label the code sets through UIButtonExtention: button, label and extension.
