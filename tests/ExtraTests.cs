@@ -20,23 +20,6 @@ public class ExtraTests
 		EngineHost.Frame();
 	}
 
-	// What the program writes to its log (hand-offs to the device) while it runs.
-	static string Logged(Action run)
-	{
-		TextWriter console = Console.Out;
-		StringWriter log = new StringWriter();
-		Console.SetOut(log);
-		try
-		{
-			run();
-		}
-		finally
-		{
-			Console.SetOut(console);
-		}
-		return log.ToString();
-	}
-
 	static Transform Screen()
 	{
 		return GameObject.Find("EXTRA_1280(Clone)").transform;
@@ -105,16 +88,16 @@ public class ExtraTests
 		Extra();
 		PopUpController popups = PopUpController.INSTANCE;
 
-		string log = Logged(() => Tap("PARTNERS_TAB/LOGOS/LOGO1"));
+		string log = Fresh.Logged(() => Tap("PARTNERS_TAB/LOGOS/LOGO1"));
 		Assert.True(popups.IsPopupActive());
 		Assert.Contains("RRAnalytics: Partners {Sponsors=MAGNAFLOW}", log);
 		Assert.DoesNotContain("Application.OpenURL", log);
-		log = Logged(() => Tap("UIButtonLayer/UIRightBtn"));
+		log = Fresh.Logged(() => Tap("UIButtonLayer/UIRightBtn"));
 		Assert.Contains("Application.OpenURL: http://partners.example/partner1/", log);
 		Assert.False(popups.IsPopupActive());
 
 		Tap("PARTNERS_TAB/LOGOS/LOGO4");
-		log = Logged(() => Tap("UIButtonLayer/UILeftBtn"));
+		log = Fresh.Logged(() => Tap("UIButtonLayer/UILeftBtn"));
 		Assert.DoesNotContain("Application.OpenURL", log);
 		Assert.False(popups.IsPopupActive());
 		Assert.Equal("extra", Application.loadedLevelName);
@@ -129,7 +112,7 @@ public class ExtraTests
 		{
 			Tap("SOUND_TAB/BANDS/BAND" + band);
 			Assert.Equal(PopupType.QueryPopUp, PopUpController.INSTANCE.currentPopUp);
-			string log = Logged(() => Tap("UIButtonLayer/UIRightBtn"));
+			string log = Fresh.Logged(() => Tap("UIButtonLayer/UIRightBtn"));
 			Assert.Contains("Application.OpenURL: " + ksKeyManager.GetBandURL(band - 1) + Environment.NewLine, log);
 		}
 	}
@@ -148,7 +131,7 @@ public class ExtraTests
 	{
 		Extra();
 		Tap("PARTNERS_TAB/LOGOS/LOGO2");
-		string log = Logged(() =>
+		string log = Fresh.Logged(() =>
 		{
 			EngineHost.PressKey(KeyCode.Backspace);
 			EngineHost.Frames(3);

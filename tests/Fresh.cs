@@ -95,6 +95,23 @@ public static class Fresh
 		EngineHost.Frame();
 	}
 
+	/// <summary>What the program writes to its log (hand-offs to the device, the stand-ins' answers) while it runs.</summary>
+	public static string Logged(Action run)
+	{
+		TextWriter console = Console.Out;
+		StringWriter log = new StringWriter();
+		Console.SetOut(log);
+		try
+		{
+			run();
+		}
+		finally
+		{
+			Console.SetOut(console);
+		}
+		return log.ToString();
+	}
+
 	public static void RunUntil(Func<bool> done, float maxSeconds = 20f)
 	{
 		for (int i = 0; i < maxSeconds * 30 && !done(); i++)

@@ -54,23 +54,6 @@ public class MainMenuTests
 		return PopUpController.INSTANCE.IsPopupActive();
 	}
 
-	// What the game logs while the action runs.
-	static string Logged(Action action)
-	{
-		TextWriter saved = Console.Out;
-		StringWriter log = new StringWriter();
-		Console.SetOut(log);
-		try
-		{
-			action();
-		}
-		finally
-		{
-			Console.SetOut(saved);
-		}
-		return log.ToString();
-	}
-
 	static GameObject Wheel(string name)
 	{
 		return GameUtil.FindChildByName(GameObject.Find("car_ROOT"), name);
@@ -195,11 +178,11 @@ public class MainMenuTests
 		OpenMenu();
 		Tap("UIMoreRRBtn");
 		Assert.True(PopupShown());
-		Assert.DoesNotContain("OpenURL", Logged(() => Tap(POPUP + "UIButtonLayer/UILeftBtn")));
+		Assert.DoesNotContain("OpenURL", Fresh.Logged(() => Tap(POPUP + "UIButtonLayer/UILeftBtn")));
 		Assert.False(PopupShown());
 
 		Tap("UIMoreRRBtn");
-		string log = Logged(() => Tap(POPUP + "UIButtonLayer/UIRightBtn"));
+		string log = Fresh.Logged(() => Tap(POPUP + "UIButtonLayer/UIRightBtn"));
 		Assert.Contains("Application.OpenURL: " + RRPlugin.RRCONST.RRPanelURL, log);
 	}
 
@@ -396,7 +379,7 @@ public class MainMenuTests
 	public void ResumingTheAppChecksTheVersion()
 	{
 		OpenMenu();
-		Assert.DoesNotContain("RRVersionCheck", Logged(() => EngineHost.ApplicationPause(true)));
-		Assert.Contains("RRVersionCheck: android release at " + ksKeyManager.VERSION_URL_DEV, Logged(() => EngineHost.ApplicationPause(false)));
+		Assert.DoesNotContain("RRVersionCheck", Fresh.Logged(() => EngineHost.ApplicationPause(true)));
+		Assert.Contains("RRVersionCheck: android release at " + ksKeyManager.VERSION_URL_DEV, Fresh.Logged(() => EngineHost.ApplicationPause(false)));
 	}
 }

@@ -1,0 +1,300 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+using Object = UnityEngine.Object;
+
+public class GameSettingsTests
+{
+	const string OPTIONS = "OPTIONS_1280(Clone)/";
+	const string PROGRESS = "PROFILE_MANAGER/UIGameProgressLayer/UITextLayer/";
+
+	// From the main menu into the options, as its Options button goes there.
+	internal static RRGameSettingsController Open()
+	{
+		Fresh.Launch();
+		GAME_SETTINGS.ShowSettingsTip = 1;
+		Fresh.StartToMainMenu();
+		return OpenFromMenu();
+	}
+
+	static RRGameSettingsController OpenFromMenu()
+	{
+		Tap("UIOptionsBtn");
+		Fresh.RunUntil(() => Application.loadedLevelName == "game_options", 3);
+		return Screen();
+	}
+
+	// The options screen once it is built (a new one after a reload).
+	static RRGameSettingsController Screen()
+	{
+		Fresh.RunUntil(() => Object.FindObjectOfType<RRGameSettingsController>() != null && Object.FindObjectOfType<RRGameSettingsController>().isInit, 3);
+		return Object.FindObjectOfType<RRGameSettingsController>();
+	}
+
+	internal static void Tap(string control)
+	{
+		Assert.True(UIManager.Tap(control), "tap " + control);
+		EngineHost.Frame();
+	}
+
+	// Types on the on-screen keyboard of the open input dialog and closes the keyboard.
+	internal static void Type(string keys)
+	{
+		foreach (char c in keys)
+		{
+			EngineHost.PressKey(c == '@' ? KeyCode.At : c == '.' ? KeyCode.Period : (KeyCode)c);
+			EngineHost.Frames(3);
+		}
+		EngineHost.PressKey(KeyCode.Return);
+		EngineHost.Frames(3);
+	}
+
+	// Types into the open input dialog and confirms.
+	static void Enter(string keys)
+	{
+		Type(keys);
+		Tap("UIConfirmBtn");
+	}
+
+	// The label at that path below the options screen (null when it is not shown).
+	static string Label(string path)
+	{
+		GameObject go = GameObject.Find(OPTIONS + path);
+		return go != null ? go.GetComponent<SpriteText>().Text : null;
+	}
+
+	static UIStateToggleBtn Toggle(string path)
+	{
+		return GameObject.Find(OPTIONS + path).GetComponent<UIStateToggleBtn>();
+	}
+
+	[Fact]
+	public void EachTabShowsItsPanelAndTheSettingsTipShowsOnce()
+	{
+		Fresh.Launch();
+		Fresh.StartToMainMenu();
+		OpenFromMenu();
+		Assert.True(PopUpController.INSTANCE.IsPopupActive());
+		Assert.Equal(1, GAME_SETTINGS.ShowSettingsTip);
+		Tap("UICloseBtn");
+
+		string[] panels = { "GAME_SETTINGS", "AUDIO_SETTINGS", "PROFILE_MANAGER", "LANGUAGE_SELECT" };
+		string[] tabs = { "UIGameSettingsBtn", "UIAudioBtn", "UIGameProfilesBtn", "UILanguageBtn" };
+		string[] titles = { "game_settings", "option_audio_settings", "text_profile_manager", "text_language_selection" };
+		foreach (int shown in new[] { 1, 2, 3, 0 })
+		{
+			Tap(tabs[shown]);
+			for (int i = 0; i < 4; i++)
+			{
+				Assert.Equal(i == shown, GameObject.Find(OPTIONS + panels[i]) != null);
+				Assert.Equal(i == shown ? "ON" : "OFF", Toggle("UIButtonLayer/" + tabs[i]).StateName);
+			}
+			Assert.Equal(titles[shown], Label("UICommonLayer/UITextLayer/UITitleText"));
+		}
+		Assert.False(PopUpController.INSTANCE.IsPopupActive());
+	}
+
+	[Fact]
+	public void EachGameSettingIsSavedAndShownAgainWhenTheScreenReopens()
+	{
+		Open();
+		string[] options = { "UIOptionsLayer/UICameraMid", "UIOptionsLayer/UIDifficultyMid", "UIOptionsLayer/UISensitivityMid",
+			"UIOptionsLayer/UIStabilizationMid", "UIOptionsLayer/UISteeringMid", "UIOptionsLayer/UIUnitsMid",
+			"UILeaderboardsLayer/UIAutoSubmitMid", "UILeaderboardsLayer/UILeaderboardDefaultMid" };
+		Assert.Equal(new[] { "FIRST_PERSON", "MEDIUM", "NORMAL", "ENABLED", "ACCELEROMETER", "KPH", "DISABLED", "LOCAL" },
+			options.Select(o => Label("GAME_SETTINGS/" + o)));
+
+		foreach (string option in options)
+		{
+			Tap(option);
+		}
+		Assert.Equal(eCameraMode.Low, GAME_SETTINGS.CameraMode);
+		Assert.Equal(eGameDifficulty.hard, GAME_SETTINGS.GameDifficulty);
+		Assert.Equal(eSensitivitySettings.high, GAME_SETTINGS.SensitivitySettings);
+		Assert.Equal(eActiveState.disabled, GAME_SETTINGS.StabilityState);
+		Assert.Equal(eSteeringType.virtual_wheel, GAME_SETTINGS.SteeringType);
+		Assert.Equal(1, GAME_SETTINGS.ResetUILayout);
+		Assert.Equal(eSpeedUnit.mph, GAME_SETTINGS.UnitType);
+		Assert.Equal(eActiveState.enabled, GAME_SETTINGS.LBAutoMode);
+		Assert.Equal(eLBType.online, GAME_SETTINGS.LBDefaultMode);
+
+		Tap("UILeftArrowBtn");
+		Fresh.RunUntil(() => Application.loadedLevelName == ksConstManager.MAIN_MENU, 3);
+		EngineHost.Frames(5);
+		OpenFromMenu();
+		Assert.Equal(new[] { "LOW", "HARD", "HIGH", "DISABLED", "VIRTUAL_WHEEL", "MPH", "ENABLED", "ONLINE" },
+			options.Select(o => Label("GAME_SETTINGS/" + o)));
+	}
+
+	[Fact]
+	public void VolumesAreSavedOnReleaseTheMusicFollowsAndTheSoundSwitchesToggle()
+	{
+		Open();
+		Tap("UIAudioBtn");
+		// The own-music button goes each time the audio panel opens.
+		Assert.Null(GameObject.Find(OPTIONS + "AUDIO_SETTINGS/UIAudioLayer/UIUseOwnMusicBtn"));
+		AudioSource music = UISoundController.Instance.GetComponents<AudioSource>().Single(s => s.isPlaying && s.clip.name == "ui_music");
+
+		Assert.True(UIManager.SetSliderValue("UIMusicSlider", 0.3f));
+		Assert.True(UIManager.SetSliderValue("UIEngineSoundSlider", 0.05f));
+		Assert.True(UIManager.SetSliderValue("UISoundFXSlider", 0.8f));
+		Assert.Equal(0.3f, GAME_SETTINGS.MusicVolume);
+		Assert.Equal(0.3f * 0.6f, music.volume, 3);
+		Assert.Equal(0f, GAME_SETTINGS.EngineFxValue);
+		Assert.Equal(0.8f, GAME_SETTINGS.SoundFxVolume);
+
+		Tap("UIBOVSoundOpt");
+		Tap("UICrowdOpt");
+		Assert.Equal(eActiveState.off, GAME_SETTINGS.BOVSound);
+		Assert.Equal(eActiveState.off, GAME_SETTINGS.CrowSound);
+		Tap("UICrowdOpt");
+		Assert.Equal(eActiveState.on, GAME_SETTINGS.CrowSound);
+		Assert.Equal("ENABLED", Label("AUDIO_SETTINGS/UIAudioLayer/UICrowdOpt"));
+	}
+
+	[Fact]
+	public void ANameIsValidatedAndSavedThroughTheInputDialog()
+	{
+		Open();
+		GameManager.Instance.Player.Name = "PLAYER";
+		Tap("UIGameProfilesBtn");
+
+		// A name that is not the player's own starts the field empty, and is refused.
+		Tap("UINameBtn");
+		Enter("player");
+		Assert.True(PopUpController.INSTANCE.IsPopupActive());
+		Assert.Equal("PLAYER", GameManager.Instance.Player.Name);
+		Tap("UICloseBtn");
+
+		Tap("UINameBtn");
+		Enter("driftkingofhills");
+		Assert.False(PopUpController.INSTANCE.IsPopupActive());
+		Assert.Equal("DRIFTKINGOFH", GameManager.Instance.Player.Name);
+		Assert.Equal("DRIFTKINGOFH", Label("PROFILE_MANAGER/UIEditProfileLayer/UITextLayer/UINameText"));
+		Assert.Equal("DRIFTKINGOFH", Label("UICommonLayer/UITextLayer/PROFILE_INFO/UITextNameValue"));
+	}
+
+	[Fact]
+	public void AnEmailIsValidatedSavedAndSentToTheEmailServer()
+	{
+		Open();
+		Tap("UIGameProfilesBtn");
+		Tap("UIEmailBtn");
+		Enter("drift");
+		Assert.Equal("", GameManager.Instance.Player.Email);
+		Assert.Empty(WebServer.EmailRecords);
+
+		// The invalid address's popup offers to enter it again.
+		Tap("UIRightBtn");
+		Enter("drift.king@example.com");
+		Assert.Equal("drift.king@example.com", GameManager.Instance.Player.Email);
+		Assert.Equal("DRIFT.KING@EXAMPLE.COM", Label("PROFILE_MANAGER/UIEditProfileLayer/UITextLayer/UIEmailAddText"));
+
+		string[] record = WebServer.EmailRecords.Single().Split('#');
+		string uuid = GameUtil.GetUUID();
+		Assert.Equal(new[] { uuid, "drift.king@example.com", "", Encription.Md5Sum(uuid + ksKeyManager.SERVER_HASH_KEY) }, record.Take(4));
+	}
+
+	[Fact]
+	public void SocialSignInIsRefusedTheProgressShowsAndRestoreFindsNothing()
+	{
+		Fresh.Launch();
+		GAME_SETTINGS.ShowSettingsTip = 1;
+		Fresh.StartToMainMenu();
+		GameManager.Instance.Player.Money = 1234567;
+		OpenFromMenu();
+		Tap("UIGameProfilesBtn");
+		Assert.Equal("$1,234,567", Label(PROGRESS + "2_CASH/VALUE"));
+		Assert.Equal("0/11", Label(PROGRESS + "5_TRACK_UNLOCKED/VALUE"));
+		Assert.Equal("0/36", Label(PROGRESS + "7_UPGRADES/VALUE"));
+
+		Assert.Contains("RRFacebook: sign-in refused", Fresh.Logged(() => Tap("UIFacebookBtn")));
+		Assert.Contains("RRTwitter: sign-in refused", Fresh.Logged(() => Tap("UITwitterBtn")));
+		Assert.Equal("text_not_connected", Label("PROFILE_MANAGER/UIEditProfileLayer/UITextLayer/UIFBStatusText"));
+		Assert.Equal("text_not_connected", Label("PROFILE_MANAGER/UIEditProfileLayer/UITextLayer/UITWStatusText"));
+
+		Assert.Contains("RRIAP: restore", Fresh.Logged(() => Tap("UIRestoreBtn")));
+		Assert.False(PopUpController.INSTANCE.IsPopupActive());
+		Tap("UIRestoreBtn"); // the input lock is released again
+	}
+
+	[Fact]
+	public void ResetAfterAConfirmStartsTheProfileAgainKeepingNameAndLanguage()
+	{
+		Open();
+		GameManager.Instance.Player.Money = 99999;
+		GameManager.Instance.Player.Name = "DRIFTER";
+		Tap("UILanguageBtn");
+		Tap("FR");
+		Screen();
+		Tap("UIGameSettingsBtn");
+		Tap("UIOptionsLayer/UICameraMid");
+
+		Tap("UIGameProfilesBtn");
+		Tap("UIResetBtn");
+		Assert.Equal(99999, GameManager.Instance.Player.Money);
+		Tap("UIRightBtn");
+		Assert.Equal(5000, GameManager.Instance.Player.Money);
+		Assert.Equal("$5,000", Label(PROGRESS + "2_CASH/VALUE"));
+		Assert.Equal("DRIFTER", GameManager.Instance.Player.Name);
+		Assert.Equal(LanguageCode.fr, GAME_SETTINGS.Language);
+		Assert.Equal(eCameraMode.first_person, GAME_SETTINGS.CameraMode);
+
+		// The options built again show each value once: the camera still steps through its four.
+		Tap("UIGameSettingsBtn");
+		foreach (string mode in new[] { "LOW", "MEDIUM", "HIGH", "FIRST_PERSON" })
+		{
+			Tap("UIOptionsLayer/UICameraMid");
+			Assert.Equal(mode, Label("GAME_SETTINGS/UIOptionsLayer/UICameraMid"));
+			Assert.Equal(mode, GAME_SETTINGS.CameraMode.ToString().ToUpper());
+		}
+	}
+
+	[Fact]
+	public void ChoosingALanguageSavesItAndRebuildsTheScreenInIt()
+	{
+		RRGameSettingsController screen = Open();
+		GAME_SETTINGS.UnitType = eSpeedUnit.mph;
+		Tap("UILanguageBtn");
+		Assert.Equal("ON", Toggle("LANGUAGE_SELECT/EN").StateName);
+
+		// The language in use again changes nothing.
+		Tap("EN");
+		EngineHost.Frames(3);
+		Assert.Same(screen, Object.FindObjectOfType<RRGameSettingsController>());
+
+		Tap("JA");
+		Fresh.RunUntil(() => screen == null, 3);
+		Screen();
+		Assert.Equal(LanguageCode.ja, GAME_SETTINGS.Language);
+		Assert.Equal(LanguageCode.ja, Language.CurrentLanguage());
+		Assert.Equal(eSpeedUnit.kph, GAME_SETTINGS.UnitType);
+		// Back on the language tab, JA lit; the title in the size and place set for Japanese.
+		Assert.Equal("text_language_selection", Label("UICommonLayer/UITextLayer/UITitleText"));
+		Assert.Equal("ON", Toggle("LANGUAGE_SELECT/JA").StateName);
+		Assert.NotEqual("ON", Toggle("LANGUAGE_SELECT/EN").StateName);
+		GameObject title = GameObject.Find(OPTIONS + "UICommonLayer/UITextLayer/UITitleText");
+		Assert.Equal(40, title.GetComponent<TextMesh>().fontSize);
+		Assert.Equal(-1f, title.transform.position.y);
+	}
+
+	[Fact]
+	public void HowToPlayOpensTheTutorialTheLinksGoToTheDeviceAndBackReturnsToTheMenu()
+	{
+		Open();
+		Tap("UITermsBtn");
+		Assert.Contains("Application.OpenURL: http://en.gamestudio.example/terms/", Fresh.Logged(() => Tap("UIRightBtn")));
+		Tap("UIOurGamesBtn");
+		Assert.Contains("Application.OpenURL: " + RRPlugin.RRCONST.RRPanelURL, Fresh.Logged(() => Tap("UIRightBtn")));
+
+		Tap("UILeftArrowBtn");
+		Fresh.RunUntil(() => Application.loadedLevelName == ksConstManager.MAIN_MENU, 3);
+		EngineHost.Frames(5);
+		OpenFromMenu();
+		Tap("UIHowToPlayBtn");
+		Tap("UIRightBtn");
+		Fresh.RunUntil(() => Application.loadedLevelName == "tutorial", 3);
+		Assert.Equal("game_options", TutorialController.LOADED_FROM);
+		Assert.Equal(ePlayMode.playmode_tutorial, GameManager.Instance.PlayMode);
+	}
+}
