@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 
 using DeltaDNA;
-using Mime;
 using Sfs2X;
 using Sfs2X.Core;
 using Sfs2X.Entities;

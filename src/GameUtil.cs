@@ -1,6 +1,6 @@
 /*
- * Small helpers the screens share: the device id, analytics events, player names, and keeping the
- * purchases (the licence data) across a profile reset.
+ * Small helpers the screens share: the device id, analytics events, player names, keeping the
+ * purchases (the licence data) across a profile reset, finding a child by name, times and units.
  */
 using System.Collections.Generic;
 using System.Text;
@@ -123,5 +123,46 @@ public class GameUtil
 		s_licenseItems = null;
 		PlayerProfile.SyncIAPUnlocks();
 		PlayerPrefsExt.Save();
+	}
+
+	/// <summary>
+	/// The first object named name below parent, depth first.
+	/// </summary>
+	public static GameObject FindChildByName(GameObject parent, string name)
+	{
+		Transform child = parent.transform.Find(name);
+		if (child != null)
+		{
+			return child.gameObject;
+		}
+		foreach (Transform t in parent.transform)
+		{
+			GameObject found = FindChildByName(t.gameObject, name);
+			if (found != null)
+			{
+				return found;
+			}
+		}
+		return null;
+	}
+
+	/// <summary>
+	/// A time as m:ss, or m:ss.hh with the hundredths.
+	/// </summary>
+	public static string getFormattedTime(float seconds, bool withHundredths)
+	{
+		int hundredths = Mathf.FloorToInt(Mathf.Max(0f, seconds) * 100f);
+		string text = (hundredths / 6000) + ":" + (hundredths / 100 % 60).ToString("00");
+		return withHundredths ? text + "." + (hundredths % 100).ToString("00") : text;
+	}
+
+	public static string GetFormatedTimeForAchievement(int seconds)
+	{
+		return getFormattedTime(seconds, false);
+	}
+
+	public static float MileToKm(float miles)
+	{
+		return miles * 1.609344f;
 	}
 }

@@ -1,9 +1,37 @@
 /*
  * What the device class allows. Slow devices load the low-resolution version of a track scene and
  * large-screen devices the large one; every other class, a desktop included, the plain scene.
+ * The slow classes also get the low track quality, without the race's extras (dynamic objects,
+ * sliding HUD bonus texts); the replay recorder (Kamcord) is an iOS feature.
  */
+public enum eTrackQuality : int
+{
+	low = 0,
+	high
+}
+
 public class QUALITY_SPECS
 {
+	public static eTrackQuality GetTrackQuality()
+	{
+		return GetTrackQualitySuffix() == "_lowres" ? eTrackQuality.low : eTrackQuality.high;
+	}
+
+	public static bool HasDynamicObjects()
+	{
+		return GetTrackQuality() == eTrackQuality.high;
+	}
+
+	public static bool HasHUDBonusSlidingEffect()
+	{
+		return GetTrackQuality() == eTrackQuality.high;
+	}
+
+	public static bool HasKamcord()
+	{
+		return false;
+	}
+
 	public static string GetTrackQualitySuffix()
 	{
 		switch (CONST.DEVICE_CLASS)

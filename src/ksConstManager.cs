@@ -23,6 +23,11 @@ public class ksConstManager
 	public const string KEY_PLAYER_MONEY = "PLAYER_MONEY";
 	public const string KEY_PLAYER_HAS_CAR = "PLAYER_HAS_CAR";
 	public const string KEY_APP_RUN_COUNT = "APP_RUN_COUNT";
+	/// <summary>
+	/// The camera mode, where the settings keep it (GAME_SETTINGS.CameraMode).
+	/// </summary>
+	public static readonly string KEY_CAMERA_LEVEL = "GAME_SETTINGS" + eGameSettingsItem.camera_mode;
+	public const string KEY_DRIFT_TYPE = "DRIFT_TYPE";
 
 	// Money: the stored amount is hashed with this key, and never exceeds the limit.
 	public const string CASH_SECRET_KEY = "ks_drift_cash";
@@ -51,6 +56,33 @@ public class ksConstManager
 	/// Length of a race, in seconds.
 	/// </summary>
 	public static float RACE_TIME = 120f;
+	public static eTrack TRACK_TYPE = eTrack.japan1;
+	public static eCarType AICAR_TYPE = eCarType.car_tomahawk_600gt;
+	/// <summary>
+	/// The race styles: in the first (the default) the race time starts when the race does.
+	/// </summary>
+	public const string DRIFT_TYPE1 = "drift_type1";
+	public const string DEFAULT_DRIFT_TYPE = DRIFT_TYPE1;
+	/// <summary>
+	/// Score needed for each medal on the current track at the chosen difficulty (TRACKS.InitTrackProperties).
+	/// </summary>
+	public static long GOLDEN_CUP_PTS = 0;
+	public static long SILVER_CUP_PTS = 0;
+	public static long BRONZE_CUP_PTS = 0;
+	/// <summary>
+	/// Steering per unit of sideways tilt.
+	/// </summary>
+	public static float TILT_FACTOR = 2.0f;
+	public static eMMType MM_TYPE = eMMType.none;
+	public static eSessionMode SESSION_MODE = eSessionMode.session_1;
+	/// <summary>
+	/// The scene to load after the lite version's upgrade screen.
+	/// </summary>
+	public static string NEXT_LOADING = string.Empty;
+	/// <summary>
+	/// The scene the tutorial drive returns to.
+	/// </summary>
+	public static string TUTORIAL_LOADED_BY = MAIN_MENU;
 
 	// Chase camera of the current camera mode (InitCameraProperty).
 	public static float CAMERA_HEIGHT = 2.0f;
@@ -81,12 +113,100 @@ public class ksConstManager
 
 	public class Session
 	{
+		/// <summary>
+		/// Game time at the end of the intro and at the end of the race (scaled time: the race runs at
+		/// timeScale 2, so real seconds are half the difference).
+		/// </summary>
+		public static float START_TIME = 0f;
+		public static float END_TIME = 0f;
+		public static bool IS_TIME_UP = false;
+		public static float KAMCORD_BEGIN_TIME = 0f;
+		public static float KAMCORD_END_TIME = 0f;
+
+		/// <summary>
+		/// Points taken per percent of damage, and points given per second left.
+		/// </summary>
+		private const int DMG_PENALTY_PER_PERCENT = 100;
+		private const int TIME_BONUS_PER_SECOND = 500;
+		/// <summary>
+		/// Cash per point scored, as a share of the track's money gain per 100000 points.
+		/// </summary>
+		private const float GAIN_PER_POINTS = 100000f;
+
 		public class STAT
 		{
 			/// <summary>
 			/// Races lost this session; each eases the AI a little.
 			/// </summary>
 			public static int TIMES_LOST = 0;
+			/// <summary>
+			/// Percent, 0 to 100.
+			/// </summary>
+			public static int VEHCLE_DMG = 0;
+			/// <summary>
+			/// Points of the best combo.
+			/// </summary>
+			public static long BEST_COMBO = 0;
+			/// <summary>
+			/// Miles per hour.
+			/// </summary>
+			public static int TOP_SPEED = 0;
+			/// <summary>
+			/// Metres.
+			/// </summary>
+			public static int LONGEST_DRIFT = 0;
+			public static int TOTAL_DRIFT_LEN = 0;
+			public static int OFF_TRACK = 0;
+			/// <summary>
+			/// Seconds.
+			/// </summary>
+			public static int TIME_LEFT = 0;
+			public static int RACE_TIME = 0;
+			public static float PLAY_TIME = 0f;
+			public static long OPPONENT_SCORE = 0;
+			public static bool PLAYER_WON = false;
+		}
+
+		public class RECORD
+		{
+			/// <summary>
+			/// The drift points, then the bonus for the time left and the penalty (negative) for the
+			/// damage; their sum, and the cash it earns.
+			/// </summary>
+			public static long RACE_RESULT = 0;
+			public static int TIME_BONUS = 0;
+			public static int DMG_PENALTY = 0;
+			public static long TOTAL_SCORE = 0;
+			public static int GAIN = 0;
+		}
+
+		/// <summary>
+		/// A new race: stats and records back to zero (the tournament's losses are kept).
+		/// </summary>
+		public static void Reset()
+		{
+			START_TIME = END_TIME = 0f;
+			IS_TIME_UP = false;
+			STAT.VEHCLE_DMG = STAT.TOP_SPEED = STAT.LONGEST_DRIFT = STAT.TOTAL_DRIFT_LEN = STAT.OFF_TRACK = 0;
+			STAT.TIME_LEFT = STAT.RACE_TIME = 0;
+			STAT.BEST_COMBO = STAT.OPPONENT_SCORE = 0;
+			STAT.PLAY_TIME = 0f;
+			STAT.PLAYER_WON = false;
+			RECORD.RACE_RESULT = RECORD.TOTAL_SCORE = 0;
+			RECORD.TIME_BONUS = RECORD.DMG_PENALTY = RECORD.GAIN = 0;
+		}
+
+		/// <summary>
+		/// The records from the stats: the points scored, a bonus for the time left, a penalty for the
+		/// damage, and the cash: the track's money gain for each 100000 points of the total.
+		/// </summary>
+		public static void CompileRecordsFromStats(long points, int moneyGain)
+		{
+			RECORD.RACE_RESULT = points;
+			RECORD.TIME_BONUS = points > 0 ? STAT.TIME_LEFT * TIME_BONUS_PER_SECOND : 0;
+			RECORD.DMG_PENALTY = points > 0 ? -STAT.VEHCLE_DMG * DMG_PENALTY_PER_PERCENT : 0;
+			RECORD.TOTAL_SCORE = System.Math.Max(0, RECORD.RACE_RESULT + RECORD.TIME_BONUS + RECORD.DMG_PENALTY);
+			RECORD.GAIN = (int)(RECORD.TOTAL_SCORE * moneyGain / GAIN_PER_POINTS);
 		}
 	}
 

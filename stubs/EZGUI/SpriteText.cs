@@ -1,7 +1,9 @@
 // Stands in for the UI toolkit's text label, SpriteText. It keeps its text, anchor, limits and
-// hidden flag, and tells its listeners (delOnTextEdit) each time the text is set. No font here.
+// hidden flag, and tells its listeners (delOnTextEdit) each time the text is set. No font here;
+// its mesh is drawn by the MeshRenderer it requires (whose material the game tints).
 using UnityEngine;
 
+[RequireComponent(typeof(MeshRenderer))]
 public class SpriteText : MonoBehaviour
 {
 	public enum Anchor_Pos

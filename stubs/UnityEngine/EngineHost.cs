@@ -49,6 +49,7 @@ namespace UnityEngine
                 Input.BeginFrame();
                 Engine.RunPendingStarts();
                 Engine.Broadcast("FixedUpdate");
+                Rigidbody.Simulate();
                 Scheduler.RunFixed();
                 Engine.Broadcast("Update");
                 Scheduler.RunFrame();
@@ -150,6 +151,16 @@ namespace UnityEngine
 
         public static void SetAxis(string name, float v) { Input.s_axes[name] = v; }
         public static void SetJoystickNames(string[] names) { Input.s_joystickNames = names ?? new string[0]; }
+        public static void SetAcceleration(Vector3 v) { Input.s_acceleration = v; }
+
+        /// <summary>A finger down at a screen position (pixels from the bottom left), or moved there; Lift ends it.</summary>
+        public static void Touch(int finger, float x, float y) { Input.s_fedTouches[finger] = new KeyValuePair<Vector2, bool>(new Vector2(x, y), true); }
+
+        public static void Lift(int finger)
+        {
+            if (Input.s_fedTouches.ContainsKey(finger))
+                Input.s_fedTouches[finger] = new KeyValuePair<Vector2, bool>(Input.s_fedTouches[finger].Key, false);
+        }
 
         #endregion
     }
