@@ -1,6 +1,7 @@
 /*
  * The host's commands, one a line: tap <control name or path>, key <KeyCode>,
- * hold <KeyCode> <seconds>, wait <seconds>, look, quit.
+ * hold <KeyCode> <seconds>, wait <seconds>, look, quit; load <scene> (as a screen of the game
+ * loads one: through LevelLoading, else at once) and net on|off (the device's connection).
  */
 using System;
 using System.Globalization;
@@ -54,6 +55,20 @@ public static class Commands
 			case "wait":
 				EngineHost.Seconds(ParseSeconds(arg));
 				break;
+			case "load":
+				if (LevelLoading.INSTANCE != null && PopUpController.INSTANCE != null)
+				{
+					PopUpController.INSTANCE.StartCoroutine(PopUpController.INSTANCE.LoadLevelByName(arg));
+				}
+				else
+				{
+					EngineHost.LoadScene(arg);
+				}
+				EngineHost.Frame();
+				break;
+			case "net":
+				Application.internetReachability = arg == "off" ? NetworkReachability.NotReachable : NetworkReachability.ReachableViaLocalAreaNetwork;
+				break;
 			case "look":
 				output.Write(Look());
 				break;
@@ -66,11 +81,15 @@ public static class Commands
 		return true;
 	}
 
-	// The scene's name, then the visible texts and buttons.
+	// The scene's name, the current input controller, then the visible texts and buttons.
 	public static string Look()
 	{
 		StringBuilder sb = new StringBuilder();
 		sb.AppendLine("scene: " + Application.loadedLevelName);
+		if (RRInput.Instance != null && RRInput.Instance.CurrentController != null)
+		{
+			sb.AppendLine("input: " + RRInput.Instance.CurrentController.Name() + (RRInput.AnyActiveController() ? " (in use)" : ""));
+		}
 		foreach (SpriteText text in UnityEngine.Object.FindObjectsOfType<SpriteText>())
 		{
 			if (text.gameObject.activeInHierarchy && !text.IsHidden() && !string.IsNullOrEmpty(text.Text))
@@ -82,7 +101,7 @@ public static class Commands
 		{
 			if (button.gameObject.activeInHierarchy && !button.IsHidden())
 			{
-				sb.AppendLine("button: " + PathOf(button.transform));
+				sb.AppendLine("button: " + PathOf(button.transform) + (button.controlState == UIButton.CONTROL_STATE.OVER ? " (highlighted)" : ""));
 			}
 		}
 		return sb.ToString();

@@ -20,6 +20,8 @@ public static class SceneTable
 		{ ksConstManager.DUMMY_SCENE, new[] { typeof(RRDummyLoader) } },
 		{ ksConstManager.MAIN_MENU, new[] { typeof(LevelLoading), typeof(IAPController) } },
 		{ "tutorial", new Type[0] },
+		{ "extra", new[] { typeof(LevelLoading), typeof(RRExtraController) } },
+		{ "shop", new[] { typeof(LevelLoading), typeof(IAPController), typeof(RRShopController) } },
 	};
 
 	// Blank objects that every scene holds and the code finds by name.
@@ -66,6 +68,13 @@ public static class SceneTable
 			cam.AddComponent<Camera>();
 			cam.transform.parent = instance.transform;
 			instance.AddComponent<RRLoadingScreenController>();
+		}
+		if (name.StartsWith("EXTRA_"))
+		{
+			// The credits' first two rows, which the extra screen finds by name and spaces its rows by.
+			Transform rows = instance.transform.Find("CREDITS_TAB/UIDevelopedPanel/UITextLayer");
+			rows.Find("1_CREDIT");
+			rows.Find("2_CREDIT").localPosition = new Vector3(0f, -40f, 0f);
 		}
 	}
 }

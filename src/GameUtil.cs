@@ -1,6 +1,6 @@
 /*
- * Small helpers the screens share: the device id, analytics events, player names, keeping the
- * purchases (the licence data) across a profile reset, finding a child by name, times and units.
+ * Small helpers the screens share: the device id, analytics events, player names, finding a child
+ * object by name, keeping the purchases (the licence data) across a profile reset, times and units.
  */
 using System.Collections.Generic;
 using System.Text;
@@ -94,6 +94,27 @@ public class GameUtil
 	}
 
 	/// <summary>
+	/// The child of root named name, searched through all its descendants; null when there is none.
+	/// </summary>
+	public static GameObject FindChildByName(GameObject root, string name)
+	{
+		Transform child = root.transform.Find(name);
+		if (child != null)
+		{
+			return child.gameObject;
+		}
+		foreach (Transform t in root.transform)
+		{
+			GameObject found = FindChildByName(t.gameObject, name);
+			if (found != null)
+			{
+				return found;
+			}
+		}
+		return null;
+	}
+
+	/// <summary>
 	/// Remembers the purchases before the saved data is wiped.
 	/// </summary>
 	public static void SaveLicenseInfo()
@@ -126,24 +147,20 @@ public class GameUtil
 	}
 
 	/// <summary>
-	/// The first object named name below parent, depth first.
+	/// The screen rectangle (pixels) that a UI shape covers: width by height around its centre,
+	/// scaled by scaleX and scaleY, seen through the camera (no camera: the shape's units are pixels).
 	/// </summary>
-	public static GameObject FindChildByName(GameObject parent, string name)
+	public static Rect CreateRectAroundUIShape(Vector3 center, float width, float height, float scaleX, float scaleY, Camera camera)
 	{
-		Transform child = parent.transform.Find(name);
-		if (child != null)
+		Vector3 halfSize = new Vector3(width * scaleX / 2, height * scaleY / 2, 0);
+		Vector3 min = center - halfSize;
+		Vector3 max = center + halfSize;
+		if (camera != null)
 		{
-			return child.gameObject;
+			min = camera.WorldToScreenPoint(min);
+			max = camera.WorldToScreenPoint(max);
 		}
-		foreach (Transform t in parent.transform)
-		{
-			GameObject found = FindChildByName(t.gameObject, name);
-			if (found != null)
-			{
-				return found;
-			}
-		}
-		return null;
+		return new Rect(min.x, min.y, max.x - min.x, max.y - min.y);
 	}
 
 	/// <summary>

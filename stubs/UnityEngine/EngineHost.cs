@@ -125,6 +125,7 @@ namespace UnityEngine
             s_inEndOfFrame = false;
             Time.Reset();
             Input.Reset();
+            AndroidJavaObject.s_navigationHidden = 0;
             Application.Reset();
             Screen.Reset();
             Random.seed = 0;
@@ -161,6 +162,16 @@ namespace UnityEngine
             if (Input.s_fedTouches.ContainsKey(finger))
                 Input.s_fedTouches[finger] = new KeyValuePair<Vector2, bool>(Input.s_fedTouches[finger].Key, false);
         }
+
+        /// <summary>The platform and device model the game runs on (reset: Android, the stand-in model).</summary>
+        public static void SetDevice(RuntimePlatform platform, string model)
+        {
+            Application.platform = platform;
+            SystemInfo.deviceModel = model;
+        }
+
+        /// <summary>Android's Configuration.navigationHidden: 1 a slide-out pad is open, 2 it is shut (reset: 0).</summary>
+        public static void SetNavigationHidden(int value) { AndroidJavaObject.s_navigationHidden = value; }
 
         #endregion
     }
