@@ -24,6 +24,10 @@ public static class SceneTable
 		{ "shop", new[] { typeof(LevelLoading), typeof(IAPController), typeof(RRShopController) } },
 	};
 
+	// Every track scene (track_1 to track_13, each quality's): the race's controllers, and the
+	// blank objects the race finds by name (BuildTrack).
+	static readonly Type[] s_trackParts = { typeof(LevelLoading), typeof(GameController), typeof(HUDController) };
+
 	// Blank objects that every scene holds and the code finds by name.
 	static readonly string[] s_cameras = { "Main Camera", "UICamera" };
 
@@ -35,7 +39,41 @@ public static class SceneTable
 
 	public static bool Has(string scene)
 	{
-		return s_scenes.ContainsKey(scene);
+		return s_scenes.ContainsKey(scene) || IsTrack(scene);
+	}
+
+	static bool IsTrack(string scene)
+	{
+		eGameState state = GameManager.GetLevelState(scene.Replace("_lowres", string.Empty).Replace("_large", string.Empty));
+		return state >= eGameState.gamestate_track_1 && state <= eGameState.gamestate_track_13;
+	}
+
+	// The tracks' art and layout are absent; every track has this one: a straight road north from
+	// the start, checkpoints every 250 m to the finish at 2 km, spawn points on it, replay cameras, and the
+	// environment with its sections.
+	static void BuildTrack()
+	{
+		Place("startposition_1", 0f, 0f);
+		Place("startposition_2", 4f, 0f);
+		GameObject environment = Place("environment", 0f, 0f);
+		environment.transform.parent = Place("rootenv", 0f, 0f).transform;
+		for (int i = 1; i <= 8; i++)
+		{
+			Place(string.Format("checkpoint_{0:D2}", i), 0f, 250f * i);
+		}
+		for (int i = 1; i <= 3; i++)
+		{
+			Place(string.Format("spawnpoint_{0:D2}", i), 0f, 750f * (i - 1));
+			Place(string.Format("replaycam_{0:D2}", i), 20f, 600f * i - 300f).tag = "replayCam";
+			Place(string.Format("section_{0:D2}", i), 0f, 700f * (i - 1)).transform.parent = environment.transform;
+		}
+	}
+
+	static GameObject Place(string name, float x, float z)
+	{
+		GameObject go = new GameObject(name);
+		go.transform.position = new Vector3(x, 0f, z);
+		return go;
 	}
 
 	static void Build(string scene)
@@ -44,10 +82,16 @@ public static class SceneTable
 		{
 			GameObject cam = new GameObject(name);
 			cam.AddComponent<Camera>();
+			cam.tag = name == "Main Camera" ? "MainCamera" : cam.tag;
 		}
 
 		Type[] parts;
-		if (!s_scenes.TryGetValue(scene, out parts))
+		if (IsTrack(scene))
+		{
+			BuildTrack();
+			parts = s_trackParts;
+		}
+		else if (!s_scenes.TryGetValue(scene, out parts))
 		{
 			Debug.LogWarning("Scene table: no scene named " + scene);
 			return;
@@ -68,6 +112,24 @@ public static class SceneTable
 			cam.AddComponent<Camera>();
 			cam.transform.parent = instance.transform;
 			instance.AddComponent<RRLoadingScreenController>();
+		}
+		if (name.StartsWith("INGAMEHUD_"))
+		{
+			// The HUD's texts, its slide angle indicator with the button it turns, its intro bars.
+			foreach (string text in new[] { "TEXT_SPEED", "TEXT_SPEEDBONUS", "TEXT_TIMER", "TEXT_PROGRESS", "TEXT_OPPONENT", "TEXT_TOTAL_SCORE_OPPONENT" })
+			{
+				instance.transform.Find("HUD_TEXTS/" + text).gameObject.AddComponent<SpriteText>();
+			}
+			instance.transform.Find("HUD_CARANGLE_INDICATOR/INDICATOR").gameObject.AddComponent<UIButton>();
+			instance.transform.Find("HUD_CINEMATIC").gameObject.AddComponent<CinematicBars>();
+		}
+		if (name.StartsWith("HUD_PAUSE_MENU_"))
+		{
+			instance.AddComponent<PauseMenuController>();
+		}
+		if (name.StartsWith("FADE_IN_"))
+		{
+			instance.AddComponent<FadeIn>();
 		}
 		if (name.StartsWith("EXTRA_"))
 		{

@@ -45,4 +45,17 @@ public class CAR_CUSTOMIZATION
 			SetCarCostume((eCarType)i, new CarCostume());
 		}
 	}
+
+	/// <summary>
+	/// An opponent's look when none is known: the stock parts in random colours among the first few.
+	/// </summary>
+	public static CarCostume GetRandomCostume(eCarType car)
+	{
+		CarCostume costume = new CarCostume();
+		costume.bodyColor = UnityEngine.Random.Range(0, RANDOM_COLORS);
+		costume.wheelColor = UnityEngine.Random.Range(0, RANDOM_COLORS);
+		return costume;
+	}
+
+	private const int RANDOM_COLORS = 4;
 }

@@ -1,7 +1,8 @@
 /*
  * The cars: their unlock order, their fully upgraded figures, which of them are unlocked, the
  * current car and each car's acceleration tuning, saved through PlayerPrefsExt. An index is a
- * position in the unlock order. A fresh career has only the first car unlocked.
+ * position in the unlock order. A fresh career has only the first car unlocked. Also the race's
+ * cars, made from the car's model.
  */
 using UnityEngine;
 
@@ -137,5 +138,70 @@ public class CAR_SPECS
 	public static void initCarStats(CarStats stats)
 	{
 		CAR_STATS = stats;
+	}
+
+	public const string CARNAME_PLAYER = "PlayerCar";
+	public const string CARNAME_AI = "AICar";
+	public const string CARNAME_REMOTE = "RemoteCar";
+	public const string HEAD_FLARE_NAME = "flare_head";
+	private const string TAIL_FLARE_NAME = "flare_tail";
+
+	/// <summary>
+	/// The race's cars: the car's model, with a Rigidbody, the driver's controller and the driver
+	/// (whose steering wheel turns with the car's steering) in its body.
+	/// </summary>
+	private static GameObject CreateRaceCar(eCarType car, string name, System.Type driver)
+	{
+		GameObject go = (GameObject)Object.Instantiate(Resources.Load("Prefabs/Cars/" + car));
+		go.name = name;
+		go.AddComponent<Rigidbody>();
+		go.AddComponent(driver);
+		go.transform.Find("body/driver").gameObject.AddComponent<DriverController>();
+		return go;
+	}
+
+	public static GameObject CreatePlayerCarPrefab()
+	{
+		return CreateRaceCar(CONST.CAR_TYPE, CARNAME_PLAYER, typeof(carController));
+	}
+
+	public static GameObject CreateAICarPrefab()
+	{
+		return CreateRaceCar(CONST.AICAR_TYPE, CARNAME_AI, typeof(AICar));
+	}
+
+	/// <summary>
+	/// The remote player's car (its look is the model's own).
+	/// </summary>
+	public static GameObject CreateRemoteCarPrefab(eCarType car, CarCostume costume)
+	{
+		return CreateRaceCar(car, CARNAME_REMOTE, typeof(carRemote));
+	}
+
+	/// <summary>
+	/// Lens flares of the given scale on the car's headlights (carBase.ActivateHeadLightLensFlares
+	/// shows and hides them) and on its tail lights.
+	/// </summary>
+	public static void AddLensFlares(GameObject car, float scale, bool headLights, bool tailLights)
+	{
+		for (int side = -1; side <= 1; side += 2)
+		{
+			if (headLights)
+			{
+				AddFlare(car, HEAD_FLARE_NAME, new Vector3(0.7f * side, 0.6f, 2.1f), scale);
+			}
+			if (tailLights)
+			{
+				AddFlare(car, TAIL_FLARE_NAME, new Vector3(0.7f * side, 0.7f, -2.1f), scale);
+			}
+		}
+	}
+
+	private static void AddFlare(GameObject car, string name, Vector3 position, float scale)
+	{
+		GameObject flare = new GameObject(name + (position.x < 0f ? "_L" : "_R"));
+		flare.transform.parent = car.transform;
+		flare.transform.localPosition = position;
+		flare.transform.localScale = Vector3.one * scale;
 	}
 }

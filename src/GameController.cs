@@ -10,6 +10,7 @@ using Sfs2X.Entities.Data;
 using Sfs2X.Entities.Variables;
 using Sfs2X.Requests;
 using System;
+using RRPlugin;
 
 ///<summary>
 ///Creates player car and manages all aspects of a single game level.

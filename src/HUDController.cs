@@ -3,6 +3,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Xml.Serialization;
+using RRPlugin;
 
 public class HUDController : UIBase
 {
@@ -388,7 +389,7 @@ public class HUDController : UIBase
         pauseBG.methodToInvoke = "PauseGame";
         pauseBG.touchScaleFactor = new Vector3(1.5f, 1.5f, 1.0f);
 
-        if (RREtcetera.IsAmazonTV() || RREtcetera.IsGoogleTV())
+        if (RREtcetera.IsAmazonFireTV() || RREtcetera.IsGoogleTV())
             pauseBG.Hide(true);
 
         UIButton btn = achievementGO.transform.Find("HelpBtnLeft").gameObject.GetComponent<UIButton>();

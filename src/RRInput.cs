@@ -72,6 +72,7 @@ public class RRInput : MonoBehaviour
 	private RRControllerBase.RRControllerEvent m_onOk = null;
 	private RRControllerBase.RRControllerEvent m_onCancel = null;
 	private RRControllerBase.RRControllerEvent m_onStart = null;
+	private RRControllerBase.RRControllerEvent m_onSelect = null;
 	private RRControllerBase.RRControllerEvent m_onDeviceBack = null;
 	private int m_deviceBackFrame = -1;
 	private RRControllerBase.RRControllerEvent m_onUpdate = null;
@@ -148,6 +149,7 @@ public class RRInput : MonoBehaviour
 		controller.onOk += RaiseOk;
 		controller.onCancel += RaiseCancel;
 		controller.onStart += RaiseStart;
+		controller.onSelect += RaiseSelect;
 		controller.onDeviceBack += RaiseDeviceBack;
 		controller.onFocusChange += RaiseFocus;
 		m_controllers.Add(controller);
@@ -299,6 +301,14 @@ public class RRInput : MonoBehaviour
 		}
 	}
 
+	private void RaiseSelect()
+	{
+		if (m_onSelect != null)
+		{
+			m_onSelect();
+		}
+	}
+
 	/// <summary>
 	/// The device's back key (Escape) reaches every pad controller: the handlers hear it once a
 	/// frame.
@@ -351,6 +361,21 @@ public class RRInput : MonoBehaviour
 		return m_currentController != null ? m_currentController.GetAxis(axis) : 0f;
 	}
 
+	/// <summary>
+	/// A button of the current controller is held.
+	/// </summary>
+	public bool AnyKey()
+	{
+		for (eKey key = eKey.Action0; key <= eKey.Action13; key++)
+		{
+			if (GetKey(key))
+			{
+				return true;
+			}
+		}
+		return false;
+	}
+
 	public void BindNavigateEvent(RRControllerBase.RRControllerNavEvent handler) { m_onNavigate += handler; }
 	public void UnbindNavigateEvent(RRControllerBase.RRControllerNavEvent handler) { m_onNavigate -= handler; }
 
@@ -362,6 +387,9 @@ public class RRInput : MonoBehaviour
 
 	public void BindStartEvent(RRControllerBase.RRControllerEvent handler) { m_onStart += handler; }
 	public void UnbindStartEvent(RRControllerBase.RRControllerEvent handler) { m_onStart -= handler; }
+
+	public void BindSelectEvent(RRControllerBase.RRControllerEvent handler) { m_onSelect += handler; }
+	public void UnbindSelectEvent(RRControllerBase.RRControllerEvent handler) { m_onSelect -= handler; }
 
 	public void BindDeviceBackEvent(RRControllerBase.RRControllerEvent handler) { m_onDeviceBack += handler; }
 	public void UnbindDeviceBackEvent(RRControllerBase.RRControllerEvent handler) { m_onDeviceBack -= handler; }

@@ -1,5 +1,6 @@
 using System;
 using UnityEngine;
+using RRPlugin;
 using Time = UnityEngine.Time;
 
 
@@ -18,7 +19,7 @@ public class carAndroidSteer : carSteering {
             if (!Input.gyro.enabled)
                 m_GryoEneable = false;
         }
-		isTV = RREtcetera.IsAmazonTV() || RREtcetera.IsGoogleTV();
+		isTV = RREtcetera.IsAmazonFireTV() || RREtcetera.IsGoogleTV();
     }
 
     public override void SetSteering(float value)

@@ -154,6 +154,12 @@ namespace UnityEngine
         public static void SetJoystickNames(string[] names) { Input.s_joystickNames = names ?? new string[0]; }
         public static void SetAcceleration(Vector3 v) { Input.s_acceleration = v; }
 
+        /// <summary>The application loses or regains the focus: OnApplicationFocus to every behaviour.</summary>
+        public static void SetFocus(bool focus)
+        {
+            Engine.Send(new List<GameObject>(Engine.Objects), "OnApplicationFocus", focus, true, SendMessageOptions.DontRequireReceiver);
+        }
+
         /// <summary>A finger down at a screen position (pixels from the bottom left), or moved there; Lift ends it.</summary>
         public static void Touch(int finger, float x, float y) { Input.s_fedTouches[finger] = new KeyValuePair<Vector2, bool>(new Vector2(x, y), true); }
 

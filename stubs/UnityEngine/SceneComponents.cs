@@ -123,6 +123,8 @@ namespace UnityEngine
         public float pitch { get; set; } = 1f;
         public bool loop { get; set; }
         public bool mute { get; set; }
+        public float minDistance { get; set; } = 1f;
+        public float maxDistance { get; set; } = 500f;
         public bool playOnAwake { get; set; } = true;
         public bool ignoreListenerPause { get; set; }
         public float time { get; set; }

@@ -1,0 +1,145 @@
+/*
+ * What every car of the race has, whoever drives it: its Rigidbody, the figures that the HUD, the
+ * cameras and the scoring read (steering, speed, slide angle and sideways speed), the recorder that
+ * keeps its snapshots for the replay, its sounds, its lights and the tyre smoke of its rear wheels.
+ */
+using UnityEngine;
+
+[RequireComponent(typeof(Rigidbody))]
+public class carBase : MonoBehaviour
+{
+	public const float MPH_PER_MS = 2.23694f;
+	private const float BURNOUT_TIME = 1.5f;
+	private static readonly string[] c_arSmokeNames = { "smoke_RL", "smoke_RR" };
+
+	/// <summary>
+	/// -1 (full left) to 1 (full right).
+	/// </summary>
+	public float Steer;
+	/// <summary>
+	/// The throttle in use, 0 to 1.
+	/// </summary>
+	public float Motor;
+	/// <summary>
+	/// Miles per hour.
+	/// </summary>
+	public float MySpeed;
+	/// <summary>
+	/// The slide angle in degrees: the heading against the direction of travel, positive when the
+	/// car slides towards its right side.
+	/// </summary>
+	public float MyAngle;
+	/// <summary>
+	/// The sideways speed, metres per second.
+	/// </summary>
+	public float SlideSpeed;
+	public Collider lastCollider;
+
+	public CarSoundController carSounds;
+	public Recorder recRef;
+	/// <summary>
+	/// While set, the tyre smoke does not start (the cars are being put back for the replay).
+	/// </summary>
+	public bool isParticleLock;
+
+	protected Rigidbody m_body;
+	private ParticleSystem[] m_arSmoke;
+	private bool m_isBurnout;
+
+	protected virtual void Awake()
+	{
+		m_body = GetComponent<Rigidbody>();
+		carSounds = gameObject.AddComponent<CarSoundController>();
+		recRef = gameObject.AddComponent<Recorder>();
+
+		m_arSmoke = new ParticleSystem[c_arSmokeNames.Length];
+		for (int i = 0; i < c_arSmokeNames.Length; i++)
+		{
+			GameObject smoke = new GameObject(c_arSmokeNames[i]);
+			smoke.transform.parent = transform;
+			smoke.transform.localPosition = new Vector3(i == 0 ? -0.8f : 0.8f, 0f, -1.4f);
+			m_arSmoke[i] = smoke.AddComponent<ParticleSystem>();
+		}
+	}
+
+	/// <summary>
+	/// The tyres smoke while the car slides, and through a burnout.
+	/// </summary>
+	protected void UpdateEffects(bool isSliding)
+	{
+		bool smoke = (isSliding || m_isBurnout) && !isParticleLock;
+		foreach (ParticleSystem ps in m_arSmoke)
+		{
+			if (smoke && !ps.isPlaying)
+			{
+				ps.Play();
+			}
+			else if (!smoke && ps.isPlaying)
+			{
+				ps.Stop();
+			}
+		}
+	}
+
+	/// <summary>
+	/// The rear wheels spin on the spot a moment, in smoke.
+	/// </summary>
+	public void DoBurnout()
+	{
+		m_isBurnout = true;
+		UpdateEffects(false);
+		Invoke("EndBurnout", BURNOUT_TIME);
+	}
+
+	private void EndBurnout()
+	{
+		m_isBurnout = false;
+	}
+
+	public void ResetEffects()
+	{
+		CancelInvoke("EndBurnout");
+		m_isBurnout = false;
+		UpdateEffects(false);
+	}
+
+	/// <summary>
+	/// Shows or hides the headlights' lens flares (CAR_SPECS.AddLensFlares).
+	/// </summary>
+	public void ActivateHeadLightLensFlares(bool isActive)
+	{
+		foreach (Transform t in transform)
+		{
+			if (t.name.StartsWith(CAR_SPECS.HEAD_FLARE_NAME))
+			{
+				t.gameObject.SetActive(isActive);
+			}
+		}
+	}
+
+	/// <summary>
+	/// The shader of the car's lights (its renderers named "*light*").
+	/// </summary>
+	public void SetLightSystemShader(Shader shader)
+	{
+		foreach (Renderer r in GetComponentsInChildren<Renderer>())
+		{
+			if (r.name.ToLower().Contains("light"))
+			{
+				r.material.shader = shader;
+			}
+		}
+	}
+
+	/// <summary>
+	/// Speed, slide angle and sideways speed from the body's velocity against the heading.
+	/// </summary>
+	protected void UpdateMotionFigures(Vector3 velocity)
+	{
+		float forward = Vector3.Dot(velocity, transform.forward);
+		float sideways = Vector3.Dot(velocity, transform.right);
+		MySpeed = velocity.magnitude * MPH_PER_MS;
+		SlideSpeed = Mathf.Abs(sideways);
+		MyAngle = MySpeed > 1f ? Mathf.Atan2(sideways, forward) * Mathf.Rad2Deg : 0f;
+	}
+}

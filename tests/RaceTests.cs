@@ -1,0 +1,185 @@
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+public class RaceTests
+{
+	const string TRACK = "track_1";
+	const string HUD = "INGAMEHUD_1280(Clone)";
+
+	// The race as the track selection starts it: car, track and mode set, the session reset, the
+	// track's scene loaded through LevelLoading. Pedal control unless the settings say otherwise:
+	// the car then stays put until driven.
+	static void StartRace(ePlayMode mode = ePlayMode.playmode_career, System.Action settings = null)
+	{
+		Fresh.Launch();
+		GAME_SETTINGS.ShowTutorial = 1;
+		GAME_SETTINGS.ControlType = eControlType.pedal;
+		if (settings != null)
+		{
+			settings();
+		}
+		Fresh.StartTo(ksConstManager.MAIN_MENU);
+		GameManager.Instance.PlayMode = mode;
+		ksConstManager.TRACK_TYPE = eTrack.japan1;
+		ksConstManager.Session.Reset();
+		LevelLoading.INSTANCE.StartCoroutine(LevelLoading.INSTANCE.LoadLevelByName(TRACK));
+		Fresh.RunUntil(() => Application.loadedLevelName == TRACK, 2);
+	}
+
+	static void StartRunning(ePlayMode mode = ePlayMode.playmode_career, System.Action settings = null)
+	{
+		StartRace(mode, settings);
+		Fresh.RunUntil(() => State == GameState.GameRunning, 15);
+	}
+
+	static GameState State
+	{
+		get { return GameController.GetInstance().GameCurrentState; }
+	}
+
+	static carController Car
+	{
+		get { return GameController.GetInstance().GetPlayer(); }
+	}
+
+	static ComboController Combo
+	{
+		get { return HUDController.GetInstance().ComboController; }
+	}
+
+	static GameObject Hud(string path)
+	{
+		return GameObject.Find(HUD).transform.Find(path).gameObject;
+	}
+
+	static string Text(string path)
+	{
+		return Hud(path).GetComponent<SpriteText>().Text;
+	}
+
+	static void Hold(KeyCode key, float seconds)
+	{
+		EngineHost.HoldKey(key, true);
+		EngineHost.Seconds(seconds);
+		EngineHost.HoldKey(key, false);
+	}
+
+	// The first arrow press makes the keyboard the controller in use; then up to speed (about 45 mph).
+	static void DriveOff()
+	{
+		EngineHost.PressKey(KeyCode.UpArrow);
+		EngineHost.Frames(3);
+		Hold(KeyCode.UpArrow, 3f);
+	}
+
+	// At full throttle, a drift to the right (handbrake and full lock, then full lock alone), then
+	// one to the left, which brings the car back along the road.
+	static void Drift()
+	{
+		EngineHost.HoldKey(KeyCode.UpArrow, true);
+		EngineHost.HoldKey(KeyCode.RightArrow, true);
+		Hold(KeyCode.Space, 0.3f);
+		EngineHost.Seconds(0.5f);
+		EngineHost.HoldKey(KeyCode.RightArrow, false);
+		Hold(KeyCode.LeftArrow, 0.8f);
+		EngineHost.HoldKey(KeyCode.UpArrow, false);
+	}
+
+	[Fact]
+	public void TheRaceStartsWithTheIntroAndTheCountdownThenTheTimerCountsDown()
+	{
+		StartRace();
+		List<GameState> states = new List<GameState>();
+		List<string> countdown = new List<string>();
+		Fresh.RunUntil(() =>
+		{
+			if (states.Count == 0 || states[states.Count - 1] != State)
+			{
+				states.Add(State);
+			}
+			if (HUDController.GetInstance().isInit && Combo.TxtDrift.gameObject.activeInHierarchy && (countdown.Count == 0 || countdown[countdown.Count - 1] != Combo.TxtDrift.Text))
+			{
+				countdown.Add(Combo.TxtDrift.Text);
+			}
+			return State == GameState.GameRunning;
+		}, 15);
+
+		Assert.Equal(new[] { GameState.GameIntro, GameState.GameIntroFade, GameState.GameCountDownFade, GameState.GameCountDown, GameState.GameRunning }, states);
+		Assert.Equal(new[] { "count_down3", "count_down2", "count_down1", "count_down0" }, countdown);
+		Assert.Equal(Car.transform.position, GameObject.Find("startposition_1").transform.position);
+		Assert.Equal("2:00", Text("HUD_TEXTS/TEXT_TIMER"));
+		EngineHost.Seconds(10f);
+		Assert.Equal("1:50", Text("HUD_TEXTS/TEXT_TIMER"));
+	}
+
+	[Fact]
+	public void TheKeyboardDrivesTheCarAndTheHudShowsSpeedProgressAndSlideAngle()
+	{
+		StartRunning(ePlayMode.playmode_career, () => GAME_SETTINGS.UnitType = eSpeedUnit.kph);
+		DriveOff();
+		Assert.True(Car.transform.position.z > 30f);
+		Assert.Equal(Mathf.RoundToInt(GameUtil.MileToKm(Car.MySpeed)).ToString(), Text("HUD_TEXTS/TEXT_SPEED"));
+		Assert.Equal(Mathf.FloorToInt(100f * Car.transform.position.z / 2000f) + "%", Text("HUD_TEXTS/TEXT_PROGRESS"));
+
+		EngineHost.HoldKey(KeyCode.RightArrow, true);
+		EngineHost.Seconds(0.5f);
+		Assert.True(Car.Steer == 1f && Car.transform.eulerAngles.y > 5f && Car.transform.eulerAngles.y < 90f);
+		Assert.True(Car.MyAngle < -5f);
+		Assert.Equal(Car.MyAngle, Hud("HUD_CARANGLE_INDICATOR").transform.localEulerAngles.z - 360f, 3);
+		EngineHost.HoldKey(KeyCode.RightArrow, false);
+
+		Hold(KeyCode.DownArrow, 2f);
+		Assert.True(Car.MySpeed < 25f);
+	}
+
+	[Fact]
+	public void TiltOrTheOnScreenWheelAndPedalsDriveTheCarAsTheSettingsChoose()
+	{
+		// Tilt steering and automatic acceleration: the car goes off by itself and turns with the device.
+		StartRunning(ePlayMode.playmode_career, () => GAME_SETTINGS.ControlType = eControlType.autoaccel);
+		EngineHost.SetAcceleration(new Vector3(0.3f, 0f, -1f));
+		EngineHost.Seconds(2f);
+		Assert.Equal(0.6f, Car.Steer, 3);
+		Assert.True(Car.MySpeed > 20f && Car.transform.position.x > 1f);
+
+		// The on-screen wheel and pedals: nothing moves until the gas pedal is touched.
+		StartRunning(ePlayMode.playmode_career, () => GAME_SETTINGS.SteeringType = eSteeringType.virtual_wheel);
+		EngineHost.Seconds(1f);
+		Assert.Equal(0f, Car.MySpeed);
+		EngineHost.Touch(0, 0.9f * Screen.width, 0.2f * Screen.height);
+		EngineHost.Seconds(2f);
+		Assert.True(Car.MySpeed > 20f);
+		EngineHost.Touch(1, 0.3f * Screen.width, 0.2f * Screen.height);
+		EngineHost.Seconds(0.5f);
+		Assert.True(Car.Steer > 0.5f && Car.transform.position.x > 0.5f);
+		EngineHost.Lift(1);
+		EngineHost.Frames(3);
+		Assert.Equal(0f, Car.Steer);
+	}
+
+	[Fact]
+	public void AHeldSlideScoresAComboAndACollisionLosesTheComboUnderWay()
+	{
+		StartRunning();
+		DriveOff();
+		Drift();
+		Assert.True(Hud("HUD_COMBO/TEXT_DRIFT").activeInHierarchy);
+		Assert.EndsWith(" x2", Text("HUD_COMBO/TEXT_COMBO_POINTS"));
+		Assert.Equal(0, Combo.TotalPoints);
+		EngineHost.Seconds(2.5f);
+		long points = Combo.TotalPoints;
+		Assert.True(points > 0);
+		Assert.Equal(points, Combo.BestCombo);
+		Assert.True(Combo.LongestDrift > 10f);
+		Assert.Equal(points.ToString("N0"), Text("HUD_TEXTS/TEXT_TOTAL_SCORE"));
+
+		Hold(KeyCode.UpArrow, 1f);
+		Drift();
+		Car.SendMessage("OnCollisionEnter", new Collision { relativeVelocity = new Vector3(0f, 0f, 20f) });
+		EngineHost.Seconds(2.5f);
+		Assert.Equal(points, Combo.TotalPoints);
+		Assert.Equal(0.08f, Car.Damage, 3);
+		Assert.False(Hud("HUD_COMBO/TEXT_DRIFT").activeInHierarchy);
+	}
+}
