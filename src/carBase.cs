@@ -25,8 +25,8 @@ public class carBase : MonoBehaviour
 	/// </summary>
 	public float MySpeed;
 	/// <summary>
-	/// The slide angle in degrees: the heading against the direction of travel, positive when the
-	/// car slides towards its right side.
+	/// The slide angle in degrees: the heading against the direction of travel (or against its
+	/// reverse, while the car backs), positive when the car slides towards its right side.
 	/// </summary>
 	public float MyAngle;
 	/// <summary>
@@ -140,6 +140,6 @@ public class carBase : MonoBehaviour
 		float sideways = Vector3.Dot(velocity, transform.right);
 		MySpeed = velocity.magnitude * MPH_PER_MS;
 		SlideSpeed = Mathf.Abs(sideways);
-		MyAngle = MySpeed > 1f ? Mathf.Atan2(sideways, forward) * Mathf.Rad2Deg : 0f;
+		MyAngle = MySpeed > 1f ? Mathf.Atan2(sideways, Mathf.Abs(forward)) * Mathf.Rad2Deg : 0f;
 	}
 }

@@ -182,4 +182,167 @@ public class RaceTests
 		Assert.Equal(0.08f, Car.Damage, 3);
 		Assert.False(Hud("HUD_COMBO/TEXT_DRIFT").activeInHierarchy);
 	}
+
+	static bool PauseMenuShown
+	{
+		get { return GameObject.Find("HUD_PAUSE_MENU_1280(Clone)").transform.Find("PAUSE_ROOT").gameObject.activeSelf; }
+	}
+
+	static void Tap(string path)
+	{
+		Assert.True(UIManager.Tap(path), "tap " + path);
+		EngineHost.Frames(2);
+	}
+
+	[Fact]
+	public void ThePauseButtonEscapeOrLosingFocusPauseTheRaceAndTheMenuResumesChangesCameraOrQuits()
+	{
+		StartRunning();
+		DriveOff();
+		Tap("HUD_PAUSE_BG");
+		Assert.Equal(GameState.GamePaused, State);
+		Assert.True(PauseMenuShown);
+		string time = Text("HUD_TEXTS/TEXT_TIMER");
+		Vector3 position = Car.transform.position;
+		EngineHost.Seconds(3f);
+		Assert.Equal(time, Text("HUD_TEXTS/TEXT_TIMER"));
+		Assert.Equal(position, Car.transform.position);
+		Tap("UIResumeBtn");
+		Assert.Equal(GameState.GameRunning, State);
+		Assert.False(PauseMenuShown);
+		EngineHost.Seconds(2f);
+		Assert.NotEqual(time, Text("HUD_TEXTS/TEXT_TIMER"));
+
+		EngineHost.PressKey(KeyCode.Escape);
+		EngineHost.Frames(3);
+		Assert.Equal(GameState.GamePaused, State);
+		EngineHost.PressKey(KeyCode.Escape);
+		EngineHost.Frames(3);
+		Assert.Equal(GameState.GameRunning, State);
+		Assert.False(PauseMenuShown);
+
+		EngineHost.SetFocus(false);
+		EngineHost.Frames(2);
+		EngineHost.SetFocus(true);
+		EngineHost.Frames(2);
+		Assert.Equal(GameState.GamePaused, State);
+		Assert.True(PauseMenuShown);
+
+		eCameraMode camera = GAME_SETTINGS.CameraMode;
+		Tap("UICameraBtn");
+		Assert.Equal((eCameraMode)(((int)camera + 1) % 4), GAME_SETTINGS.CameraMode);
+		Tap("UIQuitBtn");
+		Tap("UIRightBtn");
+		Fresh.RunUntil(() => Application.loadedLevelName == ksConstManager.MAIN_MENU, 5);
+		Assert.Equal(2f, Time.timeScale);
+	}
+
+	[Fact]
+	public void InPracticeTheAchievementsPanelShowsTheTracksAchievementsDoneOrNotWhileTheRaceWaits()
+	{
+		StartRunning(ePlayMode.playmode_practice, () => PlayerPrefsExt.SetInt("ACHIEVEMENT_" + eTrack.japan1, 0x5));
+		Assert.False(Hud("ACHIEVEMENT/UIAchievementLayer").activeSelf);
+		Tap("HelpBtnLeft");
+		Assert.Equal(GameState.GamePaused, State);
+		Assert.True(Hud("ACHIEVEMENT/UIAchievementLayer").activeSelf);
+		string[] states = new string[5];
+		for (int i = 0; i < 5; i++)
+		{
+			Transform row = Hud("ACHIEVEMENT/UIAchievementLayer/UIAchievements/" + (i + 1)).transform;
+			Assert.Equal("achievement" + (i + 1) + "_text", row.Find("DESC").GetComponent<SpriteText>().Text);
+			states[i] = row.Find("TOGGLE").GetComponent<UIStateToggleBtn>().StateName;
+		}
+		Assert.Equal(new[] { "ON", "OFF", "ON", "OFF", "OFF" }, states);
+		Tap("UICloseBtn");
+		Assert.Equal(GameState.GameRunning, State);
+		Assert.False(Hud("ACHIEVEMENT/UIAchievementLayer").activeSelf);
+	}
+
+	[Fact]
+	public void AtTimeUpTheSessionIsFilledTheReplayPlaysAndAKeySkipsToTheResults()
+	{
+		StartRunning();
+		DriveOff();
+		Drift();
+		EngineHost.Seconds(2.5f);
+		Car.SendMessage("OnCollisionEnter", new Collision { relativeVelocity = new Vector3(0f, 0f, 25f) });
+		Hold(KeyCode.DownArrow, 4f);
+		Fresh.RunUntil(() => State == GameState.GameFinished, 125);
+		Assert.Equal("0:00", Text("HUD_TEXTS/TEXT_TIMER"));
+		Assert.True(ksConstManager.Session.IS_TIME_UP);
+		Assert.Equal(0, ksConstManager.Session.STAT.TIME_LEFT);
+		Assert.Equal(120, ksConstManager.Session.STAT.RACE_TIME);
+		Assert.Equal(10, ksConstManager.Session.STAT.VEHCLE_DMG);
+		Assert.True(ksConstManager.Session.STAT.BEST_COMBO > 0 && ksConstManager.Session.STAT.BEST_COMBO == Combo.BestCombo);
+		Assert.True(ksConstManager.Session.STAT.LONGEST_DRIFT > 0 && ksConstManager.Session.STAT.TOTAL_DRIFT_LEN >= ksConstManager.Session.STAT.LONGEST_DRIFT);
+		Assert.Equal(Car.topSpeed, ksConstManager.Session.STAT.TOP_SPEED);
+		Assert.True(Car.topSpeed > 40);
+		Assert.Equal(0, ksConstManager.Session.RECORD.TOTAL_SCORE);
+		Assert.Equal(0, ksConstManager.Session.RECORD.GAIN);
+
+		Fresh.RunUntil(() => State == GameState.GameReplay, 10);
+		Assert.Equal(eRecorderState.state_playing, Car.recRef.State);
+		Vector3 start = Car.transform.position;
+		EngineHost.Seconds(2f);
+		Assert.NotEqual(start, Car.transform.position);
+		Assert.Equal(GameState.GameReplay, State);
+		EngineHost.PressKey(KeyCode.Space);
+		Fresh.RunUntil(() => Application.loadedLevelName == "race_results", 5);
+	}
+
+	// Passing the last checkpoint finishes the race: the points, the bonus for the time left and the
+	// cash are recorded, and the replay runs to its end and on to the results. Practice, with no race
+	// time, goes to the results without a replay.
+	[Fact]
+	public void TheFinishRecordsTheTimeBonusAndPracticeGoesToTheResultsWithoutAReplay()
+	{
+		StartRunning();
+		DriveOff();
+		Drift();
+		EngineHost.HoldKey(KeyCode.UpArrow, true);
+		Fresh.RunUntil(() => State == GameState.GameFinished, 60);
+		Assert.False(ksConstManager.Session.IS_TIME_UP);
+		int timeLeft = ksConstManager.Session.STAT.TIME_LEFT;
+		Assert.True(timeLeft > 30 && timeLeft + ksConstManager.Session.STAT.RACE_TIME == 120);
+		Assert.True(Combo.TotalPoints > 0);
+		Assert.Equal(Combo.TotalPoints, ksConstManager.Session.RECORD.RACE_RESULT);
+		Assert.Equal(Combo.TotalPoints + timeLeft * 500, ksConstManager.Session.RECORD.TOTAL_SCORE);
+		Assert.Equal(Mathf.Max(100, (int)(ksConstManager.Session.RECORD.TOTAL_SCORE * 1000 / 100000f)), ksConstManager.Session.RECORD.GAIN);
+		Fresh.RunUntil(() => State == GameState.GameReplay, 10);
+		Fresh.RunUntil(() => Application.loadedLevelName == "race_results", 60);
+
+		StartRunning(ePlayMode.playmode_practice, () => GAME_SETTINGS.ControlType = eControlType.autoaccel);
+		bool replayed = false;
+		Fresh.RunUntil(() =>
+		{
+			replayed |= GameController.GetInstance() != null && State == GameState.GameReplay;
+			return Application.loadedLevelName == "race_results";
+		}, 90);
+		Assert.False(replayed);
+		Assert.True(ksConstManager.Session.STAT.RACE_TIME > 20);
+	}
+
+	[Fact]
+	public void LeavingTheTrackCountsOnceAndPutsTheCarBackAndTheWrongWayBreaksTheCombo()
+	{
+		StartRunning();
+		DriveOff();
+		EngineHost.HoldKey(KeyCode.UpArrow, true);
+		Hold(KeyCode.RightArrow, 1.2f);
+		Fresh.RunUntil(() => Car.transform.position.x > 40f, 5);
+		EngineHost.Frames(2);
+		Assert.Equal(1, Car.offtrackCount);
+		EngineHost.HoldKey(KeyCode.UpArrow, false);
+		Fresh.RunUntil(() => Car.transform.position.x == 0f, 5);
+		Assert.Equal(1, Car.offtrackCount);
+		Assert.Contains(Car.transform.position.z, new[] { 0f, 750f, 1500f });
+
+		// A combo under way, then backing: the wrong way breaks it.
+		DriveOff();
+		Drift();
+		Hold(KeyCode.DownArrow, 2f);
+		EngineHost.Seconds(2.5f);
+		Assert.Equal(0, Combo.TotalPoints);
+		Assert.Equal(1, Car.offtrackCount);
+	}
 }
