@@ -66,7 +66,7 @@ public static class Commands
 		return true;
 	}
 
-	// The scene's name, the current input controller, then the visible texts and buttons.
+	// The scene's name, the current input controller, then the visible texts, buttons and toggles.
 	public static string Look()
 	{
 		StringBuilder sb = new StringBuilder();
@@ -87,6 +87,13 @@ public static class Commands
 			if (button.gameObject.activeInHierarchy && !button.IsHidden())
 			{
 				sb.AppendLine("button: " + PathOf(button.transform) + (button.controlState == UIButton.CONTROL_STATE.OVER ? " (highlighted)" : ""));
+			}
+		}
+		foreach (UIStateToggleBtn toggle in UnityEngine.Object.FindObjectsOfType<UIStateToggleBtn>())
+		{
+			if (toggle.gameObject.activeInHierarchy && !toggle.IsHidden())
+			{
+				sb.AppendLine("toggle: " + PathOf(toggle.transform) + " = " + toggle.StateName);
 			}
 		}
 		return sb.ToString();

@@ -69,8 +69,12 @@ public class SpriteRoot : MonoBehaviour
 	{
 	}
 
+	// The share of the sprite's width that TruncateRight left showing, from its left edge.
+	public float TruncatedWidth { get; private set; } = 1f;
+
 	public void TruncateRight(float pct)
 	{
+		TruncatedWidth = pct;
 	}
 }
 

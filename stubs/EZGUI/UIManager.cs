@@ -63,6 +63,7 @@ public class UIManager : MonoBehaviour
 	}
 
 	// Locks nest: each LockInput needs an UnlockInput, or one UnlockInput(true) or ClearInputLock.
+	// ClearInputLock also lifts blockInput: the game ends a block set for a capture with it.
 	public void LockInput()
 	{
 		m_lockCount++;
@@ -76,6 +77,7 @@ public class UIManager : MonoBehaviour
 	public void ClearInputLock()
 	{
 		m_lockCount = 0;
+		blockInput = false;
 	}
 
 	// Taps the live, active button or toggle whose GameObject is named nameOrPath or whose path

@@ -107,7 +107,12 @@ namespace UnityEngine
         }
 
         public static void OpenURL(string url) { Debug.Log("Application.OpenURL: " + url); }
-        public static void CaptureScreenshot(string filename) { Debug.Log("Application.CaptureScreenshot: " + filename); }
+        /// <summary>Writes the (blank) screen as a PNG file; a relative name lands in persistentDataPath, as on the device.</summary>
+        public static void CaptureScreenshot(string filename)
+        {
+            Debug.Log("Application.CaptureScreenshot: " + filename);
+            System.IO.File.WriteAllBytes(System.IO.Path.Combine(persistentDataPath, filename), new Texture2D(Screen.width, Screen.height).EncodeToPNG());
+        }
 
         /// <summary>Logged; PlayerPrefs are written as the engine does on quit. The program goes on.</summary>
         public static void Quit()
