@@ -22,6 +22,13 @@ public static class SceneTable
 		{ "tutorial", new Type[0] },
 		{ "extra", new[] { typeof(LevelLoading), typeof(RRExtraController) } },
 		{ "shop", new[] { typeof(LevelLoading), typeof(IAPController), typeof(RRShopController) } },
+		{ "select_vehicle", new[] { typeof(LevelLoading), typeof(RRVehicleSelectController) } },
+	};
+
+	// Scene name -> the named objects that the code finds in it, each with the components it has there.
+	static readonly Dictionary<string, (string, Type[])[]> s_objects = new Dictionary<string, (string, Type[])[]>
+	{
+		{ "select_vehicle", new[] { ("PLACE_HOLDER", new Type[0]), ("CAR_TARP", new Type[0]), ("ipad_0001_cam", new Type[0]), ("Iphone_0001_cam", new Type[0]), ("3DCamera", new[] { typeof(Camera), typeof(IndexToFOV) }) } },
 	};
 
 	// Blank objects that every scene holds and the code finds by name.
@@ -55,6 +62,18 @@ public static class SceneTable
 		foreach (Type part in parts)
 		{
 			new GameObject(part.Name).AddComponent(part);
+		}
+		(string, Type[])[] objects;
+		if (s_objects.TryGetValue(scene, out objects))
+		{
+			foreach ((string name, Type[] components) in objects)
+			{
+				GameObject named = new GameObject(name);
+				foreach (Type component in components)
+				{
+					named.AddComponent(component);
+				}
+			}
 		}
 	}
 

@@ -12,13 +12,11 @@ public class CAR_SPECS
 	private const string KEY_CURRENT_CAR_INDEX = "CURRENT_CAR_INDEX";
 	private const string KEY_CAR_ACCELERATION = "CAR_ACCELERATION_";
 
-	// The showroom car prefab, its parts' object names and the wheel models.
+	// The showroom car prefab, its body kits' object name, the main menu's tyre smoke and the lens flares' layer.
 	private const string SHOWROOM_CAR_PATH = "Prefabs/Cars/Showroom/";
-	private const string WHEEL_MODEL_PATH = "Prefabs/Cars/Wheels/wheel_";
 	private const string MAIN_MENU_SMOKE_PATH = "Prefabs/UI/Effects/tiresmoke_mainmenu";
 	private const string BODY_KIT_NAME = "bodykit_";
-	private const string SPOILER_NAME = "spoiler_";
-	private const int SPOILER_COUNT = 4;
+	private const int LENSFLARE_LAYER = 11;
 
 	/// <summary>
 	/// What the car sounds like and the paints it comes in.
@@ -229,6 +227,40 @@ public class CAR_SPECS
 	}
 
 	/// <summary>
+	/// The car's name as shown: its type without the "car_" prefix, in capitals.
+	/// </summary>
+	public static string GetCarNameByIndex(eCarType car)
+	{
+		return car.ToString().Substring(4).Replace('_', ' ').ToUpperInvariant();
+	}
+
+	/// <summary>
+	/// Every body kit takes the car's paint; a car with a single paint has none to choose.
+	/// </summary>
+	public static bool IsCarColorChangeable(eCarType car, eCarStage stage)
+	{
+		return GetCarSpecs(car).Colors.Length > 1;
+	}
+
+	/// <summary>
+	/// Every wheel takes a colour; the other items (a car, a body kit, a spoiler) have none.
+	/// </summary>
+	public static bool IsWheelColorChangeable(eItemKeys item)
+	{
+		return item >= eItemKeys.wheel_first && item < eItemKeys.spoiler_first;
+	}
+
+	/// <summary>
+	/// Lets the car hide the lens flares behind it: its collision mesh joins the flares' layer.
+	/// </summary>
+	public static void AddLensFlareCollider(GameObject car)
+	{
+		GameObject carCol = car.transform.Find("car_col").gameObject;
+		carCol.layer = LENSFLARE_LAYER;
+		carCol.AddComponent<MeshCollider>();
+	}
+
+	/// <summary>
 	/// The car as the menus show it: its showroom prefab with the costume's body kit, spoiler
 	/// (0 is none) and wheel model on each wheel. With applyColors it is also painted: the body in
 	/// bodyColor, the wheels and windows in the costume's colours.
@@ -240,16 +272,8 @@ public class CAR_SPECS
 		{
 			carGO.transform.Find(BODY_KIT_NAME + kit).gameObject.SetActive(kit == costume.bodyKit);
 		}
-		for (int spoiler = 1; spoiler < SPOILER_COUNT; spoiler++)
-		{
-			carGO.transform.Find(SPOILER_NAME + spoiler).gameObject.SetActive(spoiler == costume.spoiler);
-		}
-		for (int i = 0; i < ar_wheelNames.Length; i++)
-		{
-			GameObject model = Object.Instantiate(Resources.Load(WHEEL_MODEL_PATH + costume.wheel)) as GameObject;
-			model.transform.parent = carGO.transform.Find(ar_wheelNames[i]);
-			model.transform.localPosition = Vector3.zero;
-		}
+		CAR_CUSTOMIZATION.CustomizeCarSpoiler(ref carGO, car, costume.spoiler, true);
+		WHEEL_SPECS.ApplyWheelShader(carGO, car, true, costume);
 
 		if (applyColors)
 		{

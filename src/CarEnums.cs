@@ -44,6 +44,45 @@ public enum eCarStage : int
 }
 
 /// <summary>
+/// A car's spoilers: none, then three kits.
+/// </summary>
+public enum eCarSpoiler : int
+{
+	none = 0,
+	spoiler_1,
+	spoiler_2,
+	spoiler_3,
+	qty
+}
+
+/// <summary>
+/// The parts of a costume; ToString() names the part in the saves.
+/// </summary>
+public enum eCostumePart : int
+{
+	BodyKit = 0,
+	Wheel,
+	WheelColor,
+	WindowTint,
+	SpoilerKit
+}
+
+/// <summary>
+/// The items bought in the vehicle selection, numbered by a car's place i in the unlock order: the car
+/// (its stock body) 1+i, its body kits 22+3i to 24+3i, the wheels (shared by all cars) 85 to 126, its
+/// spoilers 127+4i to 130+4i (the first is "no spoiler").
+/// </summary>
+public enum eItemKeys : int
+{
+	none = 0,
+	car_first = 1,
+	bodykit_first = 22,
+	wheel_first = 85,
+	spoiler_first = 127,
+	qty = 211
+}
+
+/// <summary>
 /// Engine sound sets; GAME_SETTINGS.ar_carVolumes holds five volumes for each.
 /// </summary>
 public enum eCarSoundType : int

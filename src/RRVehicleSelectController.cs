@@ -72,7 +72,7 @@ public class RRVehicleSelectController : UIBase
 	
 	private eVehicleSelectionState m_CurrentState   = eVehicleSelectionState.None;	
  	
-	private eCarType m_carType = eCarType.car_aero;
+	private eCarType m_carType = eCarType.car_tomahawk_600gt;
 	private CarCostume m_carCostume;
 	
 	private eItemKeys m_selectedItem = 0;
@@ -670,7 +670,7 @@ public class RRVehicleSelectController : UIBase
             m_cameraGO.SetActive(false);
         }
 
-		if( RREtcetera.IsAmazonTV() || RREtcetera.IsGoogleTV())
+		if( RREtcetera.IsAmazonFireTV() || RREtcetera.IsGoogleTV())
 		{
 			m_hasCameraBtn = false;
 			m_cameraGO.SetActive(false);
@@ -983,7 +983,7 @@ public class RRVehicleSelectController : UIBase
         GameObject temp		 = null;
         UIButton	tempBtn	 = null;
 
-        m_screenShotDMOLogo          = RRUtils.FindChildByName(m_cameraLayer, "UIDMC2");
+        m_screenShotDMOLogo          = GameUtil.FindChildByName(m_cameraLayer, "UIDMC2");
 
         temp		 				 = m_cameraLayer.transform.FindChild("UIBackButton").gameObject;
 		tempBtn						 = temp.GetComponent<UIButton>();
@@ -1056,7 +1056,7 @@ public class RRVehicleSelectController : UIBase
 		tempPos = temp.transform.localPosition;
 		temp.transform.localPosition = new Vector3(-1.4f, tempPos.y, tempPos.z);
 
-        if(RREtcetera.IsAmazonTV() || RREtcetera.IsGoogleTV())
+        if(RREtcetera.IsAmazonFireTV() || RREtcetera.IsGoogleTV())
 		{
 			temp.SetActive(false);
 		}
@@ -1108,7 +1108,7 @@ public class RRVehicleSelectController : UIBase
             PopupType popupType = PopUpController.INSTANCE.currentPopUp;
             switch(popupType)
             {
-                case PopupType.InFoPopup:
+                case PopupType.InfoPopup:
                         PopUpController.INSTANCE.OnDone();
                     break;
                 default:

@@ -15,6 +15,30 @@ public enum UIType : int
 	UIIphone5
 }
 
+/// <summary>
+/// The tabs of the vehicle selection, and its photo mode.
+/// </summary>
+public enum eVehicleSelectionState : int
+{
+	None = 0,
+	VehicleSelection,
+	StageSelection,
+	WheelSelection,
+	WindowTintSelection,
+	SpoilerSelection,
+	CameraShots
+}
+
+/// <summary>
+/// A stat panel's bars, as its children EMPTY (0), CARMAX, PREVIEW and FULL.
+/// </summary>
+public enum eUIBarType : int
+{
+	UI_BAR_CARMAX = 1,
+	UI_BAR_PREVIEW = 2,
+	UI_BAR_MAIN = 3
+}
+
 public enum eUIResourceLoader : int
 {
 	ResourcesDirectory = 0,

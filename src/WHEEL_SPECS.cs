@@ -1,10 +1,12 @@
 /*
- * The wheels' paints, the same for every wheel model.
+ * The wheels' paints, the same for every wheel model, and the wheel models a car wears.
  */
 using UnityEngine;
 
 public class WHEEL_SPECS
 {
+	private const string WHEEL_MODEL_PATH = "Prefabs/Cars/Wheels/wheel_";
+
 	private static readonly Color[] ar_wheelColors = new Color[]
 	{
 		new Color(0.80f, 0.80f, 0.80f),	// silver
@@ -20,5 +22,23 @@ public class WHEEL_SPECS
 	public static Color[] GetWheelColors()
 	{
 		return ar_wheelColors;
+	}
+
+	/// <summary>
+	/// Puts the costume's wheel model on each of the car's wheels, in place of the one it wore.
+	/// </summary>
+	public static void ApplyWheelShader(GameObject car, eCarType carType, bool isShowRoom, CarCostume costume)
+	{
+		for (int i = 0; i <= (int)eCarWheel.RearRight; i++)
+		{
+			Transform wheel = car.transform.Find(CAR_SPECS.GetWheelName((eCarWheel)i));
+			foreach (Transform old in wheel)
+			{
+				Object.Destroy(old.gameObject);
+			}
+			GameObject model = Object.Instantiate(Resources.Load(WHEEL_MODEL_PATH + costume.wheel)) as GameObject;
+			model.transform.parent = wheel;
+			model.transform.localPosition = Vector3.zero;
+		}
 	}
 }

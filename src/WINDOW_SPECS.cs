@@ -15,6 +15,11 @@ public class WINDOW_SPECS
 		new Color(0.55f, 0.40f, 0.10f, 0.60f)	// amber
 	};
 
+	public static int GetWindowColorCount()
+	{
+		return ar_windowColors.Length;
+	}
+
 	public static Color[] GetWindowColors()
 	{
 		return ar_windowColors;

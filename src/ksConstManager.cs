@@ -85,6 +85,15 @@ public class ksConstManager
 	public const string UI_PREFAB_BASE_RESOURCES_PATH = "UI/";
 	public static string UI_PREFAB_BASE_LOCAL_PATH { get { return Application.persistentDataPath + "/UI/"; } }
 	public static string UI_PREFAB_BASE_STREAMING_PATH { get { return "file://" + Application.persistentDataPath + "/UI/"; } }
+	/// <summary>
+	/// The device's UI class; UIInvalid leaves it to the screen (see GetResolutionText).
+	/// </summary>
+	public static UIType GAME_UI = UIType.UIInvalid;
+
+	// Sharing a photo: the game's page named in the post, and how long an upload may take (seconds).
+	public const string EmailAppURL = "http://localhost/driftgame/app";
+	public const string TwitterAppURL = "http://localhost/driftgame/app";
+	public const float IMAGE_UPLOAD_TIME = 30f;
 
 	/// <summary>
 	/// The UI prefabs' scale: the screen against the design size of the prefabs it gets.
