@@ -1,7 +1,6 @@
 /*
  * The host's commands, one a line: tap <control name or path>, key <KeyCode>,
- * hold <KeyCode> <seconds>, wait <seconds>, look, quit; load <scene> (as a screen of the game
- * loads one: through LevelLoading, else at once) and net on|off (the device's connection).
+ * hold <KeyCode> <seconds>, wait <seconds>, look, quit.
  */
 using System;
 using System.Globalization;
@@ -55,20 +54,6 @@ public static class Commands
 			case "wait":
 				EngineHost.Seconds(ParseSeconds(arg));
 				break;
-			case "load":
-				if (LevelLoading.INSTANCE != null && PopUpController.INSTANCE != null)
-				{
-					PopUpController.INSTANCE.StartCoroutine(PopUpController.INSTANCE.LoadLevelByName(arg));
-				}
-				else
-				{
-					EngineHost.LoadScene(arg);
-				}
-				EngineHost.Frame();
-				break;
-			case "net":
-				Application.internetReachability = arg == "off" ? NetworkReachability.NotReachable : NetworkReachability.ReachableViaLocalAreaNetwork;
-				break;
 			case "look":
 				output.Write(Look());
 				break;
@@ -81,7 +66,7 @@ public static class Commands
 		return true;
 	}
 
-	// The scene's name, the current input controller, then the visible texts and buttons.
+	// The scene's name, the current input controller, then the visible texts, buttons and toggles.
 	public static string Look()
 	{
 		StringBuilder sb = new StringBuilder();
@@ -102,6 +87,13 @@ public static class Commands
 			if (button.gameObject.activeInHierarchy && !button.IsHidden())
 			{
 				sb.AppendLine("button: " + PathOf(button.transform) + (button.controlState == UIButton.CONTROL_STATE.OVER ? " (highlighted)" : ""));
+			}
+		}
+		foreach (UIStateToggleBtn toggle in UnityEngine.Object.FindObjectsOfType<UIStateToggleBtn>())
+		{
+			if (toggle.gameObject.activeInHierarchy && !toggle.IsHidden())
+			{
+				sb.AppendLine("toggle: " + PathOf(toggle.transform) + " = " + toggle.StateName);
 			}
 		}
 		return sb.ToString();

@@ -18,10 +18,17 @@ public static class SceneTable
 		{ INTRO, new[] { typeof(PluginsController), typeof(UISoundController), typeof(RRIntroController) } },
 		{ ksConstManager.INTRO_LOADING, new[] { typeof(RRIntroLoadingHandler) } },
 		{ ksConstManager.DUMMY_SCENE, new[] { typeof(RRDummyLoader) } },
-		{ ksConstManager.MAIN_MENU, new[] { typeof(LevelLoading), typeof(IAPController) } },
+		{ ksConstManager.MAIN_MENU, new[] { typeof(LevelLoading), typeof(IAPController), typeof(RRMainMenuController) } },
 		{ "tutorial", new Type[0] },
 		{ "extra", new[] { typeof(LevelLoading), typeof(RRExtraController) } },
 		{ "shop", new[] { typeof(LevelLoading), typeof(IAPController), typeof(RRShopController) } },
+		{ "select_vehicle", new[] { typeof(LevelLoading), typeof(RRVehicleSelectController) } },
+	};
+
+	// Scene name -> the named objects that the code finds in it, each with the components it has there.
+	static readonly Dictionary<string, (string, Type[])[]> s_objects = new Dictionary<string, (string, Type[])[]>
+	{
+		{ "select_vehicle", new[] { ("PLACE_HOLDER", new Type[0]), ("CAR_TARP", new Type[0]), ("ipad_0001_cam", new Type[0]), ("Iphone_0001_cam", new Type[0]), ("3DCamera", new[] { typeof(Camera), typeof(IndexToFOV) }) } },
 	};
 
 	// Every track scene (track_1 to track_13, each quality's): the race's controllers, and the
@@ -100,6 +107,18 @@ public static class SceneTable
 		{
 			new GameObject(part.Name).AddComponent(part);
 		}
+		(string, Type[])[] objects;
+		if (s_objects.TryGetValue(scene, out objects))
+		{
+			foreach ((string name, Type[] components) in objects)
+			{
+				GameObject named = new GameObject(name);
+				foreach (Type component in components)
+				{
+					named.AddComponent(component);
+				}
+			}
+		}
 	}
 
 	static void BuildPrefab(string path, GameObject instance)
@@ -113,7 +132,7 @@ public static class SceneTable
 			cam.transform.parent = instance.transform;
 			instance.AddComponent<RRLoadingScreenController>();
 		}
-		if (name.StartsWith("INGAMEHUD_"))
+		else if (name.StartsWith("INGAMEHUD_"))
 		{
 			// The HUD's texts, its slide angle indicator with the button it turns, its intro bars.
 			foreach (string text in new[] { "TEXT_SPEED", "TEXT_SPEEDBONUS", "TEXT_TIMER", "TEXT_PROGRESS", "TEXT_OPPONENT", "TEXT_TOTAL_SCORE_OPPONENT" })
@@ -123,20 +142,43 @@ public static class SceneTable
 			instance.transform.Find("HUD_CARANGLE_INDICATOR/INDICATOR").gameObject.AddComponent<UIButton>();
 			instance.transform.Find("HUD_CINEMATIC").gameObject.AddComponent<CinematicBars>();
 		}
-		if (name.StartsWith("HUD_PAUSE_MENU_"))
+		else if (name.StartsWith("HUD_PAUSE_MENU_"))
 		{
 			instance.AddComponent<PauseMenuController>();
 		}
-		if (name.StartsWith("FADE_IN_"))
+		else if (name.StartsWith("FADE_IN_"))
 		{
 			instance.AddComponent<FadeIn>();
 		}
-		if (name.StartsWith("EXTRA_"))
+		else if (name.StartsWith("EXTRA_"))
 		{
 			// The credits' first two rows, which the extra screen finds by name and spaces its rows by.
 			Transform rows = instance.transform.Find("CREDITS_TAB/UIDevelopedPanel/UITextLayer");
 			rows.Find("1_CREDIT");
 			rows.Find("2_CREDIT").localPosition = new Vector3(0f, -40f, 0f);
 		}
+		else if (name.StartsWith("MAIN_MENU_"))
+		{
+			LabelledButton(instance, "UIButtonLayer/UIMultiplayerBtn");
+		}
+		else if (name.StartsWith("PROFILE_INPUT_"))
+		{
+			LabelledButton(instance, "UIButtonLayer/UICancelBtn");
+			LabelledButton(instance, "UIButtonLayer/UIConfirmBtn");
+		}
+		else if (name == "road_mainmenu")
+		{
+			// The main menu's road holds the car's place, under the object that plays its animation.
+			instance.transform.Find("road_animation/car_ROOT");
+		}
+	}
+
+	// A button whose label the code sets through UIButtonExtention: button, label and extension.
+	static void LabelledButton(GameObject prefab, string path)
+	{
+		GameObject button = prefab.transform.Find(path).gameObject;
+		button.AddComponent<UIButton>();
+		button.AddComponent<SpriteText>();
+		button.AddComponent<UIButtonExtention>();
 	}
 }

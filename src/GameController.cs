@@ -1422,12 +1422,12 @@ public class GameController : MonoBehaviour {
         Time.timeScale = 2;
         if (aPlayerRef != null && aPlayerRef.carSounds != null)
         {
-            aPlayerRef.carSounds.ForceMute(true);
+            aPlayerRef.carSounds.SetMute(true);
         }
 
         if(aRemoteCarRef != null && aRemoteCarRef.carSounds != null)
         {
-            aRemoteCarRef.carSounds.ForceMute(true);
+            aRemoteCarRef.carSounds.SetMute(true);
         }        
 
         //go to lobby

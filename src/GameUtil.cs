@@ -94,18 +94,45 @@ public class GameUtil
 	}
 
 	/// <summary>
-	/// The child of root named name, searched through all its descendants; null when there is none.
+	/// Binds the button at that path below parent to a method of script; returns the button's
+	/// transform, or null when the path leads nowhere.
+	/// </summary>
+	public static Transform TrySetButtonCallback(Transform parent, string path, MonoBehaviour script, string method)
+	{
+		Transform child = parent.Find(path);
+		if (child != null)
+		{
+			UIButton button = child.GetComponent<UIButton>();
+			button.scriptWithMethodToInvoke = script;
+			button.methodToInvoke = method;
+		}
+		return child;
+	}
+
+	/// <summary>
+	/// The first object of that name below root, at any depth; else what root's transform finds by
+	/// that name (null when there is none).
 	/// </summary>
 	public static GameObject FindChildByName(GameObject root, string name)
 	{
-		Transform child = root.transform.Find(name);
-		if (child != null)
+		GameObject found = FindDescendant(root.transform, name);
+		if (found == null)
 		{
-			return child.gameObject;
+			Transform child = root.transform.Find(name);
+			found = child != null ? child.gameObject : null;
 		}
-		foreach (Transform t in root.transform)
+		return found;
+	}
+
+	private static GameObject FindDescendant(Transform parent, string name)
+	{
+		foreach (Transform child in parent)
 		{
-			GameObject found = FindChildByName(t.gameObject, name);
+			if (child.name == name)
+			{
+				return child.gameObject;
+			}
+			GameObject found = FindDescendant(child, name);
 			if (found != null)
 			{
 				return found;

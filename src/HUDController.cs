@@ -902,7 +902,7 @@ public class HUDController : UIBase
 
     void OnQuitTutorial()
     {
-        playerRef.carSounds.ForceMute(true);
+        playerRef.carSounds.SetMute(true);
         Time.timeScale = 2;
 		
 		string prevScene = PlayerPrefs.GetString(CONST.KEY_PREV_SCENE, CONST.MAIN_MENU);

@@ -67,7 +67,7 @@ public class PauseMenuController : MonoBehaviour
 	private void OnQuitConfirm()
 	{
 		Time.timeScale = 2f;
-		GameController.GetInstance().GetPlayer().carSounds.ForceMute(true);
+		GameController.GetInstance().GetPlayer().carSounds.SetMute(true);
 		GameController.GetInstance().CleanUpLevel();
 		StartCoroutine(LevelLoading.INSTANCE.LoadLevelByName(PlayerPrefs.GetString(CONST.KEY_PREV_SCENE, CONST.MAIN_MENU)));
 	}

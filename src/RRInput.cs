@@ -385,14 +385,14 @@ public class RRInput : MonoBehaviour
 	public void BindCancelEvent(RRControllerBase.RRControllerEvent handler) { m_onCancel += handler; }
 	public void UnbindCancelEvent(RRControllerBase.RRControllerEvent handler) { m_onCancel -= handler; }
 
+	public void BindDeviceBackEvent(RRControllerBase.RRControllerEvent handler) { m_onDeviceBack += handler; }
+	public void UnbindDeviceBackEvent(RRControllerBase.RRControllerEvent handler) { m_onDeviceBack -= handler; }
+
 	public void BindStartEvent(RRControllerBase.RRControllerEvent handler) { m_onStart += handler; }
 	public void UnbindStartEvent(RRControllerBase.RRControllerEvent handler) { m_onStart -= handler; }
 
 	public void BindSelectEvent(RRControllerBase.RRControllerEvent handler) { m_onSelect += handler; }
 	public void UnbindSelectEvent(RRControllerBase.RRControllerEvent handler) { m_onSelect -= handler; }
-
-	public void BindDeviceBackEvent(RRControllerBase.RRControllerEvent handler) { m_onDeviceBack += handler; }
-	public void UnbindDeviceBackEvent(RRControllerBase.RRControllerEvent handler) { m_onDeviceBack -= handler; }
 
 	/// <summary>
 	/// Called once a frame, after the controllers' update.

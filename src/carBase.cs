@@ -1,7 +1,8 @@
 /*
  * What every car of the race has, whoever drives it: its Rigidbody, the figures that the HUD, the
  * cameras and the scoring read (steering, speed, slide angle and sideways speed), the recorder that
- * keeps its snapshots for the replay, its sounds, its lights and the tyre smoke of its rear wheels.
+ * keeps its snapshots for the replay, its sounds (CAR_SPECS gives them), its lights and the tyre
+ * smoke of its rear wheels.
  */
 using UnityEngine;
 
@@ -10,6 +11,12 @@ public class carBase : MonoBehaviour
 {
 	public const float MPH_PER_MS = 2.23694f;
 	private const float BURNOUT_TIME = 1.5f;
+	/// <summary>
+	/// The engine's revs run from idle to the top with the speed, up to REV_TOP_SPEED (mph).
+	/// </summary>
+	private const float IDLE_RPM = 900f;
+	private const float TOP_RPM = 6500f;
+	private const float REV_TOP_SPEED = 120f;
 	private static readonly string[] c_arSmokeNames = { "smoke_RL", "smoke_RR" };
 
 	/// <summary>
@@ -49,7 +56,7 @@ public class carBase : MonoBehaviour
 	protected virtual void Awake()
 	{
 		m_body = GetComponent<Rigidbody>();
-		carSounds = gameObject.AddComponent<CarSoundController>();
+		carSounds = GetComponent<CarSoundController>();
 		recRef = gameObject.AddComponent<Recorder>();
 
 		m_arSmoke = new ParticleSystem[c_arSmokeNames.Length];
@@ -79,6 +86,14 @@ public class carBase : MonoBehaviour
 				ps.Stop();
 			}
 		}
+	}
+
+	/// <summary>
+	/// The engine sounds by the speed (its revs) and the throttle (its load).
+	/// </summary>
+	protected void UpdateEngineSound()
+	{
+		carSounds.UpdateMotor(Mathf.Lerp(IDLE_RPM, TOP_RPM, MySpeed / REV_TOP_SPEED), 0f, Motor);
 	}
 
 	/// <summary>

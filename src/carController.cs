@@ -157,7 +157,7 @@ public class carController : carBase
 		m_isRunning = false;
 		Time.timeScale = 0f;
 		recRef.pause();
-		carSounds.ForceMute(true);
+		carSounds.SetMute(true);
 	}
 
 	void OnGameResume(DMEvent evt)
@@ -165,7 +165,7 @@ public class carController : carBase
 		m_isRunning = true;
 		Time.timeScale = 2f;
 		recRef.resumeRecording();
-		carSounds.ForceMute(false);
+		carSounds.SetMute(false);
 	}
 
 	/// <summary>
@@ -206,6 +206,7 @@ public class carController : carBase
 		carSteering steering = m_steeringType == eSteeringType.virtual_wheel && !RRInput.AnyActiveController() ? m_wheelSteer : m_tiltSteer;
 		steering.Update();
 		Steer = m_isRunning ? Mathf.Clamp(steering.SteerValue, -1f, 1f) : 0f;
+		UpdateEngineSound();
 
 		if (m_isRunning)
 		{

@@ -81,13 +81,17 @@ public class ksConstManager
 	public static eMMType MM_TYPE = eMMType.none;
 	public static eSessionMode SESSION_MODE = eSessionMode.session_1;
 	/// <summary>
-	/// The scene to load after the lite version's upgrade screen.
-	/// </summary>
-	public static string NEXT_LOADING = string.Empty;
-	/// <summary>
 	/// The scene the tutorial drive returns to.
 	/// </summary>
 	public static string TUTORIAL_LOADED_BY = MAIN_MENU;
+	/// <summary>
+	/// The tournament's AI car and track are picked already; false makes the next battle pick them.
+	/// </summary>
+	public static bool AI_HAS_COSTUME = false;
+	/// <summary>
+	/// The scene that the upgrade screen goes on to.
+	/// </summary>
+	public static string NEXT_LOADING = string.Empty;
 
 	// Chase camera of the current camera mode (InitCameraProperty).
 	public static float CAMERA_HEIGHT = 2.0f;
@@ -109,12 +113,25 @@ public class ksConstManager
 	public const string UI_PREFAB_BASE_RESOURCES_PATH = "UI/";
 	public static string UI_PREFAB_BASE_LOCAL_PATH { get { return Application.persistentDataPath + "/UI/"; } }
 	public static string UI_PREFAB_BASE_STREAMING_PATH { get { return "file://" + Application.persistentDataPath + "/UI/"; } }
+	/// <summary>
+	/// The device's UI class; UIInvalid leaves it to the screen (see GetResolutionText).
+	/// </summary>
+	public static UIType GAME_UI = UIType.UIInvalid;
+
+	// Sharing a photo: the game's page named in the post, and how long an upload may take (seconds).
+	public const string EmailAppURL = "http://localhost/driftgame/app";
+	public const string TwitterAppURL = "http://localhost/driftgame/app";
+	public const float IMAGE_UPLOAD_TIME = 30f;
 
 	/// <summary>
 	/// The UI prefabs' scale: the screen against the design size of the prefabs it gets.
 	/// </summary>
 	public static float WIDTH_RATIO = 1f;
 	public static float HEIGHT_RATIO = 1f;
+	/// <summary>
+	/// The screen's shape against the prefabs' design shape (WIDTH_RATIO / HEIGHT_RATIO).
+	/// </summary>
+	public static float DELTA_RATIO = 1f;
 
 	public class Session
 	{
@@ -273,6 +290,7 @@ public class ksConstManager
 		}
 		WIDTH_RATIO = Mathf.Max(Screen.width, Screen.height) / designWidth;
 		HEIGHT_RATIO = Mathf.Min(Screen.width, Screen.height) / designHeight;
+		DELTA_RATIO = WIDTH_RATIO / HEIGHT_RATIO;
 	}
 
 	/// <summary>

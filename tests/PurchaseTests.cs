@@ -13,8 +13,7 @@ public class PurchaseTests
 	static PlayerProfile StartToMainMenu()
 	{
 		Fresh.Launch();
-		GAME_SETTINGS.ShowTutorial = 1;
-		Fresh.StartTo(ksConstManager.MAIN_MENU);
+		Fresh.StartToMainMenu();
 		return GameManager.Instance.Player;
 	}
 

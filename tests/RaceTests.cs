@@ -13,13 +13,12 @@ public class RaceTests
 	static void StartRace(ePlayMode mode = ePlayMode.playmode_career, System.Action settings = null)
 	{
 		Fresh.Launch();
-		GAME_SETTINGS.ShowTutorial = 1;
 		GAME_SETTINGS.ControlType = eControlType.pedal;
 		if (settings != null)
 		{
 			settings();
 		}
-		Fresh.StartTo(ksConstManager.MAIN_MENU);
+		Fresh.StartToMainMenu();
 		GameManager.Instance.PlayMode = mode;
 		ksConstManager.TRACK_TYPE = eTrack.japan1;
 		ksConstManager.Session.Reset();

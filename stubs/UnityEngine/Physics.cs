@@ -1,6 +1,6 @@
 // Stands in for the engine's physics: a Rigidbody integrates its velocity and angular velocity once
-// a frame after FixedUpdate (no gravity, no collisions); colliders keep their values; casts hit
-// nothing. Also the particle systems, which keep their state and show nothing.
+// a frame after FixedUpdate (no gravity, no collisions); colliders keep their values (the mesh
+// collider is with Animation); casts hit nothing.
 namespace UnityEngine
 {
     public class Rigidbody : Component
@@ -39,10 +39,6 @@ namespace UnityEngine
         public bool enabled { get; set; } = true;
     }
 
-    public class MeshCollider : Collider
-    {
-    }
-
     /// <summary>What the engine hands OnCollisionEnter; the stand-in raises no collisions itself.</summary>
     public class Collision
     {
@@ -63,13 +59,5 @@ namespace UnityEngine
     {
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance, int layerMask) { hitInfo = new RaycastHit(); return false; }
         public static bool SphereCast(Vector3 origin, float radius, Vector3 direction, out RaycastHit hitInfo, float maxDistance, int layerMask) { hitInfo = new RaycastHit(); return false; }
-    }
-
-    /// <summary>Plays nothing; keeps whether it plays.</summary>
-    public class ParticleSystem : Component
-    {
-        public bool isPlaying { get; private set; }
-        public void Play() { isPlaying = true; }
-        public void Stop() { isPlaying = false; }
     }
 }
