@@ -22,6 +22,7 @@ public static class SceneTable
 		{ "tutorial", new Type[0] },
 		{ "extra", new[] { typeof(LevelLoading), typeof(RRExtraController) } },
 		{ "shop", new[] { typeof(LevelLoading), typeof(IAPController), typeof(RRShopController) } },
+		{ "select_course", new[] { typeof(LevelLoading), typeof(RRTrackSelectionController) } },
 	};
 
 	// Blank objects that every scene holds and the code finds by name.
@@ -45,6 +46,10 @@ public static class SceneTable
 			GameObject cam = new GameObject(name);
 			cam.AddComponent<Camera>();
 		}
+		// The UI camera is orthographic, a unit a pixel around the screen's centre, so UI shapes map to the screen.
+		Camera ui = GameObject.Find("UICamera").GetComponent<Camera>();
+		ui.orthographic = true;
+		ui.orthographicSize = Screen.height / 2f;
 
 		Type[] parts;
 		if (!s_scenes.TryGetValue(scene, out parts))
@@ -85,11 +90,26 @@ public static class SceneTable
 			LabelledButton(instance, "UIButtonLayer/UICancelBtn");
 			LabelledButton(instance, "UIButtonLayer/UIConfirmBtn");
 		}
+		else if (name.StartsWith("SELECT_COURSE_"))
+		{
+			// The arrows either side of the track's picture (its locked sign): the swipe zone spans them.
+			PlacedButton(instance, "UIButtonLayer/UIMainLeftArrowBtn", -500f, 80f);
+			PlacedButton(instance, "UIButtonLayer/UIMainRightArrowBtn", 500f, 80f);
+			PlacedButton(instance, "UICommonLayer/UILevelLocaked", 0f, 100f);
+		}
 		else if (name == "road_mainmenu")
 		{
 			// The main menu's road holds the car's place, under the object that plays its animation.
 			instance.transform.Find("road_animation/car_ROOT");
 		}
+	}
+
+	// A square button of the given size, centred at x on the screen's middle line (in pixels).
+	static void PlacedButton(GameObject prefab, string path, float x, float size)
+	{
+		UIButton button = prefab.transform.Find(path).gameObject.AddComponent<UIButton>();
+		button.SetOffset(new Vector3(x, 0f, 0f));
+		button.width = button.height = size;
 	}
 
 	// A button whose label the code sets through UIButtonExtention: button, label and extension.

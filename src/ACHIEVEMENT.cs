@@ -23,4 +23,9 @@ public class ACHIEVEMENT
 		}
 		return count;
 	}
+
+	public static bool IsDone(eTrack track, int achievement)
+	{
+		return (PlayerPrefsExt.GetInt(KEY_ACHIEVEMENT + track, 0) & (1 << achievement)) != 0;
+	}
 }

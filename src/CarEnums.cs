@@ -90,6 +90,17 @@ public enum eTrack : int
 }
 
 /// <summary>
+/// The medal of a track's best race, none to gold.
+/// </summary>
+public enum eMedal : int
+{
+	none = 0,
+	bronze,
+	silver,
+	gold
+}
+
+/// <summary>
 /// Four upgrades per panel: engine (0-3), drivetrain (4-7), handling (8-11).
 /// </summary>
 public enum eUpgrade : int

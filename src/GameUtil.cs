@@ -1,6 +1,6 @@
 /*
  * Small helpers the screens share: the device id, analytics events, player names, finding a child
- * object by name, and keeping the purchases (the licence data) across a profile reset.
+ * object by name, keeping the purchases (the licence data) across a profile reset, times and units.
  */
 using System.Collections.Generic;
 using System.Text;
@@ -188,5 +188,28 @@ public class GameUtil
 			max = camera.WorldToScreenPoint(max);
 		}
 		return new Rect(min.x, min.y, max.x - min.x, max.y - min.y);
+	}
+
+	/// <summary>
+	/// A time as m:ss, or m:ss.hh with the hundredths.
+	/// </summary>
+	public static string getFormattedTime(float seconds, bool withHundredths)
+	{
+		int hundredths = Mathf.FloorToInt(Mathf.Max(0f, seconds) * 100f);
+		string text = (hundredths / 6000) + ":" + (hundredths / 100 % 60).ToString("00");
+		return withHundredths ? text + "." + (hundredths % 100).ToString("00") : text;
+	}
+
+	public static string GetFormatedTimeForAchievement(int seconds)
+	{
+		return getFormattedTime(seconds, false);
+	}
+
+	/// <summary>
+	/// To a tenth of a mile, as the track details show it.
+	/// </summary>
+	public static float KmToMile(float km)
+	{
+		return Mathf.Round(km / 1.609344f * 10f) / 10f;
 	}
 }

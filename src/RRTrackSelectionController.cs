@@ -340,7 +340,7 @@ public class RRTrackSelectionController : UIBase
         {
             switch(PopUpController.INSTANCE.currentPopUp)
             {
-                case PopupType.PT_INFO:
+                case PopupType.InfoPopup:
                     PopUpController.INSTANCE.OnDone();
                     break;
                 default:

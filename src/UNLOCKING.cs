@@ -3,9 +3,31 @@
  * stages, saved through PlayerPrefsExt. A fresh career has the first car, the first track and the
  * first stage of every upgrade; races unlock the further stages.
  */
+using System.Collections.Generic;
+
 public class UNLOCKING
 {
 	private const string KEY_UPGRADE_UNLOCKED = "UPGRADE_UNLOCKED_";
+
+	/// <summary>
+	/// Cash that buys a locked track; the last four career tracks are the premium ones.
+	/// </summary>
+	public static readonly Dictionary<eTrack, int> TRACK_PRICE = new Dictionary<eTrack, int>
+	{
+		{ eTrack.japan1, 0 },
+		{ eTrack.japan2, 4000 },
+		{ eTrack.japan3, 8000 },
+		{ eTrack.canyon1, 12000 },
+		{ eTrack.canyon2, 16000 },
+		{ eTrack.canyon3, 20000 },
+		{ eTrack.sanfrancisco1, 25000 },
+		{ eTrack.sanfrancisco2, 30000 },
+		{ eTrack.sanfrancisco3, 40000 },
+		{ eTrack.alps1, 50000 },
+		{ eTrack.alps2, 60000 },
+		{ eTrack.alps3, 75000 },
+		{ eTrack.parking, 0 }
+	};
 
 	private static string GetUpgradeKey(eUpgrade upgrade, eUpgradeStage stage)
 	{

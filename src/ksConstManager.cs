@@ -38,6 +38,11 @@ public class ksConstManager
 	/// </summary>
 	public const float IAP_TIME_OUT = 10f;
 
+	/// <summary>
+	/// Pixels a finger must move in its last frame for a swipe to change the selection.
+	/// </summary>
+	public const float SHORT_SWIPE_LEN = 20f;
+
 	public const string APP_PLATFORM = "android";
 	public const string APP_VERSION_TYPE = "release";
 
@@ -52,6 +57,7 @@ public class ksConstManager
 	// Race set-up, overridable by CHEATS.
 	public static eCarType CAR_TYPE = eCarType.car_tomahawk_600gt;
 	public static eCarStage CAR_STAGE = eCarStage.CARSTAGE_BASIC;
+	public static eTrack TRACK_TYPE = eTrack.japan1;
 	/// <summary>
 	/// Length of a race, in seconds.
 	/// </summary>
@@ -98,6 +104,18 @@ public class ksConstManager
 
 	public class Session
 	{
+		/// <summary>
+		/// A race was set up (through Reset) and its results are still to be shown.
+		/// </summary>
+		public static bool VALID = false;
+
+		/// <summary>
+		/// A new race: its values back to their start (the tournament's losses are kept).
+		/// </summary>
+		public static void Reset()
+		{
+		}
+
 		public class STAT
 		{
 			/// <summary>

@@ -158,6 +158,15 @@ namespace UnityEngine
         public static void SetAxis(string name, float v) { Input.s_axes[name] = v; }
         public static void SetJoystickNames(string[] names) { Input.s_joystickNames = names ?? new string[0]; }
 
+        /// <summary>A finger down at a screen position (pixels from the bottom left), or moved there; Lift ends it.</summary>
+        public static void Touch(int finger, float x, float y) { Input.s_fedTouches[finger] = new KeyValuePair<Vector2, bool>(new Vector2(x, y), true); }
+
+        public static void Lift(int finger)
+        {
+            if (Input.s_fedTouches.ContainsKey(finger))
+                Input.s_fedTouches[finger] = new KeyValuePair<Vector2, bool>(Input.s_fedTouches[finger].Key, false);
+        }
+
         /// <summary>The platform and device model the game runs on (reset: Android, the stand-in model).</summary>
         public static void SetDevice(RuntimePlatform platform, string model)
         {

@@ -63,6 +63,9 @@ namespace UnityEngine
         internal static readonly List<KeyCode> s_presses = new List<KeyCode>();
         internal static readonly Dictionary<string, float> s_axes = new Dictionary<string, float>();
         internal static string[] s_joystickNames = new string[0];
+        /// <summary>Fed touches by finger id: position, and whether the finger is still down.</summary>
+        internal static readonly SortedDictionary<int, KeyValuePair<Vector2, bool>> s_fedTouches = new SortedDictionary<int, KeyValuePair<Vector2, bool>>();
+        static readonly List<Touch> s_touches = new List<Touch>();
         static HashSet<KeyCode> s_down = new HashSet<KeyCode>();
         static HashSet<KeyCode> s_downBefore = new HashSet<KeyCode>();
         static Dictionary<string, KeyCode> s_names;
@@ -86,6 +89,27 @@ namespace UnityEngine
                     s_presses.Remove(k);
                 }
             }
+            BeginTouches();
+        }
+
+        /// <summary>A fed finger begins, then stays or moves while down; a lifted one ends and is gone the frame after.</summary>
+        static void BeginTouches()
+        {
+            List<Touch> before = new List<Touch>(s_touches);
+            s_touches.Clear();
+            foreach (KeyValuePair<int, KeyValuePair<Vector2, bool>> fed in new List<KeyValuePair<int, KeyValuePair<Vector2, bool>>>(s_fedTouches))
+            {
+                int i = before.FindIndex(t => t.fingerId == fed.Key && t.phase != TouchPhase.Ended);
+                Touch touch = new Touch();
+                touch.fingerId = fed.Key;
+                touch.position = fed.Value.Key;
+                touch.deltaPosition = i >= 0 ? fed.Value.Key - before[i].position : Vector2.zero;
+                touch.tapCount = 1;
+                touch.phase = !fed.Value.Value ? TouchPhase.Ended : i < 0 ? TouchPhase.Began : touch.deltaPosition == Vector2.zero ? TouchPhase.Stationary : TouchPhase.Moved;
+                s_touches.Add(touch);
+                if (!fed.Value.Value)
+                    s_fedTouches.Remove(fed.Key);
+            }
         }
 
         internal static void Reset()
@@ -96,6 +120,8 @@ namespace UnityEngine
             s_down.Clear();
             s_downBefore.Clear();
             s_joystickNames = new string[0];
+            s_fedTouches.Clear();
+            s_touches.Clear();
         }
 
         #region keys
@@ -230,10 +256,10 @@ namespace UnityEngine
         public static bool GetMouseButtonUp(int button) { return GetKeyUp(KeyCode.Mouse0 + button); }
         public static Vector3 mousePosition { get { return Vector3.zero; } }
 
-        /// <summary>No touches are fed in.</summary>
-        public static int touchCount { get { return 0; } }
-        public static Touch[] touches { get { return new Touch[0]; } }
-        public static Touch GetTouch(int index) { return touches[index]; }
+        /// <summary>The fed touches (EngineHost.Touch), as of this frame.</summary>
+        public static int touchCount { get { return s_touches.Count; } }
+        public static Touch[] touches { get { return s_touches.ToArray(); } }
+        public static Touch GetTouch(int index) { return s_touches[index]; }
 
         public static bool multiTouchEnabled { get; set; } = true;
 
