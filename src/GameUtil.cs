@@ -209,4 +209,12 @@ public class GameUtil
 	{
 		return miles * 1.609344f;
 	}
+
+	/// <summary>
+	/// To a tenth of a mile, as the track details show it.
+	/// </summary>
+	public static float KmToMile(float km)
+	{
+		return Mathf.Round(km / 1.609344f * 10f) / 10f;
+	}
 }

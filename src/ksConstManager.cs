@@ -43,6 +43,11 @@ public class ksConstManager
 	/// </summary>
 	public const float IAP_TIME_OUT = 10f;
 
+	/// <summary>
+	/// Pixels a finger must move in its last frame for a swipe to change the selection.
+	/// </summary>
+	public const float SHORT_SWIPE_LEN = 20f;
+
 	public const string APP_PLATFORM = "android";
 	public const string APP_VERSION_TYPE = "release";
 
@@ -57,11 +62,11 @@ public class ksConstManager
 	// Race set-up, overridable by CHEATS.
 	public static eCarType CAR_TYPE = eCarType.car_tomahawk_600gt;
 	public static eCarStage CAR_STAGE = eCarStage.CARSTAGE_BASIC;
+	public static eTrack TRACK_TYPE = eTrack.japan1;
 	/// <summary>
 	/// Length of a race, in seconds.
 	/// </summary>
 	public static float RACE_TIME = 120f;
-	public static eTrack TRACK_TYPE = eTrack.japan1;
 	public static eCarType AICAR_TYPE = eCarType.car_tomahawk_600gt;
 	/// <summary>
 	/// The race styles: in the first (the default) the race time starts when the race does.
@@ -135,6 +140,11 @@ public class ksConstManager
 
 	public class Session
 	{
+		/// <summary>
+		/// A race was set up (through Reset) and its results are still to be shown.
+		/// </summary>
+		public static bool VALID = false;
+
 		/// <summary>
 		/// Game time at the end of the intro and at the end of the race (scaled time: the race runs at
 		/// timeScale 2, so real seconds are half the difference).
