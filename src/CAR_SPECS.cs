@@ -195,12 +195,70 @@ public class CAR_SPECS
 	}
 
 	/// <summary>
-	/// The acceleration tuning slider, 0 (top speed) to 1 (acceleration); 0.5 until the player moves
+	/// The acceleration tuning slider, 0 (acceleration) to 1 (top speed); 0.5 until the player moves
 	/// it.
 	/// </summary>
 	public static float GetAcceleration(eCarType car)
 	{
-		return Mathf.Clamp01(PlayerPrefsExt.GetFloat(KEY_CAR_ACCELERATION + car, 0.5f));
+		return GetTuning(KEY_CAR_ACCELERATION, car);
+	}
+
+	// The other tuning sliders, saved like the acceleration: 0 to 1, 0.5 until the player moves them.
+	private const string KEY_CAR_SUSPENSION = "CAR_SUSPENSION_";
+	private const string KEY_CAR_STEERING = "CAR_STEERING_";
+	private const string KEY_CAR_WEIGHT_DISTRIBUTION = "CAR_WEIGHT_DISTRIBUTION_";
+
+	private static float GetTuning(string key, eCarType car)
+	{
+		return Mathf.Clamp01(PlayerPrefsExt.GetFloat(key + car, 0.5f));
+	}
+
+	private static void SetTuning(string key, eCarType car, float value)
+	{
+		PlayerPrefsExt.SetFloat(key + car, Mathf.Clamp01(value));
+	}
+
+	public static void SetAcceleration(eCarType car, float value)
+	{
+		SetTuning(KEY_CAR_ACCELERATION, car, value);
+	}
+
+	public static float GetSuspensionAdjustment(eCarType car)
+	{
+		return GetTuning(KEY_CAR_SUSPENSION, car);
+	}
+
+	public static void SetSuspensionAdjustment(eCarType car, float value)
+	{
+		SetTuning(KEY_CAR_SUSPENSION, car, value);
+	}
+
+	public static float GetSteeringSensitivity(eCarType car)
+	{
+		return GetTuning(KEY_CAR_STEERING, car);
+	}
+
+	public static void SetSteeringSensitivity(eCarType car, float value)
+	{
+		SetTuning(KEY_CAR_STEERING, car, value);
+	}
+
+	public static float GetWeigthDistribution(eCarType car)
+	{
+		return GetTuning(KEY_CAR_WEIGHT_DISTRIBUTION, car);
+	}
+
+	public static void SetWeigthDistribution(eCarType car, float value)
+	{
+		SetTuning(KEY_CAR_WEIGHT_DISTRIBUTION, car, value);
+	}
+
+	/// <summary>
+	/// The car's data sheet (its texts are language keys numbered by the car's eCarType value).
+	/// </summary>
+	public static sDynoSpec GetCarDynoSpec(eCarType car)
+	{
+		return new sDynoSpec((int)car);
 	}
 
 	public static void initCarProperty()

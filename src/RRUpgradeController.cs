@@ -105,7 +105,7 @@ public class RRUpgradeController : UIBase {
 	private void purchaseFailed()
 	{
 		Dictionary<string,string> parameters = new Dictionary<string, string>();
-		parameters.Add(eLocalyticsKey.IAPFailed.ToString(), RRPlugin.PluginDatabase.Instance.GetProductDefinition(IAPKeys.ProductKeys.app_upgrade).ProductKey);
+		parameters.Add(eLocalyticsKey.IAPFailed.ToString(), RRPlugin.PluginDatabase.Instance.GetProductDefinition(IAPKeys.ProductKeys.full_version_upgrade).ProductKey);
 		RRPlugin.RRPlugins.GetInstance().Analytics.LogEventWithParameters(eLocalyticsEventTag.UpgradeLite.ToString(), parameters);
 		
 		EndPurchase();
@@ -137,7 +137,7 @@ public class RRUpgradeController : UIBase {
 	private void ProcessPurchase()
 	{
 		StartPurchase();
-		string productKey = RRPlugin.PluginDatabase.Instance.GetProductDefinition(IAPKeys.ProductKeys.app_upgrade).ProductKey;
+		string productKey = RRPlugin.PluginDatabase.Instance.GetProductDefinition(IAPKeys.ProductKeys.full_version_upgrade).ProductKey;
 		RRPlugin.RRPlugins.GetInstance().IAP.PurchaseProduct(productKey, 1);
 	}
 	
@@ -224,7 +224,7 @@ public class RRUpgradeController : UIBase {
 	void OnPurchase(){
 		if (RRPlugin.RRApplication.internetReachability != NetworkReachability.NotReachable)
 		{
-			string formattedPrice = RRPlugin.RRPlugins.GetInstance().IAP.GetFormattedPrice(RRPlugin.PluginDatabase.Instance.GetProductDefinition(IAPKeys.ProductKeys.app_upgrade).ProductKey);
+			string formattedPrice = RRPlugin.RRPlugins.GetInstance().IAP.GetFormattedPrice(RRPlugin.PluginDatabase.Instance.GetProductDefinition(IAPKeys.ProductKeys.full_version_upgrade).ProductKey);
 			if (formattedPrice == string.Empty)
 			{
 				PlaySoundById(UISound.SELECTION_SOUND);
@@ -234,7 +234,7 @@ public class RRUpgradeController : UIBase {
 			{
 				PlaySoundById(UISound.POPUP_APPEAR);
 				//ask if player wants to buy
-				string body = string.Format(Language.Get("in_app_popup_desc_purchase_confirm"), Language.Get(IAPController.iapPopupLocalization[IAPKeys.ProductKeys.app_upgrade]), formattedPrice);
+				string body = string.Format(Language.Get("in_app_popup_desc_purchase_confirm"), Language.Get(IAPController.iapPopupLocalization[IAPKeys.ProductKeys.full_version_upgrade]), formattedPrice);
 				PopUpController.INSTANCE.ShowYesNoPopup(Language.Get("in_app_popup_title_purchase"), body, this, "ProcessPurchase", null, 0, false, true);
 			}
 		}

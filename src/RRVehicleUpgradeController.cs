@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using SmartFoxClientAPI.Data;
 using System;
 using RRPlugin;
 using RRMediation;
@@ -178,9 +177,9 @@ public partial class RRVehicleUpgradeController : UIBase
     {
         if(CONST.GetResolutionText(UIType.UIInvalid)=="960")
         {
-            return RRMediation.eSceneAdSize.Leader;   
+            return RRMediation.eSceneAdSize.BANNER_TYPE_728x90;   
         }
-        return RRMediation.eSceneAdSize.Banner; //320 x 50
+        return RRMediation.eSceneAdSize.BANNER_TYPE_320x50; //320 x 50
     }
 
     private void OnPopupDone()

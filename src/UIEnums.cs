@@ -72,3 +72,15 @@ public enum eExtraStat : int
 	partner,
 	sound
 }
+
+/// <summary>
+/// The upgrade screen's tabs; in lower case, the names of the purchase popup's item groups.
+/// </summary>
+public enum eVehicleUpgradeState : int
+{
+	None = 0,
+	TuningUpgrade,
+	EngineUpgrade,
+	DriveTrainUpgrade,
+	HandlingUpgrade
+}

@@ -21,6 +21,12 @@ public class UNLOCKING
 	public const int WINDOWCOLOR_PRICE = 750;
 
 	/// <summary>
+	/// Lets the current car buy every stage of one panel's four upgrades, whatever the career has
+	/// unlocked so far.
+	/// </summary>
+	public const int UNLOCK_ALL_PRICE = 1500;
+
+	/// <summary>
 	/// Per car: the car itself (its stock body), then its three body kits.
 	/// </summary>
 	public static readonly Dictionary<eCarType, int[]> STAGE_PRICE = new Dictionary<eCarType, int[]>

@@ -2,6 +2,7 @@
  * The upgrade rules: each upgrade's panel (category) and the figure it improves (type), how much of
  * a car's figure the upgrades can add, and how that share is split over the upgrades and stages.
  * When every stage of every upgrade of a type is bought, the car reaches its full figure.
+ * Also what each stage costs, and the preview of a stage on offer that the upgrade screen shows.
  */
 public class UPGRADES
 {
@@ -89,5 +90,44 @@ public class UPGRADES
 	public static float GetUpgradeValueRatio(eUpgrade upgrade, eUpgradeStage stage)
 	{
 		return ar_upgradeValueRatio[(int)upgrade, (int)stage];
+	}
+
+	/// <summary>
+	/// The stage's price per eUpgradeCategory (rows) and eUpgradeStage (columns; None costs nothing).
+	/// </summary>
+	private static readonly int[,] ar_upgradePrice = new int[,]
+	{
+		{ 0, 500, 1000, 2000, 4000 },	// Performance
+		{ 0, 400, 800, 1600, 3200 },	// DriveTrain
+		{ 0, 300, 600, 1200, 2400 }	// Handling
+	};
+
+	/// <summary>
+	/// The upgrade screen's preview per eUpgradeType: what the stage on offer would add to the figure.
+	/// </summary>
+	public static float[] TEMP_UPGRADE = new float[4];
+
+	public static void FlushTempUpgrade()
+	{
+		System.Array.Clear(TEMP_UPGRADE, 0, TEMP_UPGRADE.Length);
+	}
+
+	public static int GetUpgradePrice(eUpgrade upgrade, eUpgradeStage stage)
+	{
+		return ar_upgradePrice[(int)GetUpgradeCategory(upgrade), (int)stage];
+	}
+
+	/// <summary>
+	/// The points (percent of the car's full figure, as the stats show it) that the upgrade adds up
+	/// to this stage; 0 at None.
+	/// </summary>
+	public static int GetUpgradeValue(eUpgrade upgrade, eUpgradeStage stage)
+	{
+		float ratio = 0f;
+		for (int j = (int)eUpgradeStage.Stage1; j <= (int)stage; j++)
+		{
+			ratio += ar_upgradeValueRatio[(int)upgrade, j];
+		}
+		return UnityEngine.Mathf.RoundToInt(100f * ratio * ar_upgradeMaxValue[(int)GetUpgradeType(upgrade)]);
 	}
 }

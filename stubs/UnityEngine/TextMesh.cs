@@ -21,5 +21,6 @@ namespace UnityEngine
         public TextAnchor anchor { get; set; }
         public TextAlignment alignment { get; set; }
         public float characterSize { get; set; } = 1f;
+        public Color color { get; set; } = Color.white;
     }
 }
