@@ -66,7 +66,7 @@ public static class Commands
 		return true;
 	}
 
-	// The scene's name, the current input controller, then the visible texts, buttons and toggles.
+	// The scene's name, the current input controller, then the visible texts, buttons, toggles and sliders.
 	public static string Look()
 	{
 		StringBuilder sb = new StringBuilder();
@@ -86,7 +86,8 @@ public static class Commands
 		{
 			if (button.gameObject.activeInHierarchy && !button.IsHidden())
 			{
-				sb.AppendLine("button: " + PathOf(button.transform) + (button.controlState == UIButton.CONTROL_STATE.OVER ? " (highlighted)" : ""));
+				sb.AppendLine("button: " + PathOf(button.transform) + (button.controlState == UIButton.CONTROL_STATE.OVER ? " (highlighted)" : "")
+					+ (button.TruncatedWidth < 1f ? " (shown to " + button.TruncatedWidth.ToString("0.000", CultureInfo.InvariantCulture) + ")" : ""));
 			}
 		}
 		foreach (UIStateToggleBtn toggle in UnityEngine.Object.FindObjectsOfType<UIStateToggleBtn>())
@@ -94,6 +95,13 @@ public static class Commands
 			if (toggle.gameObject.activeInHierarchy && !toggle.IsHidden())
 			{
 				sb.AppendLine("toggle: " + PathOf(toggle.transform) + " = " + toggle.StateName);
+			}
+		}
+		foreach (UISlider slider in UnityEngine.Object.FindObjectsOfType<UISlider>())
+		{
+			if (slider.gameObject.activeInHierarchy && !slider.IsHidden())
+			{
+				sb.AppendLine("slider: " + PathOf(slider.transform) + " = " + slider.Value.ToString("0.00", CultureInfo.InvariantCulture));
 			}
 		}
 		return sb.ToString();

@@ -23,12 +23,22 @@ public static class SceneTable
 		{ "extra", new[] { typeof(LevelLoading), typeof(RRExtraController) } },
 		{ "shop", new[] { typeof(LevelLoading), typeof(IAPController), typeof(RRShopController) } },
 		{ "select_vehicle", new[] { typeof(LevelLoading), typeof(RRVehicleSelectController) } },
+		{ "upgrade_vehicle", new[] { typeof(LevelLoading), typeof(RRVehicleUpgradeController) } },
+		{ "upgrade", new[] { typeof(LevelLoading), typeof(IAPController), typeof(RRUpgradeController) } },
 	};
 
 	// Scene name -> the named objects that the code finds in it, each with the components it has there.
 	static readonly Dictionary<string, (string, Type[])[]> s_objects = new Dictionary<string, (string, Type[])[]>
 	{
 		{ "select_vehicle", new[] { ("PLACE_HOLDER", new Type[0]), ("CAR_TARP", new Type[0]), ("ipad_0001_cam", new Type[0]), ("Iphone_0001_cam", new Type[0]), ("3DCamera", new[] { typeof(Camera), typeof(IndexToFOV) }) } },
+	};
+
+	// The upgrade screen's upgrades, each with its stages STAGE_1..4, by panel.
+	static readonly string[] s_upgradeStages =
+	{
+		"UIEnginePanel/1_AIR_INTAKE", "UIEnginePanel/2_EXHAUST", "UIEnginePanel/3_ECU_MODULE", "UIEnginePanel/4_ENGINE_OIL",
+		"UIDrivetrainPanel/1_CLUTCH", "UIDrivetrainPanel/2_LUBRICANTS", "UIDrivetrainPanel/3_TRANSMISSION", "UIDrivetrainPanel/4_DRIVESHAFT",
+		"UIHandlingPanel/1_TIRES", "UIHandlingPanel/2_SUSPENSIONS", "UIHandlingPanel/3_BRAKE", "UIHandlingPanel/4_WEIGTH"
 	};
 
 	// Blank objects that every scene holds and the code finds by name.
@@ -103,6 +113,17 @@ public static class SceneTable
 		{
 			LabelledButton(instance, "UIButtonLayer/UICancelBtn");
 			LabelledButton(instance, "UIButtonLayer/UIConfirmBtn");
+		}
+		else if (name.StartsWith("PERFMODS_"))
+		{
+			// Each upgrade stage's PURCHASE label, which the upgrade screen dims through its text controller.
+			foreach (string upgrade in s_upgradeStages)
+			{
+				for (int stage = 1; stage <= 4; stage++)
+				{
+					instance.transform.Find(upgrade + "/STAGE_" + stage + "/UITextLayer/PURCHASE").gameObject.AddComponent<RRTextController>();
+				}
+			}
 		}
 		else if (name == "road_mainmenu")
 		{
