@@ -95,6 +95,14 @@ public static class Fresh
 		EngineHost.Frame();
 	}
 
+	/// <summary>Runs until the scene is loaded and its screen has built its prefab, then a second more.</summary>
+	public static void WaitForScreen<T>(string scene) where T : UIBase
+	{
+		RunUntil(() => Application.loadedLevelName == scene, 3);
+		RunUntil(() => UnityEngine.Object.FindObjectOfType<T>().isInit, 1);
+		EngineHost.Seconds(1);
+	}
+
 	public static void RunUntil(Func<bool> done, float maxSeconds = 20f)
 	{
 		for (int i = 0; i < maxSeconds * 30 && !done(); i++)

@@ -18,14 +18,7 @@ public class VehicleSelectTests
 		GameManager.Instance.Player.Money = money;
 		PopUpController screen = PopUpController.INSTANCE;
 		screen.StartCoroutine(screen.LoadLevelByName(eGameState.gamestate_select_vehicle));
-		WaitForScreen<RRVehicleSelectController>(SELECT);
-	}
-
-	static void WaitForScreen<T>(string scene) where T : UIBase
-	{
-		Fresh.RunUntil(() => Application.loadedLevelName == scene, 3);
-		Fresh.RunUntil(() => Object.FindObjectOfType<T>().isInit, 1);
-		EngineHost.Seconds(1);
+		Fresh.WaitForScreen<RRVehicleSelectController>(SELECT);
 	}
 
 	static void Tap(string name, bool wanted = true)
@@ -211,9 +204,9 @@ public class VehicleSelectTests
 		Tap("UIRightBtn");
 		Assert.Equal(" $12,000", GameObject.Find("POPUPS_1280(Clone)/UIRoot/UITextTrack/UITextPrice").GetComponent<SpriteText>().Text);
 		Tap("UIRightBtn");
-		WaitForScreen<RRShopController>("shop");
+		Fresh.WaitForScreen<RRShopController>("shop");
 		Tap("UILeftArrowBtn");
-		WaitForScreen<RRVehicleSelectController>(SELECT);
+		Fresh.WaitForScreen<RRVehicleSelectController>(SELECT);
 
 		Assert.Equal("WINDOW TINT 1", Text("UICarNameText"));
 		Assert.Equal("ON", Screen("UIButtonLayer/UITintColorBtn").GetComponent<UIStateToggleBtn>().StateName);
