@@ -25,6 +25,7 @@ public static class SceneTable
 		{ "select_vehicle", new[] { typeof(LevelLoading), typeof(RRVehicleSelectController) } },
 		{ "upgrade_vehicle", new[] { typeof(LevelLoading), typeof(RRVehicleUpgradeController) } },
 		{ "upgrade", new[] { typeof(LevelLoading), typeof(IAPController), typeof(RRUpgradeController) } },
+		{ "select_course", new[] { typeof(LevelLoading), typeof(RRTrackSelectionController) } },
 	};
 
 	// Scene name -> the named objects that the code finds in it, each with the components it has there.
@@ -62,6 +63,10 @@ public static class SceneTable
 			GameObject cam = new GameObject(name);
 			cam.AddComponent<Camera>();
 		}
+		// The UI camera is orthographic, a unit a pixel around the screen's centre, so UI shapes map to the screen.
+		Camera ui = GameObject.Find("UICamera").GetComponent<Camera>();
+		ui.orthographic = true;
+		ui.orthographicSize = Screen.height / 2f;
 
 		Type[] parts;
 		if (!s_scenes.TryGetValue(scene, out parts))
@@ -125,11 +130,26 @@ public static class SceneTable
 				}
 			}
 		}
+		else if (name.StartsWith("SELECT_COURSE_"))
+		{
+			// The arrows either side of the track's picture (its locked sign): the swipe zone spans them.
+			PlacedButton(instance, "UIButtonLayer/UIMainLeftArrowBtn", -500f, 80f);
+			PlacedButton(instance, "UIButtonLayer/UIMainRightArrowBtn", 500f, 80f);
+			PlacedButton(instance, "UICommonLayer/UILevelLocaked", 0f, 100f);
+		}
 		else if (name == "road_mainmenu")
 		{
 			// The main menu's road holds the car's place, under the object that plays its animation.
 			instance.transform.Find("road_animation/car_ROOT");
 		}
+	}
+
+	// A square button of the given size, centred at x on the screen's middle line (in pixels).
+	static void PlacedButton(GameObject prefab, string path, float x, float size)
+	{
+		UIButton button = prefab.transform.Find(path).gameObject.AddComponent<UIButton>();
+		button.SetOffset(new Vector3(x, 0f, 0f));
+		button.width = button.height = size;
 	}
 
 	// A button whose label the code sets through UIButtonExtention: button, label and extension.
