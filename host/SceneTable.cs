@@ -23,6 +23,8 @@ public static class SceneTable
 		{ "extra", new[] { typeof(LevelLoading), typeof(RRExtraController) } },
 		{ "shop", new[] { typeof(LevelLoading), typeof(IAPController), typeof(RRShopController) } },
 		{ "select_vehicle", new[] { typeof(LevelLoading), typeof(RRVehicleSelectController) } },
+		{ "upgrade_vehicle", new[] { typeof(LevelLoading), typeof(RRVehicleUpgradeController) } },
+		{ "upgrade", new[] { typeof(LevelLoading), typeof(IAPController), typeof(RRUpgradeController) } },
 		{ "select_course", new[] { typeof(LevelLoading), typeof(RRTrackSelectionController) } },
 	};
 
@@ -35,6 +37,14 @@ public static class SceneTable
 	// Every track scene (track_1 to track_13, each quality's): the race's controllers, and the
 	// blank objects the race finds by name (BuildTrack).
 	static readonly Type[] s_trackParts = { typeof(LevelLoading), typeof(GameController), typeof(HUDController) };
+
+	// The upgrade screen's upgrades, each with its stages STAGE_1..4, by panel.
+	static readonly string[] s_upgradeStages =
+	{
+		"UIEnginePanel/1_AIR_INTAKE", "UIEnginePanel/2_EXHAUST", "UIEnginePanel/3_ECU_MODULE", "UIEnginePanel/4_ENGINE_OIL",
+		"UIDrivetrainPanel/1_CLUTCH", "UIDrivetrainPanel/2_LUBRICANTS", "UIDrivetrainPanel/3_TRANSMISSION", "UIDrivetrainPanel/4_DRIVESHAFT",
+		"UIHandlingPanel/1_TIRES", "UIHandlingPanel/2_SUSPENSIONS", "UIHandlingPanel/3_BRAKE", "UIHandlingPanel/4_WEIGTH"
+	};
 
 	// Blank objects that every scene holds and the code finds by name.
 	static readonly string[] s_cameras = { "Main Camera", "UICamera" };
@@ -170,6 +180,17 @@ public static class SceneTable
 		{
 			LabelledButton(instance, "UIButtonLayer/UICancelBtn");
 			LabelledButton(instance, "UIButtonLayer/UIConfirmBtn");
+		}
+		else if (name.StartsWith("PERFMODS_"))
+		{
+			// Each upgrade stage's PURCHASE label, which the upgrade screen dims through its text controller.
+			foreach (string upgrade in s_upgradeStages)
+			{
+				for (int stage = 1; stage <= 4; stage++)
+				{
+					instance.transform.Find(upgrade + "/STAGE_" + stage + "/UITextLayer/PURCHASE").gameObject.AddComponent<RRTextController>();
+				}
+			}
 		}
 		else if (name.StartsWith("SELECT_COURSE_"))
 		{
