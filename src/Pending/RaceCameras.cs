@@ -20,6 +20,10 @@ public class CameraFollow : CameraBase
 	public void setPlayerRef(carController newRef)
 	{
 	}
+
+	public void ForceUpdate()
+	{
+	}
 }
 
 public class CameraClosest : CameraBase

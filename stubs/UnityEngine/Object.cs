@@ -107,6 +107,7 @@ namespace UnityEngine
         /// <summary>Takes effect at the end of the frame (or t seconds of game time later).</summary>
         public static void Destroy(Object obj) { Engine.Destroy(obj, 0f); }
         public static void Destroy(Object obj, float t) { Engine.Destroy(obj, t); }
+        public static void DestroyObject(Object obj) { Destroy(obj); }
 
         public static void DestroyImmediate(Object obj)
         {
