@@ -1,5 +1,8 @@
 // Stands in for the engine's immediate-mode GUI (GUI, GUILayout, GUIStyle): nothing is drawn,
-// values are kept, and buttons are never pressed.
+// values are kept, and buttons are never pressed. The labels of the last frame's OnGUI are kept
+// as the screen would show them (GUI.Labels).
+using System.Collections.Generic;
+
 namespace UnityEngine
 {
     public enum TextAnchor
@@ -42,8 +45,27 @@ namespace UnityEngine
         public static Color contentColor { get; set; } = Color.white;
         public static Color backgroundColor { get; set; } = Color.white;
 
-        public static void Label(Rect position, string text) { }
-        public static void Label(Rect position, string text, GUIStyle style) { }
+        static List<string> s_labels = new List<string>();
+        static int s_labelFrame = -1;
+
+        /// <summary>The texts of the labels drawn in the last frame.</summary>
+        public static IList<string> Labels
+        {
+            get { return s_labelFrame == (EngineHost.s_inFrame ? Time.frameCount : Time.frameCount - 1) ? s_labels : new List<string>(); }
+        }
+
+        internal static void Draw(string text)
+        {
+            if (s_labelFrame != Time.frameCount)
+            {
+                s_labels.Clear();
+                s_labelFrame = Time.frameCount;
+            }
+            s_labels.Add(text);
+        }
+
+        public static void Label(Rect position, string text) { Draw(text); }
+        public static void Label(Rect position, string text, GUIStyle style) { Draw(text); }
         public static bool Button(Rect position, string text) { return false; }
         public static bool Button(Rect position, string text, GUIStyle style) { return false; }
     }
@@ -60,6 +82,6 @@ namespace UnityEngine
         public static void EndHorizontal() { }
         public static Vector2 BeginScrollView(Vector2 scrollPosition, params GUILayoutOption[] options) { return scrollPosition; }
         public static void EndScrollView() { }
-        public static void Label(string text, params GUILayoutOption[] options) { }
+        public static void Label(string text, params GUILayoutOption[] options) { GUI.Draw(text); }
     }
 }
