@@ -133,6 +133,19 @@ public class RaceTests
 	}
 
 	[Fact]
+	public void APluggedInGamepadDrivesTheCarWithItsButtonAndStick()
+	{
+		StartRunning(ePlayMode.playmode_career, () => EngineHost.SetDevice(RuntimePlatform.WindowsPlayer, "PC"));
+		EngineHost.SetJoystickNames(new[] { "Gamepad" });
+		Fresh.RunUntil(() => RRInput.Instance.CurrentController.Type() == eControllerType.Joystick, 5);
+		EngineHost.HoldKey(KeyCode.JoystickButton0, true);
+		EngineHost.SetAxis("Horizontal", 0.6f);
+		EngineHost.Seconds(1.5f);
+		Assert.Equal(0.6f, Car.Steer, 3);
+		Assert.True(Car.MySpeed > 10f && Car.transform.position.x > 0.5f);
+	}
+
+	[Fact]
 	public void TiltOrTheOnScreenWheelAndPedalsDriveTheCarAsTheSettingsChoose()
 	{
 		// Tilt steering and automatic acceleration: the car goes off by itself and turns with the device.
