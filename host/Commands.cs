@@ -72,7 +72,7 @@ public static class Commands
 		return true;
 	}
 
-	// The scene's name, the current input controller, then the visible texts and buttons.
+	// The scene's name, the current input controller, then the visible texts, buttons, toggles and sliders.
 	public static string Look()
 	{
 		StringBuilder sb = new StringBuilder();
@@ -88,22 +88,26 @@ public static class Commands
 				sb.AppendLine("text: " + PathOf(text.transform) + " = " + Drawn(text));
 			}
 		}
-		foreach (UIControl control in UnityEngine.Object.FindObjectsOfType<UIControl>())
-		{
-			if (control.gameObject.activeInHierarchy && !control.IsHidden() && control is UIStateToggleBtn)
-			{
-				sb.AppendLine("toggle: " + PathOf(control.transform) + " = " + ((UIStateToggleBtn)control).StateName);
-			}
-			else if (control.gameObject.activeInHierarchy && !control.IsHidden() && control is UISlider)
-			{
-				sb.AppendLine("slider: " + PathOf(control.transform) + " = " + ((UISlider)control).Value.ToString("0.00", CultureInfo.InvariantCulture));
-			}
-		}
 		foreach (UIButton button in UnityEngine.Object.FindObjectsOfType<UIButton>())
 		{
 			if (button.gameObject.activeInHierarchy && !button.IsHidden())
 			{
-				sb.AppendLine("button: " + PathOf(button.transform) + (button.controlState == UIButton.CONTROL_STATE.OVER ? " (highlighted)" : ""));
+				sb.AppendLine("button: " + PathOf(button.transform) + (button.controlState == UIButton.CONTROL_STATE.OVER ? " (highlighted)" : "")
+					+ (button.TruncatedWidth < 1f ? " (shown to " + button.TruncatedWidth.ToString("0.000", CultureInfo.InvariantCulture) + ")" : ""));
+			}
+		}
+		foreach (UIStateToggleBtn toggle in UnityEngine.Object.FindObjectsOfType<UIStateToggleBtn>())
+		{
+			if (toggle.gameObject.activeInHierarchy && !toggle.IsHidden())
+			{
+				sb.AppendLine("toggle: " + PathOf(toggle.transform) + " = " + toggle.StateName);
+			}
+		}
+		foreach (UISlider slider in UnityEngine.Object.FindObjectsOfType<UISlider>())
+		{
+			if (slider.gameObject.activeInHierarchy && !slider.IsHidden())
+			{
+				sb.AppendLine("slider: " + PathOf(slider.transform) + " = " + slider.Value.ToString("0.00", CultureInfo.InvariantCulture));
 			}
 		}
 		return sb.ToString();

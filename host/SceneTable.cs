@@ -22,7 +22,29 @@ public static class SceneTable
 		{ "tutorial", new Type[0] },
 		{ "extra", new[] { typeof(LevelLoading), typeof(RRExtraController) } },
 		{ "shop", new[] { typeof(LevelLoading), typeof(IAPController), typeof(RRShopController) } },
+		{ "select_vehicle", new[] { typeof(LevelLoading), typeof(RRVehicleSelectController) } },
+		{ "upgrade_vehicle", new[] { typeof(LevelLoading), typeof(RRVehicleUpgradeController) } },
+		{ "upgrade", new[] { typeof(LevelLoading), typeof(IAPController), typeof(RRUpgradeController) } },
+		{ "select_course", new[] { typeof(LevelLoading), typeof(RRTrackSelectionController) } },
 		{ "game_options", new[] { typeof(LevelLoading), typeof(IAPController), typeof(RRGameSettingsController) } },
+	};
+
+	// Scene name -> the named objects that the code finds in it, each with the components it has there.
+	static readonly Dictionary<string, (string, Type[])[]> s_objects = new Dictionary<string, (string, Type[])[]>
+	{
+		{ "select_vehicle", new[] { ("PLACE_HOLDER", new Type[0]), ("CAR_TARP", new Type[0]), ("ipad_0001_cam", new Type[0]), ("Iphone_0001_cam", new Type[0]), ("3DCamera", new[] { typeof(Camera), typeof(IndexToFOV) }) } },
+	};
+
+	// Every track scene (track_1 to track_13, each quality's): the race's controllers, and the
+	// blank objects the race finds by name (BuildTrack).
+	static readonly Type[] s_trackParts = { typeof(LevelLoading), typeof(GameController), typeof(HUDController) };
+
+	// The upgrade screen's upgrades, each with its stages STAGE_1..4, by panel.
+	static readonly string[] s_upgradeStages =
+	{
+		"UIEnginePanel/1_AIR_INTAKE", "UIEnginePanel/2_EXHAUST", "UIEnginePanel/3_ECU_MODULE", "UIEnginePanel/4_ENGINE_OIL",
+		"UIDrivetrainPanel/1_CLUTCH", "UIDrivetrainPanel/2_LUBRICANTS", "UIDrivetrainPanel/3_TRANSMISSION", "UIDrivetrainPanel/4_DRIVESHAFT",
+		"UIHandlingPanel/1_TIRES", "UIHandlingPanel/2_SUSPENSIONS", "UIHandlingPanel/3_BRAKE", "UIHandlingPanel/4_WEIGTH"
 	};
 
 	// Blank objects that every scene holds and the code finds by name.
@@ -36,7 +58,41 @@ public static class SceneTable
 
 	public static bool Has(string scene)
 	{
-		return s_scenes.ContainsKey(scene);
+		return s_scenes.ContainsKey(scene) || IsTrack(scene);
+	}
+
+	static bool IsTrack(string scene)
+	{
+		eGameState state = GameManager.GetLevelState(scene.Replace("_lowres", string.Empty).Replace("_large", string.Empty));
+		return state >= eGameState.gamestate_track_1 && state <= eGameState.gamestate_track_13;
+	}
+
+	// The tracks' art and layout are absent; every track has this one: a straight road north from
+	// the start, checkpoints every 250 m to the finish at 2 km, spawn points on it, replay cameras, and the
+	// environment with its sections.
+	static void BuildTrack()
+	{
+		Place("startposition_1", 0f, 0f);
+		Place("startposition_2", 4f, 0f);
+		GameObject environment = Place("environment", 0f, 0f);
+		environment.transform.parent = Place("rootenv", 0f, 0f).transform;
+		for (int i = 1; i <= 8; i++)
+		{
+			Place(string.Format("checkpoint_{0:D2}", i), 0f, 250f * i);
+		}
+		for (int i = 1; i <= 3; i++)
+		{
+			Place(string.Format("spawnpoint_{0:D2}", i), 0f, 750f * (i - 1));
+			Place(string.Format("replaycam_{0:D2}", i), 20f, 600f * i - 300f).tag = "replayCam";
+			Place(string.Format("section_{0:D2}", i), 0f, 700f * (i - 1)).transform.parent = environment.transform;
+		}
+	}
+
+	static GameObject Place(string name, float x, float z)
+	{
+		GameObject go = new GameObject(name);
+		go.transform.position = new Vector3(x, 0f, z);
+		return go;
 	}
 
 	static void Build(string scene)
@@ -45,10 +101,20 @@ public static class SceneTable
 		{
 			GameObject cam = new GameObject(name);
 			cam.AddComponent<Camera>();
+			cam.tag = name == "Main Camera" ? "MainCamera" : cam.tag;
 		}
+		// The UI camera is orthographic, a unit a pixel around the screen's centre, so UI shapes map to the screen.
+		Camera ui = GameObject.Find("UICamera").GetComponent<Camera>();
+		ui.orthographic = true;
+		ui.orthographicSize = Screen.height / 2f;
 
 		Type[] parts;
-		if (!s_scenes.TryGetValue(scene, out parts))
+		if (IsTrack(scene))
+		{
+			BuildTrack();
+			parts = s_trackParts;
+		}
+		else if (!s_scenes.TryGetValue(scene, out parts))
 		{
 			Debug.LogWarning("Scene table: no scene named " + scene);
 			return;
@@ -56,6 +122,18 @@ public static class SceneTable
 		foreach (Type part in parts)
 		{
 			new GameObject(part.Name).AddComponent(part);
+		}
+		(string, Type[])[] objects;
+		if (s_objects.TryGetValue(scene, out objects))
+		{
+			foreach ((string name, Type[] components) in objects)
+			{
+				GameObject named = new GameObject(name);
+				foreach (Type component in components)
+				{
+					named.AddComponent(component);
+				}
+			}
 		}
 	}
 
@@ -69,6 +147,24 @@ public static class SceneTable
 			cam.AddComponent<Camera>();
 			cam.transform.parent = instance.transform;
 			instance.AddComponent<RRLoadingScreenController>();
+		}
+		else if (name.StartsWith("INGAMEHUD_"))
+		{
+			// The HUD's texts, its slide angle indicator with the button it turns, its intro bars.
+			foreach (string text in new[] { "TEXT_SPEED", "TEXT_SPEEDBONUS", "TEXT_TIMER", "TEXT_PROGRESS", "TEXT_OPPONENT", "TEXT_TOTAL_SCORE_OPPONENT" })
+			{
+				instance.transform.Find("HUD_TEXTS/" + text).gameObject.AddComponent<SpriteText>();
+			}
+			instance.transform.Find("HUD_CARANGLE_INDICATOR/INDICATOR").gameObject.AddComponent<UIButton>();
+			instance.transform.Find("HUD_CINEMATIC").gameObject.AddComponent<CinematicBars>();
+		}
+		else if (name.StartsWith("HUD_PAUSE_MENU_"))
+		{
+			instance.AddComponent<PauseMenuController>();
+		}
+		else if (name.StartsWith("FADE_IN_"))
+		{
+			instance.AddComponent<FadeIn>();
 		}
 		else if (name.StartsWith("EXTRA_"))
 		{
@@ -113,6 +209,24 @@ public static class SceneTable
 			value.AddComponent<AlignAfterLabel>().m_refLabelGO = rowName;
 			value.SetActive(true);
 		}
+		else if (name.StartsWith("PERFMODS_"))
+		{
+			// Each upgrade stage's PURCHASE label, which the upgrade screen dims through its text controller.
+			foreach (string upgrade in s_upgradeStages)
+			{
+				for (int stage = 1; stage <= 4; stage++)
+				{
+					instance.transform.Find(upgrade + "/STAGE_" + stage + "/UITextLayer/PURCHASE").gameObject.AddComponent<RRTextController>();
+				}
+			}
+		}
+		else if (name.StartsWith("SELECT_COURSE_"))
+		{
+			// The arrows either side of the track's picture (its locked sign): the swipe zone spans them.
+			PlacedButton(instance, "UIButtonLayer/UIMainLeftArrowBtn", -500f, 80f);
+			PlacedButton(instance, "UIButtonLayer/UIMainRightArrowBtn", 500f, 80f);
+			PlacedButton(instance, "UICommonLayer/UILevelLocaked", 0f, 100f);
+		}
 		else if (name == "road_mainmenu")
 		{
 			// The main menu's road holds the car's place, under the object that plays its animation.
@@ -131,6 +245,14 @@ public static class SceneTable
 		label.GetComponent<SpriteText>().maxWidth = maxWidth;
 		label.GetComponent<SpriteText>().maxHeight = maxHeight;
 		return label;
+	}
+
+	// A square button of the given size, centred at x on the screen's middle line (in pixels).
+	static void PlacedButton(GameObject prefab, string path, float x, float size)
+	{
+		UIButton button = prefab.transform.Find(path).gameObject.AddComponent<UIButton>();
+		button.SetOffset(new Vector3(x, 0f, 0f));
+		button.width = button.height = size;
 	}
 
 	// A button whose label the code sets through UIButtonExtention: button, label and extension.

@@ -2,7 +2,8 @@
  * The cars: their unlock order, their fully upgraded figures, which of them are unlocked, the
  * current car and each car's acceleration tuning, saved through PlayerPrefsExt. An index is a
  * position in the unlock order. A fresh career has only the first car unlocked. Also each car's
- * engine sound set and paints, and the showroom car that the menus show, built with its costume.
+ * engine sound set and paints, the showroom car that the menus show, built with its costume, and
+ * the race's cars, made from the car's model.
  */
 using UnityEngine;
 
@@ -12,13 +13,11 @@ public class CAR_SPECS
 	private const string KEY_CURRENT_CAR_INDEX = "CURRENT_CAR_INDEX";
 	private const string KEY_CAR_ACCELERATION = "CAR_ACCELERATION_";
 
-	// The showroom car prefab, its parts' object names and the wheel models.
+	// The showroom car prefab, its body kits' object name, the main menu's tyre smoke and the lens flares' layer.
 	private const string SHOWROOM_CAR_PATH = "Prefabs/Cars/Showroom/";
-	private const string WHEEL_MODEL_PATH = "Prefabs/Cars/Wheels/wheel_";
 	private const string MAIN_MENU_SMOKE_PATH = "Prefabs/UI/Effects/tiresmoke_mainmenu";
 	private const string BODY_KIT_NAME = "bodykit_";
-	private const string SPOILER_NAME = "spoiler_";
-	private const int SPOILER_COUNT = 4;
+	private const int LENSFLARE_LAYER = 11;
 
 	/// <summary>
 	/// What the car sounds like and the paints it comes in.
@@ -197,12 +196,70 @@ public class CAR_SPECS
 	}
 
 	/// <summary>
-	/// The acceleration tuning slider, 0 (top speed) to 1 (acceleration); 0.5 until the player moves
+	/// The acceleration tuning slider, 0 (acceleration) to 1 (top speed); 0.5 until the player moves
 	/// it.
 	/// </summary>
 	public static float GetAcceleration(eCarType car)
 	{
-		return Mathf.Clamp01(PlayerPrefsExt.GetFloat(KEY_CAR_ACCELERATION + car, 0.5f));
+		return GetTuning(KEY_CAR_ACCELERATION, car);
+	}
+
+	// The other tuning sliders, saved like the acceleration: 0 to 1, 0.5 until the player moves them.
+	private const string KEY_CAR_SUSPENSION = "CAR_SUSPENSION_";
+	private const string KEY_CAR_STEERING = "CAR_STEERING_";
+	private const string KEY_CAR_WEIGHT_DISTRIBUTION = "CAR_WEIGHT_DISTRIBUTION_";
+
+	private static float GetTuning(string key, eCarType car)
+	{
+		return Mathf.Clamp01(PlayerPrefsExt.GetFloat(key + car, 0.5f));
+	}
+
+	private static void SetTuning(string key, eCarType car, float value)
+	{
+		PlayerPrefsExt.SetFloat(key + car, Mathf.Clamp01(value));
+	}
+
+	public static void SetAcceleration(eCarType car, float value)
+	{
+		SetTuning(KEY_CAR_ACCELERATION, car, value);
+	}
+
+	public static float GetSuspensionAdjustment(eCarType car)
+	{
+		return GetTuning(KEY_CAR_SUSPENSION, car);
+	}
+
+	public static void SetSuspensionAdjustment(eCarType car, float value)
+	{
+		SetTuning(KEY_CAR_SUSPENSION, car, value);
+	}
+
+	public static float GetSteeringSensitivity(eCarType car)
+	{
+		return GetTuning(KEY_CAR_STEERING, car);
+	}
+
+	public static void SetSteeringSensitivity(eCarType car, float value)
+	{
+		SetTuning(KEY_CAR_STEERING, car, value);
+	}
+
+	public static float GetWeigthDistribution(eCarType car)
+	{
+		return GetTuning(KEY_CAR_WEIGHT_DISTRIBUTION, car);
+	}
+
+	public static void SetWeigthDistribution(eCarType car, float value)
+	{
+		SetTuning(KEY_CAR_WEIGHT_DISTRIBUTION, car, value);
+	}
+
+	/// <summary>
+	/// The car's data sheet (its texts are language keys numbered by the car's eCarType value).
+	/// </summary>
+	public static sDynoSpec GetCarDynoSpec(eCarType car)
+	{
+		return new sDynoSpec((int)car);
 	}
 
 	public static void initCarProperty()
@@ -229,6 +286,40 @@ public class CAR_SPECS
 	}
 
 	/// <summary>
+	/// The car's name as shown: its type without the "car_" prefix, in capitals.
+	/// </summary>
+	public static string GetCarNameByIndex(eCarType car)
+	{
+		return car.ToString().Substring(4).Replace('_', ' ').ToUpperInvariant();
+	}
+
+	/// <summary>
+	/// Every body kit takes the car's paint; a car with a single paint has none to choose.
+	/// </summary>
+	public static bool IsCarColorChangeable(eCarType car, eCarStage stage)
+	{
+		return GetCarSpecs(car).Colors.Length > 1;
+	}
+
+	/// <summary>
+	/// Every wheel takes a colour; the other items (a car, a body kit, a spoiler) have none.
+	/// </summary>
+	public static bool IsWheelColorChangeable(eItemKeys item)
+	{
+		return item >= eItemKeys.wheel_first && item < eItemKeys.spoiler_first;
+	}
+
+	/// <summary>
+	/// Lets the car hide the lens flares behind it: its collision mesh joins the flares' layer.
+	/// </summary>
+	public static void AddLensFlareCollider(GameObject car)
+	{
+		GameObject carCol = car.transform.Find("car_col").gameObject;
+		carCol.layer = LENSFLARE_LAYER;
+		carCol.AddComponent<MeshCollider>();
+	}
+
+	/// <summary>
 	/// The car as the menus show it: its showroom prefab with the costume's body kit, spoiler
 	/// (0 is none) and wheel model on each wheel. With applyColors it is also painted: the body in
 	/// bodyColor, the wheels and windows in the costume's colours.
@@ -240,16 +331,8 @@ public class CAR_SPECS
 		{
 			carGO.transform.Find(BODY_KIT_NAME + kit).gameObject.SetActive(kit == costume.bodyKit);
 		}
-		for (int spoiler = 1; spoiler < SPOILER_COUNT; spoiler++)
-		{
-			carGO.transform.Find(SPOILER_NAME + spoiler).gameObject.SetActive(spoiler == costume.spoiler);
-		}
-		for (int i = 0; i < ar_wheelNames.Length; i++)
-		{
-			GameObject model = Object.Instantiate(Resources.Load(WHEEL_MODEL_PATH + costume.wheel)) as GameObject;
-			model.transform.parent = carGO.transform.Find(ar_wheelNames[i]);
-			model.transform.localPosition = Vector3.zero;
-		}
+		CAR_CUSTOMIZATION.CustomizeCarSpoiler(ref carGO, car, costume.spoiler, true);
+		WHEEL_SPECS.ApplyWheelShader(carGO, car, true, costume);
 
 		if (applyColors)
 		{
@@ -281,5 +364,71 @@ public class CAR_SPECS
 		smoke.transform.localPosition = (car.transform.Find(GetWheelName(eCarWheel.RearLeft)).localPosition
 			+ car.transform.Find(GetWheelName(eCarWheel.RearRight)).localPosition) / 2f;
 		return smoke.GetComponent<ParticleSystem>();
+	}
+
+	public const string CARNAME_PLAYER = "PlayerCar";
+	public const string CARNAME_AI = "AICar";
+	public const string CARNAME_REMOTE = "RemoteCar";
+	public const string HEAD_FLARE_NAME = "flare_head";
+	private const string TAIL_FLARE_NAME = "flare_tail";
+
+	/// <summary>
+	/// The race's cars: the car's model, with a Rigidbody, its sounds, the driver's controller and the
+	/// driver (whose steering wheel turns with the car's steering) in its body.
+	/// </summary>
+	private static GameObject CreateRaceCar(eCarType car, string name, eCarDriver role, System.Type driver)
+	{
+		GameObject go = (GameObject)Object.Instantiate(Resources.Load("Prefabs/Cars/" + car));
+		go.name = name;
+		go.AddComponent<Rigidbody>();
+		SetupSound(ref go, role).Init(GetCarSpecs(car).CarSoundType, true);
+		go.AddComponent(driver);
+		go.transform.Find("body/driver").gameObject.AddComponent<DriverController>();
+		return go;
+	}
+
+	public static GameObject CreatePlayerCarPrefab()
+	{
+		return CreateRaceCar(CONST.CAR_TYPE, CARNAME_PLAYER, eCarDriver.player, typeof(carController));
+	}
+
+	public static GameObject CreateAICarPrefab()
+	{
+		return CreateRaceCar(CONST.AICAR_TYPE, CARNAME_AI, eCarDriver.ai, typeof(AICar));
+	}
+
+	/// <summary>
+	/// The remote player's car (its look is the model's own).
+	/// </summary>
+	public static GameObject CreateRemoteCarPrefab(eCarType car, CarCostume costume)
+	{
+		return CreateRaceCar(car, CARNAME_REMOTE, eCarDriver.remote, typeof(carRemote));
+	}
+
+	/// <summary>
+	/// Lens flares of the given scale on the car's headlights (carBase.ActivateHeadLightLensFlares
+	/// shows and hides them) and on its tail lights.
+	/// </summary>
+	public static void AddLensFlares(GameObject car, float scale, bool headLights, bool tailLights)
+	{
+		for (int side = -1; side <= 1; side += 2)
+		{
+			if (headLights)
+			{
+				AddFlare(car, HEAD_FLARE_NAME, new Vector3(0.7f * side, 0.6f, 2.1f), scale);
+			}
+			if (tailLights)
+			{
+				AddFlare(car, TAIL_FLARE_NAME, new Vector3(0.7f * side, 0.7f, -2.1f), scale);
+			}
+		}
+	}
+
+	private static void AddFlare(GameObject car, string name, Vector3 position, float scale)
+	{
+		GameObject flare = new GameObject(name + (position.x < 0f ? "_L" : "_R"));
+		flare.transform.parent = car.transform;
+		flare.transform.localPosition = position;
+		flare.transform.localScale = Vector3.one * scale;
 	}
 }

@@ -3,9 +3,16 @@
  * looping clip for each rev band (idle, low, mid, high) and one for off-throttle. UpdateMotor
  * plays the loop of the revs and the engine load, pitched by the revs against the revs it was
  * recorded at, at its volume from GAME_SETTINGS.GetCarVolume times VolumeEngineMult and the
- * player's engine volume setting.
+ * player's engine volume setting. In the race the engine fades in or out (SetFadeState: the end of
+ * the race, the replay) and is heard over the distances the race sets.
  */
 using UnityEngine;
+
+public enum eFadeState
+{
+	In = 0,
+	Out
+}
 
 public class CarSoundController : MonoBehaviour
 {
@@ -21,7 +28,13 @@ public class CarSoundController : MonoBehaviour
 	/// </summary>
 	private static readonly float[] ar_loopRpm = new float[] { 900f, 2200f, 4000f, 6000f, 3000f };
 
+	/// <summary>
+	/// Real seconds for a fade.
+	/// </summary>
+	private const float FADE_TIME = 1f;
+
 	public float VolumeEngineMult = 1f;
+	private float m_fadeTarget = -1f;
 
 	private eCarSoundType m_soundType;
 	private AudioClip[] m_loops;
@@ -110,5 +123,33 @@ public class CarSoundController : MonoBehaviour
 	public void DoTireStart()
 	{
 		m_tires.Play();
+	}
+
+	/// <summary>
+	/// From now on the engine's volume (VolumeEngineMult) goes up to full or down to silence.
+	/// </summary>
+	public void SetFadeState(eFadeState state)
+	{
+		m_fadeTarget = state == eFadeState.In ? 1f : 0f;
+	}
+
+	void Update()
+	{
+		if (m_fadeTarget >= 0f)
+		{
+			VolumeEngineMult = Mathf.MoveTowards(VolumeEngineMult, m_fadeTarget, Time.unscaledDeltaTime / FADE_TIME);
+		}
+	}
+
+	public void SetMinDistance(float distance)
+	{
+		m_engine.minDistance = distance;
+		m_tires.minDistance = distance;
+	}
+
+	public void SetMaxDistance(float distance)
+	{
+		m_engine.maxDistance = distance;
+		m_tires.maxDistance = distance;
 	}
 }

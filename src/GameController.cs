@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 
 using DeltaDNA;
-using Mime;
 using Sfs2X;
 using Sfs2X.Core;
 using Sfs2X.Entities;
@@ -11,6 +10,7 @@ using Sfs2X.Entities.Data;
 using Sfs2X.Entities.Variables;
 using Sfs2X.Requests;
 using System;
+using RRPlugin;
 
 ///<summary>
 ///Creates player car and manages all aspects of a single game level.
@@ -1422,12 +1422,12 @@ public class GameController : MonoBehaviour {
         Time.timeScale = 2;
         if (aPlayerRef != null && aPlayerRef.carSounds != null)
         {
-            aPlayerRef.carSounds.ForceMute(true);
+            aPlayerRef.carSounds.SetMute(true);
         }
 
         if(aRemoteCarRef != null && aRemoteCarRef.carSounds != null)
         {
-            aRemoteCarRef.carSounds.ForceMute(true);
+            aRemoteCarRef.carSounds.SetMute(true);
         }        
 
         //go to lobby

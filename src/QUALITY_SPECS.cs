@@ -1,15 +1,43 @@
 /*
  * What the device class allows. Slow devices load the low-resolution version of a track scene and
  * large-screen devices the large one; every other class, a desktop included, the plain scene.
+ * The slow classes also get the low track quality, without the race's extras (dynamic objects,
+ * sliding HUD bonus texts); the replay recorder (Kamcord) is an iOS feature.
  * Slow devices also draw no glow under the texts and filter the fonts' textures by point.
  */
 using UnityEngine;
 
+public enum eTrackQuality : int
+{
+	low = 0,
+	high
+}
+
 public class QUALITY_SPECS
 {
+	public static eTrackQuality GetTrackQuality()
+	{
+		return GetTrackQualitySuffix() == "_lowres" ? eTrackQuality.low : eTrackQuality.high;
+	}
+
+	public static bool HasDynamicObjects()
+	{
+		return GetTrackQuality() == eTrackQuality.high;
+	}
+
+	public static bool HasHUDBonusSlidingEffect()
+	{
+		return GetTrackQuality() == eTrackQuality.high;
+	}
+
+	public static bool HasKamcord()
+	{
+		return false;
+	}
+
 	public static bool HasIngameGlow()
 	{
-		return GetTrackQualitySuffix() != "_lowres";
+		return GetTrackQuality() == eTrackQuality.high;
 	}
 
 	public static FilterMode GetFontFilterMode()

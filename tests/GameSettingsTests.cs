@@ -20,14 +20,13 @@ public class GameSettingsTests
 	static RRGameSettingsController OpenFromMenu()
 	{
 		Tap("UIOptionsBtn");
-		Fresh.RunUntil(() => Application.loadedLevelName == "game_options", 3);
-		return Screen();
+		return Shown();
 	}
 
-	// The options screen once it is built (a new one after a reload).
-	static RRGameSettingsController Screen()
+	// The options screen once its scene is loaded and its prefab built.
+	static RRGameSettingsController Shown()
 	{
-		Fresh.RunUntil(() => Object.FindObjectOfType<RRGameSettingsController>() != null && Object.FindObjectOfType<RRGameSettingsController>().isInit, 3);
+		Fresh.WaitForScreen<RRGameSettingsController>("game_options");
 		return Object.FindObjectOfType<RRGameSettingsController>();
 	}
 
@@ -221,12 +220,13 @@ public class GameSettingsTests
 	[Fact]
 	public void ResetAfterAConfirmStartsTheProfileAgainKeepingNameAndLanguage()
 	{
-		Open();
+		RRGameSettingsController screen = Open();
 		GameManager.Instance.Player.Money = 99999;
 		GameManager.Instance.Player.Name = "DRIFTER";
 		Tap("UILanguageBtn");
 		Tap("FR");
-		Screen();
+		Fresh.RunUntil(() => screen == null, 3);
+		Shown();
 		Tap("UIGameSettingsBtn");
 		Tap("UIOptionsLayer/UICameraMid");
 
@@ -265,7 +265,7 @@ public class GameSettingsTests
 
 		Tap("JA");
 		Fresh.RunUntil(() => screen == null, 3);
-		Screen();
+		Shown();
 		Assert.Equal(LanguageCode.ja, GAME_SETTINGS.Language);
 		Assert.Equal(LanguageCode.ja, Language.CurrentLanguage());
 		Assert.Equal(eSpeedUnit.kph, GAME_SETTINGS.UnitType);

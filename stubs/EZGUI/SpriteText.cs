@@ -1,9 +1,11 @@
 // Stands in for the UI toolkit's text label, SpriteText. It keeps its text, anchor, limits and
-// hidden flag, and tells its listeners (delOnTextEdit) each time the text is set. No font here.
-// In the studio's version of the toolkit a label may be drawn by a TextMesh beside it: the text
-// set goes to that TextMesh first.
+// hidden flag, and tells its listeners (delOnTextEdit) each time the text is set. No font here;
+// its mesh is drawn by the MeshRenderer it requires (whose material the game tints). In the
+// studio's version of the toolkit a label may be drawn by a TextMesh beside it: the text set goes
+// to that TextMesh first.
 using UnityEngine;
 
+[RequireComponent(typeof(MeshRenderer))]
 public class SpriteText : MonoBehaviour
 {
 	public enum Anchor_Pos

@@ -65,7 +65,7 @@ namespace UnityEngine
         public void Stop() { isPlaying = false; }
     }
 
-    public class MeshCollider : Component
+    public class MeshCollider : Collider
     {
     }
 }
