@@ -1,7 +1,9 @@
 /*
  * Talks to the studio's web server over WWW: posts a record to an address of KEYS with the
  * service's key and password, and hands the answer, with the time it took, to the caller's
- * callback (when there is one). It lives for the whole run, made on first use.
+ * callback (when there is one). Each request is a job with its number, which the answer carries;
+ * a caller that no longer waits for it drops the job's callback. It lives for the whole run, made
+ * on first use.
  */
 using System;
 using System.Collections;
@@ -9,13 +11,26 @@ using UnityEngine;
 
 public struct sServerResponse
 {
+	public int m_jobId;
 	public float m_responseTime;
 	public WWW m_requestedWWW;
+}
+
+public class ServerJob
+{
+	public int JobId;
+	public Action<sServerResponse> m_callback;
+
+	public void RemoveCallBack()
+	{
+		m_callback = null;
+	}
 }
 
 public class ServerManager : MonoBehaviour
 {
 	private static ServerManager s_instance;
+	private int m_lastJobId;
 
 	public static ServerManager INSTANCE
 	{
@@ -36,10 +51,22 @@ public class ServerManager : MonoBehaviour
 	/// </summary>
 	public void UpdateEmail(string content, Action<sServerResponse> callback, string url, string key, string pwd)
 	{
-		StartCoroutine(Post(content, callback, url, key, pwd));
+		UpdateLeaderBoard(content, callback, url, key, pwd);
 	}
 
-	private IEnumerator Post(string content, Action<sServerResponse> callback, string url, string key, string pwd)
+	/// <summary>
+	/// Sends a score record, or a board request, to the score server (SCORE's formatted data).
+	/// </summary>
+	public ServerJob UpdateLeaderBoard(string content, Action<sServerResponse> callback, string url, string key, string pwd)
+	{
+		ServerJob job = new ServerJob();
+		job.JobId = ++m_lastJobId;
+		job.m_callback = callback;
+		StartCoroutine(Post(content, job, url, key, pwd));
+		return job;
+	}
+
+	private IEnumerator Post(string content, ServerJob job, string url, string key, string pwd)
 	{
 		WWWForm form = new WWWForm();
 		form.AddField("key", key);
@@ -50,12 +77,13 @@ public class ServerManager : MonoBehaviour
 		WWW www = new WWW(url, form);
 		yield return www;
 
-		if (callback != null)
+		if (job.m_callback != null)
 		{
 			sServerResponse response = new sServerResponse();
+			response.m_jobId = job.JobId;
 			response.m_responseTime = Time.realtimeSinceStartup - startTime;
 			response.m_requestedWWW = www;
-			callback(response);
+			job.m_callback(response);
 		}
 	}
 }

@@ -5,6 +5,7 @@
 public class ksKeyManager
 {
 	public const string VERSION_URL_DEV = "http://localhost/driftgame/version_dev";
+	public const string SCORE_URL_LIVE = "http://localhost/driftgame/scores";
 	public const string EMAIL_URL_LIVE = "http://localhost/driftgame/email";
 	// Signs the records sent to the e-mail list (md5 of the device id and this key).
 	public const string SERVER_HASH_KEY = "YOUR_SERVER_HASH_KEY";
