@@ -86,7 +86,7 @@ public class ComboController
 	}
 
 	/// <summary>
-	/// Metres.
+	/// Real seconds, as the timer counts them.
 	/// </summary>
 	public float LongestDrift
 	{
@@ -180,7 +180,7 @@ public class ComboController
 		m_comboCount++;
 		m_comboPoints += m_driftPoints;
 		m_chainTime = CHAIN_TIME;
-		m_longestDrift = Mathf.Max(m_longestDrift, m_driftLength);
+		m_longestDrift = Mathf.Max(m_longestDrift, m_driftTime * Timer.REAL_SECONDS_PER_GAME_SECOND);
 		m_totalDrift += m_driftLength;
 	}
 

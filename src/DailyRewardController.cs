@@ -35,4 +35,27 @@ public class DailyRewardController
 			target, onDone);
 		return true;
 	}
+
+	/// <summary>
+	/// Takes the waiting reward: the cash it pays (with the cash bonus items), or 0 when none waits.
+	/// </summary>
+	public static int TryConsumeReward()
+	{
+		if (!PlayerPrefsExt.GetBool(KEY_REWARD_WAITING, false))
+		{
+			return 0;
+		}
+		PlayerPrefsExt.SetBool(KEY_REWARD_WAITING, false);
+		PlayerPrefsExt.Save();
+		return PlayerProfile.ApplyCashBonus(DAILY_REWARD);
+	}
+
+	/// <summary>
+	/// Tells that the race paid the day's reward; closing the popup calls onDone on target.
+	/// </summary>
+	public static void ShowRewardConsumedPopup(int reward, MonoBehaviour target, string onDone)
+	{
+		PopUpController.INSTANCE.ShowInfoPopup(Language.Get("daily_reward_title"),
+			String.Format(Language.Get("daily_reward_consumed"), reward.ToString("N0")), target, onDone);
+	}
 }

@@ -122,6 +122,15 @@ public class RRTracksManager
 		PlayerPrefsExt.SetBool(KEY_TRACK_UNLOCKED + index, false);
 	}
 
+	/// <summary>
+	/// Whether the career's achievements unlock the track; the last four career tracks, the premium
+	/// ones, are bought instead.
+	/// </summary>
+	public static bool IsUnlockable(int index)
+	{
+		return index < GetNbTracks() - 4;
+	}
+
 	public static int GetCurrentTrackIndex()
 	{
 		return PlayerPrefsExt.GetInt(KEY_CURRENT_TRACK_INDEX, 0);
@@ -212,6 +221,11 @@ public class RRTracksManager
 	public static void CleanUnlockedTrackIndex()
 	{
 		GAME_SETTINGS.LastUnlockedTrack = -1;
+	}
+
+	public static void SetUnlockedTrackIndex(int index)
+	{
+		GAME_SETTINGS.LastUnlockedTrack = index;
 	}
 
 	/// <summary>

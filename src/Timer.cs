@@ -8,7 +8,7 @@ using UnityEngine;
 
 public class Timer : MonoBehaviour
 {
-	private const float REAL_SECONDS_PER_GAME_SECOND = 0.5f;
+	public const float REAL_SECONDS_PER_GAME_SECOND = 0.5f;
 
 	private float m_timeLeft;
 	private bool m_isRunning;

@@ -111,6 +111,11 @@ public class UNLOCKING
 		{
 			CAR_ANALYTICS_KEY[(eCarType)i] = ((eCarType)i).ToString();
 		}
+		for (eTrack track = eTrack.japan1; track < eTrack.MAX; track++)
+		{
+			TRACK_ANALYTICS_KEY[track] = "Track_" + track;
+			GC_KEYS[track] = "lb_" + track;
+		}
 	}
 
 	/// <summary>
@@ -131,6 +136,33 @@ public class UNLOCKING
 		{ eTrack.alps2, 60000 },
 		{ eTrack.alps3, 75000 },
 		{ eTrack.parking, 0 }
+	};
+
+	/// <summary>
+	/// The analytics event of each track's medals, and each track's board on the game network.
+	/// </summary>
+	public static readonly Dictionary<eTrack, string> TRACK_ANALYTICS_KEY = new Dictionary<eTrack, string>();
+	public static readonly Dictionary<eTrack, string> GC_KEYS = new Dictionary<eTrack, string>();
+
+	/// <summary>
+	/// Per career track (in the unlock order), the upgrades that its gold, silver and bronze medals
+	/// unlock a further stage of, the first time each is won: every upgrade three times over the
+	/// twelve tracks, up to its fourth stage.
+	/// </summary>
+	public static readonly eUpgrade[][] UPGRADE_UNLOCK = new eUpgrade[][]
+	{
+		new eUpgrade[] { eUpgrade.AirFilter, eUpgrade.Tires, eUpgrade.Clutch },
+		new eUpgrade[] { eUpgrade.Exhaust, eUpgrade.Suspension, eUpgrade.Lubricants },
+		new eUpgrade[] { eUpgrade.ECU, eUpgrade.Handbrake, eUpgrade.Transmission },
+		new eUpgrade[] { eUpgrade.EngineOil, eUpgrade.WeightReduction, eUpgrade.Flywheel },
+		new eUpgrade[] { eUpgrade.AirFilter, eUpgrade.Tires, eUpgrade.Clutch },
+		new eUpgrade[] { eUpgrade.Exhaust, eUpgrade.Suspension, eUpgrade.Lubricants },
+		new eUpgrade[] { eUpgrade.ECU, eUpgrade.Handbrake, eUpgrade.Transmission },
+		new eUpgrade[] { eUpgrade.EngineOil, eUpgrade.WeightReduction, eUpgrade.Flywheel },
+		new eUpgrade[] { eUpgrade.AirFilter, eUpgrade.Tires, eUpgrade.Clutch },
+		new eUpgrade[] { eUpgrade.Exhaust, eUpgrade.Suspension, eUpgrade.Lubricants },
+		new eUpgrade[] { eUpgrade.ECU, eUpgrade.Handbrake, eUpgrade.Transmission },
+		new eUpgrade[] { eUpgrade.EngineOil, eUpgrade.WeightReduction, eUpgrade.Flywheel }
 	};
 
 	private static string GetUpgradeKey(eUpgrade upgrade, eUpgradeStage stage)

@@ -61,7 +61,7 @@ public class carController : carBase
 	/// </summary>
 	public float Damage;
 	/// <summary>
-	/// The highest speed of the race, mph.
+	/// The highest speed of the race, km/h.
 	/// </summary>
 	public int topSpeed;
 	public int offtrackCount;
@@ -266,7 +266,7 @@ public class carController : carBase
 		m_body.angularVelocity = new Vector3(0f, yawRate * Mathf.Deg2Rad, 0f);
 
 		UpdateMotionFigures(m_body.velocity);
-		topSpeed = Mathf.Max(topSpeed, Mathf.RoundToInt(MySpeed));
+		topSpeed = Mathf.Max(topSpeed, Mathf.RoundToInt(GameUtil.MileToKm(MySpeed)));
 		UpdateEffects(Mathf.Abs(MyAngle) > SMOKE_ANGLE);
 	}
 

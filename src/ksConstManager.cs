@@ -180,11 +180,11 @@ public class ksConstManager
 			/// </summary>
 			public static long BEST_COMBO = 0;
 			/// <summary>
-			/// Miles per hour.
+			/// Kilometres per hour.
 			/// </summary>
 			public static int TOP_SPEED = 0;
 			/// <summary>
-			/// Metres.
+			/// Seconds.
 			/// </summary>
 			public static int LONGEST_DRIFT = 0;
 			public static int TOTAL_DRIFT_LEN = 0;
@@ -230,7 +230,8 @@ public class ksConstManager
 
 		/// <summary>
 		/// The records from the stats: the points scored, a bonus for the time left, a penalty for the
-		/// damage, and the cash: the track's money gain for each 100000 points of the total.
+		/// damage, and the cash: the track's money gain for each 100000 points of the total. The total
+		/// adds to the career total (SCORE), which the results show after it.
 		/// </summary>
 		public static void CompileRecordsFromStats(long points, int moneyGain)
 		{
@@ -239,6 +240,7 @@ public class ksConstManager
 			RECORD.DMG_PENALTY = points > 0 ? -STAT.VEHCLE_DMG * DMG_PENALTY_PER_PERCENT : 0;
 			RECORD.TOTAL_SCORE = System.Math.Max(0, RECORD.RACE_RESULT + RECORD.TIME_BONUS + RECORD.DMG_PENALTY);
 			RECORD.GAIN = (int)(RECORD.TOTAL_SCORE * moneyGain / GAIN_PER_POINTS);
+			SCORE.CareerTotal += RECORD.TOTAL_SCORE;
 		}
 	}
 

@@ -183,7 +183,7 @@ public class RaceTests
 		long points = Combo.TotalPoints;
 		Assert.True(points > 0);
 		Assert.Equal(points, Combo.BestCombo);
-		Assert.True(Combo.LongestDrift > 10f);
+		Assert.True(Combo.LongestDrift > 0.5f);
 		Assert.Equal(points.ToString("N0"), Text("HUD_TEXTS/TEXT_TOTAL_SCORE"));
 
 		Hold(KeyCode.UpArrow, 1f);

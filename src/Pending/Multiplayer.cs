@@ -148,6 +148,10 @@ public class SmartFoxConnection
 public class OnlineConnectionManager
 {
 	public static bool USE_UDP = false;
+
+	public static void Cleanup()
+	{
+	}
 }
 
 public class ConnectionManager
