@@ -27,6 +27,8 @@ public static class SceneTable
 		{ "upgrade", new[] { typeof(LevelLoading), typeof(IAPController), typeof(RRUpgradeController) } },
 		{ "select_course", new[] { typeof(LevelLoading), typeof(RRTrackSelectionController) } },
 		{ "game_options", new[] { typeof(LevelLoading), typeof(IAPController), typeof(RRGameSettingsController) } },
+		{ "race_results", new[] { typeof(LevelLoading), typeof(RRRaceResultController) } },
+		{ "congratulations", new[] { typeof(LevelLoading), typeof(RRCongratsController) } },
 	};
 
 	// Scene name -> the named objects that the code finds in it, each with the components it has there.

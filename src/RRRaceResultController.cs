@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
+using RRPlugin;
 
 public class RRRaceResultController : UIBase {
     private GameObject m_popupLayer;
@@ -48,7 +49,7 @@ public class RRRaceResultController : UIBase {
         base.Initialize();
         if (GameManager.Instance.PlayMode == ePlayMode.playmode_tournament) {
             m_currentTrack = CONST.TRACK_TYPE;
-            m_trackIndex = TRACKS.GetTrackOrderIndex(m_currentTrack);
+            m_trackIndex = TRACKS.GetTrackIndex(m_currentTrack);
         }
         else {
             m_trackIndex = TRACKS.GetCurrentTrackIndex();
@@ -157,7 +158,7 @@ public class RRRaceResultController : UIBase {
         if (GameManager.Instance.PlayMode == ePlayMode.playmode_tournament) {
             return RRMediation.eSceneAdSize.None;
         }
-        return RRMediation.eSceneAdSize.Standard;
+        return RRMediation.eSceneAdSize.BANNER_TYPE_320x50;
     }
 
     protected override void OnGamePadOpen() {
@@ -167,7 +168,7 @@ public class RRRaceResultController : UIBase {
     }
 
     void OnItemSelect() {
-        if (UIManager.instance.m_isXamlOverride) {
+        if (UIManager.instance.m_isXamlOverride || m_inputController.IsActive()) {
             return;
         }
         if (localPopupIsActive) {
@@ -249,7 +250,7 @@ public class RRRaceResultController : UIBase {
         }
         m_emailButton.SetOffset(new Vector3(-2.5f, 0f, 0f));
         GameObject emailGO = go;
-        if (RREtcetera.IsAmazonTV() || RREtcetera.IsGoogleTV()) {
+        if (RREtcetera.IsAmazonFireTV() || RREtcetera.IsGoogleTV()) {
             emailGO.SetActive(false);
         }
 
@@ -294,7 +295,7 @@ public class RRRaceResultController : UIBase {
         }
         GameObject twitterGO = go;
         m_twButton.SetOffset(new Vector3(2.5f, 0f, 0f));
-        if (RREtcetera.IsAmazonTV() || RREtcetera.IsGoogleTV()) {
+        if (RREtcetera.IsAmazonFireTV() || RREtcetera.IsGoogleTV()) {
             ((Component) m_twButton).gameObject.SetActive(false);
         }
 
@@ -371,7 +372,7 @@ public class RRRaceResultController : UIBase {
         string offTrackUnit = string.Empty;
         string vehicleDmg = SESSION.STAT.VEHCLE_DMG + "%";
         string bestCombo = SESSION.STAT.BEST_COMBO.ToString("N0");
-        string topSpeed = (GAME_SETTINGS.UnitType == eSpeedUnit.kph ? SESSION.STAT.TOP_SPEED : GameUtil.MileToKm(SESSION.STAT.TOP_SPEED)).ToString();
+        string topSpeed = (GAME_SETTINGS.UnitType == eSpeedUnit.kph ? SESSION.STAT.TOP_SPEED : GameUtil.KmToMile(SESSION.STAT.TOP_SPEED)).ToString();
         string longestDrift = SESSION.STAT.LONGEST_DRIFT.ToString();
         if (SESSION.STAT.LONGEST_DRIFT == 1) {
             driftUnit = Language.Get("raceresultd_id_sec");
@@ -473,7 +474,7 @@ public class RRRaceResultController : UIBase {
         else if (PopUpController.INSTANCE.IsPopupActive(false)) {
             PopupType popupType = PopUpController.INSTANCE.currentPopUp;
             switch (popupType) {
-                case PopupType.POPUP_INDICATOR : {
+                case PopupType.InfoPopup : {
                     if (PopUpController.INSTANCE.HasQueue()) {
                         PopUpController.INSTANCE.OnQueuedDone();
                     }
