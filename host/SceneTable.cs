@@ -229,6 +229,14 @@ public static class SceneTable
 			PlacedButton(instance, "UIButtonLayer/UIMainRightArrowBtn", 500f, 80f);
 			PlacedButton(instance, "UICommonLayer/UILevelLocaked", 0f, 100f);
 		}
+		else if (name.StartsWith("RACE_RESULTS_"))
+		{
+			// The results' own popup: its close button, panel and medals are buttons before the keyboard's highlight looks at them.
+			foreach (string button in new[] { "UICloseBtn", "UIPopupPanel", "UIMedals/GOLD", "UIMedals/SILVER", "UIMedals/BRONZE", "UIMedals/WON", "UIMedals/LOST" })
+			{
+				instance.transform.Find("UIPopupLayer/" + button).gameObject.AddComponent<UIButton>();
+			}
+		}
 		else if (name == "road_mainmenu")
 		{
 			// The main menu's road holds the car's place, under the object that plays its animation.

@@ -192,6 +192,22 @@ public class RaceResultTests
 		Assert.Equal(1, RRTracksManager.GetCurrentTrackIndex());
 	}
 
+	// With the keyboard in use, the popups' buttons are highlighted as they open: the medal's popup
+	// still shows after the day's reward popup, and closes to the unlocks.
+	[Fact]
+	public void WithTheKeyboardInUseTheMedalPopupFollowsTheDaysReward()
+	{
+		Start();
+		EngineHost.PressKey(KeyCode.DownArrow);
+		Finish(150000);
+		Paid();
+		Assert.True(Shown(MEDAL_CLOSE) && Shown("UIPopupLayer/UIMedals/GOLD"));
+		Assert.False(Shown("UIPopupLayer/UIMedals/SILVER"));
+		Assert.Equal(UIButton.CONTROL_STATE.OVER, Screen(MEDAL_CLOSE).GetComponent<UIButton>().controlState);
+		Tap(MEDAL_CLOSE);
+		Assert.Equal(Shows("text_congrats_performance"), Popup());
+	}
+
 	// A medal's upgrades are given the first time only, a lower medal keeps the better one saved
 	// and counts no win; the next track needs four achievements and the premium tracks are bought;
 	// gold on every track unlocks the secret car.
@@ -396,6 +412,7 @@ public class RaceResultTests
 		Assert.Equal("99.4", Text("UIStatsPanel/NORMAL_ROOT/4_TOP_SPEED/VALUE"));
 		Assert.False(UIManager.Tap("UIRecordsPanel/UIEmailBtn"));
 		Tap(POPUP_CLOSE);
+		Assert.False(Shown(MEDAL_CLOSE));
 		Assert.Equal(eMedal.none, SCORE.GetMedalByTrack(eTrack.japan1));
 		Leave("UICommonLayer/UIBotBar/UIRightArrowBtn", "select_course");
 	}
