@@ -19,7 +19,8 @@ public static class SceneTable
 		{ ksConstManager.INTRO_LOADING, new[] { typeof(RRIntroLoadingHandler) } },
 		{ ksConstManager.DUMMY_SCENE, new[] { typeof(RRDummyLoader) } },
 		{ ksConstManager.MAIN_MENU, new[] { typeof(LevelLoading), typeof(IAPController), typeof(RRMainMenuController) } },
-		{ "tutorial", new Type[0] },
+		// The tutorial's slides: no scene of the game's loads them; their last one goes on to the drive.
+		{ "tutorial_slides", new[] { typeof(LevelLoading), typeof(RRTutorialController) } },
 		{ "extra", new[] { typeof(LevelLoading), typeof(RRExtraController) } },
 		{ "shop", new[] { typeof(LevelLoading), typeof(IAPController), typeof(RRShopController) } },
 		{ "select_vehicle", new[] { typeof(LevelLoading), typeof(RRVehicleSelectController) } },
@@ -34,7 +35,7 @@ public static class SceneTable
 		{ "select_vehicle", new[] { ("PLACE_HOLDER", new Type[0]), ("CAR_TARP", new Type[0]), ("ipad_0001_cam", new Type[0]), ("Iphone_0001_cam", new Type[0]), ("3DCamera", new[] { typeof(Camera), typeof(IndexToFOV) }) } },
 	};
 
-	// Every track scene (track_1 to track_13, each quality's): the race's controllers, and the
+	// Every track scene (track_1 to track_13 and the tutorial drive's, each quality's): the race's controllers, and the
 	// blank objects the race finds by name (BuildTrack).
 	static readonly Type[] s_trackParts = { typeof(LevelLoading), typeof(GameController), typeof(HUDController) };
 
@@ -63,7 +64,7 @@ public static class SceneTable
 	static bool IsTrack(string scene)
 	{
 		eGameState state = GameManager.GetLevelState(scene.Replace("_lowres", string.Empty).Replace("_large", string.Empty));
-		return state >= eGameState.gamestate_track_1 && state <= eGameState.gamestate_track_13;
+		return state >= eGameState.gamestate_track_1 && state <= eGameState.gamestate_track_13 || state == eGameState.gamestate_tutorial;
 	}
 
 	// The tracks' art and layout are absent; every track has this one: a straight road north from

@@ -20,8 +20,9 @@ public class InputTests
 	{
 		Fresh.Launch();
 		EngineHost.SetDevice(platform, model);
-		// The first launch's tutorial scene: no screen there answers the keys but the popups.
-		Fresh.StartTo("tutorial");
+		// Past the intro, then a scene that the table doesn't hold: no screen there answers the keys but the popups.
+		Fresh.StartTo(ksConstManager.INTRO_LOADING);
+		EngineHost.LoadScene("no_screen");
 		RRInput input = RRInput.Instance;
 		input.BindNavigateEvent(d => heard.Add(d.ToString()));
 		input.BindOkEvent(() => heard.Add("ok"));
