@@ -1,6 +1,6 @@
 /*
  * The host's commands, one a line: tap <control name or path>, key <KeyCode>,
- * hold <KeyCode> <seconds>, wait <seconds>, look, quit; slide <slider name or path> <value 0..1>.
+ * hold <KeyCode> <seconds>, wait <seconds>, look, quit.
  */
 using System;
 using System.Globalization;
@@ -37,12 +37,6 @@ public static class Commands
 		{
 			case "tap":
 				output.WriteLine(UIManager.Tap(arg) ? "tapped " + arg : "refused " + arg);
-				EngineHost.Frame();
-				break;
-			case "slide":
-				int space = arg.LastIndexOf(' ');
-				string slider = arg.Substring(0, Math.Max(space, 0));
-				output.WriteLine(UIManager.SetSliderValue(slider, ParseSeconds(arg.Substring(space + 1))) ? "slid " + arg : "refused " + arg);
 				EngineHost.Frame();
 				break;
 			case "key":
