@@ -26,6 +26,7 @@ public static class SceneTable
 		{ "upgrade_vehicle", new[] { typeof(LevelLoading), typeof(RRVehicleUpgradeController) } },
 		{ "upgrade", new[] { typeof(LevelLoading), typeof(IAPController), typeof(RRUpgradeController) } },
 		{ "select_course", new[] { typeof(LevelLoading), typeof(RRTrackSelectionController) } },
+		{ "multiplayer", new[] { typeof(LevelLoading), typeof(RRMMController) } },
 	};
 
 	// Scene name -> the named objects that the code finds in it, each with the components it has there.
@@ -136,6 +137,11 @@ public static class SceneTable
 			PlacedButton(instance, "UIButtonLayer/UIMainLeftArrowBtn", -500f, 80f);
 			PlacedButton(instance, "UIButtonLayer/UIMainRightArrowBtn", 500f, 80f);
 			PlacedButton(instance, "UICommonLayer/UILevelLocaked", 0f, 100f);
+		}
+		else if (name.StartsWith("MULTIPLAYER_"))
+		{
+			// The locked course's sign, which the matchmaking screen shows and hides.
+			instance.transform.Find("UIGameSettingsPanel/SETTINGS/UISelectCourse/UICourseLock").gameObject.AddComponent<PackedSprite>();
 		}
 		else if (name == "road_mainmenu")
 		{

@@ -125,7 +125,8 @@ public enum eTrack : int
 	alps3,
 	parking,
 	MAX,
-	current
+	current,
+	Australia
 }
 
 /// <summary>

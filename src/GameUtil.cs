@@ -93,6 +93,23 @@ public class GameUtil
 		return result;
 	}
 
+	public static bool ContainsOnlyASCIICharacter(string text)
+	{
+		foreach (char c in text)
+		{
+			if (c > 127)
+			{
+				return false;
+			}
+		}
+		return true;
+	}
+
+	public static void SetActiveRecursively(GameObject go, bool state)
+	{
+		go.SetActiveRecursively(state);
+	}
+
 	/// <summary>
 	/// Binds the button at that path below parent to a method of script; returns the button's
 	/// transform, or null when the path leads nowhere.

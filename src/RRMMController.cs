@@ -1,17 +1,8 @@
 using System;
 using UnityEngine;
 
-using TRACKS = RRTracksManager;
-using GAME_SETTINGS = RRDataManager.GameSettings;
-
-using KEYS = ksKeyManager;
-using CONST = ksConstManager;
-using SESSION = ksConstManager.Session;
-
 using RRPlugins = RRPlugin.RRPlugins;
 using VersionCheck = RRPlugin.RRVersionCheck;
-
-using P31Scheduler = Prime31.Scheduler;
 
 public class RRMMController : UIBase
 {
@@ -108,6 +99,7 @@ public class RRMMController : UIBase
 		ConfigMisc();
 		
 		InitialSimulation();		
+		UpdatePlayerInfo();
 	}
 
 	private void OnPopupDone()
@@ -357,7 +349,7 @@ public class RRMMController : UIBase
 		if (PopUpController.INSTANCE.IsPopupActive())
 		{
 			PopupType type = PopUpController.INSTANCE.currentPopUp;
-			if (type == PopupType.INFO)
+			if (type == PopupType.InfoPopup)
 				PopUpController.INSTANCE.OnDone();
 			else
 				PopUpController.INSTANCE.OnCancel();

@@ -255,4 +255,28 @@ public class RRTracksManager
 		data.m_dataList = new int[] { ar_trackSpecs[row, 7], ar_trackSpecs[row, 8], ar_trackSpecs[row, 9] };
 		return data;
 	}
+
+	/// <summary>
+	/// The track of a track scene, its quality suffix ignored; MAX for any other scene.
+	/// </summary>
+	public static eTrack GetTrackFromSceneName(string sceneName)
+	{
+		for (eTrack track = eTrack.japan1; track < eTrack.MAX; track++)
+		{
+			string name = GetSceneNameFromTrack(track);
+			if (sceneName == name || sceneName == name + QUALITY_SPECS.GetTrackQualitySuffix())
+			{
+				return track;
+			}
+		}
+		return eTrack.MAX;
+	}
+
+	/// <summary>
+	/// One of the tracks the track selection lists, at random.
+	/// </summary>
+	public static eTrack GetRandomTrack()
+	{
+		return GetTrackUnlockOrder(UnityEngine.Random.Range(0, GetNbTracks()));
+	}
 }

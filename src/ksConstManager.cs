@@ -71,6 +71,13 @@ public class ksConstManager
 	/// </summary>
 	public static string NEXT_LOADING = string.Empty;
 
+	// Multiplayer: how the players were paired and this player's side; seconds the online and the
+	// local pairing wait for the other player.
+	public static eMMType MM_TYPE = eMMType.none;
+	public static GameKitSessionMode SESSION_MODE = GameKitSessionMode.Server;
+	public const float ONLINE_MM_TIME_OUT = 20f;
+	public const float LOCAL_MM_TIME_OUT = 30f;
+
 	// Chase camera of the current camera mode (InitCameraProperty).
 	public static float CAMERA_HEIGHT = 2.0f;
 	public static float CAMERA_DIST = 5.5f;

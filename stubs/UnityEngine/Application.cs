@@ -47,6 +47,12 @@ namespace UnityEngine
         public const int SystemSetting = -2;
     }
 
+    // The web player's socket policy (never a web player here): there is nothing to fetch.
+    public sealed class Security
+    {
+        public static bool PrefetchSocketPolicy(string ip, int atPort, int timeout) { return true; }
+    }
+
     public sealed class Application
     {
         static string s_loadedLevelName = string.Empty;
