@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 
 using DeltaDNA;
-using Mime;
 using Sfs2X;
 using Sfs2X.Core;
 using Sfs2X.Entities;
@@ -11,6 +10,7 @@ using Sfs2X.Entities.Data;
 using Sfs2X.Entities.Variables;
 using Sfs2X.Requests;
 using System;
+using RRPlugin;
 
 ///<summary>
 ///Creates player car and manages all aspects of a single game level.
@@ -584,7 +584,7 @@ public class GameController : MonoBehaviour {
         }
         else if (GameManager.Instance.PlayMode == ePlayMode.playmode_multiplayer)
         {
-            if (CONST.SESSION_MODE == eSessionMode.session_1)
+            if (CONST.SESSION_MODE == GameKitSessionMode.Server)
             {
                 aPlayerRef.transform.position = this.startposition_1.transform.position;
                 aPlayerRef.transform.rotation = this.startposition_1.transform.rotation;
@@ -658,7 +658,7 @@ public class GameController : MonoBehaviour {
             ConnectionManager.INSTANCE.Log("Reomte Player Car : " + carType + ConnectionManager.INSTANCE.RemoteCarCostume.ToString());
         }
 
-        if (CONST.SESSION_MODE == eSessionMode.session_1)
+        if (CONST.SESSION_MODE == GameKitSessionMode.Server)
         {
             remoteCarObj.transform.position = this.startposition_2.transform.position;
             remoteCarObj.transform.rotation = this.startposition_2.transform.rotation;
@@ -1422,12 +1422,12 @@ public class GameController : MonoBehaviour {
         Time.timeScale = 2;
         if (aPlayerRef != null && aPlayerRef.carSounds != null)
         {
-            aPlayerRef.carSounds.ForceMute(true);
+            aPlayerRef.carSounds.SetMute(true);
         }
 
         if(aRemoteCarRef != null && aRemoteCarRef.carSounds != null)
         {
-            aRemoteCarRef.carSounds.ForceMute(true);
+            aRemoteCarRef.carSounds.SetMute(true);
         }        
 
         //go to lobby

@@ -222,6 +222,11 @@ public class GameUtil
 		return getFormattedTime(seconds, false);
 	}
 
+	public static float MileToKm(float miles)
+	{
+		return miles * 1.609344f;
+	}
+
 	/// <summary>
 	/// To a tenth of a mile, as the track details show it.
 	/// </summary>

@@ -2,8 +2,10 @@
  * The tracks (used as TRACKS): their unlock order, which of them are unlocked and which one is
  * current, saved through PlayerPrefsExt. An index is a position in the unlock order: the twelve
  * career tracks, then the parking lot. A fresh career has only the first track unlocked.
- * Also each track's name, scene, details, medal points and achievement targets.
+ * Also each track's name, scene, details, medal points, achievement targets and the cash a race
+ * there earns.
  */
+using UnityEngine;
 
 /// <summary>
 /// Language keys of a track's difficulty and time of day; a country's name is its flag's state.
@@ -41,6 +43,10 @@ public struct sTrackSpec
 	public int m_altitudeMETER;
 	public int m_altitudeFEET;
 	public eCountry m_country;
+	/// <summary>
+	/// The cash a race earns per 100000 points.
+	/// </summary>
+	public int m_moneyGain;
 }
 
 /// <summary>
@@ -154,23 +160,23 @@ public class RRTracksManager
 	/// <summary>
 	/// Per eTrack: length (m), curves, eTrackDifficulty, eDayTime, altitude (m), eCountry; the gold
 	/// medal's points at medium difficulty; achievements: finish under (s), drift length (m), combo
-	/// (points).
+	/// (points); money gain.
 	/// </summary>
 	private static readonly int[,] ar_trackSpecs = new int[,]
 	{
-		{ 2800, 14, 0, 0, 1100, 0, 150000,  90, 150, 10000 },	// japan1
-		{ 3400, 18, 0, 1,  800, 0, 170000,  90, 175, 12000 },	// japan2
-		{ 4100, 22, 1, 2,  900, 0, 190000,  85, 200, 14000 },	// japan3
-		{ 3000, 12, 0, 0, 1500, 1, 210000,  85, 225, 16000 },	// canyon1
-		{ 3700, 16, 1, 1, 1700, 1, 230000,  80, 250, 18000 },	// canyon2
-		{ 4500, 20, 1, 2, 2000, 1, 250000,  80, 275, 20000 },	// canyon3
-		{ 1800, 10, 1, 0,   60, 1, 270000,  75, 300, 22000 },	// sanfrancisco1
-		{ 2200, 13, 1, 1,  110, 1, 290000,  75, 325, 24000 },	// sanfrancisco2
-		{ 2600, 16, 2, 2,  280, 1, 310000,  70, 350, 26000 },	// sanfrancisco3
-		{ 3200, 19, 2, 0, 2400, 2, 330000,  70, 375, 28000 },	// alps1
-		{ 3900, 23, 2, 1, 2200, 2, 350000,  65, 400, 30000 },	// alps2
-		{ 4800, 27, 2, 2, 2260, 2, 370000,  65, 425, 32000 },	// alps3
-		{  600,  4, 0, 0,   10, 1, 100000, 120, 100,  5000 }	// parking
+		{ 2800, 14, 0, 0, 1100, 0, 150000,  90, 150, 10000, 1000 },	// japan1
+		{ 3400, 18, 0, 1,  800, 0, 170000,  90, 175, 12000, 1100 },	// japan2
+		{ 4100, 22, 1, 2,  900, 0, 190000,  85, 200, 14000, 1200 },	// japan3
+		{ 3000, 12, 0, 0, 1500, 1, 210000,  85, 225, 16000, 1300 },	// canyon1
+		{ 3700, 16, 1, 1, 1700, 1, 230000,  80, 250, 18000, 1400 },	// canyon2
+		{ 4500, 20, 1, 2, 2000, 1, 250000,  80, 275, 20000, 1500 },	// canyon3
+		{ 1800, 10, 1, 0,   60, 1, 270000,  75, 300, 22000, 1600 },	// sanfrancisco1
+		{ 2200, 13, 1, 1,  110, 1, 290000,  75, 325, 24000, 1700 },	// sanfrancisco2
+		{ 2600, 16, 2, 2,  280, 1, 310000,  70, 350, 26000, 1800 },	// sanfrancisco3
+		{ 3200, 19, 2, 0, 2400, 2, 330000,  70, 375, 28000, 1900 },	// alps1
+		{ 3900, 23, 2, 1, 2200, 2, 350000,  65, 400, 30000, 2000 },	// alps2
+		{ 4800, 27, 2, 2, 2260, 2, 370000,  65, 425, 32000, 2100 },	// alps3
+		{  600,  4, 0, 0,   10, 1, 100000, 120, 100,  5000,  500 }	// parking
 	};
 
 	/// <summary>
@@ -225,9 +231,17 @@ public class RRTracksManager
 		return GameManager.GetLevelName(eGameState.gamestate_track_1 + (int)track);
 	}
 
+	/// <summary>
+	/// eTrack.current stands for the track of the race (CONST.TRACK_TYPE).
+	/// </summary>
+	private static int Row(eTrack track)
+	{
+		return (int)(track == eTrack.current ? CONST.TRACK_TYPE : track);
+	}
+
 	public static sTrackSpec GetTrackSpec(eTrack track)
 	{
-		int row = (int)track;
+		int row = Row(track);
 		sTrackSpec spec = new sTrackSpec();
 		spec.m_length = ar_trackSpecs[row, 0] / 1000f;
 		spec.m_curveCount = ar_trackSpecs[row, 1];
@@ -236,6 +250,7 @@ public class RRTracksManager
 		spec.m_altitudeMETER = ar_trackSpecs[row, 4];
 		spec.m_altitudeFEET = (int)System.Math.Round(ar_trackSpecs[row, 4] * FEET_PER_METER);
 		spec.m_country = (eCountry)ar_trackSpecs[row, 5];
+		spec.m_moneyGain = ar_trackSpecs[row, 10];
 		return spec;
 	}
 
@@ -250,10 +265,22 @@ public class RRTracksManager
 
 	public static sTrackAchievementData GetTrackAchievement(eTrack track)
 	{
-		int row = (int)track;
+		int row = Row(track);
 		sTrackAchievementData data = new sTrackAchievementData();
 		data.m_dataList = new int[] { ar_trackSpecs[row, 7], ar_trackSpecs[row, 8], ar_trackSpecs[row, 9] };
 		return data;
+	}
+
+	/// <summary>
+	/// Sets the race's track and the medal points for the difficulty.
+	/// </summary>
+	public static void InitTrackProperties(eTrack track, eGameDifficulty difficulty)
+	{
+		CONST.TRACK_TYPE = track;
+		sTrackDiffSpec points = GetTrackDiffSpec(track, difficulty);
+		CONST.GOLDEN_CUP_PTS = points.m_goldCupPts;
+		CONST.SILVER_CUP_PTS = points.m_silverCupPts;
+		CONST.BRONZE_CUP_PTS = points.m_bronzeCupPts;
 	}
 
 	/// <summary>
@@ -270,6 +297,14 @@ public class RRTracksManager
 			}
 		}
 		return eTrack.MAX;
+	}
+
+	/// <summary>
+	/// The number of the loaded track scene: 1 in track_1, and so on.
+	/// </summary>
+	public static int GetCurrentNumberInTrackName()
+	{
+		return (int)GetTrackFromSceneName(Application.loadedLevelName) + 1;
 	}
 
 	/// <summary>

@@ -1,6 +1,6 @@
 using System;
 using UnityEngine;
-using RRInput;
+using RRPlugin;
 using Time = UnityEngine.Time;
 
 
@@ -19,7 +19,7 @@ public class carAndroidSteer : carSteering {
             if (!Input.gyro.enabled)
                 m_GryoEneable = false;
         }
-		isTV = RREtcetera.IsAmazonTV() || RREtcetera.IsGoogleTV();
+		isTV = RREtcetera.IsAmazonFireTV() || RREtcetera.IsGoogleTV();
     }
 
     public override void SetSteering(float value)

@@ -3,9 +3,10 @@
 // is given), UDP init and joining a room succeed with the events the client waits for; the lobby
 // "The Lobby" and the game rooms hold the users of this process (each connected client in it).
 // User variables go to the clients of this process in the sender's room. Extension requests reach
-// no game server: they are logged and get no answer. Events queue and reach the listeners in
-// ProcessEvents, as in the real client; DispatchEvent queues one as if the server had sent it (a
-// test plays the server's part with it).
+// no game server: they get no answer (each command is logged the first time a client sends it).
+// Events queue and reach the listeners in ProcessEvents, as in the real client; DispatchEvent
+// queues one as if the server had sent it, and ExtensionRequestSent hands the requests on (a test
+// plays the server's part with them).
 using System.Collections;
 using System.Collections.Generic;
 using Sfs2X.Core;
@@ -27,6 +28,12 @@ namespace Sfs2X
 
         private readonly Dictionary<string, List<EventListenerDelegate>> m_listeners = new Dictionary<string, List<EventListenerDelegate>>();
         private readonly Queue<BaseEvent> m_events = new Queue<BaseEvent>();
+        private readonly HashSet<string> m_loggedCommands = new HashSet<string>();
+
+        /// <summary>
+        /// The game server's part, which a test may play: it gets each extension request sent.
+        /// </summary>
+        public static event System.Action<SmartFox, ExtensionRequest> ExtensionRequestSent;
 
         public SmartFox(bool debug)
         {
@@ -100,9 +107,16 @@ namespace Sfs2X
                     }
                 }
             }
-            else
+            else if (request is ExtensionRequest extension)
             {
-                Debug.Log("SmartFox: " + request + " (no game server here: no answer)");
+                if (ExtensionRequestSent != null)
+                {
+                    ExtensionRequestSent(this, extension);
+                }
+                if (m_loggedCommands.Add(extension.Command))
+                {
+                    Debug.Log("SmartFox: " + request + " (no game server here: no answer; this client's next " + extension.Command + " requests go unlogged)");
+                }
             }
         }
 

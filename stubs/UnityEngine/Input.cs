@@ -63,6 +63,7 @@ namespace UnityEngine
         internal static readonly List<KeyCode> s_presses = new List<KeyCode>();
         internal static readonly Dictionary<string, float> s_axes = new Dictionary<string, float>();
         internal static string[] s_joystickNames = new string[0];
+        internal static Vector3 s_acceleration = new Vector3(0f, 0f, -1f);
         /// <summary>Fed touches by finger id: position, and whether the finger is still down.</summary>
         internal static readonly SortedDictionary<int, KeyValuePair<Vector2, bool>> s_fedTouches = new SortedDictionary<int, KeyValuePair<Vector2, bool>>();
         static readonly List<Touch> s_touches = new List<Touch>();
@@ -120,6 +121,7 @@ namespace UnityEngine
             s_down.Clear();
             s_downBefore.Clear();
             s_joystickNames = new string[0];
+            s_acceleration = new Vector3(0f, 0f, -1f);
             s_fedTouches.Clear();
             s_touches.Clear();
         }
@@ -263,9 +265,18 @@ namespace UnityEngine
 
         public static bool multiTouchEnabled { get; set; } = true;
 
-        /// <summary>A device lying flat and still.</summary>
-        public static Vector3 acceleration { get { return new Vector3(0f, 0f, -1f); } }
+        /// <summary>A device lying flat and still, unless the host tilts it (EngineHost.SetAcceleration).</summary>
+        public static Vector3 acceleration { get { return s_acceleration; } }
+
+        /// <summary>The device has none (SystemInfo.supportsGyroscope): it stays off and reads still.</summary>
+        public static Gyroscope gyro { get; } = new Gyroscope();
 
         #endregion
+    }
+
+    public class Gyroscope
+    {
+        public bool enabled { get { return false; } set { } }
+        public Vector3 gravity { get { return Vector3.zero; } }
     }
 }
