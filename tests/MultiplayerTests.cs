@@ -5,6 +5,7 @@ using Sfs2X;
 using Sfs2X.Core;
 using Sfs2X.Entities;
 using Sfs2X.Entities.Data;
+using Sfs2X.Entities.Variables;
 using Sfs2X.Requests;
 using UnityEngine;
 using Xunit;
@@ -20,6 +21,7 @@ public class MultiplayerTests
 	static void Open()
 	{
 		Fresh.Launch();
+		GAME_SETTINGS.ControlType = eControlType.pedal;
 		Fresh.StartToMainMenu();
 		GameManager.Instance.PlayMode = ePlayMode.playmode_multiplayer;
 		LevelLoading.INSTANCE.StartCoroutine(LevelLoading.INSTANCE.LoadLevelByName(MM));
@@ -346,5 +348,276 @@ public class MultiplayerTests
 		EngineHost.Seconds(31);
 		Assert.Equal(eConnectionState.Dosconnected, LocalConnectionManager.INSTANCE.m_connection);
 		Assert.False(PopUpController.INSTANCE.IsPopupActive());
+	}
+
+	// A paired online race on track_1: as the host (its room is named after it, it sends the level)
+	// or as the guest (the host's level arrives). The server's extension requests are collected.
+	static System.Collections.Generic.List<ExtensionRequest> Race(bool host, string rival = RIVAL)
+	{
+		Open();
+		System.Collections.Generic.List<ExtensionRequest> sent = new System.Collections.Generic.List<ExtensionRequest>();
+		SmartFox.ExtensionRequestSent += (client, request) => sent.Add(request);
+		if (host)
+		{
+			Tap("UIHostBtn");
+		}
+		Tap("UIRightArrowBtn");
+		PairIn(host ? "game_" + SmartFoxConnection.Connection.MySelf.Name : "game_HOSTNAME");
+		Reply("userinfo", 99, rival);
+		if (!host)
+		{
+			Reply("loadlevel", 99, "track_1");
+		}
+		Fresh.RunUntil(() => Application.loadedLevelName == "track_1" && GameController.GetInstance() != null && GameController.GetInstance().GetRemoteCar() != null, 5);
+		return sent;
+	}
+
+	static GameController Game
+	{
+		get { return GameController.GetInstance(); }
+	}
+
+	static GameState State
+	{
+		get { return Game.GameCurrentState; }
+	}
+
+	static int Count(System.Collections.Generic.List<ExtensionRequest> sent, string cmd)
+	{
+		return sent.FindAll(r => r.Command == cmd).Count;
+	}
+
+	// The opponent's side of the race start: its countdown, then the race runs.
+	static void OpponentCountsDown()
+	{
+		Fresh.RunUntil(() => State == GameState.GameCountDownStart, 15);
+		Reply("startcountdown", 99, "countdown");
+		Fresh.RunUntil(() => State == GameState.GameRunning, 10);
+	}
+
+	// A snapshot of the other car as the server relays it.
+	static void Transform(long timestamp, Vector3 position, float angle)
+	{
+		snapShot snap = new snapShot();
+		snap.position = position;
+		snap.rotation = Quaternion.identity;
+		snap.angle = angle;
+		snap.speed = 40f;
+		SFSObject payload = new SFSObject();
+		payload.PutUtfString("payload", snap.SerializedJSON().toJson());
+		SFSObject args = new SFSObject();
+		args.PutInt("id", 99);
+		args.PutLong("timestamp", timestamp);
+		args.PutSFSObject("snapshot", payload);
+		Server(SFSEvent.EXTENSION_RESPONSE, new Hashtable { { "cmd", "transform" }, { "params", args } });
+	}
+
+	[Fact]
+	public void TheRemoteCarIsMadeFromTheOpponentsDataAtTheOtherStart()
+	{
+		System.Collections.Generic.List<ExtensionRequest> sent = Race(false);
+		carRemote remote = Game.GetRemoteCar();
+		Assert.Equal(CAR_SPECS.CARNAME_REMOTE, remote.name);
+		Assert.Equal(GameObject.Find("startposition_1").transform.position, remote.transform.position);
+		Assert.Equal(GameObject.Find("startposition_2").transform.position, Game.GetPlayer().transform.position);
+		Fresh.RunUntil(() => State == GameState.GameCountDownStart, 15);
+		EngineHost.Seconds(3);
+		Assert.True(Count(sent, "skipIntro") >= 2);
+		Assert.Equal("RIVAL", GameObject.Find("INGAMEHUD_1280(Clone)").transform.Find("HUD_TEXTS/TEXT_OPPONENT").GetComponent<SpriteText>().Text);
+
+		Race(true);
+		Assert.Equal(GameObject.Find("startposition_2").transform.position, Game.GetRemoteCar().transform.position);
+		Assert.Equal(GameObject.Find("startposition_1").transform.position, Game.GetPlayer().transform.position);
+	}
+
+	[Fact]
+	public void TheOpponentsSkipAndCountdownMoveTheStartAndSnapshotsGoBothWays()
+	{
+		System.Collections.Generic.List<ExtensionRequest> sent = Race(true);
+		Assert.Equal(GameState.GameIntro, State);
+		Reply("skipintro", 99, string.Empty);
+		Assert.Equal(GameState.GameIntroFade, State);
+		Fresh.RunUntil(() => State == GameState.GameCountDownStart, 15);
+		Assert.Equal(1, Count(sent, "startCountDown"));
+		EngineHost.Seconds(5);
+		Assert.Equal(GameState.GameCountDownStart, State);
+		Assert.Equal(0, Count(sent, "skipIntro"));
+		Reply("startcountdown", 99, "countdown");
+		Fresh.RunUntil(() => State == GameState.GameRunning, 10);
+
+		EngineHost.PressKey(KeyCode.UpArrow);
+		EngineHost.HoldKey(KeyCode.UpArrow, true);
+		int before = Count(sent, "sendTransform");
+		EngineHost.Seconds(2);
+		EngineHost.HoldKey(KeyCode.UpArrow, false);
+		Assert.InRange(Count(sent, "sendTransform") - before, 19, 21);
+		snapShot mine = new snapShot();
+		mine.DeserializedJSON(sent.FindLast(r => r.Command == "sendTransform").Parameters.GetUtfString("payload"));
+		Assert.True(mine.position.z > 5f && mine.speed > 10f);
+
+		carRemote remote = Game.GetRemoteCar();
+		Transform(1000, new Vector3(4f, 0f, 30f), 25f);
+		EngineHost.Seconds(1);
+		Assert.True(Vector3.Distance(remote.transform.position, new Vector3(4f, 0f, 30f)) < 0.5f);
+		Assert.Equal(25f, remote.MyAngle);
+		Transform(900, new Vector3(4f, 0f, 0f), 0f);
+		EngineHost.Seconds(1);
+		Assert.True(remote.transform.position.z > 29f);
+
+		Assert.Equal(0.0, TimeManager.Instance.AveragePing);
+		SFSObject time = new SFSObject();
+		time.PutInt("id", 0);
+		time.PutLong("t", 123456L);
+		EngineHost.Seconds(2.5f);
+		Server(SFSEvent.EXTENSION_RESPONSE, new Hashtable { { "cmd", "time" }, { "params", time } });
+		Assert.True(TimeManager.Instance.AveragePing > 0.0);
+	}
+
+	static void OpponentEnds(string score, string timeLeft)
+	{
+		Reply("endgame", 99, "{\"final_score\":\"" + score + "\",\"time_left\":\"" + timeLeft + "\"}");
+	}
+
+	// At time up the player's end goes out and the race waits for the opponent's, whose higher score
+	// wins. Both cars replay, and the end of the replay is sent.
+	[Fact]
+	public void TheRaceWaitsForTheOpponentsEndAndTheReplayShowsBothCars()
+	{
+		System.Collections.Generic.List<ExtensionRequest> sent = Race(true);
+		ksConstManager.RACE_TIME = 5f;
+		OpponentCountsDown();
+		Transform(1000, new Vector3(4f, 0f, 20f), 0f);
+		Fresh.RunUntil(() => State == GameState.GameFinished, 7);
+		Hashtable end = sent.Find(r => r.Command == "sendEndGame").Parameters.GetUtfString("payload").hashtableFromJson();
+		Assert.Equal("0", end["final_score"]);
+		Assert.Equal("0", end["time_left"]);
+		EngineHost.Seconds(10);
+		Assert.Equal(GameState.GameFinished, State);
+
+		OpponentEnds("100", "0");
+		Assert.Equal(100, ksConstManager.Session.STAT.OPPONENT_SCORE);
+		Assert.False(ksConstManager.Session.STAT.PLAYER_WON);
+		Fresh.RunUntil(() => State == GameState.GameReplay, 10);
+		carRemote remote = Game.GetRemoteCar();
+		Assert.Equal(eRecorderState.state_playing, remote.recRef.State);
+		EngineHost.Seconds(1);
+		Assert.True(remote.transform.position.z > 1f);
+		Transform(2000, new Vector3(50f, 0f, 0f), 0f);
+		EngineHost.Seconds(1);
+		Assert.True(remote.transform.position.x < 5f);
+
+		EngineHost.PressKey(KeyCode.Space);
+		Fresh.RunUntil(() => Application.loadedLevelName == "race_results", 10);
+		Assert.Equal(1, Count(sent, "sendReplayDone"));
+	}
+
+	// Equal scores go to the one with more time left.
+	[Fact]
+	public void AnOpponentWhoRanOutOfTimeLosesToTheFinishAtEqualScores()
+	{
+		Race(false);
+		OpponentCountsDown();
+		OpponentEnds("0", "0");
+		Assert.Equal(GameState.GameRunning, State);
+		EngineHost.PressKey(KeyCode.UpArrow);
+		EngineHost.HoldKey(KeyCode.UpArrow, true);
+		Fresh.RunUntil(() => State == GameState.GameFinished, 90);
+		EngineHost.HoldKey(KeyCode.UpArrow, false);
+		Assert.Equal(0, ksConstManager.Session.RECORD.TOTAL_SCORE);
+		Assert.True(ksConstManager.Session.STAT.TIME_LEFT > 0);
+		Assert.True(ksConstManager.Session.STAT.PLAYER_WON);
+		Fresh.RunUntil(() => State == GameState.GameReplay, 10);
+	}
+
+	// The opponent as a second client of this process, in the race's game room.
+	static SmartFox Opponent()
+	{
+		SmartFox other = new SmartFox(false);
+		other.Connect("localhost", 9933);
+		other.Send(new LoginRequest("RIVAL", "", "Driftoutlaw"));
+		other.DispatchEvent(new SFSEvent(SFSEvent.ROOM_JOIN, new Hashtable { { "room", SmartFoxConnection.Connection.LastJoinedRoom } }));
+		other.ProcessEvents();
+		return other;
+	}
+
+	// A message the opponent sets as its user variables (header and payload), which its room gets.
+	static void Say(SmartFox other, eMessageTag header, string payload)
+	{
+		other.Send(new SetUserVariablesRequest(new System.Collections.Generic.List<UserVariable>
+		{
+			new SFSUserVariable("header", header.ToString()), new SFSUserVariable("payload", payload)
+		}));
+		EngineHost.Frame();
+	}
+
+	[Fact]
+	public void PauseResumeAndSnapshotsWithoutUdpGoThroughTheRoomsUserVariables()
+	{
+		Race(true);
+		OpponentCountsDown();
+		SmartFox other = Opponent();
+		Say(other, eMessageTag.pause_game, "pause");
+		Assert.Equal(GameState.GamePaused, State);
+		Assert.True(PauseMenuController.INSTANCE.m_pauseRoot.activeSelf);
+		Say(other, eMessageTag.resume_game, "resume");
+		Assert.Equal(GameState.GameRunning, State);
+		Assert.False(PauseMenuController.INSTANCE.m_pauseRoot.activeSelf);
+
+		// The game sends its own pause and resume nowhere (pausing is off in multiplayer); sent, they reach the opponent.
+		other.ProcessEvents();
+		System.Collections.Generic.List<string> heard = new System.Collections.Generic.List<string>();
+		other.AddEventListener(SFSEvent.USER_VARIABLES_UPDATE, e => heard.Add(((User)e.Params["user"]).GetVariable("header").GetStringValue()));
+		Game.SendPauseRequest();
+		Game.SendResumeRequest();
+		EngineHost.Frame();
+		other.ProcessEvents();
+		Assert.Equal(new[] { "pause_game", "resume_game" }, heard);
+		Assert.Equal(GameState.GameRunning, State);
+
+		OnlineConnectionManager.USE_UDP = false;
+		snapShot snap = new snapShot();
+		snap.position = new Vector3(4f, 0f, 12f);
+		snap.rotation = Quaternion.identity;
+		Say(other, eMessageTag.game_data, snap.SerializedJSON().toJson());
+		EngineHost.Seconds(1);
+		Assert.True(Game.GetRemoteCar().transform.position.z > 11.5f);
+		heard.Clear();
+		other.ProcessEvents();
+		Assert.Contains("game_data", heard);
+	}
+
+	[Fact]
+	public void ALostConnectionInTheRacePausesItAndItsPopupLeadsBackToTheLobby()
+	{
+		Race(true);
+		OpponentCountsDown();
+		SmartFox lost = SmartFoxConnection.Connection;
+		Server(SFSEvent.CONNECTION_LOST, new Hashtable { { "reason", "unknown" } });
+		Assert.Equal(GameState.GamePaused, State);
+		Assert.Equal("TEXT_DISCONNECTED", Text(POPUP + "UITextLayer/UITextTitle"));
+		Assert.True(PopupShown("MM_PEER_DISCONNECTED"));
+		Tap("UIRoot/UIButtonLayer/UICloseBtn");
+		Fresh.WaitForScreen<RRMMController>(MM);
+		Assert.Equal(eGameState.gamestate_multiplayer, GameManager.Instance.GameState);
+		Assert.NotSame(lost, OnlineConnectionManager.INSTANCE.GetSmartFox);
+	}
+
+	// Only the opponent's snapshots (or messages) count as word from it: two game minutes without.
+	[Fact]
+	public void TwoMinutesWithoutWordFromTheOpponentEndTheRaceAsALostConnection()
+	{
+		Race(true);
+		ksConstManager.RACE_TIME = 600f;
+		OpponentCountsDown();
+		for (int i = 1; i <= 5; i++)
+		{
+			EngineHost.Seconds(20);
+			Transform(i * 1000, new Vector3(4f, 0f, 10f * i), 0f);
+		}
+		Assert.False(PopUpController.INSTANCE.IsPopupActive());
+		EngineHost.Seconds(55);
+		Assert.False(PopUpController.INSTANCE.IsPopupActive());
+		EngineHost.Seconds(15);
+		Assert.True(PopupShown("MM_PEER_DISCONNECTED"));
 	}
 }

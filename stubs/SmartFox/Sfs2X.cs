@@ -77,6 +77,16 @@ namespace Sfs2X.Entities
         {
             m_variables[variable.Name] = variable;
         }
+
+        internal User Copy()
+        {
+            User copy = new User(Id, Name);
+            foreach (UserVariable variable in m_variables.Values)
+            {
+                copy.SetVariable(variable);
+            }
+            return copy;
+        }
     }
 
     public class Room

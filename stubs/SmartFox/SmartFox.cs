@@ -99,11 +99,13 @@ namespace Sfs2X
                 {
                     MySelf.SetVariable(variable);
                 }
+                // The others get the user as it is now; this client gets its own MySelf.
                 foreach (SmartFox client in s_clients)
                 {
                     if (client.LastJoinedRoom != null && LastJoinedRoom != null && client.LastJoinedRoom.Name == LastJoinedRoom.Name)
                     {
-                        client.DispatchEvent(new SFSEvent(SFSEvent.USER_VARIABLES_UPDATE, new Hashtable { { "user", MySelf } }));
+                        User user = client == this ? MySelf : MySelf.Copy();
+                        client.DispatchEvent(new SFSEvent(SFSEvent.USER_VARIABLES_UPDATE, new Hashtable { { "user", user } }));
                     }
                 }
             }
