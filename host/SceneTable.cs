@@ -19,7 +19,8 @@ public static class SceneTable
 		{ ksConstManager.INTRO_LOADING, new[] { typeof(RRIntroLoadingHandler) } },
 		{ ksConstManager.DUMMY_SCENE, new[] { typeof(RRDummyLoader) } },
 		{ ksConstManager.MAIN_MENU, new[] { typeof(LevelLoading), typeof(IAPController), typeof(RRMainMenuController) } },
-		{ "tutorial", new Type[0] },
+		// The tutorial's slides: no scene of the game's loads them; their last one goes on to the drive.
+		{ "tutorial_slides", new[] { typeof(LevelLoading), typeof(RRTutorialController) } },
 		{ "extra", new[] { typeof(LevelLoading), typeof(RRExtraController) } },
 		{ "shop", new[] { typeof(LevelLoading), typeof(IAPController), typeof(RRShopController) } },
 		{ "select_vehicle", new[] { typeof(LevelLoading), typeof(RRVehicleSelectController) } },
@@ -27,6 +28,7 @@ public static class SceneTable
 		{ "upgrade", new[] { typeof(LevelLoading), typeof(IAPController), typeof(RRUpgradeController) } },
 		{ "select_course", new[] { typeof(LevelLoading), typeof(RRTrackSelectionController) } },
 		{ "multiplayer", new[] { typeof(LevelLoading), typeof(RRMMController) } },
+		{ "game_options", new[] { typeof(LevelLoading), typeof(IAPController), typeof(RRGameSettingsController) } },
 	};
 
 	// Scene name -> the named objects that the code finds in it, each with the components it has there.
@@ -35,7 +37,7 @@ public static class SceneTable
 		{ "select_vehicle", new[] { ("PLACE_HOLDER", new Type[0]), ("CAR_TARP", new Type[0]), ("ipad_0001_cam", new Type[0]), ("Iphone_0001_cam", new Type[0]), ("3DCamera", new[] { typeof(Camera), typeof(IndexToFOV) }) } },
 	};
 
-	// Every track scene (track_1 to track_13, each quality's): the race's controllers, and the
+	// Every track scene (track_1 to track_13 and the tutorial drive's, each quality's): the race's controllers, and the
 	// blank objects the race finds by name (BuildTrack).
 	static readonly Type[] s_trackParts = { typeof(LevelLoading), typeof(GameController), typeof(HUDController) };
 
@@ -64,7 +66,7 @@ public static class SceneTable
 	static bool IsTrack(string scene)
 	{
 		eGameState state = GameManager.GetLevelState(scene.Replace("_lowres", string.Empty).Replace("_large", string.Empty));
-		return state >= eGameState.gamestate_track_1 && state <= eGameState.gamestate_track_13;
+		return state >= eGameState.gamestate_track_1 && state <= eGameState.gamestate_track_13 || state == eGameState.gamestate_tutorial;
 	}
 
 	// The tracks' art and layout are absent; every track has this one: a straight road north from
@@ -181,6 +183,33 @@ public static class SceneTable
 		{
 			LabelledButton(instance, "UIButtonLayer/UICancelBtn");
 			LabelledButton(instance, "UIButtonLayer/UIConfirmBtn");
+			// The typed text shows its end when it is longer than the field.
+			GameObject field = LaidOutLabel(instance, "UITextLayer/UITextInput", 5f, 0f);
+			field.GetComponent<RRTextController>().m_wrapMode = RRTextController.eWrapMode.cutbeginning;
+			field.SetActive(true);
+		}
+		else if (name.StartsWith("OPTIONS_"))
+		{
+			// The language buttons: toggles with the studio's hover extension, named by language.
+			foreach (string code in new[] { "RU", "ZH", "DE", "EN", "ES", "FR", "IT", "JA", "KO", "PT" })
+			{
+				instance.transform.Find("LANGUAGE_SELECT/" + code).gameObject.AddComponent<UIToggleExtension>();
+			}
+			// The title, sized and moved for the non-Latin languages, and the first progress row,
+			// whose value follows its name.
+			GameObject title = LaidOutLabel(instance, "UICommonLayer/UITextLayer/UITitleText", 12f, 1f);
+			RRTextLanguageSize size = title.AddComponent<RRTextLanguageSize>();
+			size.m_arLanguages = GAME_SETTINGS.arNonLatinSupportedLanguages;
+			size.m_sizes = new[] { 40, 40, 44, 40 };
+			RRTextLanguageOffset offset = title.AddComponent<RRTextLanguageOffset>();
+			offset.m_arLanguages = GAME_SETTINGS.arNonLatinSupportedLanguages;
+			offset.m_offsets = new[] { Vector3.down, Vector3.down, Vector3.down, Vector3.down };
+			title.SetActive(true);
+			GameObject rowName = LaidOutLabel(instance, "PROFILE_MANAGER/UIGameProgressLayer/UITextLayer/1_CAREER_TOTAL/ATTRIB", 5f, 1f);
+			rowName.SetActive(true);
+			GameObject value = LaidOutLabel(instance, "PROFILE_MANAGER/UIGameProgressLayer/UITextLayer/1_CAREER_TOTAL/VALUE", 0f, 0f);
+			value.AddComponent<AlignAfterLabel>().m_refLabelGO = rowName;
+			value.SetActive(true);
 		}
 		else if (name.StartsWith("PERFMODS_"))
 		{
@@ -210,6 +239,19 @@ public static class SceneTable
 			// The main menu's road holds the car's place, under the object that plays its animation.
 			instance.transform.Find("road_animation/car_ROOT");
 		}
+	}
+
+	// A label drawn by a TextMesh and laid out by the text controller (within maxWidth, shrunk to
+	// maxHeight; 0: no limit). It is left inactive so that the components added to it are set up
+	// before they wake, as a prefab's are.
+	static GameObject LaidOutLabel(GameObject prefab, string path, float maxWidth, float maxHeight)
+	{
+		GameObject label = prefab.transform.Find(path).gameObject;
+		label.SetActive(false);
+		label.AddComponent<RRTextController>();
+		label.GetComponent<SpriteText>().maxWidth = maxWidth;
+		label.GetComponent<SpriteText>().maxHeight = maxHeight;
+		return label;
 	}
 
 	// A square button of the given size, centred at x on the screen's middle line (in pixels).

@@ -1,9 +1,11 @@
 /*
- * Small helpers the screens share: the device id, analytics events, player names, finding a child
- * object by name, keeping the purchases (the licence data) across a profile reset, times and units.
+ * Small helpers the screens share: the device id, analytics events, player names and e-mail
+ * addresses, finding a child object by name, keeping the purchases (the licence data) across a
+ * profile reset, times and units.
  */
 using System.Collections.Generic;
 using System.Text;
+using System.Text.RegularExpressions;
 using RRPlugin;
 using UnityEngine;
 
@@ -93,6 +95,22 @@ public class GameUtil
 		return result;
 	}
 
+	public static void SetActiveRecursively(GameObject go, bool state)
+	{
+		go.SetActiveRecursively(state);
+	}
+
+	/// <summary>
+	/// An address of the form name@domain.tld, without spaces.
+	/// </summary>
+	public static bool IsValidEmail(string email)
+	{
+		return Regex.IsMatch(email, @"^[^@\s]+@[^@\s]+\.[^@\s]+$");
+	}
+
+	/// <summary>
+	/// True when every character of the text is plain ASCII (no accented or non-Latin letters).
+	/// </summary>
 	public static bool ContainsOnlyASCIICharacter(string text)
 	{
 		foreach (char c in text)
@@ -103,11 +121,6 @@ public class GameUtil
 			}
 		}
 		return true;
-	}
-
-	public static void SetActiveRecursively(GameObject go, bool state)
-	{
-		go.SetActiveRecursively(state);
 	}
 
 	/// <summary>

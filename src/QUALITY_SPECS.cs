@@ -3,7 +3,10 @@
  * large-screen devices the large one; every other class, a desktop included, the plain scene.
  * The slow classes also get the low track quality, without the race's extras (dynamic objects,
  * sliding HUD bonus texts); the replay recorder (Kamcord) is an iOS feature.
+ * Slow devices also draw no glow under the texts and filter the fonts' textures by point.
  */
+using UnityEngine;
+
 public enum eTrackQuality : int
 {
 	low = 0,
@@ -30,6 +33,16 @@ public class QUALITY_SPECS
 	public static bool HasKamcord()
 	{
 		return false;
+	}
+
+	public static bool HasIngameGlow()
+	{
+		return GetTrackQuality() == eTrackQuality.high;
+	}
+
+	public static FilterMode GetFontFilterMode()
+	{
+		return HasIngameGlow() ? FilterMode.Bilinear : FilterMode.Point;
 	}
 
 	public static string GetTrackQualitySuffix()

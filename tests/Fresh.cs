@@ -95,6 +95,23 @@ public static class Fresh
 		EngineHost.Frame();
 	}
 
+	/// <summary>What the program writes to its log (hand-offs to the device, the stand-ins' answers) while it runs.</summary>
+	public static string Logged(Action run)
+	{
+		TextWriter console = Console.Out;
+		StringWriter log = new StringWriter();
+		Console.SetOut(log);
+		try
+		{
+			run();
+		}
+		finally
+		{
+			Console.SetOut(console);
+		}
+		return log.ToString();
+	}
+
 	/// <summary>Runs until the scene is loaded and its screen has built its prefab, then a second more.</summary>
 	public static void WaitForScreen<T>(string scene) where T : UIBase
 	{

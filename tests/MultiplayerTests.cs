@@ -1,6 +1,5 @@
-using System;
 using System.Collections;
-using System.IO;
+using System.Collections.Generic;
 using Sfs2X;
 using Sfs2X.Core;
 using Sfs2X.Entities;
@@ -62,15 +61,6 @@ public class MultiplayerTests
 		return PopUpController.INSTANCE.IsPopupActive() && Text(POPUP + "UITextLayer/UITextBody").StartsWith(body);
 	}
 
-	static string Logged(Action run)
-	{
-		TextWriter console = Console.Out;
-		StringWriter log = new StringWriter();
-		Console.SetOut(log);
-		try { run(); } finally { Console.SetOut(console); }
-		return log.ToString();
-	}
-
 	// The server's part: an event it sends this player's client, delivered in the next physics step.
 	static void Server(string type, Hashtable args)
 	{
@@ -129,7 +119,7 @@ public class MultiplayerTests
 		Open();
 		Tap("UIHostBtn");
 		Tap("UISelCourseRightBtn");
-		string log = Logged(() => Tap("UIRightArrowBtn"));
+		string log = Fresh.Logged(() => Tap("UIRightArrowBtn"));
 		Assert.True(PopupShown("TEXT_MM_TRACK_LOCKED"));
 		Assert.DoesNotContain("host_game", log);
 		Assert.Equal(eMMType.none, ksConstManager.MM_TYPE);
@@ -161,7 +151,7 @@ public class MultiplayerTests
 		}
 		Tap("PROFILE_INPUT_1280(Clone)/UIButtonLayer/UIConfirmBtn");
 		Assert.Equal("BOB", Text(SCREEN + "UIGameSettingsPanel/JOINMODE/JOINPRIVATE/UIPlayerNameText"));
-		string log = Logged(() => Tap("UIRightArrowBtn"));
+		string log = Fresh.Logged(() => Tap("UIRightArrowBtn"));
 		Assert.Contains("extension request join_game {private=True, host_id=BOB}", log);
 		Assert.True(PopupShown("TEXT_MM_LOOKING_POPUP_TEXT"));
 
@@ -189,7 +179,7 @@ public class MultiplayerTests
 		Assert.True(SmartFoxConnection.Connection.IsConnected);
 
 		Tap("UIHostBtn");
-		string log = Logged(() => Tap("UIRightArrowBtn"));
+		string log = Fresh.Logged(() => Tap("UIRightArrowBtn"));
 		Assert.Equal(GameManager.Instance.Player.GetCurrentCar(), ksConstManager.CAR_TYPE);
 		Assert.Equal(eTrack.japan1, ksConstManager.TRACK_TYPE);
 		Assert.Equal(eMMType.online, ksConstManager.MM_TYPE);
@@ -231,7 +221,7 @@ public class MultiplayerTests
 		EngineHost.Seconds(2);
 		Assert.True(PopupShown("TEXT_UNABLE_MM_CONNECT"));
 
-		string log = Logged(() => { Tap("UIRoot/UIButtonLayer/UIRightBtn"); EngineHost.Seconds(1); });
+		string log = Fresh.Logged(() => { Tap("UIRoot/UIButtonLayer/UIRightBtn"); EngineHost.Seconds(1); });
 		Assert.Contains("SmartFox: connect to 203.0.113.10:9933", log);
 		Assert.Contains("extension request join_game", log);
 		Assert.True(PopupShown("MM_LOOKING_OPPONENT"));
@@ -248,7 +238,7 @@ public class MultiplayerTests
 	{
 		Open();
 		Tap("UIRightArrowBtn");
-		string log = Logged(() => PairIn("game_HOSTNAME"));
+		string log = Fresh.Logged(() => PairIn("game_HOSTNAME"));
 		Assert.Equal(GameKitSessionMode.Client, ksConstManager.SESSION_MODE);
 		Assert.Contains("extension request sendUserInfo {payload={", log);
 		Assert.Contains("\"name\":\"DEFAULT_PLAYER_NAME\"", log);
@@ -277,7 +267,7 @@ public class MultiplayerTests
 		PairIn("game_" + SmartFoxConnection.Connection.MySelf.Name);
 		Assert.Equal(GameKitSessionMode.Server, ksConstManager.SESSION_MODE);
 
-		string log = Logged(() => Reply("userinfo", 99, RIVAL));
+		string log = Fresh.Logged(() => Reply("userinfo", 99, RIVAL));
 		Assert.Contains("extension request loadLevel {payload=track_12}", log);
 		Assert.Equal("RIVAL", ConnectionManager.INSTANCE.RemotePlayerName);
 		Fresh.RunUntil(() => Application.loadedLevelName == "track_12", 5);
@@ -322,7 +312,7 @@ public class MultiplayerTests
 		ksConstManager.SESSION_MODE = GameKitSessionMode.Client;
 		LocalConnectionManager.INSTANCE.Connect();
 		Assert.True(PopupShown("TEXT_MM_WAITING"));
-		Assert.Contains("onPeerConnected-> peer1", Logged(() => Peer("onPeerConnected", "peer1")));
+		Assert.Contains("onPeerConnected-> peer1", Fresh.Logged(() => Peer("onPeerConnected", "peer1")));
 
 		Peer("SendReceiveMessage", "{\"header\":\"player_config\",\"payload\":" + RIVAL + "}");
 		Assert.Equal("RIVAL", ConnectionManager.INSTANCE.RemotePlayerName);
@@ -352,10 +342,10 @@ public class MultiplayerTests
 
 	// A paired online race on track_1: as the host (its room is named after it, it sends the level)
 	// or as the guest (the host's level arrives). The server's extension requests are collected.
-	static System.Collections.Generic.List<ExtensionRequest> Race(bool host, string rival = RIVAL)
+	static List<ExtensionRequest> Race(bool host, string rival = RIVAL)
 	{
 		Open();
-		System.Collections.Generic.List<ExtensionRequest> sent = new System.Collections.Generic.List<ExtensionRequest>();
+		List<ExtensionRequest> sent = new List<ExtensionRequest>();
 		SmartFox.ExtensionRequestSent += (client, request) => sent.Add(request);
 		if (host)
 		{
@@ -382,7 +372,7 @@ public class MultiplayerTests
 		get { return Game.GameCurrentState; }
 	}
 
-	static int Count(System.Collections.Generic.List<ExtensionRequest> sent, string cmd)
+	static int Count(List<ExtensionRequest> sent, string cmd)
 	{
 		return sent.FindAll(r => r.Command == cmd).Count;
 	}
@@ -415,7 +405,7 @@ public class MultiplayerTests
 	[Fact]
 	public void TheRemoteCarIsMadeFromTheOpponentsDataAtTheOtherStart()
 	{
-		System.Collections.Generic.List<ExtensionRequest> sent = Race(false);
+		List<ExtensionRequest> sent = Race(false);
 		carRemote remote = Game.GetRemoteCar();
 		Assert.Equal(CAR_SPECS.CARNAME_REMOTE, remote.name);
 		Assert.Equal(GameObject.Find("startposition_1").transform.position, remote.transform.position);
@@ -433,7 +423,7 @@ public class MultiplayerTests
 	[Fact]
 	public void TheOpponentsSkipAndCountdownMoveTheStartAndSnapshotsGoBothWays()
 	{
-		System.Collections.Generic.List<ExtensionRequest> sent = Race(true);
+		List<ExtensionRequest> sent = Race(true);
 		Assert.Equal(GameState.GameIntro, State);
 		Reply("skipintro", 99, string.Empty);
 		Assert.Equal(GameState.GameIntroFade, State);
@@ -483,7 +473,7 @@ public class MultiplayerTests
 	[Fact]
 	public void TheRaceWaitsForTheOpponentsEndAndTheReplayShowsBothCars()
 	{
-		System.Collections.Generic.List<ExtensionRequest> sent = Race(true);
+		List<ExtensionRequest> sent = Race(true);
 		ksConstManager.RACE_TIME = 5f;
 		OpponentCountsDown();
 		Transform(1000, new Vector3(4f, 0f, 20f), 0f);
@@ -543,7 +533,7 @@ public class MultiplayerTests
 	// A message the opponent sets as its user variables (header and payload), which its room gets.
 	static void Say(SmartFox other, eMessageTag header, string payload)
 	{
-		other.Send(new SetUserVariablesRequest(new System.Collections.Generic.List<UserVariable>
+		other.Send(new SetUserVariablesRequest(new List<UserVariable>
 		{
 			new SFSUserVariable("header", header.ToString()), new SFSUserVariable("payload", payload)
 		}));
@@ -565,7 +555,7 @@ public class MultiplayerTests
 
 		// The game sends its own pause and resume nowhere (pausing is off in multiplayer); sent, they reach the opponent.
 		other.ProcessEvents();
-		System.Collections.Generic.List<string> heard = new System.Collections.Generic.List<string>();
+		List<string> heard = new List<string>();
 		other.AddEventListener(SFSEvent.USER_VARIABLES_UPDATE, e => heard.Add(((User)e.Params["user"]).GetVariable("header").GetStringValue()));
 		Game.SendPauseRequest();
 		Game.SendResumeRequest();
