@@ -406,7 +406,7 @@ Debug.Log("Session: " + smartFox.SessionToken
 		
 	public eConnectionState m_connection;
 		
-	string serverName = "203.0.113.10";
+	string serverName = KEYS.MM_SERVER_HOST;
         int serverPort = 9933;
         string zone = "Driftoutlaw";
         

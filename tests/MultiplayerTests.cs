@@ -222,7 +222,7 @@ public class MultiplayerTests
 		Assert.True(PopupShown("TEXT_UNABLE_MM_CONNECT"));
 
 		string log = Fresh.Logged(() => { Tap("UIRoot/UIButtonLayer/UIRightBtn"); EngineHost.Seconds(1); });
-		Assert.Contains("SmartFox: connect to 203.0.113.10:9933", log);
+		Assert.Contains("SmartFox: connect to localhost:9933", log);
 		Assert.Contains("extension request join_game", log);
 		Assert.True(PopupShown("MM_LOOKING_OPPONENT"));
 
