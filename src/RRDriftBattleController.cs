@@ -162,7 +162,7 @@ public class RRDriftBattleController : UIBase
         {
             switch (PopUpController.INSTANCE.currentPopUp)
             {
-                case PopupType.YESNO:
+                case PopupType.QueryPopUp:
                     PopUpController.INSTANCE.OnDone();
                     break;
                 default:

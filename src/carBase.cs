@@ -17,6 +17,7 @@ public class carBase : MonoBehaviour
 	private const float IDLE_RPM = 900f;
 	private const float TOP_RPM = 6500f;
 	private const float REV_TOP_SPEED = 120f;
+	private const float SNAPSHOT_SMOKE_ANGLE = 10f;
 	private static readonly string[] c_arSmokeNames = { "smoke_RL", "smoke_RR" };
 
 	/// <summary>
@@ -144,6 +145,20 @@ public class carBase : MonoBehaviour
 				r.material.shader = shader;
 			}
 		}
+	}
+
+	/// <summary>
+	/// The driving figures of a snapshot that moves the car (an AI replay's, a remote player's), with
+	/// the engine sound and the tyre smoke (from SNAPSHOT_SMOKE_ANGLE degrees of slide) they give.
+	/// </summary>
+	protected void TakeSnapshotFigures(snapShot snap)
+	{
+		Motor = snap.motorSpeed;
+		Steer = snap.steer;
+		MySpeed = snap.speed;
+		MyAngle = snap.angle;
+		UpdateEngineSound();
+		UpdateEffects(Mathf.Abs(MyAngle) > SNAPSHOT_SMOKE_ANGLE);
 	}
 
 	/// <summary>

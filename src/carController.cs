@@ -175,6 +175,10 @@ public class carController : carBase
 	{
 		m_isRunning = false;
 		recRef.stopRecording();
+		if (CHEATS.s_debugMode == eDebugMode.RecordingAI)
+		{
+			AICar.Replayer.WriteReplay(recRef.CurrentReplay);
+		}
 	}
 
 	/// <summary>

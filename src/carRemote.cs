@@ -15,10 +15,6 @@ public class carRemote : carBase
 	/// Share of the way to the received pose covered per game second.
 	/// </summary>
 	private const float FOLLOW_RATE = 10f;
-	/// <summary>
-	/// The tyres smoke from this slide angle (degrees) on.
-	/// </summary>
-	private const float SMOKE_ANGLE = 10f;
 
 	private NetworkTransform m_received;
 	private bool m_isReplay;
@@ -70,12 +66,6 @@ public class carRemote : carBase
 		transform.position = Vector3.Lerp(transform.position, m_received.Position, share);
 		transform.rotation = Quaternion.Slerp(transform.rotation, m_received.Rotation, share);
 
-		snapShot snap = m_received.SnapShot;
-		Motor = snap.motorSpeed;
-		Steer = snap.steer;
-		MySpeed = snap.speed;
-		MyAngle = snap.angle;
-		UpdateEngineSound();
-		UpdateEffects(Mathf.Abs(MyAngle) > SMOKE_ANGLE);
+		TakeSnapshotFigures(m_received.SnapShot);
 	}
 }

@@ -71,6 +71,8 @@ namespace UnityEngine
         public static bool isMobilePlatform { get { return platform == RuntimePlatform.Android || platform == RuntimePlatform.IPhonePlayer; } }
         public static string version { get { return "1.0"; } }
         public static string persistentDataPath { get { return EngineHost.PrefsFolder; } }
+        /// <summary>The project's assets folder: here the game's data folder too.</summary>
+        public static string dataPath { get { return EngineHost.PrefsFolder; } }
         public static string loadedLevelName { get { return s_loadedLevelName; } }
         public static int loadedLevel { get { return s_loadedLevel; } }
         public static bool isLoadingLevel { get { return EngineHost.s_pendingScene != null; } }

@@ -28,7 +28,8 @@ namespace UnityEngine
 
         /// <summary>
         /// A placeholder prefab for GameObject (or no type); the prefab's component for a component
-        /// type; null for TextAsset (the game's text data is absent); else a blank asset of the type.
+        /// type; for TextAsset the file path + ".xml" under Application.dataPath/Resources if one was
+        /// written there, else null (the game's text data is absent); else a blank asset of the type.
         /// </summary>
         public static Object Load(string path, Type systemTypeInstance)
         {
@@ -38,7 +39,7 @@ namespace UnityEngine
             if (typeof(Component).IsAssignableFrom(type))
                 return Prefab(path).GetComponent(type);
             if (type == typeof(TextAsset))
-                return null;
+                return TextAsset.FromFile(System.IO.Path.Combine(Application.dataPath, "Resources", path + ".xml"));
             if (type == typeof(Texture))
                 type = typeof(Texture2D);
             if (type.IsAbstract || !typeof(Object).IsAssignableFrom(type))
@@ -143,7 +144,14 @@ namespace UnityEngine
 
     public class TextAsset : Object
     {
-        public string text { get { return string.Empty; } }
+        string m_text = string.Empty;
+
+        internal static TextAsset FromFile(string file)
+        {
+            return System.IO.File.Exists(file) ? new TextAsset { m_text = System.IO.File.ReadAllText(file) } : null;
+        }
+
+        public string text { get { return m_text; } }
         public byte[] bytes { get { return new byte[0]; } }
     }
 

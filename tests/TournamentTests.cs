@@ -1,0 +1,160 @@
+using System.IO;
+using System.Linq;
+using System.Xml.Serialization;
+using UnityEngine;
+using Xunit;
+
+public class TournamentTests
+{
+	const string BATTLE = "drift_battle";
+	const string HUD = "INGAMEHUD_1280(Clone)";
+
+	// The tournament's round screen as the vehicle selection opens it.
+	static void OpenBattle(eTournamentStage stage, System.Action settings = null)
+	{
+		Fresh.Launch();
+		GAME_SETTINGS.ControlType = eControlType.pedal;
+		Fresh.StartToMainMenu();
+		if (settings != null)
+		{
+			settings();
+		}
+		GameManager.Instance.PlayMode = ePlayMode.playmode_tournament;
+		GAME_SETTINGS.TOURNAMENT_STAGE = stage;
+		LevelLoading.INSTANCE.StartCoroutine(LevelLoading.INSTANCE.LoadLevelByName(BATTLE));
+		Fresh.WaitForScreen<RRDriftBattleController>(BATTLE);
+	}
+
+	static Transform Screen(string path)
+	{
+		return GameObject.Find("DRIFT_BATTLE_1280(Clone)").transform.Find(path);
+	}
+
+	static string Toggle(string name)
+	{
+		return Screen("UIStageLayer/" + name).GetComponent<UIStateToggleBtn>().StateName;
+	}
+
+	static GameController Race
+	{
+		get { return GameController.GetInstance(); }
+	}
+
+	static void Continue()
+	{
+		Assert.True(UIManager.Tap("UIRightArrowBtn"));
+		string track = RRTracksManager.GetSceneNameFromTrack(ksConstManager.TRACK_TYPE);
+		Fresh.RunUntil(() => Application.loadedLevelName == track, 3);
+	}
+
+	static string OpponentScore()
+	{
+		return GameObject.Find(HUD).transform.Find("HUD_TEXTS/TEXT_TOTAL_SCORE_OPPONENT").GetComponent<SpriteText>().Text;
+	}
+
+	[Theory]
+	[InlineData(eTournamentStage.quater_final, "ON", "OFF", "OFF", "text_tournament_round1", new[] { eTrack.japan3, eTrack.japan2, eTrack.canyon1 })]
+	[InlineData(eTournamentStage.semi_final, "OFF", "ON", "OFF", "text_tournament_round2", new[] { eTrack.sanfrancisco3, eTrack.japan1, eTrack.alps2, eTrack.canyon2 })]
+	[InlineData(eTournamentStage.final, "OFF", "OFF", "ON", "text_tournament_round3", new[] { eTrack.sanfrancisco2, eTrack.alps3, eTrack.alps1, eTrack.canyon3 })]
+	public void TheBattleScreenShowsTheRoundAndDrawsTheAisCarAndTrackFromItsPools(eTournamentStage stage, string quarter, string semi, string final, string title, eTrack[] tracks)
+	{
+		OpenBattle(stage);
+		Assert.Equal(new[] { quarter, semi, final }, new[] { Toggle("QUARTER_FINAL"), Toggle("SEMI_FINAL"), Toggle("FINAL") });
+		Assert.Equal(title, Screen("UIStageLayer/UIPanelTitle").GetComponent<SpriteText>().Text);
+		Assert.Equal(final == "ON", Screen("UIStageLayer/FINAL/FINAL_ON").gameObject.activeSelf);
+		Assert.Contains(ksConstManager.TRACK_TYPE, tracks);
+		Assert.Equal(GameManager.Instance.Player.GetCurrentCar(), ksConstManager.CAR_TYPE);
+		Assert.NotEqual(eCarType.car_current, ksConstManager.AICAR_TYPE);
+	}
+
+	// Continue: a fresh, valid session; the round's track with the AI car at the first start, the
+	// player at the second, the AI held still until the race runs.
+	[Fact]
+	public void ContinueResetsTheSessionAndLoadsTheRoundsTrackWithTheAiAtItsStart()
+	{
+		OpenBattle(eTournamentStage.quater_final);
+		ksConstManager.Session.STAT.OPPONENT_SCORE = 99;
+		Continue();
+		Assert.True(ksConstManager.Session.VALID);
+		Assert.Equal(0, ksConstManager.Session.STAT.OPPONENT_SCORE);
+		Fresh.RunUntil(() => Race.GetAI() != null, 5);
+		Assert.Equal(CAR_SPECS.CARNAME_AI, Race.GetAI().name);
+		Assert.Equal(GameObject.Find("startposition_1").transform.position, Race.GetAI().transform.position);
+		Assert.Equal(GameObject.Find("startposition_2").transform.position, Race.GetPlayer().transform.position);
+		Fresh.RunUntil(() => Race.GameCurrentState == GameState.GameRunning, 15);
+		EngineHost.Seconds(2f);
+		// No recording for this track: the AI stays at its start and scores nothing.
+		Assert.Equal(GameObject.Find("startposition_1").transform.position, Race.GetAI().transform.position);
+		Assert.Equal(0, ksConstManager.Session.STAT.OPPONENT_SCORE);
+		Assert.Equal("0", OpponentScore());
+	}
+
+	// A race driven in the RecordingAI mode is written as its track's AI replay; in a tournament on
+	// that track the AI drives it (from where the car set off), shows its score so far at the track's
+	// multiplier (lowered by the player's losses) and its last score is the one to beat.
+	[Fact]
+	public void ARecordedRaceIsTheReplayTheAiDrivesAndItsLastScoreIsTheOneToBeat()
+	{
+		string prefs = Fresh.Launch();
+		Fresh.StartToMainMenu();
+		CHEATS.s_debugMode = eDebugMode.RecordingAI;
+		GameManager.Instance.PlayMode = ePlayMode.playmode_career;
+		ksConstManager.TRACK_TYPE = eTrack.japan1;
+		ksConstManager.Session.Reset();
+		LevelLoading.INSTANCE.StartCoroutine(LevelLoading.INSTANCE.LoadLevelByName("track_1"));
+		Fresh.RunUntil(() => Application.loadedLevelName == "track_1" && Race.GameCurrentState == GameState.GameRunning, 20);
+		EngineHost.Seconds(1f);
+		EngineHost.PressKey(KeyCode.UpArrow);
+		EngineHost.HoldKey(KeyCode.UpArrow, true);
+		EngineHost.Seconds(3f);
+		EngineHost.HoldKey(KeyCode.RightArrow, true);
+		EngineHost.HoldKey(KeyCode.Space, true);
+		EngineHost.Seconds(0.3f);
+		EngineHost.HoldKey(KeyCode.Space, false);
+		EngineHost.Seconds(0.5f);
+		EngineHost.HoldKey(KeyCode.RightArrow, false);
+		EngineHost.HoldKey(KeyCode.LeftArrow, true);
+		EngineHost.Seconds(0.8f);
+		EngineHost.HoldKey(KeyCode.LeftArrow, false);
+		EngineHost.HoldKey(KeyCode.UpArrow, false);
+		Fresh.RunUntil(() => Race.GameCurrentState == GameState.GameFinished, 125);
+		Assert.Null(Race.GetAI());
+		string file = Path.Combine(prefs, "Resources", "AIReplays", "replay_japan1.xml");
+		ReplayXML recorded = (ReplayXML)new XmlSerializer(typeof(ReplayXML)).Deserialize(File.OpenRead(file));
+		long last = recorded.m_arSnapshots.Last().score;
+		Assert.True(last > 0);
+
+		CHEATS.s_debugMode = eDebugMode.None;
+		GameManager.Instance.PlayMode = ePlayMode.playmode_tournament;
+		GAME_SETTINGS.TOURNAMENT_STAGE = eTournamentStage.semi_final;
+		ksConstManager.Session.STAT.TIMES_LOST = 3;
+		ksConstManager.AI_HAS_COSTUME = true;
+		ksConstManager.TRACK_TYPE = eTrack.japan1;
+		LevelLoading.INSTANCE.StartCoroutine(LevelLoading.INSTANCE.LoadLevelByName(BATTLE));
+		Fresh.WaitForScreen<RRDriftBattleController>(BATTLE);
+		Continue();
+		Fresh.RunUntil(() => Race.GameCurrentState == GameState.GameRunning, 20);
+		Assert.Equal((long)(last * (0.40f - 0.06f)), ksConstManager.Session.STAT.OPPONENT_SCORE);
+		EngineHost.Seconds(15f);
+		Assert.True(Race.GetAI().transform.position.z > 30f);
+		Assert.Equal(ksConstManager.Session.STAT.OPPONENT_SCORE.ToString("N0"), OpponentScore());
+	}
+
+	// Back leaves for the main menu at once in the quarter final; in the later rounds it asks first,
+	// and yes leaves.
+	[Fact]
+	public void BackLeavesTheTournamentAskingFirstInTheLaterRounds()
+	{
+		OpenBattle(eTournamentStage.quater_final);
+		Assert.True(UIManager.Tap("UILeftArrowBtn"));
+		Fresh.RunUntil(() => Application.loadedLevelName == ksConstManager.MAIN_MENU, 3);
+
+		OpenBattle(eTournamentStage.final);
+		Assert.True(UIManager.Tap("UILeftArrowBtn"));
+		EngineHost.Seconds(1f);
+		Assert.Equal(PopupType.QueryPopUp, PopUpController.INSTANCE.currentPopUp);
+		Assert.Equal(BATTLE, Application.loadedLevelName);
+		Assert.True(UIManager.Tap("UIButtonLayer/UIRightBtn"));
+		Fresh.RunUntil(() => Application.loadedLevelName == ksConstManager.MAIN_MENU, 3);
+	}
+}
