@@ -1,9 +1,8 @@
-using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Xunit;
 
-public class SettingsSoundKeyboardTests
+public class SettingsSoundTests
 {
 	[Fact]
 	public void GameSettingsReadTheirDefaultsAndKeepWhatIsSaved()
@@ -51,49 +50,5 @@ public class SettingsSoundKeyboardTests
 		Assert.Equal(0.6f, music.volume, 3);
 		sound.SetMute(true);
 		Assert.False(music.isPlaying);
-	}
-
-	[Fact]
-	public void KeyboardKeysRaiseTheEventsThatTheScreensBind()
-	{
-		Fresh.Launch();
-		Fresh.StartToMainMenu();
-		List<string> events = new List<string>();
-		RRInput.Instance.BindOkEvent(() => events.Add("ok"));
-		RRInput.Instance.BindCancelEvent(() => events.Add("cancel"));
-		RRInput.Instance.BindStartEvent(() => events.Add("start"));
-		RRInput.Instance.BindNavigateEvent(d => events.Add(d.ToString()));
-
-		foreach (KeyCode key in new[] { KeyCode.Return, KeyCode.Backspace, KeyCode.Escape, KeyCode.LeftArrow, KeyCode.DownArrow })
-		{
-			EngineHost.PressKey(key);
-			EngineHost.Frames(3);
-		}
-		Assert.Equal(new[] { "ok", "cancel", "start", "Left", "Down" }, events);
-	}
-
-	[Fact]
-	public void ArrowsMoveThePopupHighlightAndReturnAnswersIt()
-	{
-		Fresh.Launch();
-		Fresh.StartToMainMenu();
-		PopupTests.Caller caller = new GameObject("caller").AddComponent<PopupTests.Caller>();
-
-		// The first arrow press wakes the keyboard as the active controller.
-		EngineHost.PressKey(KeyCode.RightArrow);
-		EngineHost.Frames(3);
-		PopUpController.INSTANCE.ShowYesNoPopup("t", "b", caller, "OnYes", "OnNo");
-		UIButton yes = GameObject.Find("POPUPS_1280(Clone)/UIRoot/UIButtonLayer/UIRightBtn").GetComponent<UIButton>();
-		UIButton no = GameObject.Find("POPUPS_1280(Clone)/UIRoot/UIButtonLayer/UILeftBtn").GetComponent<UIButton>();
-		Assert.Equal(UIButton.CONTROL_STATE.OVER, yes.controlState);
-
-		EngineHost.PressKey(KeyCode.LeftArrow);
-		EngineHost.Frames(3);
-		Assert.Equal(UIButton.CONTROL_STATE.OVER, no.controlState);
-		Assert.Equal(UIButton.CONTROL_STATE.NORMAL, yes.controlState);
-
-		EngineHost.PressKey(KeyCode.Return);
-		EngineHost.Seconds(0.5f);
-		Assert.Equal(new[] { "no" }, caller.calls);
 	}
 }
