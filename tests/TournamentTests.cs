@@ -133,6 +133,8 @@ public class TournamentTests
 		LevelLoading.INSTANCE.StartCoroutine(LevelLoading.INSTANCE.LoadLevelByName(BATTLE));
 		Fresh.WaitForScreen<RRDriftBattleController>(BATTLE);
 		Continue();
+		Fresh.RunUntil(() => Race.GetAI() != null && Race.GameCurrentState == GameState.GameCountDown, 20);
+		Assert.Equal(GameObject.Find("startposition_1").transform.position, Race.GetAI().transform.position);
 		Fresh.RunUntil(() => Race.GameCurrentState == GameState.GameRunning, 20);
 		Assert.Equal((long)(last * (0.40f - 0.06f)), ksConstManager.Session.STAT.OPPONENT_SCORE);
 		EngineHost.Seconds(15f);
