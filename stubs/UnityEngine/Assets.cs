@@ -268,6 +268,10 @@ namespace UnityEngine
         public Color GetColor(string propertyName) { return Get(propertyName, Color.white); }
         public void SetFloat(string propertyName, float value) { m_properties[propertyName] = value; }
         public float GetFloat(string propertyName) { return Get(propertyName, 0f); }
+        public void SetTextureScale(string propertyName, Vector2 scale) { m_properties[propertyName + "_ST.scale"] = scale; }
+        public Vector2 GetTextureScale(string propertyName) { return Get(propertyName + "_ST.scale", new Vector2(1f, 1f)); }
+        public void SetTextureOffset(string propertyName, Vector2 offset) { m_properties[propertyName + "_ST.offset"] = offset; }
+        public Vector2 GetTextureOffset(string propertyName) { return Get(propertyName + "_ST.offset", new Vector2(0f, 0f)); }
 
         T Get<T>(string propertyName, T fallback)
         {

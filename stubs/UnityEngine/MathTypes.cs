@@ -170,10 +170,13 @@ namespace UnityEngine
             set { this = Euler(value); }
         }
 
+        /// <summary>0 to 360, as the engine gives them: an angle a hair (0.0001 rad) below 0 stays
+        /// negative rather than turning into one a hair below 360.</summary>
         static float Wrap(float degrees)
         {
+            const float negativeFlip = -0.0001f * Mathf.Rad2Deg;
             degrees %= 360f;
-            return degrees < 0f ? degrees + 360f : degrees;
+            return degrees < negativeFlip ? degrees + 360f : degrees > 360f + negativeFlip ? degrees - 360f : degrees;
         }
 
         public static Quaternion AngleAxis(float angle, Vector3 axis)

@@ -1,6 +1,6 @@
 // Stands in for the engine's physics: a Rigidbody integrates its velocity and angular velocity once
 // a frame after FixedUpdate (no gravity, no collisions); colliders keep their values (the mesh
-// collider is with Animation).
+// collider is with Animation); ray and sphere casts hit nothing.
 namespace UnityEngine
 {
     public class Rigidbody : Component
@@ -44,5 +44,28 @@ namespace UnityEngine
     {
         public Vector3 relativeVelocity { get; set; }
         public Collider collider { get; set; }
+    }
+
+    public struct RaycastHit
+    {
+        public Vector3 point { get; set; }
+        public Vector3 normal { get; set; }
+        public float distance { get; set; }
+        public Collider collider { get; set; }
+    }
+
+    public static class Physics
+    {
+        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance, int layerMask)
+        {
+            hitInfo = new RaycastHit();
+            return false;
+        }
+
+        public static bool SphereCast(Vector3 origin, float radius, Vector3 direction, out RaycastHit hitInfo, float maxDistance, int layerMask)
+        {
+            hitInfo = new RaycastHit();
+            return false;
+        }
     }
 }

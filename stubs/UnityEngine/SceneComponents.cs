@@ -1,5 +1,6 @@
 // Stands in for the engine's scene components that only keep their values: Camera, Renderer
-// (materials) and AudioSource (plays nothing, keeps its state).
+// (materials), AudioSource (plays nothing, keeps its state) and AudioReverbZone; Gizmos (the
+// editor's scene drawings) draw nothing.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -12,9 +13,16 @@ namespace UnityEngine
         Nothing = 4
     }
 
+    public enum DepthTextureMode
+    {
+        None = 0,
+        Depth = 1
+    }
+
     public class Camera : Behaviour
     {
         public float depth { get; set; }
+        public DepthTextureMode depthTextureMode { get; set; }
         public float fieldOfView { get; set; } = 60f;
         public bool orthographic { get; set; }
         public float orthographicSize { get; set; } = 5f;
@@ -144,5 +152,17 @@ namespace UnityEngine
         public void UnPause() { isPlaying = true; }
         public void PlayOneShot(AudioClip clip) { }
         public void PlayOneShot(AudioClip clip, float volumeScale) { }
+    }
+
+    public class AudioReverbZone : Behaviour
+    {
+    }
+
+    public static class Gizmos
+    {
+        public static Color color { get; set; }
+        public static void DrawRay(Vector3 from, Vector3 direction) { }
+        public static void DrawSphere(Vector3 center, float radius) { }
+        public static void DrawWireCube(Vector3 center, Vector3 size) { }
     }
 }
