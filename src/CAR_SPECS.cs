@@ -370,7 +370,7 @@ public class CAR_SPECS
 	public const string CARNAME_AI = "AICar";
 	public const string CARNAME_REMOTE = "RemoteCar";
 	public const string HEAD_FLARE_NAME = "flare_head";
-	private const string TAIL_FLARE_NAME = "flare_tail";
+	public const string TAIL_FLARE_NAME = "flare_tail";
 
 	/// <summary>
 	/// The race's cars: the car's model, with a Rigidbody, its sounds, the driver's controller and the
@@ -382,7 +382,7 @@ public class CAR_SPECS
 		go.name = name;
 		go.AddComponent<Rigidbody>();
 		SetupSound(ref go, role).Init(GetCarSpecs(car).CarSoundType, true);
-		go.AddComponent(driver);
+		((carBase)go.AddComponent(driver)).Driver = role;
 		go.transform.Find("body/driver").gameObject.AddComponent<DriverController>();
 		return go;
 	}

@@ -33,6 +33,7 @@ public class ComboController
 	private SpriteText m_txtTotal;
 	private GameObject m_imgTireMark;
 	private ComboSlider m_comboSlider;
+	private ComboSoundPlayer m_soundPlayer;
 
 	private bool m_isDrifting;
 	private float m_driftTime;
@@ -59,6 +60,7 @@ public class ComboController
 		m_txtTotal = GameUtil.FindChildByName(GameUtil.FindChildByName(hud, "HUD_TEXTS"), "TEXT_TOTAL_SCORE").GetComponent<SpriteText>();
 		m_txtTotal.Text = "0";
 		m_txtDrift.gameObject.SetActive(false);
+		m_soundPlayer = hud.AddComponent<ComboSoundPlayer>();
 		SyncHandChange();
 	}
 
@@ -185,10 +187,11 @@ public class ComboController
 	}
 
 	/// <summary>
-	/// The combo scores its points times its drifts.
+	/// The combo scores its points times its drifts, and the crowd may cheer it.
 	/// </summary>
 	private void EndCombo()
 	{
+		m_soundPlayer.PlayComboSound();
 		long points = (long)(m_comboPoints * m_comboCount);
 		m_totalPoints += points;
 		m_bestCombo = (long)Mathf.Max(m_bestCombo, points);

@@ -25,7 +25,7 @@ public class ComboSoundPlayer : MonoBehaviour
 	
 	public void PlayComboSound(){
 		
-		if(UnityEngine.Random.Range(0f, 100f) >= CONST.COMBO_SOUND_PLAY_PROBABILITY*100f || GAME_SETTINGS.CrowSound == eCrowdType.NONE)
+		if(UnityEngine.Random.Range(0f, 100f) >= CONST.COMBO_SOUND_PLAY_PROBABILITY*100f || GAME_SETTINGS.CrowSound == eActiveState.disabled)
 			return;
 		
 		m_audioSource.clip = m_arSounds[UnityEngine.Random.Range(0, nbSounds)];

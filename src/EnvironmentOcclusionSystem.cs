@@ -131,17 +131,17 @@ public class EnvironmentOcclusionSystem : MonoBehaviour
     /// </summary>
     static bool[] m_arIsAutoOccludedGameState =
         new bool[] {
-        false,      // gamestate_none,
-        false,      // gamestate_splash_screens, 
-        false,      // gamestate_main_menu,
-        false,      // gamestate_garage,
-        true,       // gamestate_select_car,
-        true,       // gamestate_car_description,
-        true,       // gamestate_upgrade_start,
-        true,       // gamestate_upgrade_car,
-        true,       // gamestate_intro_cutscene,
-        true,       // gamestate_gameplay_start,
-        true,       // gamestate_gameplay,
+        false,      // GameIntro,
+        false,      // GameIntroFade, 
+        false,      // GameCountDownFade,
+        false,      // GameCountDownStart,
+        true,       // GameCountDown,
+        true,       // GameRunning,
+        true,       // GamePaused,
+        true,       // GameFinished,
+        true,       // GameEnding,
+        true,       // GameReplay,
+        true,       // (no state),
     };
 
     #region PUBLIC INTERFACE
@@ -272,8 +272,8 @@ public class EnvironmentOcclusionSystem : MonoBehaviour
                 m_sections[i].SetCollidersActive(false);
         }
 
-        // Section 0 keeps its colliders in every game state ordered before upgrade_start.
-        if (GameController.GetInstance() != null && GameController.GetInstance().GameCurrentState < eGameState.gamestate_upgrade_start && m_sections.Count > 0)
+        // Section 0 keeps its colliders in every game state ordered before GamePaused.
+        if (GameController.GetInstance() != null && GameController.GetInstance().GameCurrentState < GameState.GamePaused && m_sections.Count > 0)
             m_sections[0].SetCollidersActive(true);
 
         m_curVisibleSection = nSectionIndex;

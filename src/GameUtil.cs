@@ -217,4 +217,35 @@ public class GameUtil
 	{
 		return Mathf.Round(km / 1.609344f * 10f) / 10f;
 	}
+
+	/// <summary>
+	/// The number written between the first `first` and the next `last` of the text: 3 for
+	/// ("ground_0003_col", '_', '_'); -1 when there is none.
+	/// </summary>
+	public static int GetNumberBetweenCharacters(string text, char first, char last)
+	{
+		int start = text.IndexOf(first) + 1;
+		int end = start > 0 ? text.IndexOf(last, start) : -1;
+		int number;
+		return end > start && int.TryParse(text.Substring(start, end - start), out number) ? number : -1;
+	}
+
+	/// <summary>
+	/// The middle of the object's renderers (its own and its children's), or its position when it
+	/// has none.
+	/// </summary>
+	public static Vector3 GetGameObjectCenterPosition(GameObject go)
+	{
+		Renderer[] renderers = go.GetComponentsInChildren<Renderer>();
+		if (renderers.Length == 0)
+		{
+			return go.transform.position;
+		}
+		Vector3 sum = Vector3.zero;
+		foreach (Renderer r in renderers)
+		{
+			sum += r.transform.position;
+		}
+		return sum / renderers.Length;
+	}
 }

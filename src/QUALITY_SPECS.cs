@@ -2,7 +2,8 @@
  * What the device class allows. Slow devices load the low-resolution version of a track scene and
  * large-screen devices the large one; every other class, a desktop included, the plain scene.
  * The slow classes also get the low track quality, without the race's extras (dynamic objects,
- * sliding HUD bonus texts); the replay recorder (Kamcord) is an iOS feature.
+ * sliding HUD bonus texts, volumetric headlights, the other cars' suspension, the full-size
+ * minimap moved every frame); the replay recorder (Kamcord) is an iOS feature.
  */
 public enum eTrackQuality : int
 {
@@ -30,6 +31,46 @@ public class QUALITY_SPECS
 	public static bool HasKamcord()
 	{
 		return false;
+	}
+
+	/// <summary>
+	/// The headlights' volumetric cones (which need the camera's depth texture): on the high track
+	/// quality, or when forced.
+	/// </summary>
+	public static bool HasVolumetricConeLight(bool isForced)
+	{
+		return isForced || GetTrackQuality() == eTrackQuality.high;
+	}
+
+	public enum eSuspensionQualityType : int
+	{
+		none = 0,
+		full
+	}
+
+	/// <summary>
+	/// The player's car has its wheels' suspension everywhere, the other cars only on the high track
+	/// quality.
+	/// </summary>
+	public static eSuspensionQualityType GetSuspensionQuality(eCarDriver driver)
+	{
+		return driver == eCarDriver.player || GetTrackQuality() == eTrackQuality.high ? eSuspensionQualityType.full : eSuspensionQualityType.none;
+	}
+
+	/// <summary>
+	/// The minimap moves every frame, on the low track quality every third.
+	/// </summary>
+	public static int GetCurrentMaskMapFrameSkip()
+	{
+		return GetTrackQuality() == eTrackQuality.high ? 1 : 3;
+	}
+
+	/// <summary>
+	/// The minimap's full-size track images, or on the low track quality the half-size ones.
+	/// </summary>
+	public static bool HasMaskMapFullSize()
+	{
+		return GetTrackQuality() == eTrackQuality.high;
 	}
 
 	public static string GetTrackQualitySuffix()

@@ -4,6 +4,7 @@
  * keeps its snapshots for the replay, its sounds (CAR_SPECS gives them), its lights and the tyre
  * smoke of its rear wheels.
  */
+using System.Collections.Generic;
 using UnityEngine;
 
 [RequireComponent(typeof(Rigidbody))]
@@ -18,6 +19,7 @@ public class carBase : MonoBehaviour
 	private const float TOP_RPM = 6500f;
 	private const float REV_TOP_SPEED = 120f;
 	private static readonly string[] c_arSmokeNames = { "smoke_RL", "smoke_RR" };
+	private const string VOLUMETRIC_LIGHT_NAME = "volumetric_light";
 
 	/// <summary>
 	/// -1 (full left) to 1 (full right).
@@ -41,6 +43,10 @@ public class carBase : MonoBehaviour
 	/// </summary>
 	public float SlideSpeed;
 	public Collider lastCollider;
+	/// <summary>
+	/// Who drives the car (CAR_SPECS sets it).
+	/// </summary>
+	public eCarDriver Driver;
 
 	public CarSoundController carSounds;
 	public Recorder recRef;
@@ -52,6 +58,7 @@ public class carBase : MonoBehaviour
 	protected Rigidbody m_body;
 	private ParticleSystem[] m_arSmoke;
 	private bool m_isBurnout;
+	private Dictionary<Transform, Vector3> m_flareSizes = new Dictionary<Transform, Vector3>();
 
 	protected virtual void Awake()
 	{
@@ -130,6 +137,56 @@ public class carBase : MonoBehaviour
 				t.gameObject.SetActive(isActive);
 			}
 		}
+	}
+
+	/// <summary>
+	/// The lens flares fade as their lights turn from the main camera: each is sized by how squarely
+	/// its light (the headlights forward, the tail lights back) faces the camera, from its full size
+	/// down to nothing.
+	/// </summary>
+	public void UpdateFlareFade()
+	{
+		Vector3 camera = Camera.main.transform.position;
+		foreach (Transform t in transform)
+		{
+			bool isHead = t.name.StartsWith(CAR_SPECS.HEAD_FLARE_NAME);
+			if (isHead || t.name.StartsWith(CAR_SPECS.TAIL_FLARE_NAME))
+			{
+				if (!m_flareSizes.ContainsKey(t))
+				{
+					m_flareSizes[t] = t.localScale;
+				}
+				float facing = Vector3.Dot(isHead ? transform.forward : -transform.forward, (camera - t.position).normalized);
+				t.localScale = m_flareSizes[t] * Mathf.Clamp01(facing);
+			}
+		}
+	}
+
+	/// <summary>
+	/// Shows or hides the headlights' volumetric cones (the car's children named "volumetric_light*").
+	/// </summary>
+	public void ActivateVolumetricLight(bool isActive)
+	{
+		foreach (Transform t in transform)
+		{
+			if (t.name.StartsWith(VOLUMETRIC_LIGHT_NAME))
+			{
+				t.gameObject.SetActive(isActive);
+			}
+		}
+	}
+
+	public eCarDriver GetDriver()
+	{
+		return Driver;
+	}
+
+	/// <summary>
+	/// The car has no suspension travel and never leaves the ground here.
+	/// </summary>
+	public bool HasWheelOnGround()
+	{
+		return true;
 	}
 
 	/// <summary>

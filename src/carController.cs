@@ -6,7 +6,8 @@
  * the grip follows, so the car slides, and the slide angle is the heading against the velocity.
  * The car follows its progress along the track's checkpoints (off the track, the wrong way, the
  * finish), takes damage from collisions, and feeds the HUD: speed, slide angle, progress and the
- * drift scoring.
+ * drift scoring. Lifting off the throttle at speed, its exhausts backfire; its reverb follows the
+ * track's reverb triggers (ReverbController).
  */
 using System.Collections.Generic;
 using UnityEngine;
@@ -55,6 +56,10 @@ public class carController : carBase
 	/// Damage (0 to 1) per m/s of impact speed.
 	/// </summary>
 	private const float DAMAGE_PER_IMPACT_SPEED = 0.004f;
+	/// <summary>
+	/// Lifting off the throttle from this speed (mph) on makes the exhausts backfire.
+	/// </summary>
+	private const float BACKFIRE_SPEED = 30f;
 
 	/// <summary>
 	/// 0 (none) to 1 (wrecked).
@@ -93,6 +98,8 @@ public class carController : carBase
 	private float m_offTrackTime;
 	private GameController m_gc;
 	private HUDController m_hud;
+	private BackfireController m_backfire;
+	private float m_lastMotor;
 
 	protected override void Awake()
 	{
@@ -101,6 +108,8 @@ public class carController : carBase
 		// replay count on it.
 		Time.timeScale = 2f;
 		m_tiltSteer = new carAndroidSteer(this);
+		m_backfire = new BackfireController(gameObject);
+		gameObject.AddComponent<ReverbController>();
 
 		CarStats stats = CAR_SPECS.CAR_STATS;
 		m_accel = ACCEL_BASE + ACCEL_PER_STAT * stats.MaxAcceleration;
@@ -211,6 +220,11 @@ public class carController : carBase
 		if (m_isRunning)
 		{
 			UpdateTrackPosition();
+			if (m_motor == 0f && m_lastMotor > 0f && MySpeed >= BACKFIRE_SPEED)
+			{
+				m_backfire.DoBackfire();
+			}
+			m_lastMotor = m_motor;
 		}
 		// (passing the finish there ends the race)
 		if (m_isRunning)

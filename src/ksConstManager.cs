@@ -99,19 +99,38 @@ public class ksConstManager
 	public static string NEXT_LOADING = string.Empty;
 
 	// Chase camera of the current camera mode (InitCameraProperty).
-	public static float CAMERA_HEIGHT = 2.0f;
-	public static float CAMERA_DIST = 5.5f;
+	public static float CAMERA_HEIGHT = -2.0f;
+	public static float CAMERA_DIST = 0.55f;
 	public static float CAMERA_INIT_FOV = 60f;
 	/// <summary>
 	/// Height, distance and field of view per selectable eCameraMode (Low, Medium, High, first_person).
+	/// The distance is the share of the car's camera node offset (9 m up, 10 m back) the camera
+	/// stands at, and the height is added to it; a negative distance puts the camera on the hood.
 	/// </summary>
 	private static readonly float[,] ar_cameraProperties = new float[,]
 	{
-		{ 1.2f, 5.0f, 60f },
-		{ 2.0f, 5.5f, 60f },
-		{ 3.0f, 6.5f, 55f },
-		{ 0.0f, 0.0f, 70f }
+		{ -1.5f, 0.45f, 60f },
+		{ -2.0f, 0.55f, 60f },
+		{ -2.5f, 0.7f, 55f },
+		{ 1.2f, -0.05f, 70f }
 	};
+	// The chase camera's tuning (CameraFollow): the smoothing of its position, the pitch added to
+	// its look at the car (degrees), the farthest it trails the car (m), the field of view added at
+	// the top speed (degrees), the smoothing and the most (degrees) of its roll with the steering.
+	public const float CAMERA_SMOOTH = 20f;
+	public const float CAMERA_X_FACTOR = -8f;
+	public const float CAMERA_MAX_DISTANCE = 9f;
+	public const float CAMERA_MAX_FOV_OFFSET = 20f;
+	public const float CAMERA_STEER_SMOOTH = 3f;
+	public const float MAX_CAMERA_TILT = 8f;
+	/// <summary>
+	/// The fastest any car goes, mph (the chase camera's widest field of view).
+	/// </summary>
+	public const float CAR_MAX_POSSIBLE_SPEED = 135f;
+	/// <summary>
+	/// The chance (0 to 1) that the crowd cheers a combo.
+	/// </summary>
+	public const float COMBO_SOUND_PLAY_PROBABILITY = 0.5f;
 
 	// UI prefabs
 	public static readonly eUIResourceLoader UI_LOADER_TYPE = eUIResourceLoader.ResourcesDirectory;
