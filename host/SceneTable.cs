@@ -68,9 +68,19 @@ public static class SceneTable
 
 	// The tracks' art and layout are absent; every track has this one: a straight road north from
 	// the start, checkpoints every 250 m to the finish at 2 km, spawn points on it, replay cameras, and the
-	// environment with its sections.
+	// environment with its sections (each with its scenery, its ground and wall colliders on the
+	// environment layer 10); two dynamic objects, two crowds with their sound, a reverb zone's
+	// triggers (layer 19) and the minimap's corners.
 	static void BuildTrack()
 	{
+		Place("dynamic_01", 3f, 120f, typeof(Rigidbody));
+		Place("dynamic_02", -3f, 300f, typeof(Rigidbody));
+		Place("crowd_01", -15f, 200f, typeof(MeshRenderer), typeof(AudioSource), typeof(setVolumeEffect));
+		Place("crowd_02", 15f, 1000f, typeof(MeshRenderer), typeof(AudioSource), typeof(setVolumeEffect));
+		Place("rev_on", 0f, 900f, typeof(Collider)).layer = 19;
+		Place("rev_off", 0f, 1100f, typeof(Collider)).layer = 19;
+		Place("locator_nw", -1100f, 2100f);
+		Place("locator_se", 1100f, -100f);
 		Place("startposition_1", 0f, 0f);
 		Place("startposition_2", 4f, 0f);
 		GameObject environment = Place("environment", 0f, 0f);
@@ -83,14 +93,22 @@ public static class SceneTable
 		{
 			Place(string.Format("spawnpoint_{0:D2}", i), 0f, 750f * (i - 1));
 			Place(string.Format("replaycam_{0:D2}", i), 20f, 600f * i - 300f).tag = "replayCam";
-			Place(string.Format("section_{0:D2}", i), 0f, 700f * (i - 1)).transform.parent = environment.transform;
+			GameObject section = Place(string.Format("section_{0:D2}", i), 0f, 700f * (i - 1));
+			section.transform.parent = environment.transform;
+			Place("scenery", 0f, 700f * (i - 1)).transform.parent = section.transform;
+			Place(string.Format("ground_{0:D4}_col", i), 0f, 700f * (i - 1), typeof(MeshCollider)).layer = 10;
+			Place(string.Format("wall_{0:D4}_col", i), 0f, 700f * (i - 1), typeof(MeshCollider)).layer = 10;
 		}
 	}
 
-	static GameObject Place(string name, float x, float z)
+	static GameObject Place(string name, float x, float z, params Type[] components)
 	{
 		GameObject go = new GameObject(name);
 		go.transform.position = new Vector3(x, 0f, z);
+		foreach (Type component in components)
+		{
+			go.AddComponent(component);
+		}
 		return go;
 	}
 
@@ -156,6 +174,8 @@ public static class SceneTable
 			}
 			instance.transform.Find("HUD_CARANGLE_INDICATOR/INDICATOR").gameObject.AddComponent<UIButton>();
 			instance.transform.Find("HUD_CINEMATIC").gameObject.AddComponent<CinematicBars>();
+			// The minimap's frame, a 200 pixel circle at the HUD's right.
+			PlacedButton(instance, "HUD_MINIMAP/MM_CONTAINER", 500f, 200f);
 		}
 		else if (name.StartsWith("HUD_PAUSE_MENU_"))
 		{
