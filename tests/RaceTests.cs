@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
-public class RaceTests
+public partial class RaceTests
 {
 	const string TRACK = "track_1";
 	const string HUD = "INGAMEHUD_1280(Clone)";
