@@ -79,7 +79,7 @@ public static class Commands
 		{
 			if (text.gameObject.activeInHierarchy && !text.IsHidden() && !string.IsNullOrEmpty(text.Text))
 			{
-				sb.AppendLine("text: " + PathOf(text.transform) + " = " + text.Text);
+				sb.AppendLine("text: " + PathOf(text.transform) + " = " + Drawn(text));
 			}
 		}
 		foreach (UIButton button in UnityEngine.Object.FindObjectsOfType<UIButton>())
@@ -105,6 +105,19 @@ public static class Commands
 			}
 		}
 		return sb.ToString();
+	}
+
+	// A label's text; for one drawn by a TextMesh, what it draws (lines joined by "\n"), where
+	// and how big.
+	static string Drawn(SpriteText text)
+	{
+		TextMesh mesh = text.GetComponent<TextMesh>();
+		if (mesh == null)
+		{
+			return text.Text;
+		}
+		return mesh.text.Replace("\n", "\\n") + string.Format(CultureInfo.InvariantCulture, "  (x {0:0.00}, y {1:0.00}, size {2}, scale {3:0.00})",
+			text.transform.position.x, text.transform.position.y, mesh.fontSize, text.transform.lossyScale.x);
 	}
 
 	public static string PathOf(Transform t)

@@ -1,9 +1,11 @@
 /*
- * Small helpers the screens share: the device id, analytics events, player names, finding a child
- * object by name, keeping the purchases (the licence data) across a profile reset, times and units.
+ * Small helpers the screens share: the device id, analytics events, player names and e-mail
+ * addresses, finding a child object by name, keeping the purchases (the licence data) across a
+ * profile reset, times and units.
  */
 using System.Collections.Generic;
 using System.Text;
+using System.Text.RegularExpressions;
 using RRPlugin;
 using UnityEngine;
 
@@ -91,6 +93,29 @@ public class GameUtil
 			result = result.Substring(0, MAX_NAME_LENGTH).Trim();
 		}
 		return result;
+	}
+
+	/// <summary>
+	/// An address of the form name@domain.tld, without spaces.
+	/// </summary>
+	public static bool IsValidEmail(string email)
+	{
+		return Regex.IsMatch(email, @"^[^@\s]+@[^@\s]+\.[^@\s]+$");
+	}
+
+	/// <summary>
+	/// True when every character of the text is plain ASCII (no accented or non-Latin letters).
+	/// </summary>
+	public static bool ContainsOnlyASCIICharacter(string text)
+	{
+		foreach (char c in text)
+		{
+			if (c > 127)
+			{
+				return false;
+			}
+		}
+		return true;
 	}
 
 	/// <summary>
@@ -231,8 +256,8 @@ public class GameUtil
 	}
 
 	/// <summary>
-	/// The middle of the object's renderers (its own and its children's), or its position when it
-	/// has none.
+	/// The middle of the centres of the object's renderers' bounds (its own and its children's), or
+	/// its position when it has none.
 	/// </summary>
 	public static Vector3 GetGameObjectCenterPosition(GameObject go)
 	{
@@ -244,7 +269,7 @@ public class GameUtil
 		Vector3 sum = Vector3.zero;
 		foreach (Renderer r in renderers)
 		{
-			sum += r.transform.position;
+			sum += r.bounds.center;
 		}
 		return sum / renderers.Length;
 	}

@@ -4,7 +4,10 @@
  * The slow classes also get the low track quality, without the race's extras (dynamic objects,
  * sliding HUD bonus texts, volumetric headlights, the other cars' suspension, the full-size
  * minimap moved every frame); the replay recorder (Kamcord) is an iOS feature.
+ * Slow devices also draw no glow under the texts and filter the fonts' textures by point.
  */
+using UnityEngine;
+
 public enum eTrackQuality : int
 {
 	low = 0,
@@ -71,6 +74,16 @@ public class QUALITY_SPECS
 	public static bool HasMaskMapFullSize()
 	{
 		return GetTrackQuality() == eTrackQuality.high;
+	}
+
+	public static bool HasIngameGlow()
+	{
+		return GetTrackQuality() == eTrackQuality.high;
+	}
+
+	public static FilterMode GetFontFilterMode()
+	{
+		return HasIngameGlow() ? FilterMode.Bilinear : FilterMode.Point;
 	}
 
 	public static string GetTrackQualitySuffix()

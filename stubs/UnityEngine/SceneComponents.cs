@@ -1,6 +1,6 @@
 // Stands in for the engine's scene components that only keep their values: Camera, Renderer
-// (materials), AudioSource (plays nothing, keeps its state) and AudioReverbZone; Gizmos (the
-// editor's scene drawings) draw nothing.
+// (materials, and the bounds of the text it draws), AudioSource (plays nothing, keeps its state)
+// and AudioReverbZone.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -82,12 +82,24 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>Keeps its materials; material and sharedMaterial are the same objects here.</summary>
+    /// <summary>
+    /// Keeps its materials; material and sharedMaterial are the same objects here. Its bounds are
+    /// the box of the text it draws (a TextMesh beside it), else an empty box at its position.
+    /// </summary>
     public class Renderer : Component
     {
         Material[] m_materials = new Material[0];
 
         public bool enabled { get; set; } = true;
+
+        public Bounds bounds
+        {
+            get
+            {
+                TextMesh text = GetComponent<TextMesh>();
+                return text != null ? text.Measure() : new Bounds(transform.position, Vector3.zero);
+            }
+        }
 
         public Material[] materials
         {
@@ -156,13 +168,5 @@ namespace UnityEngine
 
     public class AudioReverbZone : Behaviour
     {
-    }
-
-    public static class Gizmos
-    {
-        public static Color color { get; set; }
-        public static void DrawRay(Vector3 from, Vector3 direction) { }
-        public static void DrawSphere(Vector3 center, float radius) { }
-        public static void DrawWireCube(Vector3 center, Vector3 size) { }
     }
 }
