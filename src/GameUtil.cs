@@ -95,6 +95,11 @@ public class GameUtil
 		return result;
 	}
 
+	public static void SetActiveRecursively(GameObject go, bool state)
+	{
+		go.SetActiveRecursively(state);
+	}
+
 	/// <summary>
 	/// An address of the form name@domain.tld, without spaces.
 	/// </summary>

@@ -306,4 +306,12 @@ public class RRTracksManager
 	{
 		return (int)GetTrackFromSceneName(Application.loadedLevelName) + 1;
 	}
+
+	/// <summary>
+	/// One of the tracks the track selection lists, at random.
+	/// </summary>
+	public static eTrack GetRandomTrack()
+	{
+		return GetTrackUnlockOrder(UnityEngine.Random.Range(0, GetNbTracks()));
+	}
 }
