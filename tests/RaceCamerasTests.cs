@@ -96,11 +96,8 @@ public partial class RaceTests
 		Assert.Equal(0f, RollWithTilt(false, eActiveState.disabled), 2);
 	}
 
-	// A drive of about 750 m, then the finish; the replay begins.
-	static void DriveToTheReplay()
+	static void FinishToTheReplay()
 	{
-		DriveOff();
-		Hold(KeyCode.UpArrow, 12f);
 		Car.OnFinishRace();
 		Fresh.RunUntil(() => State == GameState.GameReplay, 15);
 	}
@@ -108,8 +105,11 @@ public partial class RaceTests
 	[Fact]
 	public void InTheReplayTheNearestReplayCameraLooksAtTheCarThenTheChaseCameraTakesOver()
 	{
+		// A drive of about 750 m, then the finish.
 		StartRunning();
-		DriveToTheReplay();
+		DriveOff();
+		Hold(KeyCode.UpArrow, 12f);
+		FinishToTheReplay();
 		GameObject[] nodes = GameObject.FindGameObjectsWithTag("replayCam");
 		Fresh.RunUntil(() => nodes[0].GetComponent<ReplayCamera>() != null, 1);
 		for (int i = 0; i < 5; i++)
@@ -122,7 +122,8 @@ public partial class RaceTests
 		Assert.Equal(30f, Camera.main.fieldOfView);
 
 		// After six game seconds the chase camera, in a mode of its own choice, follows the car
-		// from behind, without widening; then the nearest node again, which the car nears.
+		// from behind, without widening; then the nearest node again (still the first), as the
+		// car comes up to it.
 		Fresh.RunUntil(() => MainCamera.position != GameObject.Find("replaycam_01").transform.position, 2);
 		EngineHost.Frames(2);
 		Assert.True(Vector3.Distance(MainCamera.position, Car.transform.position) < 9f);
@@ -155,9 +156,7 @@ public partial class RaceTests
 		Assert.Equal(0.4375f - (2100f / 2200f - 0.5f), MinimapMaterial.GetTextureOffset("_MainTex").y, 4);
 
 		DriveOff();
-		EngineHost.HoldKey(KeyCode.RightArrow, true);
-		EngineHost.Seconds(0.5f);
-		EngineHost.HoldKey(KeyCode.RightArrow, false);
+		Hold(KeyCode.RightArrow, 0.5f);
 		EngineHost.Frame();
 		float fact = Car.GetComponent<Rigidbody>().velocity.magnitude / 100f;
 		float scale = 1f / (fact * 3f + (1f - fact) * 8f);
@@ -278,8 +277,7 @@ public partial class RaceTests
 		GAME_SETTINGS.CrowSound = eActiveState.disabled;
 		Assert.Equal(0, cheers());
 
-		Car.OnFinishRace();
-		Fresh.RunUntil(() => State == GameState.GameReplay, 15);
+		FinishToTheReplay();
 		Assert.False(reverb.enabled);
 	}
 
@@ -294,8 +292,7 @@ public partial class RaceTests
 		body.angularVelocity = new Vector3(0f, 3f, 0f);
 		EngineHost.Seconds(1f);
 		Assert.True(Vector3.Distance(start, cone.transform.position) > 5f);
-		Car.OnFinishRace();
-		Fresh.RunUntil(() => State == GameState.GameReplay, 15);
+		FinishToTheReplay();
 		Assert.Equal(start, cone.transform.position);
 		Assert.Equal(Quaternion.identity, cone.transform.rotation);
 		Assert.Equal(Vector3.zero, body.velocity);
