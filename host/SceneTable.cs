@@ -29,6 +29,7 @@ public static class SceneTable
 		{ "select_course", new[] { typeof(LevelLoading), typeof(RRTrackSelectionController) } },
 		{ "multiplayer", new[] { typeof(LevelLoading), typeof(RRMMController) } },
 		{ "game_options", new[] { typeof(LevelLoading), typeof(IAPController), typeof(RRGameSettingsController) } },
+		{ "leaderboards", new[] { typeof(LevelLoading), typeof(RRLeaderboardsController) } },
 	};
 
 	// Scene name -> the named objects that the code finds in it, each with the components it has there.

@@ -235,6 +235,14 @@ public class GameUtil
 		return getFormattedTime(seconds, false);
 	}
 
+	/// <summary>
+	/// A board's race time, m:ss.hh.
+	/// </summary>
+	public static string GetFormatedTimeForLB(float seconds)
+	{
+		return getFormattedTime(seconds, true);
+	}
+
 	public static float MileToKm(float miles)
 	{
 		return miles * 1.609344f;

@@ -357,7 +357,7 @@ public class RRLeaderboardsController : UIBase {
                 if (currentNav.callBack == "OnLeftSelection" ||
                     currentNav.callBack == "OnRightSelection")
                 {
-                    if (direction == RRInput.eInputNavigation.DOWN)
+                    if (direction == RRInput.eInputNavigation.Down)
                     {
                         SetUIControlState(currentNav.owner, false);
 
@@ -469,7 +469,7 @@ public class RRLeaderboardsController : UIBase {
     {
         if (PopUpController.INSTANCE.IsPopupActive(false))
         {
-            if (PopUpController.INSTANCE.currentPopUp == PopupType.INFO)
+            if (PopUpController.INSTANCE.currentPopUp == PopupType.InfoPopup)
             {
                 PopUpController.INSTANCE.OnDone();
             }

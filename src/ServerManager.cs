@@ -9,8 +9,31 @@ using UnityEngine;
 
 public struct sServerResponse
 {
+	public int m_jobId;
 	public float m_responseTime;
 	public WWW m_requestedWWW;
+}
+
+/// <summary>
+/// A request on its way: its number, and the callback it hands the answer to until removed.
+/// </summary>
+public class ServerJob
+{
+	private static int s_lastJobId;
+
+	public int JobId { get; private set; }
+	public Action<sServerResponse> CallBack { get; private set; }
+
+	public ServerJob(Action<sServerResponse> callback)
+	{
+		JobId = ++s_lastJobId;
+		CallBack = callback;
+	}
+
+	public void RemoveCallBack()
+	{
+		CallBack = null;
+	}
 }
 
 public class ServerManager : MonoBehaviour
@@ -36,10 +59,20 @@ public class ServerManager : MonoBehaviour
 	/// </summary>
 	public void UpdateEmail(string content, Action<sServerResponse> callback, string url, string key, string pwd)
 	{
-		StartCoroutine(Post(content, callback, url, key, pwd));
+		StartCoroutine(Post(content, new ServerJob(callback), url, key, pwd));
 	}
 
-	private IEnumerator Post(string content, Action<sServerResponse> callback, string url, string key, string pwd)
+	/// <summary>
+	/// Sends a score (SCORE.FormattedPostData...) or asks for a board (SCORE.FormattedGetData...).
+	/// </summary>
+	public ServerJob UpdateLeaderBoard(string content, Action<sServerResponse> callback, string url, string key, string pwd)
+	{
+		ServerJob job = new ServerJob(callback);
+		StartCoroutine(Post(content, job, url, key, pwd));
+		return job;
+	}
+
+	private IEnumerator Post(string content, ServerJob job, string url, string key, string pwd)
 	{
 		WWWForm form = new WWWForm();
 		form.AddField("key", key);
@@ -50,12 +83,13 @@ public class ServerManager : MonoBehaviour
 		WWW www = new WWW(url, form);
 		yield return www;
 
-		if (callback != null)
+		if (job.CallBack != null)
 		{
 			sServerResponse response = new sServerResponse();
+			response.m_jobId = job.JobId;
 			response.m_responseTime = Time.realtimeSinceStartup - startTime;
 			response.m_requestedWWW = www;
-			callback(response);
+			job.CallBack(response);
 		}
 	}
 }

@@ -111,6 +111,16 @@ public enum eLBType : int
 	friendsOnly = local
 }
 
+/// <summary>
+/// The board the leaderboards screen shows.
+/// </summary>
+public enum eLeaderboardState
+{
+	None,
+	LocalLB,
+	WorldLB
+}
+
 public enum eControlType : int
 {
 	autoaccel = 0,

@@ -101,6 +101,11 @@ public class UNLOCKING
 	/// </summary>
 	public static readonly Dictionary<eCarType, string> CAR_ANALYTICS_KEY = new Dictionary<eCarType, string>();
 
+	/// <summary>
+	/// Each track's game-network leaderboard: the track's name (the platform's ids are not known).
+	/// </summary>
+	public static readonly Dictionary<eTrack, string> GC_KEYS = new Dictionary<eTrack, string>();
+
 	static UNLOCKING()
 	{
 		for (int i = 0; i < ar_wheelPrices.Length; i++)
@@ -110,6 +115,10 @@ public class UNLOCKING
 		for (int i = 0; i < (int)eCarType.qty; i++)
 		{
 			CAR_ANALYTICS_KEY[(eCarType)i] = ((eCarType)i).ToString();
+		}
+		for (eTrack track = eTrack.japan1; track < eTrack.MAX; track++)
+		{
+			GC_KEYS[track] = track.ToString();
 		}
 	}
 

@@ -102,6 +102,8 @@ public class ksConstManager
 	public static GameKitSessionMode SESSION_MODE = GameKitSessionMode.Server;
 	public const float ONLINE_MM_TIME_OUT = 20f;
 	public const float LOCAL_MM_TIME_OUT = 30f;
+	// The leaderboards' wait for the score server's answer.
+	public const float LB_TIME_OUT = 15f;
 
 	// Chase camera of the current camera mode (InitCameraProperty).
 	public static float CAMERA_HEIGHT = 2.0f;

@@ -6,6 +6,7 @@ public class ksKeyManager
 {
 	public const string VERSION_URL_DEV = "http://localhost/driftgame/version_dev";
 	public const string EMAIL_URL_LIVE = "http://localhost/driftgame/email";
+	public const string SCORE_URL_LIVE = "http://localhost/driftgame/scores";
 	// The multiplayer server, on this machine.
 	public const string MM_SERVER_HOST = "localhost";
 	// Signs the records sent to the e-mail list (md5 of the device id and this key).

@@ -349,8 +349,10 @@ public class TrackSelectionTests
 		Open();
 		Tap("UIMainRightArrowBtn");
 		Tap("UILeaderboardsBtn");
-		Fresh.RunUntil(() => Application.loadedLevelName == "leaderboards", 3);
-		Assert.Equal(1, GAME_SETTINGS.LBDefaultIndex);
+		Fresh.WaitForScreen<RRLeaderboardsController>("leaderboards");
+		// The leaderboards open on the board of the track shown (the second).
+		Assert.Equal(RRTracksManager.GetTrackName(RRTracksManager.GetTrackUnlockOrder(1), true).ToUpper(),
+			GameObject.Find("LEADERBOARDS_1280(Clone)").transform.Find("UIScoreLayer/_OnlineLBInfo/VALUE_MM").GetComponent<SpriteText>().Text);
 
 		Open();
 		Tap("UIMainRightArrowBtn");

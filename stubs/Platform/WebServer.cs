@@ -1,14 +1,27 @@
 // Stands in for the studio's web server, which the game reaches over WWW at the addresses its KEYS
 // give (this machine: http://localhost/...). No socket is opened: the WWW stand-in hands it each
-// request to such an address and takes its answer. So far it serves the e-mail list, which keeps
-// every record posted to it; an address it does not serve answers "404 Not Found".
+// request to such an address and takes its answer. It serves the e-mail list, which keeps every
+// record posted to it, and the score server, which keeps each player's best score per board
+// ("board\tname\tcar\tdate\tscore\tseconds") and answers a board request ("board\tname") with
+// {"rank":"n","payload":[{name,car_model,date,score,time}...]}, the best 15 first, rank "0" when
+// the player has none. An address it does not serve answers "404 Not Found".
+using System;
 using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Text.Json;
 
 public static class WebServer
 {
 	private const string EMAIL_LIST = "http://localhost/driftgame/email";
 
+	private const string SCORE_SERVER = "http://localhost/driftgame/scores";
+
 	private static List<string> s_emailRecords = new List<string>();
+	private static Dictionary<string, List<string[]>> s_boards = new Dictionary<string, List<string[]>>();
+
+	/// <summary>Set by tests: the score server answers with nothing.</summary>
+	public static bool ScoreServerSilent;
 
 	/// <summary>The records posted to the e-mail list, oldest first.</summary>
 	public static IList<string> EmailRecords
@@ -30,6 +43,36 @@ public static class WebServer
 			s_emailRecords.Add(data);
 			return "OK";
 		}
+		if (url == SCORE_SERVER && fields != null && fields.TryGetValue("data", out data))
+		{
+			return ScoreServerSilent ? string.Empty : Scores(data.Split('\t'));
+		}
 		return null;
+	}
+
+	static string Scores(string[] data)
+	{
+		List<string[]> board;
+		if (!s_boards.TryGetValue(data[0], out board))
+		{
+			board = s_boards[data[0]] = new List<string[]>();
+		}
+		int mine = board.FindIndex(r => r[0] == data[1]);
+		if (data.Length == 6)
+		{
+			if (mine < 0 || long.Parse(data[4]) > long.Parse(board[mine][3]))
+			{
+				board.RemoveAll(r => r[0] == data[1]);
+				board.Add(data.Skip(1).ToArray());
+				board.Sort((a, b) => long.Parse(b[3]).CompareTo(long.Parse(a[3])));
+			}
+			return "OK";
+		}
+		var payload = board.Take(15).Select(r => new Dictionary<string, string>
+		{
+			{ "name", r[0] }, { "car_model", r[1] }, { "date", r[2] }, { "score", r[3] },
+			{ "time", TimeSpan.FromSeconds(double.Parse(r[4], CultureInfo.InvariantCulture)).ToString(@"m\:ss\.ff") }
+		});
+		return JsonSerializer.Serialize(new Dictionary<string, object> { { "rank", (mine + 1).ToString() }, { "payload", payload } });
 	}
 }
