@@ -155,6 +155,33 @@ public class LeaderboardsTests
 	}
 
 	[Fact]
+	public void NoAnswerWithinTheTimeOutShowsTheWarningAndALateAnswerStillFillsTheBoard()
+	{
+		Fresh.Launch();
+		Fresh.StartToMainMenu();
+		Leaderboards();
+		WebServer.ScoreServerDelay = ksConstManager.LB_TIME_OUT + 5;
+		try
+		{
+			Tap("UIButtonLayer/UIWorldBtn");
+			EngineHost.Seconds(ksConstManager.LB_TIME_OUT - 1);
+			Assert.False(PopUpController.INSTANCE.IsPopupActive());
+			EngineHost.Seconds(2);
+			Assert.True(PopUpController.INSTANCE.IsPopupActive());
+			Assert.Equal(PopupType.InfoPopup, PopUpController.INSTANCE.currentPopUp);
+			PopUpController.INSTANCE.OnDone();
+			EngineHost.Seconds(5);
+		}
+		finally
+		{
+			WebServer.ScoreServerDelay = 0;
+		}
+		// The late answer (an empty board) filled the world board's rank.
+		Assert.False(PopUpController.INSTANCE.IsPopupActive());
+		Assert.Equal("NOT_RANKED", Rank());
+	}
+
+	[Fact]
 	public void TheGameNetworksBoardAsksForASignInThatIsRefused()
 	{
 		Fresh.Launch();

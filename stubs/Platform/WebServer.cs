@@ -22,6 +22,8 @@ public static class WebServer
 
 	/// <summary>Set by tests: the score server answers with nothing.</summary>
 	public static bool ScoreServerSilent;
+	/// <summary>Set by tests: the seconds the score server's answers take to arrive.</summary>
+	public static float ScoreServerDelay;
 
 	/// <summary>The records posted to the e-mail list, oldest first.</summary>
 	public static IList<string> EmailRecords
@@ -32,6 +34,11 @@ public static class WebServer
 	internal static bool Serves(string url)
 	{
 		return url.StartsWith("http://localhost/");
+	}
+
+	internal static float AnswerDelay(string url)
+	{
+		return url == SCORE_SERVER ? ScoreServerDelay : 0f;
 	}
 
 	/// <summary>The answer's text, or null when the address is not served.</summary>

@@ -80,7 +80,7 @@ namespace UnityEngine
     }
 
     /// <summary>
-    /// Done at once. A local file (an asset bundle) gives its bundle; an address on this machine
+    /// Done at once (or when the web server stand-in's delay has passed). A local file (an asset bundle) gives its bundle; an address on this machine
     /// (the game's web server, see WebServer) gets the server stand-in's answer; any other remote
     /// url reaches no network.
     /// </summary>
@@ -88,6 +88,7 @@ namespace UnityEngine
     {
         readonly bool m_remote;
         readonly string m_text = string.Empty;
+        readonly float m_doneAt;
         AssetBundle m_bundle;
 
         public WWW(string url) : this(url, null) { }
@@ -99,6 +100,7 @@ namespace UnityEngine
             if (m_remote && WebServer.Serves(url))
             {
                 m_text = WebServer.Request(url, form != null ? form.m_fields : null);
+                m_doneAt = Time.realtimeSinceStartup + WebServer.AnswerDelay(url);
                 Debug.Log("WWW: " + url + " (web server stand-in: " + (m_text ?? "404 Not Found") + ")");
                 if (m_text == null)
                 {
@@ -115,7 +117,7 @@ namespace UnityEngine
 
         public string url { get; private set; }
         public string error { get; private set; }
-        public bool isDone { get { return true; } }
+        public bool isDone { get { return Time.realtimeSinceStartup >= m_doneAt; } }
         public float progress { get { return 1f; } }
         public string text { get { return m_text; } }
         public byte[] bytes { get { return new byte[0]; } }
