@@ -183,7 +183,7 @@ public class TutorialTests
 		Assert.Null(GameObject.Find("INGAMEHUD_1280(Clone)"));
 		EngineHost.Frame();
 		// The low chase camera.
-		Assert.Equal(1.2f, ksConstManager.CAMERA_HEIGHT);
+		Assert.Equal(eCameraMode.Low, Camera.main.GetComponent<CameraFollow>().m_curCamMode);
 		Fresh.RunUntil(() => PopUpController.INSTANCE.IsPopupActive(), 1);
 		Assert.Equal("TEXT_POPUP_TUTORIAL_INTRO", PopupText("UITextBody"));
 	}

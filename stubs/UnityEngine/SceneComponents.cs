@@ -1,5 +1,6 @@
 // Stands in for the engine's scene components that only keep their values: Camera, Renderer
-// (materials, and the bounds of the text it draws) and AudioSource (plays nothing, keeps its state).
+// (materials, and the bounds of the text it draws), AudioSource (plays nothing, keeps its state)
+// and AudioReverbZone.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -12,9 +13,16 @@ namespace UnityEngine
         Nothing = 4
     }
 
+    public enum DepthTextureMode
+    {
+        None = 0,
+        Depth = 1
+    }
+
     public class Camera : Behaviour
     {
         public float depth { get; set; }
+        public DepthTextureMode depthTextureMode { get; set; }
         public float fieldOfView { get; set; } = 60f;
         public bool orthographic { get; set; }
         public float orthographicSize { get; set; } = 5f;
@@ -156,5 +164,9 @@ namespace UnityEngine
         public void UnPause() { isPlaying = true; }
         public void PlayOneShot(AudioClip clip) { }
         public void PlayOneShot(AudioClip clip, float volumeScale) { }
+    }
+
+    public class AudioReverbZone : Behaviour
+    {
     }
 }
