@@ -30,6 +30,7 @@ public static class SceneTable
 		{ "multiplayer", new[] { typeof(LevelLoading), typeof(RRMMController) } },
 		{ "game_options", new[] { typeof(LevelLoading), typeof(IAPController), typeof(RRGameSettingsController) } },
 		{ "drift_battle", new[] { typeof(LevelLoading), typeof(RRDriftBattleController) } },
+		{ "leaderboards", new[] { typeof(LevelLoading), typeof(RRLeaderboardsController) } },
 	};
 
 	// Scene name -> the named objects that the code finds in it, each with the components it has there.
