@@ -19,16 +19,20 @@ public static class SceneTable
 		{ ksConstManager.INTRO_LOADING, new[] { typeof(RRIntroLoadingHandler) } },
 		{ ksConstManager.DUMMY_SCENE, new[] { typeof(RRDummyLoader) } },
 		{ ksConstManager.MAIN_MENU, new[] { typeof(LevelLoading), typeof(IAPController), typeof(RRMainMenuController) } },
-		{ "tutorial", new Type[0] },
+		// The tutorial's slides: no scene of the game's loads them; their last one goes on to the drive.
+		{ "tutorial_slides", new[] { typeof(LevelLoading), typeof(RRTutorialController) } },
 		{ "extra", new[] { typeof(LevelLoading), typeof(RRExtraController) } },
 		{ "shop", new[] { typeof(LevelLoading), typeof(IAPController), typeof(RRShopController) } },
 		{ "select_vehicle", new[] { typeof(LevelLoading), typeof(RRVehicleSelectController) } },
 		{ "upgrade_vehicle", new[] { typeof(LevelLoading), typeof(RRVehicleUpgradeController) } },
 		{ "upgrade", new[] { typeof(LevelLoading), typeof(IAPController), typeof(RRUpgradeController) } },
 		{ "select_course", new[] { typeof(LevelLoading), typeof(RRTrackSelectionController) } },
+		{ "multiplayer", new[] { typeof(LevelLoading), typeof(RRMMController) } },
 		{ "game_options", new[] { typeof(LevelLoading), typeof(IAPController), typeof(RRGameSettingsController) } },
 		{ "race_results", new[] { typeof(LevelLoading), typeof(RRRaceResultController) } },
 		{ "congratulations", new[] { typeof(LevelLoading), typeof(RRCongratsController) } },
+		{ "drift_battle", new[] { typeof(LevelLoading), typeof(RRDriftBattleController) } },
+		{ "leaderboards", new[] { typeof(LevelLoading), typeof(RRLeaderboardsController) } },
 	};
 
 	// Scene name -> the named objects that the code finds in it, each with the components it has there.
@@ -37,7 +41,7 @@ public static class SceneTable
 		{ "select_vehicle", new[] { ("PLACE_HOLDER", new Type[0]), ("CAR_TARP", new Type[0]), ("ipad_0001_cam", new Type[0]), ("Iphone_0001_cam", new Type[0]), ("3DCamera", new[] { typeof(Camera), typeof(IndexToFOV) }) } },
 	};
 
-	// Every track scene (track_1 to track_13, each quality's): the race's controllers, and the
+	// Every track scene (track_1 to track_13 and the tutorial drive's, each quality's): the race's controllers, and the
 	// blank objects the race finds by name (BuildTrack).
 	static readonly Type[] s_trackParts = { typeof(LevelLoading), typeof(GameController), typeof(HUDController) };
 
@@ -66,14 +70,24 @@ public static class SceneTable
 	static bool IsTrack(string scene)
 	{
 		eGameState state = GameManager.GetLevelState(scene.Replace("_lowres", string.Empty).Replace("_large", string.Empty));
-		return state >= eGameState.gamestate_track_1 && state <= eGameState.gamestate_track_13;
+		return state >= eGameState.gamestate_track_1 && state <= eGameState.gamestate_track_13 || state == eGameState.gamestate_tutorial;
 	}
 
 	// The tracks' art and layout are absent; every track has this one: a straight road north from
 	// the start, checkpoints every 250 m to the finish at 2 km, spawn points on it, replay cameras, and the
-	// environment with its sections.
+	// environment with its sections (each with its scenery, its ground and wall colliders on the
+	// environment layer 10); two dynamic objects, two crowds with their sound, a reverb zone's
+	// triggers (layer 19) and the minimap's corners.
 	static void BuildTrack()
 	{
+		Place("dynamic_01", 3f, 120f, typeof(Rigidbody));
+		Place("dynamic_02", -3f, 300f, typeof(Rigidbody));
+		Place("crowd_01", -15f, 200f, typeof(MeshRenderer), typeof(AudioSource), typeof(setVolumeEffect));
+		Place("crowd_02", 15f, 1000f, typeof(MeshRenderer), typeof(AudioSource), typeof(setVolumeEffect));
+		Place("rev_on", 0f, 900f, typeof(Collider)).layer = 19;
+		Place("rev_off", 0f, 1100f, typeof(Collider)).layer = 19;
+		Place("locator_nw", -1100f, 2100f);
+		Place("locator_se", 1100f, -100f);
 		Place("startposition_1", 0f, 0f);
 		Place("startposition_2", 4f, 0f);
 		GameObject environment = Place("environment", 0f, 0f);
@@ -86,14 +100,22 @@ public static class SceneTable
 		{
 			Place(string.Format("spawnpoint_{0:D2}", i), 0f, 750f * (i - 1));
 			Place(string.Format("replaycam_{0:D2}", i), 20f, 600f * i - 300f).tag = "replayCam";
-			Place(string.Format("section_{0:D2}", i), 0f, 700f * (i - 1)).transform.parent = environment.transform;
+			GameObject section = Place(string.Format("section_{0:D2}", i), 0f, 700f * (i - 1));
+			section.transform.parent = environment.transform;
+			Place("scenery", 0f, 700f * (i - 1)).transform.parent = section.transform;
+			Place(string.Format("ground_{0:D4}_col", i), 0f, 700f * (i - 1), typeof(MeshCollider)).layer = 10;
+			Place(string.Format("wall_{0:D4}_col", i), 0f, 700f * (i - 1), typeof(MeshCollider)).layer = 10;
 		}
 	}
 
-	static GameObject Place(string name, float x, float z)
+	static GameObject Place(string name, float x, float z, params Type[] components)
 	{
 		GameObject go = new GameObject(name);
 		go.transform.position = new Vector3(x, 0f, z);
+		foreach (Type component in components)
+		{
+			go.AddComponent(component);
+		}
 		return go;
 	}
 
@@ -159,6 +181,8 @@ public static class SceneTable
 			}
 			instance.transform.Find("HUD_CARANGLE_INDICATOR/INDICATOR").gameObject.AddComponent<UIButton>();
 			instance.transform.Find("HUD_CINEMATIC").gameObject.AddComponent<CinematicBars>();
+			// The minimap's frame, a 200 pixel circle at the HUD's right.
+			PlacedButton(instance, "HUD_MINIMAP/MM_CONTAINER", 500f, 200f);
 		}
 		else if (name.StartsWith("HUD_PAUSE_MENU_"))
 		{
@@ -236,6 +260,11 @@ public static class SceneTable
 			{
 				instance.transform.Find("UIPopupLayer/" + button).gameObject.AddComponent<UIButton>();
 			}
+		}
+		else if (name.StartsWith("MULTIPLAYER_"))
+		{
+			// The locked course's sign, which the matchmaking screen shows and hides.
+			instance.transform.Find("UIGameSettingsPanel/SETTINGS/UISelectCourse/UICourseLock").gameObject.AddComponent<PackedSprite>();
 		}
 		else if (name == "road_mainmenu")
 		{

@@ -584,7 +584,7 @@ public class GameController : MonoBehaviour {
         }
         else if (GameManager.Instance.PlayMode == ePlayMode.playmode_multiplayer)
         {
-            if (CONST.SESSION_MODE == eSessionMode.session_1)
+            if (CONST.SESSION_MODE == GameKitSessionMode.Server)
             {
                 aPlayerRef.transform.position = this.startposition_1.transform.position;
                 aPlayerRef.transform.rotation = this.startposition_1.transform.rotation;
@@ -658,7 +658,7 @@ public class GameController : MonoBehaviour {
             ConnectionManager.INSTANCE.Log("Reomte Player Car : " + carType + ConnectionManager.INSTANCE.RemoteCarCostume.ToString());
         }
 
-        if (CONST.SESSION_MODE == eSessionMode.session_1)
+        if (CONST.SESSION_MODE == GameKitSessionMode.Server)
         {
             remoteCarObj.transform.position = this.startposition_2.transform.position;
             remoteCarObj.transform.rotation = this.startposition_2.transform.rotation;

@@ -95,6 +95,11 @@ public class GameUtil
 		return result;
 	}
 
+	public static void SetActiveRecursively(GameObject go, bool state)
+	{
+		go.SetActiveRecursively(state);
+	}
+
 	/// <summary>
 	/// An address of the form name@domain.tld, without spaces.
 	/// </summary>
@@ -230,6 +235,14 @@ public class GameUtil
 		return getFormattedTime(seconds, false);
 	}
 
+	/// <summary>
+	/// A board's race time, m:ss.hh.
+	/// </summary>
+	public static string GetFormatedTimeForLB(float seconds)
+	{
+		return getFormattedTime(seconds, true);
+	}
+
 	public static float MileToKm(float miles)
 	{
 		return miles * 1.609344f;
@@ -241,5 +254,36 @@ public class GameUtil
 	public static float KmToMile(float km)
 	{
 		return Mathf.Round(km / 1.609344f * 10f) / 10f;
+	}
+
+	/// <summary>
+	/// The number written between the first `first` and the next `last` of the text: 3 for
+	/// ("ground_0003_col", '_', '_'); -1 when there is none.
+	/// </summary>
+	public static int GetNumberBetweenCharacters(string text, char first, char last)
+	{
+		int start = text.IndexOf(first) + 1;
+		int end = start > 0 ? text.IndexOf(last, start) : -1;
+		int number;
+		return end > start && int.TryParse(text.Substring(start, end - start), out number) ? number : -1;
+	}
+
+	/// <summary>
+	/// The middle of the centres of the object's renderers' bounds (its own and its children's), or
+	/// its position when it has none.
+	/// </summary>
+	public static Vector3 GetGameObjectCenterPosition(GameObject go)
+	{
+		Renderer[] renderers = go.GetComponentsInChildren<Renderer>();
+		if (renderers.Length == 0)
+		{
+			return go.transform.position;
+		}
+		Vector3 sum = Vector3.zero;
+		foreach (Renderer r in renderers)
+		{
+			sum += r.bounds.center;
+		}
+		return sum / renderers.Length;
 	}
 }

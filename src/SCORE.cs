@@ -1,30 +1,25 @@
 /*
  * The career's score totals, saved through PlayerPrefsExt: the points earned over the career and
  * the events won; per track, the best medal, the best score and the medals whose upgrades were
- * given. The local leaderboards (each track's scores, the best combos, the career totals), and the
- * records the score server takes and answers its boards with (JSON).
+ * given; whether the race's score may go to the score server. And the local leaderboards: each
+ * track's, the best combo's and the career's, best first, and the data sent to the score server.
  */
 using System;
 using System.Collections;
-using System.Collections.Generic;
 
 public class SCORE
 {
+	private const string KEY_BOARD = "SCORE_LB_";
+	private const string BOARD_TRACK = "track";
+	private const string BOARD_COMBO = "combo";
+	private const string BOARD_CAREER = "career";
+	private const int BOARD_SIZE = 15;
+
 	private const string KEY_CAREER_TOTAL = "SCORE_CAREER_TOTAL";
 	private const string KEY_EVENT_WON = "SCORE_EVENT_WON";
 	private const string KEY_MEDAL = "SCORE_MEDAL_";
 	private const string KEY_BEST_SCORE = "SCORE_BEST_";
 	private const string KEY_UPGRADE_UNLOCK = "SCORE_UPGRADE_UNLOCK_";
-	private const string KEY_LOCAL_TRACK = "SCORE_LOCAL_TRACK_";
-	private const string KEY_LOCAL_COMBO = "SCORE_LOCAL_COMBO";
-	private const string KEY_LOCAL_CAREER = "SCORE_LOCAL_CAREER";
-	private const string BOARD_TRACK = "track";
-	private const string BOARD_COMBO = "combo";
-	private const string BOARD_CAREER = "career";
-	/// <summary>
-	/// Rows a local leaderboard keeps.
-	/// </summary>
-	private const int LOCAL_BOARD_SIZE = 15;
 
 	/// <summary>
 	/// Saved as text, as the prefs hold no 64-bit numbers.
@@ -114,79 +109,67 @@ public class SCORE
 	}
 
 	/// <summary>
-	/// Saves the race on the local boards under the name: its best combo, the career total, and
-	/// when it was a track's race (career, tournament), its total on the track's board (trackIndex
-	/// in the unlock order).
+	/// Adds the race just ended to the local boards: its score to the track's (index in unlock
+	/// order) and its best combo to the combo board when ranked, and the career total to the
+	/// career board (one row a player).
 	/// </summary>
-	public static void SaveLocalScore(string name, int trackIndex, bool isTrackScore)
+	public static void SaveLocalScore(string name, int trackIndex, bool ranked)
 	{
-		if (isTrackScore)
+		if (ranked)
 		{
-			AddLocalRecord(KEY_LOCAL_TRACK + trackIndex, NewRecord(name, SESSION.RECORD.TOTAL_SCORE), false);
+			AddToBoard(BOARD_TRACK + (trackIndex + 1), Record(name, SESSION.RECORD.TOTAL_SCORE), false);
+			AddToBoard(BOARD_COMBO, Record(name, SESSION.STAT.BEST_COMBO), false);
 		}
-		AddLocalRecord(KEY_LOCAL_COMBO, NewRecord(name, SESSION.STAT.BEST_COMBO), false);
-		AddLocalRecord(KEY_LOCAL_CAREER, NewRecord(name, CareerTotal), true);
-		PlayerPrefsExt.Save();
+		AddToBoard(BOARD_CAREER, Record(name, CareerTotal), true);
 	}
 
 	public static ArrayList GetLocalTrackScore(int trackIndex)
 	{
-		return LoadLocalRecords(KEY_LOCAL_TRACK + trackIndex);
+		return GetBoard(BOARD_TRACK + (trackIndex + 1));
 	}
 
 	public static ArrayList GetLocalTrackCombo()
 	{
-		return LoadLocalRecords(KEY_LOCAL_COMBO);
+		return GetBoard(BOARD_COMBO);
 	}
 
 	public static ArrayList GetLocalTrackCareer()
 	{
-		return LoadLocalRecords(KEY_LOCAL_CAREER);
+		return GetBoard(BOARD_CAREER);
 	}
 
 	/// <summary>
-	/// The race for the score server: its total on the track's board (trackNumber from 1), its best
-	/// combo and the career total.
+	/// The race's score for the score server's board of the track (number from 1).
 	/// </summary>
 	public static string FormattedPostDataForTrack(string name, int trackNumber)
 	{
-		Hashtable scores = new Hashtable();
-		scores[BOARD_TRACK + trackNumber] = SESSION.RECORD.TOTAL_SCORE.ToString();
-		scores[BOARD_COMBO] = SESSION.STAT.BEST_COMBO.ToString();
-		scores[BOARD_CAREER] = CareerTotal.ToString();
-		return PostData(name, scores);
+		return BOARD_TRACK + trackNumber + "\t" + Record(name, SESSION.RECORD.TOTAL_SCORE);
 	}
 
-	/// <summary>
-	/// A race off the career's boards (multiplayer): its best combo and the career total.
-	/// </summary>
 	public static string FormattedPostDataForCareer(string name)
 	{
-		Hashtable scores = new Hashtable();
-		scores[BOARD_COMBO] = SESSION.STAT.BEST_COMBO.ToString();
-		scores[BOARD_CAREER] = CareerTotal.ToString();
-		return PostData(name, scores);
+		return BOARD_CAREER + "\t" + Record(name, CareerTotal);
 	}
 
 	/// <summary>
-	/// Asks the score server for a board, with the name's rank on it.
+	/// Asks the score server for the board of the track (number from 1) and the player's rank.
 	/// </summary>
 	public static string FormattedGetDataForTrack(string name, int trackNumber)
 	{
-		return GetData(name, BOARD_TRACK + trackNumber);
+		return BOARD_TRACK + trackNumber + "\t" + name;
 	}
 
 	public static string FormattedGetDataForCombo(string name)
 	{
-		return GetData(name, BOARD_COMBO);
+		return BOARD_COMBO + "\t" + name;
 	}
 
 	public static string FormattedGetDataForCareer(string name)
 	{
-		return GetData(name, BOARD_CAREER);
+		return BOARD_CAREER + "\t" + name;
 	}
 
-	private static RecordTemplate NewRecord(string name, long score)
+	private static RecordTemplate Record(string name, long score)
 	{
 		RecordTemplate record = new RecordTemplate();
 		record.name = name;
@@ -197,67 +180,44 @@ public class SCORE
 		return record;
 	}
 
-	private static string PostData(string name, Hashtable scores)
+	private static ArrayList GetBoard(string board)
 	{
-		RecordTemplate record = NewRecord(name, 0);
-		Hashtable data = new Hashtable();
-		data["name"] = record.name;
-		data["car_model"] = record.car_model;
-		data["date"] = record.date;
-		data["time"] = record.time.ToString();
-		data["scores"] = scores;
-		return data.toJson();
-	}
-
-	private static string GetData(string name, string board)
-	{
-		Hashtable data = new Hashtable();
-		data["name"] = name;
-		data["board"] = board;
-		return data.toJson();
-	}
-
-	/// <summary>
-	/// Rows are saved one a line, their fields split by tabs (a name holds neither).
-	/// </summary>
-	private static ArrayList LoadLocalRecords(string key)
-	{
-		ArrayList records = new ArrayList();
-		foreach (string line in PlayerPrefsExt.GetString(key, string.Empty).Split(new char[] { '\n' }, StringSplitOptions.RemoveEmptyEntries))
+		ArrayList list = new ArrayList();
+		foreach (string line in PlayerPrefsExt.GetString(KEY_BOARD + board, string.Empty).Split('\n'))
 		{
-			string[] fields = line.Split('\t');
-			RecordTemplate record = new RecordTemplate();
-			record.name = fields[0];
-			record.car_model = fields[1];
-			record.date = fields[2];
-			record.score = long.Parse(fields[3]);
-			record.time = int.Parse(fields[4]);
-			records.Add(record);
-		}
-		return records;
-	}
-
-	/// <summary>
-	/// Keeps the board best first and LOCAL_BOARD_SIZE long; oneByName replaces the name's row.
-	/// </summary>
-	private static void AddLocalRecord(string key, RecordTemplate record, bool oneByName)
-	{
-		List<RecordTemplate> records = new List<RecordTemplate>();
-		foreach (RecordTemplate saved in LoadLocalRecords(key))
-		{
-			if (!oneByName || saved.name != record.name)
+			RecordTemplate record = RecordTemplate.Parse(line);
+			if (record != null)
 			{
-				records.Add(saved);
+				list.Add(record);
 			}
 		}
-		int at = records.FindIndex(r => r.score < record.score);
-		records.Insert(at < 0 ? records.Count : at, record);
-		List<string> lines = new List<string>();
-		for (int i = 0; i < records.Count && i < LOCAL_BOARD_SIZE; i++)
+		return list;
+	}
+
+	/// <summary>
+	/// Best first (an equal score after the older), the best BOARD_SIZE kept.
+	/// </summary>
+	private static void AddToBoard(string board, RecordTemplate record, bool onePerName)
+	{
+		ArrayList list = GetBoard(board);
+		for (int k = list.Count - 1; onePerName && k >= 0; k--)
 		{
-			RecordTemplate r = records[i];
-			lines.Add(string.Join("\t", r.name, r.car_model, r.date, r.score.ToString(), r.time.ToString()));
+			if (((RecordTemplate)list[k]).name == record.name)
+			{
+				list.RemoveAt(k);
+			}
 		}
-		PlayerPrefsExt.SetString(key, string.Join("\n", lines));
+		int i = 0;
+		while (i < list.Count && ((RecordTemplate)list[i]).score >= record.score)
+		{
+			i++;
+		}
+		list.Insert(i, record);
+		string text = string.Empty;
+		for (int j = 0; j < list.Count && j < BOARD_SIZE; j++)
+		{
+			text += (j > 0 ? "\n" : string.Empty) + list[j];
+		}
+		PlayerPrefsExt.SetString(KEY_BOARD + board, text);
 	}
 }

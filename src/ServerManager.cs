@@ -1,9 +1,7 @@
 /*
  * Talks to the studio's web server over WWW: posts a record to an address of KEYS with the
  * service's key and password, and hands the answer, with the time it took, to the caller's
- * callback (when there is one). Each request is a job with its number, which the answer carries;
- * a caller that no longer waits for it drops the job's callback. It lives for the whole run, made
- * on first use.
+ * callback (when there is one). It lives for the whole run, made on first use.
  */
 using System;
 using System.Collections;
@@ -16,21 +14,31 @@ public struct sServerResponse
 	public WWW m_requestedWWW;
 }
 
+/// <summary>
+/// A request on its way: its number, and the callback it hands the answer to until removed.
+/// </summary>
 public class ServerJob
 {
-	public int JobId;
-	public Action<sServerResponse> m_callback;
+	private static int s_lastJobId;
+
+	public int JobId { get; private set; }
+	public Action<sServerResponse> CallBack { get; private set; }
+
+	public ServerJob(Action<sServerResponse> callback)
+	{
+		JobId = ++s_lastJobId;
+		CallBack = callback;
+	}
 
 	public void RemoveCallBack()
 	{
-		m_callback = null;
+		CallBack = null;
 	}
 }
 
 public class ServerManager : MonoBehaviour
 {
 	private static ServerManager s_instance;
-	private int m_lastJobId;
 
 	public static ServerManager INSTANCE
 	{
@@ -51,17 +59,15 @@ public class ServerManager : MonoBehaviour
 	/// </summary>
 	public void UpdateEmail(string content, Action<sServerResponse> callback, string url, string key, string pwd)
 	{
-		UpdateLeaderBoard(content, callback, url, key, pwd);
+		StartCoroutine(Post(content, new ServerJob(callback), url, key, pwd));
 	}
 
 	/// <summary>
-	/// Sends a score record, or a board request, to the score server (SCORE's formatted data).
+	/// Sends a score (SCORE.FormattedPostData...) or asks for a board (SCORE.FormattedGetData...).
 	/// </summary>
 	public ServerJob UpdateLeaderBoard(string content, Action<sServerResponse> callback, string url, string key, string pwd)
 	{
-		ServerJob job = new ServerJob();
-		job.JobId = ++m_lastJobId;
-		job.m_callback = callback;
+		ServerJob job = new ServerJob(callback);
 		StartCoroutine(Post(content, job, url, key, pwd));
 		return job;
 	}
@@ -77,13 +83,13 @@ public class ServerManager : MonoBehaviour
 		WWW www = new WWW(url, form);
 		yield return www;
 
-		if (job.m_callback != null)
+		if (job.CallBack != null)
 		{
 			sServerResponse response = new sServerResponse();
 			response.m_jobId = job.JobId;
 			response.m_responseTime = Time.realtimeSinceStartup - startTime;
 			response.m_requestedWWW = www;
-			job.m_callback(response);
+			job.CallBack(response);
 		}
 	}
 }

@@ -101,6 +101,11 @@ public class UNLOCKING
 	/// </summary>
 	public static readonly Dictionary<eCarType, string> CAR_ANALYTICS_KEY = new Dictionary<eCarType, string>();
 
+	/// <summary>
+	/// Each track's game-network leaderboard: the track's name (the platform's ids are not known).
+	/// </summary>
+	public static readonly Dictionary<eTrack, string> GC_KEYS = new Dictionary<eTrack, string>();
+
 	static UNLOCKING()
 	{
 		for (int i = 0; i < ar_wheelPrices.Length; i++)
@@ -114,7 +119,7 @@ public class UNLOCKING
 		for (eTrack track = eTrack.japan1; track < eTrack.MAX; track++)
 		{
 			TRACK_ANALYTICS_KEY[track] = "Track_" + track;
-			GC_KEYS[track] = "lb_" + track;
+			GC_KEYS[track] = track.ToString();
 		}
 	}
 
@@ -139,10 +144,9 @@ public class UNLOCKING
 	};
 
 	/// <summary>
-	/// The analytics event of each track's medals, and each track's board on the game network.
+	/// The analytics event of each track's medals.
 	/// </summary>
 	public static readonly Dictionary<eTrack, string> TRACK_ANALYTICS_KEY = new Dictionary<eTrack, string>();
-	public static readonly Dictionary<eTrack, string> GC_KEYS = new Dictionary<eTrack, string>();
 
 	/// <summary>
 	/// Per career track (in the unlock order), the upgrades that its gold, silver and bronze medals

@@ -294,7 +294,8 @@ public class GameSettingsTests
 		Tap("UIHowToPlayBtn");
 		Tap("UIRightBtn");
 		Fresh.RunUntil(() => Application.loadedLevelName == "tutorial", 3);
-		Assert.Equal("game_options", TutorialController.LOADED_FROM);
+		// The drive takes the opener's scene as the one to return to.
+		Assert.Equal("game_options", ksConstManager.TUTORIAL_LOADED_BY);
 		Assert.Equal(ePlayMode.playmode_tutorial, GameManager.Instance.PlayMode);
 	}
 }

@@ -282,7 +282,7 @@ public class RaceResultTests
 		Fresh.RunUntil(() => board != null, 1);
 		Assert.Equal("1", board["rank"]);
 		Hashtable row = (Hashtable)((ArrayList)board["payload"])[0];
-		Assert.Equal(("DRIFTER", "169000", "80"), ((string)row["name"], (string)row["score"], (string)row["time"]));
+		Assert.Equal(("DRIFTER", "169000", "1:20.00"), ((string)row["name"], (string)row["score"], (string)row["time"]));
 	}
 
 	// With auto-submit on, the next race goes straight to the server; a total changed on its way

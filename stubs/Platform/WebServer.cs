@@ -1,23 +1,29 @@
 // Stands in for the studio's web server, which the game reaches over WWW at the addresses its KEYS
 // give (this machine: http://localhost/...). No socket is opened: the WWW stand-in hands it each
 // request to such an address and takes its answer. It serves the e-mail list, which keeps every
-// record posted to it, and the score server, which keeps every score posted to it on its boards
-// and answers a board request from them: the best 15 rows and the asking name's rank (JSON, the
-// numbers as text); an address it does not serve answers "404 Not Found".
+// record posted to it, and the score server, which keeps each player's best score per board
+// ("board\tname\tcar\tdate\tscore\tseconds") and answers a board request ("board\tname") with
+// {"rank":"n","payload":[{name,car_model,date,score,time}...]}, the best 15 first, rank "0" when
+// the player has none. An address it does not serve answers "404 Not Found".
+using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Text.Json;
 
 public static class WebServer
 {
 	private const string EMAIL_LIST = "http://localhost/driftgame/email";
-	private const string SCORES = "http://localhost/driftgame/scores";
-	private const int BOARD_ROWS = 15;
+
+	private const string SCORE_SERVER = "http://localhost/driftgame/scores";
 
 	private static List<string> s_emailRecords = new List<string>();
+	private static Dictionary<string, List<string[]>> s_boards = new Dictionary<string, List<string[]>>();
 
-	// Board name -> its rows (name, car_model, time, score, date), as posted.
-	private static Dictionary<string, List<Dictionary<string, string>>> s_boards = new Dictionary<string, List<Dictionary<string, string>>>();
+	/// <summary>Set by tests: the score server answers with nothing.</summary>
+	public static bool ScoreServerSilent;
+	/// <summary>Set by tests: the seconds the score server's answers take to arrive.</summary>
+	public static float ScoreServerDelay;
 
 	/// <summary>The records posted to the e-mail list, oldest first.</summary>
 	public static IList<string> EmailRecords
@@ -30,6 +36,11 @@ public static class WebServer
 		return url.StartsWith("http://localhost/");
 	}
 
+	internal static float AnswerDelay(string url)
+	{
+		return url == SCORE_SERVER ? ScoreServerDelay : 0f;
+	}
+
 	/// <summary>The answer's text, or null when the address is not served.</summary>
 	internal static string Request(string url, Dictionary<string, string> fields)
 	{
@@ -39,42 +50,36 @@ public static class WebServer
 			s_emailRecords.Add(data);
 			return "OK";
 		}
-		if (url == SCORES && fields != null && fields.TryGetValue("data", out data))
+		if (url == SCORE_SERVER && fields != null && fields.TryGetValue("data", out data))
 		{
-			using (JsonDocument doc = JsonDocument.Parse(data))
-			{
-				JsonElement request = doc.RootElement;
-				JsonElement board;
-				return request.TryGetProperty("board", out board) ? Board(board.GetString(), request.GetProperty("name").GetString()) : Keep(request);
-			}
+			return ScoreServerSilent ? string.Empty : Scores(data.Split('\t'));
 		}
 		return null;
 	}
 
-	// A score record: each of its boards' scores becomes a row there.
-	private static string Keep(JsonElement record)
+	static string Scores(string[] data)
 	{
-		foreach (JsonProperty score in record.GetProperty("scores").EnumerateObject())
+		List<string[]> board;
+		if (!s_boards.TryGetValue(data[0], out board))
 		{
-			Dictionary<string, string> row = new Dictionary<string, string>();
-			foreach (string field in new[] { "name", "car_model", "time", "date" })
-			{
-				row[field] = record.GetProperty(field).GetString();
-			}
-			row["score"] = score.Value.GetString();
-			if (!s_boards.ContainsKey(score.Name))
-			{
-				s_boards[score.Name] = new List<Dictionary<string, string>>();
-			}
-			s_boards[score.Name].Add(row);
+			board = s_boards[data[0]] = new List<string[]>();
 		}
-		return "OK";
-	}
-
-	private static string Board(string board, string name)
-	{
-		List<Dictionary<string, string>> rows = s_boards.ContainsKey(board) ? s_boards[board].OrderByDescending(r => long.Parse(r["score"])).ToList() : new List<Dictionary<string, string>>();
-		int rank = rows.FindIndex(r => r["name"] == name) + 1;
-		return JsonSerializer.Serialize(new Dictionary<string, object> { { "rank", rank.ToString() }, { "payload", rows.Take(BOARD_ROWS) } });
+		int mine = board.FindIndex(r => r[0] == data[1]);
+		if (data.Length == 6)
+		{
+			if (mine < 0 || long.Parse(data[4]) > long.Parse(board[mine][3]))
+			{
+				board.RemoveAll(r => r[0] == data[1]);
+				board.Add(data.Skip(1).ToArray());
+				board.Sort((a, b) => long.Parse(b[3]).CompareTo(long.Parse(a[3])));
+			}
+			return "OK";
+		}
+		var payload = board.Take(15).Select(r => new Dictionary<string, string>
+		{
+			{ "name", r[0] }, { "car_model", r[1] }, { "date", r[2] }, { "score", r[3] },
+			{ "time", TimeSpan.FromSeconds(double.Parse(r[4], CultureInfo.InvariantCulture)).ToString(@"m\:ss\.ff") }
+		});
+		return JsonSerializer.Serialize(new Dictionary<string, object> { { "rank", (mine + 1).ToString() }, { "payload", payload } });
 	}
 }

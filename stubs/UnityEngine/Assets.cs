@@ -28,7 +28,8 @@ namespace UnityEngine
 
         /// <summary>
         /// A placeholder prefab for GameObject (or no type); the prefab's component for a component
-        /// type; null for TextAsset (the game's text data is absent); else a blank asset of the type.
+        /// type; for TextAsset the file path + ".xml" under Application.dataPath/Resources if one was
+        /// written there, else null (the game's text data is absent); else a blank asset of the type.
         /// </summary>
         public static Object Load(string path, Type systemTypeInstance)
         {
@@ -38,7 +39,7 @@ namespace UnityEngine
             if (typeof(Component).IsAssignableFrom(type))
                 return Prefab(path).GetComponent(type);
             if (type == typeof(TextAsset))
-                return null;
+                return TextAsset.FromFile(System.IO.Path.Combine(Application.dataPath, "Resources", path + ".xml"));
             if (type == typeof(Texture))
                 type = typeof(Texture2D);
             if (type.IsAbstract || !typeof(Object).IsAssignableFrom(type))
@@ -80,7 +81,7 @@ namespace UnityEngine
     }
 
     /// <summary>
-    /// Done at once. A local file (an asset bundle) gives its bundle; an address on this machine
+    /// Done at once (or when the web server stand-in's delay has passed). A local file (an asset bundle) gives its bundle; an address on this machine
     /// (the game's web server, see WebServer) gets the server stand-in's answer; any other remote
     /// url reaches no network.
     /// </summary>
@@ -88,6 +89,7 @@ namespace UnityEngine
     {
         readonly bool m_remote;
         readonly string m_text = string.Empty;
+        readonly float m_doneAt;
         AssetBundle m_bundle;
 
         public WWW(string url) : this(url, null) { }
@@ -99,6 +101,7 @@ namespace UnityEngine
             if (m_remote && WebServer.Serves(url))
             {
                 m_text = WebServer.Request(url, form != null ? form.m_fields : null);
+                m_doneAt = Time.realtimeSinceStartup + WebServer.AnswerDelay(url);
                 Debug.Log("WWW: " + url + " (web server stand-in: " + (m_text ?? "404 Not Found") + ")");
                 if (m_text == null)
                 {
@@ -115,7 +118,7 @@ namespace UnityEngine
 
         public string url { get; private set; }
         public string error { get; private set; }
-        public bool isDone { get { return true; } }
+        public bool isDone { get { return Time.realtimeSinceStartup >= m_doneAt; } }
         public float progress { get { return 1f; } }
         public string text { get { return m_text; } }
         public byte[] bytes { get { return new byte[0]; } }
@@ -143,7 +146,14 @@ namespace UnityEngine
 
     public class TextAsset : Object
     {
-        public string text { get { return string.Empty; } }
+        string m_text = string.Empty;
+
+        internal static TextAsset FromFile(string file)
+        {
+            return System.IO.File.Exists(file) ? new TextAsset { m_text = System.IO.File.ReadAllText(file) } : null;
+        }
+
+        public string text { get { return m_text; } }
         public byte[] bytes { get { return new byte[0]; } }
     }
 
@@ -301,6 +311,10 @@ namespace UnityEngine
         public Color GetColor(string propertyName) { return Get(propertyName, Color.white); }
         public void SetFloat(string propertyName, float value) { m_properties[propertyName] = value; }
         public float GetFloat(string propertyName) { return Get(propertyName, 0f); }
+        public void SetTextureScale(string propertyName, Vector2 scale) { m_properties[propertyName + "_ST.scale"] = scale; }
+        public Vector2 GetTextureScale(string propertyName) { return Get(propertyName + "_ST.scale", new Vector2(1f, 1f)); }
+        public void SetTextureOffset(string propertyName, Vector2 offset) { m_properties[propertyName + "_ST.offset"] = offset; }
+        public Vector2 GetTextureOffset(string propertyName) { return Get(propertyName + "_ST.offset", new Vector2(0f, 0f)); }
 
         T Get<T>(string propertyName, T fallback)
         {
