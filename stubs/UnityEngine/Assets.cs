@@ -23,8 +23,15 @@ namespace UnityEngine
         }
 
         internal static void Clear() { s_cache.Clear(); }
+
+        /// <summary>An asset's name: the last part of its resource path.</summary>
+        internal static string AssetName(string path)
+        {
+            int slash = path.LastIndexOf('/');
+            return slash >= 0 ? path.Substring(slash + 1) : path;
+        }
+
         public static Object Load(string path) { return Load(path, typeof(Object)); }
-        public static T Load<T>(string path) where T : Object { return (T)Load(path, typeof(T)); }
 
         /// <summary>
         /// A placeholder prefab for GameObject (or no type); the prefab's component for a component
@@ -49,16 +56,12 @@ namespace UnityEngine
             if (!s_cache.TryGetValue(key, out asset))
             {
                 asset = (Object)Activator.CreateInstance(type, true);
-                int slash = path.LastIndexOf('/');
-                asset.name = slash >= 0 ? path.Substring(slash + 1) : path;
+                asset.name = AssetName(path);
                 s_cache[key] = asset;
             }
             return asset;
         }
 
-        public static Object[] LoadAll(string path) { return new Object[0]; }
-        public static Object[] LoadAll(string path, Type systemTypeInstance) { return (Object[])Array.CreateInstance(systemTypeInstance, 0); }
-        public static T[] LoadAll<T>(string path) where T : Object { return new T[0]; }
         public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation(); }
         public static void UnloadAsset(Object assetToUnload) { }
     }
@@ -119,9 +122,7 @@ namespace UnityEngine
         public string url { get; private set; }
         public string error { get; private set; }
         public bool isDone { get { return Time.realtimeSinceStartup >= m_doneAt; } }
-        public float progress { get { return 1f; } }
         public string text { get { return m_text; } }
-        public byte[] bytes { get { return new byte[0]; } }
 
         public AssetBundle assetBundle
         {
@@ -154,7 +155,6 @@ namespace UnityEngine
         }
 
         public string text { get { return m_text; } }
-        public byte[] bytes { get { return new byte[0]; } }
     }
 
     public sealed class AudioClip : Object
@@ -164,9 +164,6 @@ namespace UnityEngine
         }
 
         public float length { get { return 0f; } }
-        public int samples { get { return 0; } }
-        public int channels { get { return 1; } }
-        public int frequency { get { return 44100; } }
     }
 
     public enum FilterMode
@@ -200,12 +197,6 @@ namespace UnityEngine
         }
 
         public void SetPixels(Color[] colors) { m_pixels = (Color[])colors.Clone(); }
-
-        public void SetPixel(int x, int y, Color color)
-        {
-            if (x >= 0 && y >= 0 && x < width && y < height)
-                m_pixels[y * width + x] = color;
-        }
 
         public Color GetPixel(int x, int y)
         {

@@ -23,20 +23,10 @@ namespace UnityEngine
     {
     }
 
-    public sealed class WaitForFixedUpdate : YieldInstruction
-    {
-    }
-
-    /// <summary>Asset and scene operations: the stand-in's are done at once, except a scene load (done when it happens).</summary>
+    /// <summary>Asset operations (Resources.UnloadUnusedAssets): the stand-in's are done at once.</summary>
     public class AsyncOperation : YieldInstruction
     {
-        internal bool m_done = true;
-
-        public bool isDone { get { return m_done; } }
-        public float progress { get { return m_done ? 1f : 0f; } }
-        public int priority { get; set; }
-
-        public bool allowSceneActivation { get; set; } = true;
+        public bool isDone { get { return true; } }
     }
 
     /// <summary>A running coroutine, as returned by StartCoroutine; yielding it waits until it ends.</summary>
@@ -44,7 +34,6 @@ namespace UnityEngine
     {
         internal MonoBehaviour m_owner;
         internal IEnumerator m_routine;
-        internal string m_method;
         internal Scheduler.Wait m_wait;
         internal int m_frame;
         internal double m_due;
@@ -62,7 +51,6 @@ namespace UnityEngine
             NextFrame,
             Seconds,
             EndOfFrame,
-            FixedUpdate,
             Child,
             Until
         }
@@ -81,11 +69,11 @@ namespace UnityEngine
         static readonly List<Timer> s_timers = new List<Timer>();
 
         /// <summary>The frame a wait counts from: the running one, or the last one between frames.</summary>
-        static int Now { get { return EngineHost.s_inFrame ? Time.frameCount : Time.frameCount - 1; } }
+        internal static int Now { get { return EngineHost.s_inFrame ? Time.frameCount : Time.frameCount - 1; } }
 
         #region coroutines
 
-        internal static Coroutine Start(MonoBehaviour owner, IEnumerator routine, string method)
+        internal static Coroutine Start(MonoBehaviour owner, IEnumerator routine)
         {
             if (routine == null)
             {
@@ -100,7 +88,6 @@ namespace UnityEngine
             Coroutine c = new Coroutine();
             c.m_owner = owner;
             c.m_routine = routine;
-            c.m_method = method;
             s_routines.Add(c);
             Resume(c);
             return c;
@@ -149,13 +136,9 @@ namespace UnityEngine
                 c.m_wait = Wait.EndOfFrame;
                 c.m_frame = EngineHost.s_inEndOfFrame ? Time.frameCount + 1 : Time.frameCount;
             }
-            else if (y is WaitForFixedUpdate)
-            {
-                c.m_wait = Wait.FixedUpdate;
-            }
             else if (y is Coroutine || y is IEnumerator)
             {
-                Coroutine child = y as Coroutine ?? Start(c.m_owner, (IEnumerator)y, null);
+                Coroutine child = y as Coroutine ?? Start(c.m_owner, (IEnumerator)y);
                 if (child == null)
                 {
                     c.m_wait = Wait.NextFrame;
@@ -204,10 +187,7 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>Frame step 2, after FixedUpdate.</summary>
-        internal static void RunFixed() { ResumeWhere(c => c.m_wait == Wait.FixedUpdate && Time.frameCount > c.m_frame); }
-
-        /// <summary>Frame step 4, after Update: yield null, WaitForSeconds, operations, then Invoke timers.</summary>
+        /// <summary>In the frame, after Update: yield null, WaitForSeconds, operations, then Invoke timers.</summary>
         internal static void RunFrame()
         {
             ResumeWhere(c => Time.frameCount > c.m_frame
@@ -217,19 +197,17 @@ namespace UnityEngine
             RunTimers();
         }
 
-        /// <summary>Frame step 6.</summary>
+        /// <summary>The end of the frame, after OnGUI.</summary>
         internal static void RunEndOfFrame() { ResumeWhere(c => c.m_wait == Wait.EndOfFrame && c.m_frame <= Time.frameCount); }
 
-        internal static void Stop(MonoBehaviour owner, Func<Coroutine, bool> match)
+        internal static void StopAll(MonoBehaviour owner)
         {
             foreach (Coroutine c in s_routines.ToArray())
             {
-                if (ReferenceEquals(c.m_owner, owner) && match(c))
+                if (ReferenceEquals(c.m_owner, owner))
                     End(c);
             }
         }
-
-        internal static void StopAll(MonoBehaviour owner) { Stop(owner, c => true); }
 
         #endregion
 
@@ -282,11 +260,6 @@ namespace UnityEngine
         internal static void CancelInvoke(MonoBehaviour owner, string name)
         {
             s_timers.RemoveAll(t => ReferenceEquals(t.owner, owner) && (name == null || t.name == name));
-        }
-
-        internal static bool IsInvoking(MonoBehaviour owner, string name)
-        {
-            return s_timers.Exists(t => ReferenceEquals(t.owner, owner) && (name == null || t.name == name));
         }
 
         #endregion

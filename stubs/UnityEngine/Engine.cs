@@ -14,7 +14,7 @@ namespace UnityEngine
         internal static readonly List<GameObject> Objects = new List<GameObject>();
         internal static readonly List<MonoBehaviour> Behaviours = new List<MonoBehaviour>();
         internal static readonly List<MonoBehaviour> PendingStart = new List<MonoBehaviour>();
-        static readonly List<KeyValuePair<Object, double>> s_pendingDestroy = new List<KeyValuePair<Object, double>>();
+        static readonly List<Object> s_pendingDestroy = new List<Object>();
 
         /// <summary>The GameObject a component under construction belongs to (read by Component's constructor).</summary>
         internal static GameObject NewOwner;
@@ -96,7 +96,7 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>SendMessage/BroadcastMessage/SendMessageUpwards: every behaviour of the active targets.</summary>
+        /// <summary>SendMessage/BroadcastMessage: every behaviour of the active targets.</summary>
         internal static void Send(List<GameObject> targets, string name, object value, bool hasValue, SendMessageOptions options)
         {
             bool received = false;
@@ -298,22 +298,20 @@ namespace UnityEngine
 
         #region destroy
 
-        internal static void Destroy(Object obj, float t)
+        internal static void Destroy(Object obj)
         {
             if (!ReferenceEquals(obj, null))
-                s_pendingDestroy.Add(new KeyValuePair<Object, double>(obj, Time.s_time + t));
+                s_pendingDestroy.Add(obj);
         }
 
-        /// <summary>End of frame: the Destroy calls that are due.</summary>
+        /// <summary>End of frame: the Destroy calls made so far (those made meanwhile wait for the next frame).</summary>
         internal static void ProcessDestroys()
         {
-            foreach (KeyValuePair<Object, double> p in s_pendingDestroy.ToArray())
+            Object[] due = s_pendingDestroy.ToArray();
+            s_pendingDestroy.Clear();
+            foreach (Object obj in due)
             {
-                if (p.Value <= Time.s_time + Time.Epsilon)
-                {
-                    s_pendingDestroy.Remove(p);
-                    DestroyNow(p.Key);
-                }
+                DestroyNow(obj);
             }
             Sweep();
         }
@@ -444,23 +442,15 @@ namespace UnityEngine
         #region clone
 
         /// <summary>
-        /// Instantiate: a GameObject (or a component's GameObject) is copied with its children and
-        /// components (fields copied shallowly; references into the copied tree point at the copies),
-        /// then woken as one. A placeholder prefab's copy is handed to EngineHost.PrefabBuilder.
+        /// Instantiate: a GameObject (every original the game passes is one) is copied with its
+        /// children and components (fields copied shallowly; references into the copied tree point at
+        /// the copies), then woken as one. A placeholder prefab's copy is handed to EngineHost.PrefabBuilder.
         /// </summary>
-        internal static Object Clone(Object original, Transform parent, bool worldPositionStays, Vector3? position, Quaternion? rotation)
+        internal static GameObject Clone(Object original)
         {
             if (original == null)
                 throw new ArgumentException("The Object you want to instantiate is null.");
-            GameObject source = original as GameObject;
-            if (source == null && original is Component)
-                source = ((Component)original).gameObject;
-            if (source == null)
-            {
-                Object copy = original.ShallowCopy();
-                copy.name = original.name + "(Clone)";
-                return copy;
-            }
+            GameObject source = (GameObject)original;
 
             Dictionary<Object, Object> map = new Dictionary<Object, Object>(ReferenceEqualityComparer.Instance);
             GameObject root = CopyTree(source, map);
@@ -469,12 +459,6 @@ namespace UnityEngine
             {
                 RemapFields(copy, map);
             }
-            if (parent != null)
-                root.transform.Link(parent, worldPositionStays);
-            if (position.HasValue)
-                root.transform.position = position.Value;
-            if (rotation.HasValue)
-                root.transform.rotation = rotation.Value;
             foreach (GameObject go in Subtree(root))
             {
                 if (!go.activeInHierarchy)
@@ -496,7 +480,7 @@ namespace UnityEngine
                     Debug.LogException(e);
                 }
             }
-            return original is Component ? map[original] : root;
+            return root;
         }
 
         static GameObject CopyTree(GameObject source, Dictionary<Object, Object> map)

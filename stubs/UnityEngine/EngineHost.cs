@@ -34,7 +34,6 @@ namespace UnityEngine
         internal static bool s_inFrame;
         internal static bool s_inEndOfFrame;
         internal static string s_pendingScene;
-        internal static readonly List<AsyncOperation> s_sceneOperations = new List<AsyncOperation>();
 
         /// <summary>
         /// One frame: pending Starts, FixedUpdate, Update, coroutines and Invoke timers, LateUpdate,
@@ -50,7 +49,6 @@ namespace UnityEngine
                 Engine.RunPendingStarts();
                 Engine.Broadcast("FixedUpdate");
                 Rigidbody.Simulate();
-                Scheduler.RunFixed();
                 Engine.Broadcast("Update");
                 Scheduler.RunFrame();
                 Engine.Broadcast("LateUpdate");
@@ -94,11 +92,6 @@ namespace UnityEngine
             Engine.DestroyScene(false);
             Application.SetLoadedLevel(name);
             Time.s_levelLoadTime = Time.s_time;
-            foreach (AsyncOperation op in s_sceneOperations)
-            {
-                op.m_done = true;
-            }
-            s_sceneOperations.Clear();
             if (SceneBuilder != null)
             {
                 try
@@ -120,7 +113,6 @@ namespace UnityEngine
             Scheduler.Clear(); // again: OnDisable/OnDestroy may have scheduled more
             Object.ResetIds();
             s_pendingScene = null;
-            s_sceneOperations.Clear();
             s_inFrame = false;
             s_inEndOfFrame = false;
             Time.Reset();

@@ -51,7 +51,7 @@ namespace UnityEngine
         /// <summary>The texts of the labels drawn in the last frame.</summary>
         public static IList<string> Labels
         {
-            get { return s_labelFrame == (EngineHost.s_inFrame ? Time.frameCount : Time.frameCount - 1) ? s_labels : new List<string>(); }
+            get { return s_labelFrame == Scheduler.Now ? s_labels : new List<string>(); }
         }
 
         internal static void Draw(string text)
@@ -78,8 +78,6 @@ namespace UnityEngine
         public static void BeginVertical(params GUILayoutOption[] options) { }
         public static void BeginVertical(GUIStyle style, params GUILayoutOption[] options) { }
         public static void EndVertical() { }
-        public static void BeginHorizontal(params GUILayoutOption[] options) { }
-        public static void EndHorizontal() { }
         public static Vector2 BeginScrollView(Vector2 scrollPosition, params GUILayoutOption[] options) { return scrollPosition; }
         public static void EndScrollView() { }
         public static void Label(string text, params GUILayoutOption[] options) { GUI.Draw(text); }

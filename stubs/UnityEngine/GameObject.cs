@@ -21,7 +21,6 @@ namespace UnityEngine
         string m_tag = "Untagged";
 
         public int layer;
-        public bool isStatic;
 
         public GameObject() : this("New Game Object") { }
 
@@ -49,8 +48,7 @@ namespace UnityEngine
             Engine.MakingAsset = true;
             try
             {
-                int slash = path.LastIndexOf('/');
-                GameObject go = new GameObject(slash >= 0 ? path.Substring(slash + 1) : path);
+                GameObject go = new GameObject(Resources.AssetName(path));
                 go.m_isPlaceholder = true;
                 go.m_assetPath = path;
                 return go;
@@ -160,23 +158,10 @@ namespace UnityEngine
             return null;
         }
 
-        public Component[] GetComponents(Type type)
-        {
-            return Collect<Component>(type, new List<GameObject> { this }, true);
-        }
-
         public T[] GetComponents<T>()
         {
             return Collect<T>(typeof(T), new List<GameObject> { this }, true);
         }
-
-        public void GetComponents<T>(List<T> results)
-        {
-            results.Clear();
-            results.AddRange(GetComponents<T>());
-        }
-
-        public Component GetComponentInChildren(Type type) { return GetComponentInChildren(type, false); }
 
         public Component GetComponentInChildren(Type type, bool includeInactive)
         {
@@ -186,7 +171,6 @@ namespace UnityEngine
 
         public T GetComponentInChildren<T>() { return (T)(object)GetComponentInChildren(typeof(T), false); }
         public T GetComponentInChildren<T>(bool includeInactive) { return (T)(object)GetComponentInChildren(typeof(T), includeInactive); }
-        public Component[] GetComponentsInChildren(Type type) { return GetComponentsInChildren(type, false); }
 
         public Component[] GetComponentsInChildren(Type type, bool includeInactive)
         {
@@ -195,27 +179,6 @@ namespace UnityEngine
 
         public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
         public T[] GetComponentsInChildren<T>(bool includeInactive) { return Collect<T>(typeof(T), Engine.Subtree(this), includeInactive); }
-
-        public Component GetComponentInParent(Type type)
-        {
-            Component[] found = Collect<Component>(type, Ancestors(), true);
-            return found.Length > 0 ? found[0] : null;
-        }
-
-        public T GetComponentInParent<T>() { return (T)(object)GetComponentInParent(typeof(T)); }
-        public T[] GetComponentsInParent<T>() { return GetComponentsInParent<T>(false); }
-        public T[] GetComponentsInParent<T>(bool includeInactive) { return Collect<T>(typeof(T), Ancestors(), includeInactive); }
-
-        /// <summary>This object and its parents, nearest first.</summary>
-        internal List<GameObject> Ancestors()
-        {
-            List<GameObject> list = new List<GameObject>();
-            for (Transform t = m_transform; t != null; t = t.m_parent)
-            {
-                list.Add(t.gameObject);
-            }
-            return list;
-        }
 
         static T[] Collect<T>(Type type, List<GameObject> objects, bool includeInactive)
         {
@@ -247,11 +210,6 @@ namespace UnityEngine
             Engine.Send(new List<GameObject> { this }, methodName, value, hasValue, options);
         }
 
-        public void BroadcastMessage(string methodName)
-        {
-            Engine.Send(Engine.Subtree(this), methodName, null, false, SendMessageOptions.RequireReceiver);
-        }
-
         public void BroadcastMessage(string methodName, object parameter)
         {
             Engine.Send(Engine.Subtree(this), methodName, parameter, true, SendMessageOptions.RequireReceiver);
@@ -265,20 +223,6 @@ namespace UnityEngine
         public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options)
         {
             Engine.Send(Engine.Subtree(this), methodName, parameter, true, options);
-        }
-
-        public void SendMessageUpwards(string methodName) { Engine.Send(Ancestors(), methodName, null, false, SendMessageOptions.RequireReceiver); }
-
-        public void SendMessageUpwards(string methodName, object value)
-        {
-            Engine.Send(Ancestors(), methodName, value, true, SendMessageOptions.RequireReceiver);
-        }
-
-        public void SendMessageUpwards(string methodName, SendMessageOptions options) { Engine.Send(Ancestors(), methodName, null, false, options); }
-
-        public void SendMessageUpwards(string methodName, object value, SendMessageOptions options)
-        {
-            Engine.Send(Ancestors(), methodName, value, true, options);
         }
 
         #endregion
@@ -314,8 +258,6 @@ namespace UnityEngine
             GameObject[] found = FindGameObjectsWithTag(tag);
             return found.Length > 0 ? found[0] : null;
         }
-
-        public static GameObject FindGameObjectWithTag(string tag) { return FindWithTag(tag); }
 
         public static GameObject[] FindGameObjectsWithTag(string tag)
         {

@@ -1,4 +1,4 @@
-// Stands in for the engine's Input: keys, axes, buttons, touches and the device sensors, read
+// Stands in for the engine's Input: keys, axes, touches and the device sensors, read
 // from what EngineHost feeds in (PressKey, HoldKey, SetAxis, SetJoystickNames).
 using System;
 using System.Collections.Generic;
@@ -207,7 +207,7 @@ namespace UnityEngine
 
         #endregion
 
-        #region axes and buttons
+        #region axes and joysticks
 
         /// <summary>A fed axis value; "Horizontal"/"Vertical" otherwise follow the arrow keys and WASD.</summary>
         public static float GetAxis(string axisName)
@@ -222,31 +222,11 @@ namespace UnityEngine
             return 0f;
         }
 
-        public static float GetAxisRaw(string axisName) { return GetAxis(axisName); }
-
         static float KeyAxis(KeyCode plus, KeyCode plus2, KeyCode minus, KeyCode minus2)
         {
             return (GetKey(plus) || GetKey(plus2) ? 1f : 0f) - (GetKey(minus) || GetKey(minus2) ? 1f : 0f);
         }
 
-        /// <summary>The engine's default buttons.</summary>
-        static KeyCode[] ButtonKeys(string buttonName)
-        {
-            switch (buttonName)
-            {
-                case "Fire1": return new[] { KeyCode.LeftControl, KeyCode.Mouse0 };
-                case "Fire2": return new[] { KeyCode.LeftAlt, KeyCode.Mouse1 };
-                case "Fire3": return new[] { KeyCode.LeftShift, KeyCode.Mouse2 };
-                case "Jump": return new[] { KeyCode.Space };
-                case "Submit": return new[] { KeyCode.Return, KeyCode.JoystickButton0 };
-                case "Cancel": return new[] { KeyCode.Escape, KeyCode.JoystickButton1 };
-            }
-            throw new ArgumentException("Input Button " + buttonName + " is not setup.");
-        }
-
-        public static bool GetButton(string buttonName) { return Array.Exists(ButtonKeys(buttonName), GetKey); }
-        public static bool GetButtonDown(string buttonName) { return Array.Exists(ButtonKeys(buttonName), GetKeyDown); }
-        public static bool GetButtonUp(string buttonName) { return Array.Exists(ButtonKeys(buttonName), GetKeyUp); }
         public static string[] GetJoystickNames() { return (string[])s_joystickNames.Clone(); }
 
         #endregion

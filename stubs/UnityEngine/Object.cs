@@ -19,7 +19,6 @@ namespace UnityEngine
 
         internal virtual string GetName() { return m_name; }
         internal virtual void SetName(string value) { m_name = value ?? string.Empty; }
-        public int GetInstanceID() { return m_instanceId; }
         public override string ToString() { return name + " (" + GetType().FullName + ")"; }
 
         /// <summary>EngineHost.Reset: instance ids start again, so a run after a reset repeats exactly.</summary>
@@ -59,63 +58,16 @@ namespace UnityEngine
 
         #region Instantiate
 
-        public static Object Instantiate(Object original) { return Engine.Clone(original, null, true, null, null); }
-
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
-        {
-            return Engine.Clone(original, null, true, position, rotation);
-        }
-
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent)
-        {
-            return Engine.Clone(original, parent, true, position, rotation);
-        }
-
-        public static Object Instantiate(Object original, Transform parent) { return Engine.Clone(original, parent, false, null, null); }
-
-        public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace)
-        {
-            return Engine.Clone(original, parent, instantiateInWorldSpace, null, null);
-        }
-
-        public static T Instantiate<T>(T original) where T : Object { return (T)Engine.Clone(original, null, true, null, null); }
-
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
-        {
-            return (T)Engine.Clone(original, null, true, position, rotation);
-        }
-
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
-        {
-            return (T)Engine.Clone(original, parent, true, position, rotation);
-        }
-
-        public static T Instantiate<T>(T original, Transform parent) where T : Object
-        {
-            return (T)Engine.Clone(original, parent, false, null, null);
-        }
-
-        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object
-        {
-            return (T)Engine.Clone(original, parent, worldPositionStays, null, null);
-        }
+        public static Object Instantiate(Object original) { return Engine.Clone(original); }
+        public static T Instantiate<T>(T original) where T : Object { return (T)(Object)Engine.Clone(original); }
 
         #endregion
 
         #region Destroy
 
-        /// <summary>Takes effect at the end of the frame (or t seconds of game time later).</summary>
-        public static void Destroy(Object obj) { Engine.Destroy(obj, 0f); }
-        public static void Destroy(Object obj, float t) { Engine.Destroy(obj, t); }
+        /// <summary>Takes effect at the end of the frame.</summary>
+        public static void Destroy(Object obj) { Engine.Destroy(obj); }
         public static void DestroyObject(Object obj) { Destroy(obj); }
-
-        public static void DestroyImmediate(Object obj)
-        {
-            Engine.DestroyNow(obj);
-            Engine.Sweep();
-        }
-
-        public static void DestroyImmediate(Object obj, bool allowDestroyingAssets) { DestroyImmediate(obj); }
 
         public static void DontDestroyOnLoad(Object target)
         {

@@ -93,8 +93,6 @@ namespace UnityEngine
             return Data.Strings.TryGetValue(key, out v) ? v : defaultValue;
         }
 
-        public static bool HasKey(string key) { return Data.Ints.ContainsKey(key) || Data.Floats.ContainsKey(key) || Data.Strings.ContainsKey(key); }
-
         public static void DeleteKey(string key)
         {
             Data.Ints.Remove(key);

@@ -5,14 +5,6 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum CameraClearFlags
-    {
-        Skybox = 1,
-        SolidColor = 2,
-        Depth = 3,
-        Nothing = 4
-    }
-
     public enum DepthTextureMode
     {
         None = 0,
@@ -27,10 +19,7 @@ namespace UnityEngine
         public bool orthographic { get; set; }
         public float orthographicSize { get; set; } = 5f;
         public float nearClipPlane { get; set; } = 0.3f;
-        public float farClipPlane { get; set; } = 1000f;
         public int cullingMask { get; set; } = -1;
-        public Color backgroundColor { get; set; } = new Color(0.19f, 0.3f, 0.47f, 0f);
-        public CameraClearFlags clearFlags { get; set; } = CameraClearFlags.Skybox;
         public Rect rect { get; set; } = new Rect(0f, 0f, 1f, 1f);
         public float aspect { get { return (float)Screen.width / Screen.height; } }
         public int pixelWidth { get { return Screen.width; } }
@@ -58,8 +47,6 @@ namespace UnityEngine
                 return cameras.ToArray();
             }
         }
-
-        public static int allCamerasCount { get { return allCameras.Length; } }
 
         /// <summary>The first enabled camera tagged "MainCamera" (or named "Main Camera").</summary>
         public static Camera main
@@ -107,8 +94,6 @@ namespace UnityEngine
             set { m_materials = value != null ? (Material[])value.Clone() : new Material[0]; }
         }
 
-        public Material[] sharedMaterials { get { return materials; } set { materials = value; } }
-
         public Material material
         {
             get
@@ -147,12 +132,10 @@ namespace UnityEngine
         public float minDistance { get; set; } = 1f;
         public float maxDistance { get; set; } = 500f;
         public bool playOnAwake { get; set; } = true;
-        public bool ignoreListenerPause { get; set; }
         public float time { get; set; }
         public bool isPlaying { get; private set; }
         public void Play() { isPlaying = true; }
         public void Play(ulong delay) { isPlaying = true; }
-        public void PlayDelayed(float delay) { isPlaying = true; }
 
         public void Stop()
         {
@@ -161,9 +144,6 @@ namespace UnityEngine
         }
 
         public void Pause() { isPlaying = false; }
-        public void UnPause() { isPlaying = true; }
-        public void PlayOneShot(AudioClip clip) { }
-        public void PlayOneShot(AudioClip clip, float volumeScale) { }
     }
 
     public class AudioReverbZone : Behaviour
