@@ -79,14 +79,14 @@ public static class Commands
 		{
 			if (text.gameObject.activeInHierarchy && !text.IsHidden() && !string.IsNullOrEmpty(text.Text))
 			{
-				sb.AppendLine("text: " + PathOf(text.transform) + " = " + Drawn(text));
+				sb.AppendLine("text: " + UIManager.PathOf(text.transform) + " = " + Drawn(text));
 			}
 		}
 		foreach (UIButton button in UnityEngine.Object.FindObjectsOfType<UIButton>())
 		{
 			if (button.gameObject.activeInHierarchy && !button.IsHidden())
 			{
-				sb.AppendLine("button: " + PathOf(button.transform) + (button.controlState == UIButton.CONTROL_STATE.OVER ? " (highlighted)" : "")
+				sb.AppendLine("button: " + UIManager.PathOf(button.transform) + (button.controlState == UIButton.CONTROL_STATE.OVER ? " (highlighted)" : "")
 					+ (button.TruncatedWidth < 1f ? " (shown to " + button.TruncatedWidth.ToString("0.000", CultureInfo.InvariantCulture) + ")" : ""));
 			}
 		}
@@ -94,14 +94,14 @@ public static class Commands
 		{
 			if (toggle.gameObject.activeInHierarchy && !toggle.IsHidden())
 			{
-				sb.AppendLine("toggle: " + PathOf(toggle.transform) + " = " + toggle.StateName);
+				sb.AppendLine("toggle: " + UIManager.PathOf(toggle.transform) + " = " + toggle.StateName);
 			}
 		}
 		foreach (UISlider slider in UnityEngine.Object.FindObjectsOfType<UISlider>())
 		{
 			if (slider.gameObject.activeInHierarchy && !slider.IsHidden())
 			{
-				sb.AppendLine("slider: " + PathOf(slider.transform) + " = " + slider.Value.ToString("0.00", CultureInfo.InvariantCulture));
+				sb.AppendLine("slider: " + UIManager.PathOf(slider.transform) + " = " + slider.Value.ToString("0.00", CultureInfo.InvariantCulture));
 			}
 		}
 		return sb.ToString();
@@ -118,16 +118,6 @@ public static class Commands
 		}
 		return mesh.text.Replace("\n", "\\n") + string.Format(CultureInfo.InvariantCulture, "  (x {0:0.00}, y {1:0.00}, size {2}, scale {3:0.00})",
 			text.transform.position.x, text.transform.position.y, mesh.fontSize, text.transform.lossyScale.x);
-	}
-
-	public static string PathOf(Transform t)
-	{
-		string path = t.name;
-		for (Transform p = t.parent; p != null; p = p.parent)
-		{
-			path = p.name + "/" + path;
-		}
-		return path;
 	}
 
 	static KeyCode ParseKey(string name)

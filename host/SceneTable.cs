@@ -62,11 +62,6 @@ public static class SceneTable
 		EngineHost.PrefabBuilder = BuildPrefab;
 	}
 
-	public static bool Has(string scene)
-	{
-		return s_scenes.ContainsKey(scene) || IsTrack(scene);
-	}
-
 	static bool IsTrack(string scene)
 	{
 		eGameState state = GameManager.GetLevelState(scene.Replace("_lowres", string.Empty).Replace("_large", string.Empty));
@@ -123,8 +118,7 @@ public static class SceneTable
 	{
 		foreach (string name in s_cameras)
 		{
-			GameObject cam = new GameObject(name);
-			cam.AddComponent<Camera>();
+			GameObject cam = Place(name, 0f, 0f, typeof(Camera));
 			cam.tag = name == "Main Camera" ? "MainCamera" : cam.tag;
 		}
 		// The UI camera is orthographic, a unit a pixel around the screen's centre, so UI shapes map to the screen.
@@ -152,11 +146,7 @@ public static class SceneTable
 		{
 			foreach ((string name, Type[] components) in objects)
 			{
-				GameObject named = new GameObject(name);
-				foreach (Type component in components)
-				{
-					named.AddComponent(component);
-				}
+				Place(name, 0f, 0f, components);
 			}
 		}
 	}

@@ -41,7 +41,7 @@ public class MainMenuTests
 	{
 		foreach (SpriteText text in Object.FindObjectsOfType<SpriteText>())
 		{
-			if (Commands.PathOf(text.transform).EndsWith(path) && text.gameObject.activeInHierarchy)
+			if (UIManager.PathOf(text.transform).EndsWith(path) && text.gameObject.activeInHierarchy)
 			{
 				return text.Text;
 			}

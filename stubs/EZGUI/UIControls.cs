@@ -28,11 +28,6 @@ public class UIStateToggleBtn : UIControl
 	private readonly List<string> m_states = new List<string>();
 	private int m_state;
 
-	public int StateNum
-	{
-		get { return m_state; }
-	}
-
 	public string StateName
 	{
 		get { return m_states.Count > 0 ? m_states[m_state] : ""; }

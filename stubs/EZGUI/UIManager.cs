@@ -149,7 +149,7 @@ public class UIManager : MonoBehaviour
 		return PathOf(t).EndsWith("/" + nameOrPath);
 	}
 
-	private static string PathOf(Transform t)
+	public static string PathOf(Transform t)
 	{
 		string path = t.name;
 		for (Transform p = t.parent; p != null; p = p.parent)

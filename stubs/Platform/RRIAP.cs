@@ -27,7 +27,6 @@ namespace RRPlugin
         public static event Action OnProductRestoreFailedEvent;
 
         private readonly Dictionary<string, decimal> m_prices;
-        private bool m_initialized = false;
 
         public bool HasProductList { get; private set; }
 
@@ -38,13 +37,12 @@ namespace RRPlugin
 
         public void Initialize()
         {
-            m_initialized = true;
             HasProductList = true;
         }
 
         public bool HasInitialized()
         {
-            return m_initialized;
+            return HasProductList;
         }
 
         public void SendProductListRequest()
