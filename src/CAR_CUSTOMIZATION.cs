@@ -7,12 +7,13 @@ using UnityEngine;
 
 public class CAR_CUSTOMIZATION
 {
-	private const string PART_BODY_KIT = "BodyKit";
+	// The parts the vehicle select saves under their eCostumePart names; the body colour has none.
+	private const string PART_BODY_KIT = nameof(eCostumePart.BodyKit);
 	private const string PART_BODY_COLOR = "BodyColor";
-	private const string PART_WHEEL = "Wheel";
-	private const string PART_WHEEL_COLOR = "WheelColor";
-	private const string PART_WINDOW_TINT = "WindowTint";
-	private const string PART_SPOILER_KIT = "SpoilerKit";
+	private const string PART_WHEEL = nameof(eCostumePart.Wheel);
+	private const string PART_WHEEL_COLOR = nameof(eCostumePart.WheelColor);
+	private const string PART_WINDOW_TINT = nameof(eCostumePart.WindowTint);
+	private const string PART_SPOILER_KIT = nameof(eCostumePart.SpoilerKit);
 
 	// The object names of a car model's spoilers and window tint layer.
 	private const string SPOILER_NAME = "spoiler_";

@@ -16,17 +16,10 @@ public class PauseMenuController : MonoBehaviour
 	{
 		INSTANCE = this;
 		m_pauseRoot = transform.Find("PAUSE_ROOT").gameObject;
-		Bind("UIResumeBtn", "OnResume");
-		Bind("UICameraBtn", "ChangeCameraMode");
-		Bind("UIQuitBtn", "OnQuit");
+		GameUtil.TrySetButtonCallback(m_pauseRoot.transform, "UIResumeBtn", this, "OnResume");
+		GameUtil.TrySetButtonCallback(m_pauseRoot.transform, "UICameraBtn", this, "ChangeCameraMode");
+		GameUtil.TrySetButtonCallback(m_pauseRoot.transform, "UIQuitBtn", this, "OnQuit");
 		SetVisible(false);
-	}
-
-	private void Bind(string button, string method)
-	{
-		UIButton btn = m_pauseRoot.transform.Find(button).GetComponent<UIButton>();
-		btn.scriptWithMethodToInvoke = this;
-		btn.methodToInvoke = method;
 	}
 
 	public void SetVisible(bool isVisible)
@@ -66,7 +59,7 @@ public class PauseMenuController : MonoBehaviour
 
 	private void OnQuitConfirm()
 	{
-		Time.timeScale = 2f;
+		Time.timeScale = Timer.RACE_TIME_SCALE;
 		GameController.GetInstance().GetPlayer().carSounds.SetMute(true);
 		GameController.GetInstance().CleanUpLevel();
 		StartCoroutine(LevelLoading.INSTANCE.LoadLevelByName(PlayerPrefs.GetString(CONST.KEY_PREV_SCENE, CONST.MAIN_MENU)));

@@ -160,10 +160,7 @@ public class Recorder : MonoBehaviour
 		{
 			m_body.velocity = snap.velocity;
 		}
-		m_car.Motor = snap.motorSpeed;
-		m_car.Steer = snap.steer;
-		m_car.MySpeed = snap.speed;
-		m_car.MyAngle = snap.angle;
+		m_car.SetSnapshotFigures(snap);
 	}
 
 	public snapShot GetFirstPlaybackSnapshot()

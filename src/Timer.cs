@@ -8,7 +8,8 @@ using UnityEngine;
 
 public class Timer : MonoBehaviour
 {
-	public const float REAL_SECONDS_PER_GAME_SECOND = 0.5f;
+	public const float RACE_TIME_SCALE = 2f;
+	public const float REAL_SECONDS_PER_GAME_SECOND = 1f / RACE_TIME_SCALE;
 
 	private float m_timeLeft;
 	private bool m_isRunning;

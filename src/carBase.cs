@@ -18,7 +18,10 @@ public class carBase : MonoBehaviour
 	private const float IDLE_RPM = 900f;
 	private const float TOP_RPM = 6500f;
 	private const float REV_TOP_SPEED = 120f;
-	private const float SNAPSHOT_SMOKE_ANGLE = 10f;
+	/// <summary>
+	/// The tyres smoke from this slide angle (degrees) on.
+	/// </summary>
+	protected const float SMOKE_ANGLE = 10f;
 	private static readonly string[] c_arSmokeNames = { "smoke_RL", "smoke_RR" };
 	private const string VOLUMETRIC_LIGHT_NAME = "volumetric_light";
 
@@ -206,16 +209,24 @@ public class carBase : MonoBehaviour
 
 	/// <summary>
 	/// The driving figures of a snapshot that moves the car (an AI replay's, a remote player's), with
-	/// the engine sound and the tyre smoke (from SNAPSHOT_SMOKE_ANGLE degrees of slide) they give.
+	/// the engine sound and the tyre smoke (from SMOKE_ANGLE degrees of slide) they give.
 	/// </summary>
 	protected void TakeSnapshotFigures(snapShot snap)
+	{
+		SetSnapshotFigures(snap);
+		UpdateEngineSound();
+		UpdateEffects(Mathf.Abs(MyAngle) > SMOKE_ANGLE);
+	}
+
+	/// <summary>
+	/// The driving figures a snapshot holds: motor, steering, speed and slide angle.
+	/// </summary>
+	public void SetSnapshotFigures(snapShot snap)
 	{
 		Motor = snap.motorSpeed;
 		Steer = snap.steer;
 		MySpeed = snap.speed;
 		MyAngle = snap.angle;
-		UpdateEngineSound();
-		UpdateEffects(Mathf.Abs(MyAngle) > SNAPSHOT_SMOKE_ANGLE);
 	}
 
 	/// <summary>

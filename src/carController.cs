@@ -40,10 +40,6 @@ public class carController : carBase
 	private const float FULL_STEER_SPEED = 10f;
 
 	/// <summary>
-	/// The tyres smoke from this slide angle (degrees) on.
-	/// </summary>
-	private const float SMOKE_ANGLE = 10f;
-	/// <summary>
 	/// The wrong way: faster than this (mph), against the track's direction.
 	/// </summary>
 	private const float WRONG_WAY_SPEED = 10f;
@@ -106,7 +102,7 @@ public class carController : carBase
 		base.Awake();
 		// The race runs at timeScale 2, the game's normal speed: its timings, the race time and the
 		// replay count on it.
-		Time.timeScale = 2f;
+		Time.timeScale = Timer.RACE_TIME_SCALE;
 		m_tiltSteer = new carAndroidSteer(this);
 		m_backfire = new BackfireController(gameObject);
 		gameObject.AddComponent<ReverbController>();
@@ -172,7 +168,7 @@ public class carController : carBase
 	void OnGameResume(DMEvent evt)
 	{
 		m_isRunning = true;
-		Time.timeScale = 2f;
+		Time.timeScale = Timer.RACE_TIME_SCALE;
 		recRef.resumeRecording();
 		carSounds.SetMute(false);
 	}

@@ -264,9 +264,17 @@ public class ksConstManager
 			RECORD.RACE_RESULT = points;
 			RECORD.TIME_BONUS = points > 0 ? STAT.TIME_LEFT * TIME_BONUS_PER_SECOND : 0;
 			RECORD.DMG_PENALTY = points > 0 ? -STAT.VEHCLE_DMG * DMG_PENALTY_PER_PERCENT : 0;
-			RECORD.TOTAL_SCORE = System.Math.Max(0, RECORD.RACE_RESULT + RECORD.TIME_BONUS + RECORD.DMG_PENALTY);
+			RECORD.TOTAL_SCORE = SumOfRecords();
 			RECORD.GAIN = (int)(RECORD.TOTAL_SCORE * moneyGain / GAIN_PER_POINTS);
 			SCORE.CareerTotal += RECORD.TOTAL_SCORE;
+		}
+
+		/// <summary>
+		/// The total the records add up to: the points, the time bonus and the damage penalty, not below 0.
+		/// </summary>
+		public static long SumOfRecords()
+		{
+			return System.Math.Max(0, RECORD.RACE_RESULT + RECORD.TIME_BONUS + RECORD.DMG_PENALTY);
 		}
 	}
 

@@ -35,8 +35,6 @@ namespace RRPlugin
         /// </summary>
         public event Action onIngameSettingsChanged;
 
-        private RRInput m_input = null;
-
         private RRCore()
         {
         }
@@ -49,11 +47,10 @@ namespace RRPlugin
         {
             RRPlugins.GetInstance();
 
-            if (m_input == null)
+            // RRInput keeps itself across scene loads.
+            if (RRInput.Instance == null)
             {
-                GameObject inputObject = new GameObject("RRInput");
-                UnityEngine.Object.DontDestroyOnLoad(inputObject);
-                m_input = inputObject.AddComponent<RRInput>();
+                new GameObject("RRInput").AddComponent<RRInput>();
             }
         }
 
