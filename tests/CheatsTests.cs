@@ -7,26 +7,22 @@ public class CheatsTests
 	const string TRACK = "track_1";
 
 	// A race on a track scene that holds a CHEATS object, made before the scene's other objects as a
-	// development scene holds it, with the inspector values that set gives it.
+	// development scene holds it, with the inspector values that set gives it. RaceTests' start, the
+	// scene builder wrapped from the launch on (the scenes before the track pass through it unchanged).
 	static void StartRace(Action<CHEATS> set = null)
 	{
-		Fresh.Launch();
-		GAME_SETTINGS.ControlType = eControlType.pedal;
-		Fresh.StartToMainMenu();
-		Action<string> build = EngineHost.SceneBuilder;
-		EngineHost.SceneBuilder = scene =>
+		RaceTests.StartRace(ePlayMode.playmode_career, () =>
 		{
-			if (scene == TRACK && set != null)
+			Action<string> build = EngineHost.SceneBuilder;
+			EngineHost.SceneBuilder = scene =>
 			{
-				set(new GameObject("CHEATS").AddComponent<CHEATS>());
-			}
-			build(scene);
-		};
-		GameManager.Instance.PlayMode = ePlayMode.playmode_career;
-		ksConstManager.TRACK_TYPE = eTrack.japan1;
-		ksConstManager.Session.Reset();
-		LevelLoading.INSTANCE.StartCoroutine(LevelLoading.INSTANCE.LoadLevelByName(TRACK));
-		Fresh.RunUntil(() => Application.loadedLevelName == TRACK, 2);
+				if (scene == TRACK && set != null)
+				{
+					set(new GameObject("CHEATS").AddComponent<CHEATS>());
+				}
+				build(scene);
+			};
+		});
 	}
 
 	// A running race, with a CHEATS object added to it there: its keys toggle from the race's speed.
@@ -35,12 +31,6 @@ public class CheatsTests
 		StartRace();
 		Fresh.RunUntil(() => GameController.GetInstance().GameCurrentState == GameState.GameRunning, 15);
 		new GameObject("CHEATS").AddComponent<CHEATS>();
-	}
-
-	static void Press(KeyCode key)
-	{
-		EngineHost.PressKey(key);
-		EngineHost.Frames(3);
 	}
 
 	// The music and UI sounds (the car's engine sets its own pitch from its revs each frame).
@@ -82,10 +72,10 @@ public class CheatsTests
 	public void F11PausesTheRaceAndResumesItWithTheSoundsPitchFollowing()
 	{
 		CheatInRunningRace();
-		Press(KeyCode.F11);
+		Fresh.Press(KeyCode.F11);
 		Assert.Equal(0f, Time.timeScale);
 		AssertPitches(0f);
-		Press(KeyCode.F11);
+		Fresh.Press(KeyCode.F11);
 		Assert.Equal(2f, Time.timeScale);
 		AssertPitches(2f);
 	}
@@ -94,13 +84,13 @@ public class CheatsTests
 	public void F10SlowsAndF12SpeedsUpOnlyFromTheStartingSpeed()
 	{
 		CheatInRunningRace();
-		Press(KeyCode.F10);
+		Fresh.Press(KeyCode.F10);
 		Assert.Equal(0.1f, Time.timeScale);
-		Press(KeyCode.F12);
+		Fresh.Press(KeyCode.F12);
 		Assert.Equal(0.1f, Time.timeScale);
-		Press(KeyCode.F10);
+		Fresh.Press(KeyCode.F10);
 		Assert.Equal(2f, Time.timeScale);
-		Press(KeyCode.F12);
+		Fresh.Press(KeyCode.F12);
 		Assert.Equal(6f, Time.timeScale);
 		AssertPitches(6f);
 	}

@@ -14,12 +14,6 @@ public class ExtraTests
 		Fresh.RunUntil(() => Application.loadedLevelName == "extra" && UnityEngine.Object.FindObjectOfType<RRExtraController>().isInit, 3);
 	}
 
-	static void Tap(string path)
-	{
-		Assert.True(UIManager.Tap(path), "tap " + path);
-		EngineHost.Frame();
-	}
-
 	static Transform Screen()
 	{
 		return GameObject.Find("EXTRA_1280(Clone)").transform;
@@ -45,12 +39,12 @@ public class ExtraTests
 		Extra();
 		AssertTab("PARTNERS_TAB", "text_partners");
 
-		Tap("UIButtonLayer/UICreditsBtn");
+		Fresh.Tap("UIButtonLayer/UICreditsBtn");
 		AssertTab("CREDITS_TAB", "text_credit");
 		Assert.Equal("ON", ToggleState("UICreditsBtn"));
 		Assert.Equal("OFF", ToggleState("UIPartnerBtn"));
 
-		Tap("UIButtonLayer/UISoundBtn");
+		Fresh.Tap("UIButtonLayer/UISoundBtn");
 		AssertTab("SOUND_TAB", "soundtrack_title");
 		Assert.Equal("OFF", ToggleState("UICreditsBtn"));
 		Assert.Equal("ON", ToggleState("UISoundBtn"));
@@ -60,7 +54,7 @@ public class ExtraTests
 	public void TheChosenTabTappedAgainStaysOn()
 	{
 		Extra();
-		Tap("UIButtonLayer/UIPartnerBtn");
+		Fresh.Tap("UIButtonLayer/UIPartnerBtn");
 		Assert.Equal("ON", ToggleState("UIPartnerBtn"));
 		AssertTab("PARTNERS_TAB", "text_partners");
 	}
@@ -69,7 +63,7 @@ public class ExtraTests
 	public void TheCreditsScrollByThemselvesOnceIdle()
 	{
 		Extra();
-		Tap("UIButtonLayer/UICreditsBtn");
+		Fresh.Tap("UIButtonLayer/UICreditsBtn");
 		// The rows from the prefab are the templates: hidden once the credits are built.
 		Assert.True(GameObject.Find("1_CREDIT") == null && GameObject.Find("2_CREDIT") == null);
 		Transform credits = Screen().Find("CREDITS_TAB/UIDevelopedPanel/UITextLayer/CREDITS_ROOT");
@@ -88,16 +82,16 @@ public class ExtraTests
 		Extra();
 		PopUpController popups = PopUpController.INSTANCE;
 
-		string log = Fresh.Logged(() => Tap("PARTNERS_TAB/LOGOS/LOGO1"));
+		string log = Fresh.Logged(() => Fresh.Tap("PARTNERS_TAB/LOGOS/LOGO1"));
 		Assert.True(popups.IsPopupActive());
 		Assert.Contains("RRAnalytics: Partners {Sponsors=MAGNAFLOW}", log);
 		Assert.DoesNotContain("Application.OpenURL", log);
-		log = Fresh.Logged(() => Tap("UIButtonLayer/UIRightBtn"));
+		log = Fresh.Logged(() => Fresh.Tap("UIButtonLayer/UIRightBtn"));
 		Assert.Contains("Application.OpenURL: http://partners.example/partner1/", log);
 		Assert.False(popups.IsPopupActive());
 
-		Tap("PARTNERS_TAB/LOGOS/LOGO4");
-		log = Fresh.Logged(() => Tap("UIButtonLayer/UILeftBtn"));
+		Fresh.Tap("PARTNERS_TAB/LOGOS/LOGO4");
+		log = Fresh.Logged(() => Fresh.Tap("UIButtonLayer/UILeftBtn"));
 		Assert.DoesNotContain("Application.OpenURL", log);
 		Assert.False(popups.IsPopupActive());
 		Assert.Equal("extra", Application.loadedLevelName);
@@ -107,12 +101,12 @@ public class ExtraTests
 	public void EachBandAsksThenHandsItsOwnLinkToTheDevice()
 	{
 		Extra();
-		Tap("UIButtonLayer/UISoundBtn");
+		Fresh.Tap("UIButtonLayer/UISoundBtn");
 		for (int band = 1; band <= 4; band++)
 		{
-			Tap("SOUND_TAB/BANDS/BAND" + band);
+			Fresh.Tap("SOUND_TAB/BANDS/BAND" + band);
 			Assert.Equal(PopupType.QueryPopUp, PopUpController.INSTANCE.currentPopUp);
-			string log = Fresh.Logged(() => Tap("UIButtonLayer/UIRightBtn"));
+			string log = Fresh.Logged(() => Fresh.Tap("UIButtonLayer/UIRightBtn"));
 			Assert.Contains("Application.OpenURL: " + ksKeyManager.GetBandURL(band - 1) + Environment.NewLine, log);
 		}
 	}
@@ -121,7 +115,7 @@ public class ExtraTests
 	public void BackLoadsTheMainMenu()
 	{
 		Extra();
-		Tap("UICommonLayer/UIBotBar/UILeftArrowBtn");
+		Fresh.Tap("UICommonLayer/UIBotBar/UILeftArrowBtn");
 		Fresh.RunUntil(() => Application.loadedLevelName == ksConstManager.MAIN_MENU, 3);
 		Assert.Equal(eGameState.gamestate_main_menu, GameManager.Instance.GameState);
 	}
@@ -130,7 +124,7 @@ public class ExtraTests
 	public void TheBackKeyFirstClosesAnOpenPopupWithoutTheLink()
 	{
 		Extra();
-		Tap("PARTNERS_TAB/LOGOS/LOGO2");
+		Fresh.Tap("PARTNERS_TAB/LOGOS/LOGO2");
 		string log = Fresh.Logged(() =>
 		{
 			EngineHost.PressKey(KeyCode.Backspace);

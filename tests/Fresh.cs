@@ -120,6 +120,44 @@ public static class Fresh
 		EngineHost.Seconds(1);
 	}
 
+	/// <summary>Taps a control by its name or path and checks that the tap took (or, wanted false, that
+	/// it was refused), then runs the given seconds, else that many frames.</summary>
+	public static void Tap(string path, bool wanted = true, float seconds = 0, int frames = 1)
+	{
+		Assert.True(wanted == UIManager.Tap(path), "tap " + path);
+		if (seconds > 0)
+		{
+			EngineHost.Seconds(seconds);
+		}
+		else
+		{
+			EngineHost.Frames(frames);
+		}
+	}
+
+	/// <summary>Presses and releases a key, then runs three frames.</summary>
+	public static void Press(KeyCode key)
+	{
+		EngineHost.PressKey(key);
+		EngineHost.Frames(3);
+	}
+
+	/// <summary>Types on the on-screen keyboard of the open input dialog and closes the keyboard.</summary>
+	public static void Type(string keys)
+	{
+		foreach (char c in keys)
+		{
+			Press(c == '@' ? KeyCode.At : c == '.' ? KeyCode.Period : (KeyCode)c);
+		}
+		Press(KeyCode.Return);
+	}
+
+	/// <summary>The text of the open popup's label in that layer (null when no popup is open).</summary>
+	public static string PopupText(string name, string layer = "UITextLayer")
+	{
+		return PopUpController.INSTANCE.IsPopupActive() ? GameObject.Find("POPUPS_1280(Clone)/UIRoot/" + layer + "/" + name).GetComponent<SpriteText>().Text : null;
+	}
+
 	public static void RunUntil(Func<bool> done, float maxSeconds = 20f)
 	{
 		for (int i = 0; i < maxSeconds * 30 && !done(); i++)

@@ -19,7 +19,7 @@ public class GameSettingsTests
 
 	static RRGameSettingsController OpenFromMenu()
 	{
-		Tap("UIOptionsBtn");
+		Fresh.Tap("UIOptionsBtn");
 		return Shown();
 	}
 
@@ -30,29 +30,11 @@ public class GameSettingsTests
 		return Object.FindObjectOfType<RRGameSettingsController>();
 	}
 
-	internal static void Tap(string control)
-	{
-		Assert.True(UIManager.Tap(control), "tap " + control);
-		EngineHost.Frame();
-	}
-
-	// Types on the on-screen keyboard of the open input dialog and closes the keyboard.
-	internal static void Type(string keys)
-	{
-		foreach (char c in keys)
-		{
-			EngineHost.PressKey(c == '@' ? KeyCode.At : c == '.' ? KeyCode.Period : (KeyCode)c);
-			EngineHost.Frames(3);
-		}
-		EngineHost.PressKey(KeyCode.Return);
-		EngineHost.Frames(3);
-	}
-
 	// Types into the open input dialog and confirms.
 	static void Enter(string keys)
 	{
-		Type(keys);
-		Tap("UIConfirmBtn");
+		Fresh.Type(keys);
+		Fresh.Tap("UIConfirmBtn");
 	}
 
 	// The label at that path below the options screen (null when it is not shown).
@@ -75,14 +57,14 @@ public class GameSettingsTests
 		OpenFromMenu();
 		Assert.True(PopUpController.INSTANCE.IsPopupActive());
 		Assert.Equal(1, GAME_SETTINGS.ShowSettingsTip);
-		Tap("UICloseBtn");
+		Fresh.Tap("UICloseBtn");
 
 		string[] panels = { "GAME_SETTINGS", "AUDIO_SETTINGS", "PROFILE_MANAGER", "LANGUAGE_SELECT" };
 		string[] tabs = { "UIGameSettingsBtn", "UIAudioBtn", "UIGameProfilesBtn", "UILanguageBtn" };
 		string[] titles = { "game_settings", "option_audio_settings", "text_profile_manager", "text_language_selection" };
 		foreach (int shown in new[] { 1, 2, 3, 0 })
 		{
-			Tap(tabs[shown]);
+			Fresh.Tap(tabs[shown]);
 			for (int i = 0; i < 4; i++)
 			{
 				Assert.Equal(i == shown, GameObject.Find(OPTIONS + panels[i]) != null);
@@ -105,7 +87,7 @@ public class GameSettingsTests
 
 		foreach (string option in options)
 		{
-			Tap(option);
+			Fresh.Tap(option);
 		}
 		Assert.Equal(eCameraMode.Low, GAME_SETTINGS.CameraMode);
 		Assert.Equal(eGameDifficulty.hard, GAME_SETTINGS.GameDifficulty);
@@ -117,7 +99,7 @@ public class GameSettingsTests
 		Assert.Equal(eActiveState.enabled, GAME_SETTINGS.LBAutoMode);
 		Assert.Equal(eLBType.online, GAME_SETTINGS.LBDefaultMode);
 
-		Tap("UILeftArrowBtn");
+		Fresh.Tap("UILeftArrowBtn");
 		Fresh.RunUntil(() => Application.loadedLevelName == ksConstManager.MAIN_MENU, 3);
 		EngineHost.Frames(5);
 		OpenFromMenu();
@@ -129,7 +111,7 @@ public class GameSettingsTests
 	public void VolumesAreSavedOnReleaseTheMusicFollowsAndTheSoundSwitchesToggle()
 	{
 		Open();
-		Tap("UIAudioBtn");
+		Fresh.Tap("UIAudioBtn");
 		// The own-music button goes each time the audio panel opens.
 		Assert.Null(GameObject.Find(OPTIONS + "AUDIO_SETTINGS/UIAudioLayer/UIUseOwnMusicBtn"));
 		AudioSource music = UISoundController.Instance.GetComponents<AudioSource>().Single(s => s.isPlaying && s.clip.name == "ui_music");
@@ -142,11 +124,11 @@ public class GameSettingsTests
 		Assert.Equal(0f, GAME_SETTINGS.EngineFxValue);
 		Assert.Equal(0.8f, GAME_SETTINGS.SoundFxVolume);
 
-		Tap("UIBOVSoundOpt");
-		Tap("UICrowdOpt");
+		Fresh.Tap("UIBOVSoundOpt");
+		Fresh.Tap("UICrowdOpt");
 		Assert.Equal(eActiveState.off, GAME_SETTINGS.BOVSound);
 		Assert.Equal(eActiveState.off, GAME_SETTINGS.CrowSound);
-		Tap("UICrowdOpt");
+		Fresh.Tap("UICrowdOpt");
 		Assert.Equal(eActiveState.on, GAME_SETTINGS.CrowSound);
 		Assert.Equal("ENABLED", Label("AUDIO_SETTINGS/UIAudioLayer/UICrowdOpt"));
 	}
@@ -156,16 +138,16 @@ public class GameSettingsTests
 	{
 		Open();
 		GameManager.Instance.Player.Name = "PLAYER";
-		Tap("UIGameProfilesBtn");
+		Fresh.Tap("UIGameProfilesBtn");
 
 		// A name that is not the player's own starts the field empty, and is refused.
-		Tap("UINameBtn");
+		Fresh.Tap("UINameBtn");
 		Enter("player");
 		Assert.True(PopUpController.INSTANCE.IsPopupActive());
 		Assert.Equal("PLAYER", GameManager.Instance.Player.Name);
-		Tap("UICloseBtn");
+		Fresh.Tap("UICloseBtn");
 
-		Tap("UINameBtn");
+		Fresh.Tap("UINameBtn");
 		Enter("driftkingofhills");
 		Assert.False(PopUpController.INSTANCE.IsPopupActive());
 		Assert.Equal("DRIFTKINGOFH", GameManager.Instance.Player.Name);
@@ -177,14 +159,14 @@ public class GameSettingsTests
 	public void AnEmailIsValidatedSavedAndSentToTheEmailServer()
 	{
 		Open();
-		Tap("UIGameProfilesBtn");
-		Tap("UIEmailBtn");
+		Fresh.Tap("UIGameProfilesBtn");
+		Fresh.Tap("UIEmailBtn");
 		Enter("drift");
 		Assert.Equal("", GameManager.Instance.Player.Email);
 		Assert.Empty(WebServer.EmailRecords);
 
 		// The invalid address's popup offers to enter it again.
-		Tap("UIRightBtn");
+		Fresh.Tap("UIRightBtn");
 		Enter("drift.king@example.com");
 		Assert.Equal("drift.king@example.com", GameManager.Instance.Player.Email);
 		Assert.Equal("DRIFT.KING@EXAMPLE.COM", Label("PROFILE_MANAGER/UIEditProfileLayer/UITextLayer/UIEmailAddText"));
@@ -202,19 +184,19 @@ public class GameSettingsTests
 		Fresh.StartToMainMenu();
 		GameManager.Instance.Player.Money = 1234567;
 		OpenFromMenu();
-		Tap("UIGameProfilesBtn");
+		Fresh.Tap("UIGameProfilesBtn");
 		Assert.Equal("$1,234,567", Label(PROGRESS + "2_CASH/VALUE"));
 		Assert.Equal("0/11", Label(PROGRESS + "5_TRACK_UNLOCKED/VALUE"));
 		Assert.Equal("0/36", Label(PROGRESS + "7_UPGRADES/VALUE"));
 
-		Assert.Contains("RRFacebook: sign-in refused", Fresh.Logged(() => Tap("UIFacebookBtn")));
-		Assert.Contains("RRTwitter: sign-in refused", Fresh.Logged(() => Tap("UITwitterBtn")));
+		Assert.Contains("RRFacebook: sign-in refused", Fresh.Logged(() => Fresh.Tap("UIFacebookBtn")));
+		Assert.Contains("RRTwitter: sign-in refused", Fresh.Logged(() => Fresh.Tap("UITwitterBtn")));
 		Assert.Equal("text_not_connected", Label("PROFILE_MANAGER/UIEditProfileLayer/UITextLayer/UIFBStatusText"));
 		Assert.Equal("text_not_connected", Label("PROFILE_MANAGER/UIEditProfileLayer/UITextLayer/UITWStatusText"));
 
-		Assert.Contains("RRIAP: restore", Fresh.Logged(() => Tap("UIRestoreBtn")));
+		Assert.Contains("RRIAP: restore", Fresh.Logged(() => Fresh.Tap("UIRestoreBtn")));
 		Assert.False(PopUpController.INSTANCE.IsPopupActive());
-		Tap("UIRestoreBtn"); // the input lock is released again
+		Fresh.Tap("UIRestoreBtn"); // the input lock is released again
 	}
 
 	[Fact]
@@ -223,17 +205,17 @@ public class GameSettingsTests
 		RRGameSettingsController screen = Open();
 		GameManager.Instance.Player.Money = 99999;
 		GameManager.Instance.Player.Name = "DRIFTER";
-		Tap("UILanguageBtn");
-		Tap("FR");
+		Fresh.Tap("UILanguageBtn");
+		Fresh.Tap("FR");
 		Fresh.RunUntil(() => screen == null, 3);
 		Shown();
-		Tap("UIGameSettingsBtn");
-		Tap("UIOptionsLayer/UICameraMid");
+		Fresh.Tap("UIGameSettingsBtn");
+		Fresh.Tap("UIOptionsLayer/UICameraMid");
 
-		Tap("UIGameProfilesBtn");
-		Tap("UIResetBtn");
+		Fresh.Tap("UIGameProfilesBtn");
+		Fresh.Tap("UIResetBtn");
 		Assert.Equal(99999, GameManager.Instance.Player.Money);
-		Tap("UIRightBtn");
+		Fresh.Tap("UIRightBtn");
 		Assert.Equal(5000, GameManager.Instance.Player.Money);
 		Assert.Equal("$5,000", Label(PROGRESS + "2_CASH/VALUE"));
 		Assert.Equal("DRIFTER", GameManager.Instance.Player.Name);
@@ -241,10 +223,10 @@ public class GameSettingsTests
 		Assert.Equal(eCameraMode.first_person, GAME_SETTINGS.CameraMode);
 
 		// The options built again show each value once: the camera still steps through its four.
-		Tap("UIGameSettingsBtn");
+		Fresh.Tap("UIGameSettingsBtn");
 		foreach (string mode in new[] { "LOW", "MEDIUM", "HIGH", "FIRST_PERSON" })
 		{
-			Tap("UIOptionsLayer/UICameraMid");
+			Fresh.Tap("UIOptionsLayer/UICameraMid");
 			Assert.Equal(mode, Label("GAME_SETTINGS/UIOptionsLayer/UICameraMid"));
 			Assert.Equal(mode, GAME_SETTINGS.CameraMode.ToString().ToUpper());
 		}
@@ -255,15 +237,15 @@ public class GameSettingsTests
 	{
 		RRGameSettingsController screen = Open();
 		GAME_SETTINGS.UnitType = eSpeedUnit.mph;
-		Tap("UILanguageBtn");
+		Fresh.Tap("UILanguageBtn");
 		Assert.Equal("ON", Toggle("LANGUAGE_SELECT/EN").StateName);
 
 		// The language in use again changes nothing.
-		Tap("EN");
+		Fresh.Tap("EN");
 		EngineHost.Frames(3);
 		Assert.Same(screen, Object.FindObjectOfType<RRGameSettingsController>());
 
-		Tap("JA");
+		Fresh.Tap("JA");
 		Fresh.RunUntil(() => screen == null, 3);
 		Shown();
 		Assert.Equal(LanguageCode.ja, GAME_SETTINGS.Language);
@@ -282,17 +264,17 @@ public class GameSettingsTests
 	public void HowToPlayOpensTheTutorialTheLinksGoToTheDeviceAndBackReturnsToTheMenu()
 	{
 		Open();
-		Tap("UITermsBtn");
-		Assert.Contains("Application.OpenURL: http://en.gamestudio.example/terms/", Fresh.Logged(() => Tap("UIRightBtn")));
-		Tap("UIOurGamesBtn");
-		Assert.Contains("Application.OpenURL: " + RRPlugin.RRCONST.RRPanelURL, Fresh.Logged(() => Tap("UIRightBtn")));
+		Fresh.Tap("UITermsBtn");
+		Assert.Contains("Application.OpenURL: http://en.gamestudio.example/terms/", Fresh.Logged(() => Fresh.Tap("UIRightBtn")));
+		Fresh.Tap("UIOurGamesBtn");
+		Assert.Contains("Application.OpenURL: " + RRPlugin.RRCONST.RRPanelURL, Fresh.Logged(() => Fresh.Tap("UIRightBtn")));
 
-		Tap("UILeftArrowBtn");
+		Fresh.Tap("UILeftArrowBtn");
 		Fresh.RunUntil(() => Application.loadedLevelName == ksConstManager.MAIN_MENU, 3);
 		EngineHost.Frames(5);
 		OpenFromMenu();
-		Tap("UIHowToPlayBtn");
-		Tap("UIRightBtn");
+		Fresh.Tap("UIHowToPlayBtn");
+		Fresh.Tap("UIRightBtn");
 		Fresh.RunUntil(() => Application.loadedLevelName == "tutorial", 3);
 		// The drive takes the opener's scene as the one to return to.
 		Assert.Equal("game_options", ksConstManager.TUTORIAL_LOADED_BY);

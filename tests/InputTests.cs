@@ -37,12 +37,6 @@ public class InputTests
 		return StartOn(RuntimePlatform.Android, model);
 	}
 
-	static void Press(KeyCode key)
-	{
-		EngineHost.PressKey(key);
-		EngineHost.Frames(3);
-	}
-
 	static void Push(string axis, float value, int frames = 5)
 	{
 		EngineHost.SetAxis(axis, value);
@@ -96,7 +90,7 @@ public class InputTests
 		heard.Clear();
 		foreach (KeyCode key in new[] { KeyCode.LeftArrow, KeyCode.RightArrow, KeyCode.UpArrow, KeyCode.DownArrow, KeyCode.Return, KeyCode.Backspace, KeyCode.Escape })
 		{
-			Press(key);
+			Fresh.Press(key);
 		}
 		// Escape: the keyboard's start, and the device's back key heard once though the Xperia and
 		// the HID controller both report it.
@@ -108,16 +102,16 @@ public class InputTests
 	public void KeyboardMovesThePopupHighlightAndReturnAnswersIt()
 	{
 		StartOnAndroid();
-		Press(KeyCode.DownArrow);
+		Fresh.Press(KeyCode.DownArrow);
 		Answer answer = ShowYesNo();
 		Assert.Equal(UIButton.CONTROL_STATE.OVER, State("UIRightBtn"));
 
 		// Left names the No button from Yes; Left again has no neighbour and keeps it.
-		Press(KeyCode.LeftArrow);
-		Press(KeyCode.LeftArrow);
+		Fresh.Press(KeyCode.LeftArrow);
+		Fresh.Press(KeyCode.LeftArrow);
 		Assert.Equal(UIButton.CONTROL_STATE.NORMAL, State("UIRightBtn"));
 		Assert.Equal(UIButton.CONTROL_STATE.OVER, State("UILeftBtn"));
-		Press(KeyCode.Return);
+		Fresh.Press(KeyCode.Return);
 		Fresh.RunUntil(() => answer.said != null, 1);
 		Assert.Equal("no", answer.said);
 		Assert.False(PopUpController.INSTANCE.IsPopupActive());
@@ -152,7 +146,7 @@ public class InputTests
 		Assert.Equal(UIButton.CONTROL_STATE.OVER, State("UILeftBtn"));
 		Push("Horizontal2", 1f);
 		Assert.Equal(UIButton.CONTROL_STATE.OVER, State("UIRightBtn"));
-		Press(KeyCode.JoystickButton0);
+		Fresh.Press(KeyCode.JoystickButton0);
 		Fresh.RunUntil(() => answer.said != null, 1);
 		Assert.Equal("yes", answer.said);
 
@@ -165,15 +159,15 @@ public class InputTests
 	{
 		RRInput input = StartOnAndroid();
 		Assert.Null(input.GetController(eControllerType.Joystick));
-		Press(KeyCode.Escape);
+		Fresh.Press(KeyCode.Escape);
 		Assert.Contains("back", heard);
 
 		PlugIn(input, eControllerType.HID);
 		heard.Clear();
 		Push("6th_Axis", 1f);
 		Push("5th_Axis", -1f);
-		Press(KeyCode.Return);
-		Press(KeyCode.JoystickButton1);
+		Fresh.Press(KeyCode.Return);
+		Fresh.Press(KeyCode.JoystickButton1);
 		Assert.Equal(new[] { "Down", "Left", "start", "cancel" }, heard);
 		EngineHost.HoldKey(KeyCode.JoystickButton4, true);
 		EngineHost.Frame();
@@ -189,8 +183,8 @@ public class InputTests
 
 		PlugIn(input, eControllerType.Joystick);
 		heard.Clear();
-		Press(KeyCode.JoystickButton8);
-		Press(KeyCode.Menu);
+		Fresh.Press(KeyCode.JoystickButton8);
+		Fresh.Press(KeyCode.Menu);
 		Push("Vertical3", 1f);
 		Push("Horizontal3", 1f);
 		Assert.Equal(new[] { "ok", "start", "Up", "Right" }, heard);
@@ -207,9 +201,9 @@ public class InputTests
 		Assert.True(input.TouchBlocked);
 
 		heard.Clear();
-		Press(KeyCode.RightShift);
-		Press(KeyCode.LeftShift);
-		Press(KeyCode.UpArrow);
+		Fresh.Press(KeyCode.RightShift);
+		Fresh.Press(KeyCode.LeftShift);
+		Fresh.Press(KeyCode.UpArrow);
 		Assert.Equal(new[] { "ok", "cancel", "Up" }, heard);
 
 		EngineHost.SetNavigationHidden(2);

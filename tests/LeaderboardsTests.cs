@@ -29,8 +29,7 @@ public class LeaderboardsTests
 
 	static void Tap(string path)
 	{
-		Assert.True(UIManager.Tap(path), "tap " + path);
-		EngineHost.Frames(2);
+		Fresh.Tap(path, frames: 2);
 	}
 
 	static SpriteText Text(string path)

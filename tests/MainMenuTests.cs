@@ -26,15 +26,9 @@ public class MainMenuTests
 		if (closeDailyReward)
 		{
 			Assert.Equal("DAILY_REWARD_TITLE", Text(POPUP + "UITextLayer/UITextTitle"));
-			Tap(POPUP + "UIButtonLayer/UICloseBtn");
+			Fresh.Tap(POPUP + "UIButtonLayer/UICloseBtn");
 		}
 		return menu;
-	}
-
-	static void Tap(string control)
-	{
-		Assert.True(UIManager.Tap(control), "tap " + control);
-		EngineHost.Frame();
 	}
 
 	static string Text(string path)
@@ -69,7 +63,7 @@ public class MainMenuTests
 		ksConstManager.Session.STAT.TIMES_LOST = 3;
 		ksConstManager.AI_HAS_COSTUME = true;
 
-		Tap(button);
+		Fresh.Tap(button);
 		Assert.Equal(mode, GameManager.Instance.PlayMode);
 		Animation road = GameObject.Find("car_ROOT").transform.parent.GetComponent<Animation>();
 		Assert.True(road.IsPlaying("Selection_mainmenu"));
@@ -92,7 +86,7 @@ public class MainMenuTests
 	public void AKeyPressSkipsTheCarSelectWait()
 	{
 		OpenMenu();
-		Tap("UICareerBtn");
+		Fresh.Tap("UICareerBtn");
 		EngineHost.PressKey(KeyCode.Space);
 		EngineHost.Frames(2);
 		Assert.Equal(eGameState.gamestate_select_vehicle, GameManager.Instance.GameState);
@@ -111,7 +105,7 @@ public class MainMenuTests
 		Assert.False(smoke.isPlaying);
 		float idlePitch = engine.pitch;
 
-		Tap("UIPracticeBtn");
+		Fresh.Tap("UIPracticeBtn");
 		EngineHost.Seconds(0.5f);
 		// Half-way through the wait: the loudest point, the revs and the wheels on their way up.
 		Assert.InRange(sound.VolumeEngineMult, 1.1f, 1.2f);
@@ -130,7 +124,7 @@ public class MainMenuTests
 	{
 		OpenMenu();
 		Assert.Equal(eAppType.full, ksConstManager.APP_TYPE);
-		Tap("UIMultiplayerBtn");
+		Fresh.Tap("UIMultiplayerBtn");
 		Assert.Equal(ePlayMode.playmode_multiplayer, GameManager.Instance.PlayMode);
 		Fresh.RunUntil(() => Application.loadedLevelName == "select_vehicle", 2);
 
@@ -139,7 +133,7 @@ public class MainMenuTests
 		GAME_SETTINGS.AppType = eAppType.lite;
 		StartMenu(true);
 		Assert.Equal("mainmenu_upgrade_button", Text("UIButtonLayer/UIMultiplayerBtn"));
-		Tap("UIMultiplayerBtn");
+		Fresh.Tap("UIMultiplayerBtn");
 		Assert.Equal(ksConstManager.MAIN_MENU, ksConstManager.NEXT_LOADING);
 		Assert.NotEqual(ePlayMode.playmode_multiplayer, GameManager.Instance.PlayMode);
 		Fresh.RunUntil(() => Application.loadedLevelName == "upgrade", 2);
@@ -152,7 +146,7 @@ public class MainMenuTests
 	public void MenuButtonsLoadTheirScenes(string button, string scene)
 	{
 		OpenMenu();
-		Tap(button);
+		Fresh.Tap(button);
 		Fresh.RunUntil(() => Application.loadedLevelName == scene, 2);
 		Assert.Equal(ksConstManager.MAIN_MENU, PlayerPrefs.GetString(ksConstManager.KEY_PREV_SCENE));
 	}
@@ -163,11 +157,11 @@ public class MainMenuTests
 		OpenMenu();
 		RRPlugin.RRGameNetwork network = RRPlugin.RRPlugins.GetInstance().GameNetwork;
 		int refused = network.LoginFailedCount;
-		Tap("UIGameCenterBtn");
+		Fresh.Tap("UIGameCenterBtn");
 		Assert.Equal(refused + 1, network.LoginFailedCount);
 		Assert.Equal(ksConstManager.MAIN_MENU, Application.loadedLevelName);
 
-		Tap("UILeaderboardsBtn");
+		Fresh.Tap("UILeaderboardsBtn");
 		Assert.Equal(RRLeaderboardsController.LB_CAREER_INDEX, GAME_SETTINGS.LBDefaultIndex);
 		Fresh.RunUntil(() => Application.loadedLevelName == "leaderboards", 2);
 	}
@@ -176,13 +170,13 @@ public class MainMenuTests
 	public void MoreHandsTheLinkToTheDeviceOnlyOnConfirm()
 	{
 		OpenMenu();
-		Tap("UIMoreRRBtn");
+		Fresh.Tap("UIMoreRRBtn");
 		Assert.True(PopupShown());
-		Assert.DoesNotContain("OpenURL", Fresh.Logged(() => Tap(POPUP + "UIButtonLayer/UILeftBtn")));
+		Assert.DoesNotContain("OpenURL", Fresh.Logged(() => Fresh.Tap(POPUP + "UIButtonLayer/UILeftBtn")));
 		Assert.False(PopupShown());
 
-		Tap("UIMoreRRBtn");
-		string log = Fresh.Logged(() => Tap(POPUP + "UIButtonLayer/UIRightBtn"));
+		Fresh.Tap("UIMoreRRBtn");
+		string log = Fresh.Logged(() => Fresh.Tap(POPUP + "UIButtonLayer/UIRightBtn"));
 		Assert.Contains("Application.OpenURL: " + RRPlugin.RRCONST.RRPanelURL, log);
 	}
 
@@ -235,7 +229,7 @@ public class MainMenuTests
 		Assert.Equal("TEXT_TUTORIAL_TITLE", Text(POPUP + "UITextLayer/UITextTitle"));
 		Assert.Equal(1, GAME_SETTINGS.ShowTutorial);
 
-		Tap(POPUP + "UIButtonLayer/" + (accept ? "UIRightBtn" : "UILeftBtn"));
+		Fresh.Tap(POPUP + "UIButtonLayer/" + (accept ? "UIRightBtn" : "UILeftBtn"));
 		if (accept)
 		{
 			Fresh.RunUntil(() => Application.loadedLevelName == "tutorial", 1);
@@ -275,7 +269,7 @@ public class MainMenuTests
 		StartWithUnnamedProfile();
 		Type(KeyCode.P, KeyCode.E, KeyCode.T, KeyCode.E, KeyCode.Alpha7, KeyCode.Return);
 		Assert.Equal("PETE7", Text(INPUT + "UITextLayer/UITextInput"));
-		Tap(INPUT + "UIButtonLayer/UIConfirmBtn");
+		Fresh.Tap(INPUT + "UIButtonLayer/UIConfirmBtn");
 
 		Assert.Equal("PETE7", PlayerPrefsExt.GetString(ksConstManager.KEY_PROFILE_NAME, null));
 		Assert.False(GameObject.Find(INPUT.TrimEnd('/')) != null);
@@ -286,13 +280,13 @@ public class MainMenuTests
 	public void AnEmptyOrReservedNameIsRefusedAndAskedAgain()
 	{
 		StartWithUnnamedProfile();
-		Tap(INPUT + "UIButtonLayer/UIConfirmBtn");
+		Fresh.Tap(INPUT + "UIButtonLayer/UIConfirmBtn");
 		Assert.Equal("TEXT_NOT_VALID_NAME", Text(POPUP + "UITextLayer/UITextBody"));
-		Tap(POPUP + "UIButtonLayer/UICloseBtn");
+		Fresh.Tap(POPUP + "UIButtonLayer/UICloseBtn");
 		Assert.Equal("PROFILE_NAME_TITLE", Text(INPUT + "UITextLayer/UITextTitle"));
 
 		Type(KeyCode.P, KeyCode.L, KeyCode.A, KeyCode.Y, KeyCode.E, KeyCode.R, KeyCode.Return);
-		Tap(INPUT + "UIButtonLayer/UIConfirmBtn");
+		Fresh.Tap(INPUT + "UIButtonLayer/UIConfirmBtn");
 		Assert.Equal("TEXT_NOT_VALID_NAME", Text(POPUP + "UITextLayer/UITextBody"));
 		Assert.Equal("PLAYER", PlayerPrefsExt.GetString(ksConstManager.KEY_PROFILE_NAME, null));
 	}
@@ -319,11 +313,11 @@ public class MainMenuTests
 		RRMediation.RRMediationController.PendingReward = 700;
 		StartMenu(false);
 		int money = GameManager.Instance.Player.Money;
-		Tap(POPUP + "UIButtonLayer/UICloseBtn");
+		Fresh.Tap(POPUP + "UIButtonLayer/UICloseBtn");
 
 		Assert.Equal(money + PlayerProfile.ApplyCashBonus(700), GameManager.Instance.Player.Money);
 		Assert.Equal("TEXT_SUCESS", Text(POPUP + "UITextLayer/UITextTitle"));
-		Tap(POPUP + "UIButtonLayer/UICloseBtn");
+		Fresh.Tap(POPUP + "UIButtonLayer/UICloseBtn");
 		Assert.False(PopupShown());
 		Assert.Equal(0, RRMediation.RRMediationController.PendingReward);
 	}

@@ -29,8 +29,7 @@ public class MultiplayerTests
 
 	static void Tap(string name, bool wanted = true)
 	{
-		Assert.True(wanted == UIManager.Tap(name), "tap " + name);
-		EngineHost.Seconds(0.5f);
+		Fresh.Tap(name, wanted, 0.5f);
 	}
 
 	static Transform Find(string path)

@@ -26,12 +26,6 @@ public class PopupTests
 		return GameObject.Find("POPUPS_1280(Clone)/UIRoot/" + path).GetComponent<SpriteText>().Text;
 	}
 
-	static void Tap(string path)
-	{
-		Assert.True(UIManager.Tap(path), "tap " + path);
-		EngineHost.Frame();
-	}
-
 	[Fact]
 	public void EachPopupsButtonsCallBackTheMethodsItsCallerNamed()
 	{
@@ -40,32 +34,32 @@ public class PopupTests
 
 		popups.ShowUpgradePopup();
 		Assert.Equal("LITE_UPGRADE_TEXT", Text("UIUpgradeLayer/UITextBody"));
-		Tap("UIButtonLayer/UICloseBtn");
+		Fresh.Tap("UIButtonLayer/UICloseBtn");
 
 		popups.ShowInfoPopup("title", "body", caller, "OnDoneCall");
 		Assert.Equal("TITLE", Text("UITextLayer/UITextTitle"));
 		Assert.Equal("BODY", Text("UITextLayer/UITextBody"));
-		Tap("UIButtonLayer/UICloseBtn");
+		Fresh.Tap("UIButtonLayer/UICloseBtn");
 
 		popups.ShowYesNoPopup("t", "b", caller, "OnYes", "OnNo", 1500, true);
 		Assert.Equal(" $1,500", Text("UITextLayer/UITextPrice"));
-		Tap("UIRightBtn");
+		Fresh.Tap("UIRightBtn");
 		popups.ShowYesNoPopup("t", "b", caller, "OnYes", "OnNo");
-		Tap("UILeftBtn");
+		Fresh.Tap("UILeftBtn");
 
 		popups.ShowQueryPopup("t", "b", caller, "OnYes", "OnNo", "text_yes", "text_no", "more");
 		Assert.Equal("more", Text("UITextLayer/UITextBody2"));
-		Tap("UIRightBtn");
+		Fresh.Tap("UIRightBtn");
 
 		popups.ShowConfirmPopup("t", "b", caller, "OnYes", "OnNo");
-		Tap("UILeftBtn");
+		Fresh.Tap("UILeftBtn");
 
 		popups.ShowPurchasePopup(caller, "OnYes", "OnNo", 2500);
 		Assert.Equal(" $2,500", Text("UITextTrack/UITextPrice"));
-		Tap("UIRightBtn");
+		Fresh.Tap("UIRightBtn");
 
 		popups.ShowRewardPopup(caller, "OnVideo", "OnYes");
-		Tap("UIVideoBtn");
+		Fresh.Tap("UIVideoBtn");
 
 		Assert.Equal(new[] { "done", "yes", "no", "yes", "no", "yes", "video" }, caller.calls);
 		Assert.False(popups.IsPopupActive());
@@ -82,10 +76,10 @@ public class PopupTests
 		popups.AddQueuedInfoPopup("second", "2");
 		popups.ShowQueuedPopup(caller, "OnDoneCall");
 		Assert.Equal("FIRST", Text("UITextLayer/UITextTitle"));
-		Tap("UIButtonLayer/UICloseBtn");
+		Fresh.Tap("UIButtonLayer/UICloseBtn");
 		Assert.Equal("SECOND", Text("UITextLayer/UITextTitle"));
 		Assert.Empty(caller.calls);
-		Tap("UIButtonLayer/UICloseBtn");
+		Fresh.Tap("UIButtonLayer/UICloseBtn");
 		Assert.Equal(new[] { "done" }, caller.calls);
 
 		// Back answers an info popup as done, a question as no.

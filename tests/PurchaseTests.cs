@@ -32,32 +32,25 @@ public class PurchaseTests
 	{
 		PlayerProfile player = StartToMainMenu();
 		RRIAP.PaymentApproved = id => true;
-		try
-		{
-			// The menu scene is loaded again: the purchase is still credited once.
-			EngineHost.LoadScene(ksConstManager.MAIN_MENU);
-			EngineHost.Frame();
+		// The menu scene is loaded again: the purchase is still credited once.
+		EngineHost.LoadScene(ksConstManager.MAIN_MENU);
+		EngineHost.Frame();
 
-			Buy(IAPKeys.ProductKeys.spareChange);
-			Assert.Equal(PlayerProfile.BASE_MONEY + 20000, player.Money);
-			Assert.True(PopUpController.INSTANCE.IsPopupActive());
+		Buy(IAPKeys.ProductKeys.spareChange);
+		Assert.Equal(PlayerProfile.BASE_MONEY + 20000, player.Money);
+		Assert.True(PopUpController.INSTANCE.IsPopupActive());
 
-			GAME_SETTINGS.AppType = eAppType.lite;
-			ksConstManager.APP_TYPE = eAppType.lite;
-			Buy(IAPKeys.ProductKeys.full_version_upgrade);
-			Assert.Equal(eAppType.full, GAME_SETTINGS.AppType);
-			Assert.Equal(eAppType.full, ksConstManager.APP_TYPE);
+		GAME_SETTINGS.AppType = eAppType.lite;
+		ksConstManager.APP_TYPE = eAppType.lite;
+		Buy(IAPKeys.ProductKeys.full_version_upgrade);
+		Assert.Equal(eAppType.full, GAME_SETTINGS.AppType);
+		Assert.Equal(eAppType.full, ksConstManager.APP_TYPE);
 
-			Buy(IAPKeys.ProductKeys.quadcash_item);
-			Buy(IAPKeys.ProductKeys.unlockcars_item);
-			Assert.True(PlayerProfile.IsQuadCash);
-			Assert.True(PlayerProfile.IsUnlockAllCars);
-			Assert.False(CAR_SPECS.IsCarLocked(CAR_SPECS.GetProgressTotal() - 1));
-			Assert.Equal(PlayerProfile.BASE_MONEY + 20000, player.Money);
-		}
-		finally
-		{
-			RRIAP.PaymentApproved = id => false;
-		}
+		Buy(IAPKeys.ProductKeys.quadcash_item);
+		Buy(IAPKeys.ProductKeys.unlockcars_item);
+		Assert.True(PlayerProfile.IsQuadCash);
+		Assert.True(PlayerProfile.IsUnlockAllCars);
+		Assert.False(CAR_SPECS.IsCarLocked(CAR_SPECS.GetProgressTotal() - 1));
+		Assert.Equal(PlayerProfile.BASE_MONEY + 20000, player.Money);
 	}
 }

@@ -58,8 +58,7 @@ public class RaceResultTests
 
 	static void Tap(string name, bool wanted = true)
 	{
-		Assert.True(wanted == UIManager.Tap(name), "tap " + name);
-		EngineHost.Seconds(0.5f);
+		Fresh.Tap(name, wanted, 0.5f);
 	}
 
 	static void Leave(string button, string scene)
@@ -265,7 +264,7 @@ public class RaceResultTests
 		CloseAll();
 		Assert.Equal(Shows("text_auto_submit_score"), Popup());
 		Tap("UIButtonLayer/UIRightBtn");
-		GameSettingsTests.Type("drifter");
+		Fresh.Type("drifter");
 		Tap("UIConfirmBtn");
 		Assert.Equal("DRIFTER", GameManager.Instance.Player.Name);
 		Assert.Equal(eActiveState.enabled, GAME_SETTINGS.LBAutoMode);

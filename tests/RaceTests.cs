@@ -10,7 +10,7 @@ public partial class RaceTests
 	// The race as the track selection starts it: car, track and mode set, the session reset, the
 	// track's scene loaded through LevelLoading. Pedal control unless the settings say otherwise:
 	// the car then stays put until driven.
-	static void StartRace(ePlayMode mode = ePlayMode.playmode_career, System.Action settings = null)
+	internal static void StartRace(ePlayMode mode = ePlayMode.playmode_career, System.Action settings = null)
 	{
 		Fresh.Launch();
 		GAME_SETTINGS.ControlType = eControlType.pedal;
@@ -202,8 +202,7 @@ public partial class RaceTests
 
 	static void Tap(string path)
 	{
-		Assert.True(UIManager.Tap(path), "tap " + path);
-		EngineHost.Frames(2);
+		Fresh.Tap(path, frames: 2);
 	}
 
 	[Fact]

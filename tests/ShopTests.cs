@@ -15,15 +15,12 @@ public class ShopTests
 		Fresh.StartToMainMenu();
 		PopUpController screen = PopUpController.INSTANCE;
 		screen.StartCoroutine(screen.LoadLevelByName(SHOP));
-		Fresh.RunUntil(() => Application.loadedLevelName == SHOP, 2);
-		Fresh.RunUntil(() => Object.FindObjectOfType<RRShopController>().isInit, 1);
-		EngineHost.Seconds(1);
+		Fresh.WaitForScreen<RRShopController>(SHOP);
 	}
 
 	static void Tap(string name, bool wanted = true)
 	{
-		Assert.Equal(wanted, UIManager.Tap(name));
-		EngineHost.Seconds(1);
+		Fresh.Tap(name, wanted, 1);
 	}
 
 	static GameObject Shop(string path)
@@ -39,11 +36,6 @@ public class ShopTests
 	static bool IsGrey(string name)
 	{
 		return Button(name).GetComponent<Renderer>().material.color == Color.gray;
-	}
-
-	static string PopupBody()
-	{
-		return PopUpController.INSTANCE.IsPopupActive() ? GameObject.Find("POPUPS_1280(Clone)").transform.Find("UIRoot/UITextLayer/UITextBody").GetComponent<SpriteText>().Text : null;
 	}
 
 	// The store's answer from now on (tests only); the list collects the product ids it is asked for.
@@ -72,7 +64,7 @@ public class ShopTests
 		Assert.False(Button("UIItemButtons").activeInHierarchy);
 		Assert.Equal("shop_panel_des", Shop("UIPanelDesText").GetComponent<SpriteText>().Text);
 		Tap("1_UIInAppSparechangeBtn");
-		Assert.Equal("IN_APP_POPOP_SPARECHANGE_BUNDLE FOR $0.99?", PopupBody());
+		Assert.Equal("IN_APP_POPOP_SPARECHANGE_BUNDLE FOR $0.99?", Fresh.PopupText("UITextBody"));
 		Tap("UILeftBtn");
 
 		Tap("2_UIItemsTab");
@@ -81,7 +73,7 @@ public class ShopTests
 		Assert.Equal("SHOP_PURCHASE_ITEMS", Shop("UIPanelDesText").GetComponent<SpriteText>().Text);
 		Assert.Equal(UIButton.CONTROL_STATE.OVER, Button("UITabs/2_UIItemsTab").GetComponent<UIButton>().controlState);
 		Tap("6_UIUnlockAllUpgradesBtn");
-		Assert.Equal("IN_APP_POPOP_MAXOUT_ITEMS_6 FOR $4.99?", PopupBody());
+		Assert.Equal("IN_APP_POPOP_MAXOUT_ITEMS_6 FOR $4.99?", Fresh.PopupText("UITextBody"));
 		Tap("UILeftBtn");
 
 		Tap("1_UIExpTab");
@@ -99,7 +91,7 @@ public class ShopTests
 		Assert.Equal(PopupType.QueryPopUp, PopUpController.INSTANCE.currentPopUp);
 		Tap("UIRightBtn");
 		Assert.Equal(new[] { "driftgame.stackofcash" }, asked);
-		Assert.Equal("POPUP_INAPP_ERROR_TEXT", PopupBody());
+		Assert.Equal("POPUP_INAPP_ERROR_TEXT", Fresh.PopupText("UITextBody"));
 		Assert.Equal(5000, GameManager.Instance.Player.Money);
 		Tap("UICloseBtn");
 
@@ -113,7 +105,7 @@ public class ShopTests
 		Application.internetReachability = NetworkReachability.NotReachable;
 		Tap("5_UIUnlockAllCarsBtn");
 		Assert.Equal(PopupType.InfoPopup, PopUpController.INSTANCE.currentPopUp);
-		Assert.Equal("POPUP_INAPP_ERROR_TEXT", PopupBody());
+		Assert.Equal("POPUP_INAPP_ERROR_TEXT", Fresh.PopupText("UITextBody"));
 		Assert.Equal(2, asked.Count);
 	}
 
@@ -126,7 +118,7 @@ public class ShopTests
 		Tap("5_UIInAppBagofcashBtn");
 		Tap("UIRightBtn");
 		Assert.Equal(5000 + 125000, GameManager.Instance.Player.Money);
-		Assert.Equal("TEXT_AMOUNT_ADDED", PopupBody());
+		Assert.Equal("TEXT_AMOUNT_ADDED", Fresh.PopupText("UITextBody"));
 		EngineHost.Seconds(1);
 		Assert.Equal("130,000", Shop("UICommonLayer/UITextLayer/PROFILE_INFO/UITextCashValue").GetComponent<SpriteText>().Text);
 	}

@@ -7,8 +7,7 @@ public class StartTests
 	public void FirstLaunchReachesTheTutorialAndTheNextOneTheMainMenu()
 	{
 		string prefs = Fresh.Launch();
-		EngineHost.LoadScene(SceneTable.INTRO);
-		Fresh.RunUntil(() => Application.loadedLevelName == ksConstManager.INTRO_LOADING, 2);
+		Fresh.StartTo(ksConstManager.INTRO_LOADING, 2);
 		Assert.Equal(1, ksConstManager.APP_RUN_COUNT);
 		Assert.NotNull(GameManager.Instance.Player);
 		Assert.True(PopUpController.INSTANCE != null);

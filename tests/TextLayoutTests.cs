@@ -28,7 +28,7 @@ public class TextLayoutTests
 	public void OnTheProfileANameWrapsAndShrinksItsValueFollowsAndTheEmailFieldShowsItsEnd()
 	{
 		GameSettingsTests.Open();
-		GameSettingsTests.Tap("UIGameProfilesBtn");
+		Fresh.Tap("UIGameProfilesBtn");
 		RRTextController name = GameObject.Find(ROW + "ATTRIB").GetComponent<RRTextController>();
 		Assert.Equal("PROFILE_CAREER_TOTAL", name.GetComponent<SpriteText>().Text);
 		Assert.Equal("PROFILE_CAREER_\nTOTAL", Drawn(name));
@@ -38,8 +38,8 @@ public class TextLayoutTests
 		GameObject value = GameObject.Find(ROW + "VALUE");
 		Assert.Equal(name.transform.position.x + name.TextWidth, value.transform.position.x, 3);
 
-		GameSettingsTests.Tap("UIEmailBtn");
-		GameSettingsTests.Type("drift@example.com");
+		Fresh.Tap("UIEmailBtn");
+		Fresh.Type("drift@example.com");
 		GameObject field = GameObject.Find("PROFILE_INPUT_1280(Clone)/UITextLayer/UITextInput");
 		Assert.Equal("DRIFT@EXAMPLE.COM", field.GetComponent<SpriteText>().Text);
 		Assert.Equal("XAMPLE.COM", Drawn(field.GetComponent<TextMesh>()));

@@ -34,8 +34,7 @@ public class TrackSelectionTests
 
 	static void Tap(string name, bool wanted = true)
 	{
-		Assert.True(wanted == UIManager.Tap(name), "tap " + name);
-		EngineHost.Seconds(1);
+		Fresh.Tap(name, wanted, 1);
 	}
 
 	static Transform Screen(string path)
@@ -78,11 +77,6 @@ public class TrackSelectionTests
 	{
 		EngineHost.PressKey(KeyCode.Escape);
 		EngineHost.Seconds(1);
-	}
-
-	static string PopupBody()
-	{
-		return GameObject.Find("POPUPS_1280(Clone)").transform.Find("UIRoot/UITextLayer/UITextBody").GetComponent<SpriteText>().Text;
 	}
 
 	// The language tables are absent (a text is its key); a key gets its line here where the
@@ -219,7 +213,7 @@ public class TrackSelectionTests
 		Tap("UIMainRightArrowBtn");
 		Tap("UIPurchaseBtn");
 		Assert.Equal(PopupType.QueryPopUp, PopUpController.INSTANCE.currentPopUp);
-		Assert.Equal("TEXT_SPEED_PASS_BODY", PopupBody());
+		Assert.Equal("TEXT_SPEED_PASS_BODY", Fresh.PopupText("UITextBody"));
 		Tap("UIRightBtn");
 		Assert.Equal(1000, GameManager.Instance.Player.Money);
 		Assert.Equal("1,000", Text("UICommonLayer/UITextLayer/PROFILE_INFO/UITextCashValue"));
@@ -268,7 +262,7 @@ public class TrackSelectionTests
 
 		GameManager.Instance.Player.Money = 40000;
 		Tap("UIPurchaseBtn");
-		Assert.Equal("TEXT_BUY_CIRCUIT", PopupBody());
+		Assert.Equal("TEXT_BUY_CIRCUIT", Fresh.PopupText("UITextBody"));
 		Tap("UIRightBtn");
 		Assert.Equal(0, GameManager.Instance.Player.Money);
 		Assert.False(RRTracksManager.IsTrackLocked(8));

@@ -22,17 +22,6 @@ public class TutorialTests
 		return GameObject.Find("TUTORIAL_1280(Clone)/UICommonLayer/" + BAR + button).GetComponent<UIButton>().IsHidden();
 	}
 
-	static string PopupText(string label)
-	{
-		return GameObject.Find("POPUPS_1280(Clone)/UIRoot/UITextLayer/" + label).GetComponent<SpriteText>().Text;
-	}
-
-	static void Tap(string path, bool wanted = true)
-	{
-		Assert.True(UIManager.Tap(path) == wanted, "tap " + path);
-		EngineHost.Frame();
-	}
-
 	// Scenes open one another through LevelLoading.
 	static void Load(string scene)
 	{
@@ -49,7 +38,7 @@ public class TutorialTests
 
 	static void Slide(string arrow)
 	{
-		Tap(BAR + arrow);
+		Fresh.Tap(BAR + arrow);
 		EngineHost.Seconds(1.1f);
 	}
 
@@ -115,9 +104,9 @@ public class TutorialTests
 		Fresh.Launch();
 		Fresh.StartToMainMenu();
 		OpenSlidesFromTheExtraScreen();
-		Tap(BAR + "UIRightArrowBtn");
-		Tap(BAR + "UIRightArrowBtn", false);
-		Tap(BAR + "UILeftArrowBtn", false);
+		Fresh.Tap(BAR + "UIRightArrowBtn");
+		Fresh.Tap(BAR + "UIRightArrowBtn", false);
+		Fresh.Tap(BAR + "UILeftArrowBtn", false);
 		EngineHost.Seconds(1.1f);
 		Assert.Equal("TUTORIAL_TITLE2", Title);
 
@@ -144,7 +133,7 @@ public class TutorialTests
 		{
 			Slide("UIRightArrowBtn");
 		}
-		Tap(BAR + "UIRightArrowBtn");
+		Fresh.Tap(BAR + "UIRightArrowBtn");
 
 		Assert.Equal(ePlayMode.playmode_tutorial, GameManager.Instance.PlayMode);
 		Assert.Equal(eTrack.parking, ksConstManager.TRACK_TYPE);
@@ -185,7 +174,7 @@ public class TutorialTests
 		// The low chase camera.
 		Assert.Equal(eCameraMode.Low, Camera.main.GetComponent<CameraFollow>().m_curCamMode);
 		Fresh.RunUntil(() => PopUpController.INSTANCE.IsPopupActive(), 1);
-		Assert.Equal("TEXT_POPUP_TUTORIAL_INTRO", PopupText("UITextBody"));
+		Assert.Equal("TEXT_POPUP_TUTORIAL_INTRO", Fresh.PopupText("UITextBody"));
 	}
 
 	[Fact]
@@ -195,14 +184,14 @@ public class TutorialTests
 		EngineHost.PressKey(KeyCode.Escape);
 		EngineHost.Frames(3);
 		Assert.Equal(GameState.GamePaused, State);
-		Assert.Equal("TEXT_EXIT_TUTORIAL_POPUP", PopupText("UITextBody"));
-		Tap("UILeftBtn");
+		Assert.Equal("TEXT_EXIT_TUTORIAL_POPUP", Fresh.PopupText("UITextBody"));
+		Fresh.Tap("UILeftBtn");
 		Assert.Equal(GameState.GameRunning, State);
 		Assert.False(PopUpController.INSTANCE.IsPopupActive());
 
 		EngineHost.PressKey(KeyCode.Escape);
 		EngineHost.Frames(3);
-		Tap("UIRightBtn");
+		Fresh.Tap("UIRightBtn");
 		Fresh.RunUntil(() => Application.loadedLevelName == ksConstManager.MAIN_MENU, 5);
 		Assert.Equal(2f, Time.timeScale);
 	}
@@ -240,8 +229,8 @@ public class TutorialTests
 		ksConstManager.DEVICE_CLASS = eDeviceClassDMO.AndroidFastDevice;
 		Fresh.StartTo(ksConstManager.MAIN_MENU);
 		Fresh.RunUntil(() => PopUpController.INSTANCE.IsPopupActive(), 3);
-		Assert.Equal("TEXT_TUTORIAL_BODY", PopupText("UITextBody"));
-		Tap("UIRightBtn");
+		Assert.Equal("TEXT_TUTORIAL_BODY", Fresh.PopupText("UITextBody"));
+		Fresh.Tap("UIRightBtn");
 		Fresh.RunUntil(() => Application.loadedLevelName == "tutorial", 1);
 		WaitForTheRunningDrive();
 		Assert.True(TutorialController.INSTANCE != null);

@@ -19,9 +19,9 @@ public class UpgradeTests
 		GameManager.Instance.Player.Money = money;
 		if (throughVehicleSelection)
 		{
-			Tap("UICareerBtn");
+			Fresh.Tap("UICareerBtn");
 			Fresh.WaitForScreen<RRVehicleSelectController>("select_vehicle");
-			Tap("UIPerfModsBtn");
+			Fresh.Tap("UIPerfModsBtn");
 		}
 		else
 		{
@@ -34,12 +34,6 @@ public class UpgradeTests
 	{
 		PopUpController screen = PopUpController.INSTANCE;
 		screen.StartCoroutine(screen.LoadLevelByName(eGameState.gamestate_perfmods));
-	}
-
-	static void Tap(string name, bool wanted = true)
-	{
-		Assert.True(wanted == UIManager.Tap(name), "tap " + name);
-		EngineHost.Frame();
 	}
 
 	static Transform Screen(string path)
@@ -56,11 +50,6 @@ public class UpgradeTests
 	static float Bar(string stat, string bar)
 	{
 		return Screen("UIStatsPanel/" + stat + "/" + bar).GetComponent<UIButton>().TruncatedWidth;
-	}
-
-	static string PopupText(string name, string layer = "UITextLayer")
-	{
-		return PopUpController.INSTANCE.IsPopupActive() ? GameObject.Find("POPUPS_1280(Clone)/UIRoot/" + layer + "/" + name).GetComponent<SpriteText>().Text : null;
 	}
 
 	static string Tab(string name)
@@ -90,7 +79,7 @@ public class UpgradeTests
 		{
 			if (i > 0)
 			{
-				Tap(tabs[i]);
+				Fresh.Tap(tabs[i]);
 			}
 			for (int j = 0; j < tabs.Length; j++)
 			{
@@ -112,14 +101,14 @@ public class UpgradeTests
 	public void BuyingAStagePreviewsItThenSavesItTakesTheCashAndRaisesTheStat()
 	{
 		Open();
-		Tap("UIEngineBtn");
+		Fresh.Tap("UIEngineBtn");
 		float accel = Bar("ACCEL", "FULL");
 		Assert.Equal(accel, Bar("ACCEL", "PREVIEW"));
 		Assert.Equal("70%", Text("UIStatsPanel/ACCEL/TEXT/VALUE"));
 		Assert.Equal("text_purchase".ToUpper(), Text("UIEnginePanel/1_AIR_INTAKE/STAGE_1/UITextLayer/PURCHASE"));
 
 		// Choosing the stage previews what it adds, and asks.
-		Tap(Stage("1_AIR_INTAKE", 1));
+		Fresh.Tap(Stage("1_AIR_INTAKE", 1));
 		float added = Player.GetPreviewUpgradeStage(CAR, eUpgrade.AirFilter, eUpgradeStage.Stage1);
 		Assert.Equal(accel + added, Bar("ACCEL", "PREVIEW"), 5);
 		Assert.Equal(accel, Bar("ACCEL", "FULL"));
@@ -127,7 +116,7 @@ public class UpgradeTests
 		Assert.Equal("$500", Text("UIPopupPanel/UITextLayer/UITextPrice"));
 		Assert.Equal("stage1", Screen("UIPopupPanel/UIPurchaseItem/engineupgrade/airfilter").GetComponent<UIStateToggleBtn>().StateName);
 
-		Tap("UIPopupPanel/UIButtonLayer/UIYesBtn");
+		Fresh.Tap("UIPopupPanel/UIButtonLayer/UIYesBtn");
 		Assert.False(Screen("UIPopupPanel").gameObject.activeSelf);
 		Assert.True(Player.IsUpgradeStagePurchased(CAR, eUpgrade.AirFilter, eUpgradeStage.Stage1));
 		Assert.Equal(4500, Player.Money);
@@ -152,11 +141,11 @@ public class UpgradeTests
 	public void NoDropsThePreviewAndKeepsTheCash()
 	{
 		Open();
-		Tap("UIEngineBtn");
+		Fresh.Tap("UIEngineBtn");
 		float speed = Bar("SPEED", "FULL");
-		Tap(Stage("2_EXHAUST", 1));
+		Fresh.Tap(Stage("2_EXHAUST", 1));
 		Assert.True(Bar("SPEED", "PREVIEW") > speed);
-		Tap("UIPopupPanel/UIButtonLayer/UINoBtn");
+		Fresh.Tap("UIPopupPanel/UIButtonLayer/UINoBtn");
 		Assert.Equal(speed, Bar("SPEED", "PREVIEW"));
 		Assert.False(Player.IsUpgradeStagePurchased(CAR, eUpgrade.Exhaust, eUpgradeStage.Stage1));
 		Assert.Equal(5000, Player.Money);
@@ -166,18 +155,18 @@ public class UpgradeTests
 	public void AStageTheCareerHasNotUnlockedOrWhosePreviousStageIsMissingIsRefused()
 	{
 		Open();
-		Tap("UIHandlingBtn");
+		Fresh.Tap("UIHandlingBtn");
 		Assert.Equal("text_locked".ToUpper(), Text("UIHandlingPanel/1_TIRES/STAGE_2/UITextLayer/LOCKED"));
-		Tap("UIHandlingPanel/1_TIRES/STAGE_2/STAGE");
-		Assert.Equal("TEXT_UPGRADE_LOCKED", PopupText("UITextBody"));
+		Fresh.Tap("UIHandlingPanel/1_TIRES/STAGE_2/STAGE");
+		Assert.Equal("TEXT_UPGRADE_LOCKED", Fresh.PopupText("UITextBody"));
 		Assert.False(Screen("UIPopupPanel").gameObject.activeSelf);
-		Tap("UIButtonLayer/UICloseBtn");
+		Fresh.Tap("UIButtonLayer/UICloseBtn");
 
 		// Unlocked by the career, but stage 1 is not bought yet.
 		UNLOCKING.UnlockUpgrade(eUpgrade.Tires, eUpgradeStage.Stage2);
-		Tap("UIHandlingPanel/1_TIRES/STAGE_2/STAGE");
-		Assert.Equal("TEXT_UPGRADE_PURCHASE_PREVIOUS", PopupText("UITextBody"));
-		Tap("UIButtonLayer/UICloseBtn");
+		Fresh.Tap("UIHandlingPanel/1_TIRES/STAGE_2/STAGE");
+		Assert.Equal("TEXT_UPGRADE_PURCHASE_PREVIOUS", Fresh.PopupText("UITextBody"));
+		Fresh.Tap("UIButtonLayer/UICloseBtn");
 		Assert.False(Player.IsUpgradeStagePurchased(CAR, eUpgrade.Tires, eUpgradeStage.Stage2));
 		Assert.Equal(5000, Player.Money);
 	}
@@ -186,15 +175,15 @@ public class UpgradeTests
 	public void TooLittleCashOffersTheShopAndComesBackToTheSameTab()
 	{
 		Open(400);
-		Tap("UIEngineBtn");
-		Tap(Stage("1_AIR_INTAKE", 1));
-		Assert.Equal(" $500", PopupText("UITextPrice", "UITextTrack"));
+		Fresh.Tap("UIEngineBtn");
+		Fresh.Tap(Stage("1_AIR_INTAKE", 1));
+		Assert.Equal(" $500", Fresh.PopupText("UITextPrice", "UITextTrack"));
 		Assert.False(Screen("UIPopupPanel").gameObject.activeSelf);
-		Tap("UIRightBtn");
+		Fresh.Tap("UIRightBtn");
 		Fresh.WaitForScreen<RRShopController>("shop");
 		Assert.Equal(400, Player.Money);
 
-		Tap("UILeftArrowBtn");
+		Fresh.Tap("UILeftArrowBtn");
 		Fresh.WaitForScreen<RRVehicleUpgradeController>(PERFMODS);
 		Assert.Equal("ON", Tab("UIEngineBtn"));
 		Assert.Equal("OFF", Tab("UITuningBtn"));
@@ -226,7 +215,7 @@ public class UpgradeTests
 		for (int i = 0; i < sliders.Length; i++)
 		{
 			Assert.Equal(0.2f + 0.2f * i, Screen("UITuningPanel/" + sliders[i]).GetComponent<UISlider>().Value, 5);
-			Tap("UIReset" + i + "Btn");
+			Fresh.Tap("UIReset" + i + "Btn");
 			Assert.Equal(0.5f, Screen("UITuningPanel/" + sliders[i]).GetComponent<UISlider>().Value);
 			Assert.Equal(0.5f, saved[i]());
 		}
@@ -237,7 +226,7 @@ public class UpgradeTests
 	public void TheDynoShowsTheCarsSpecsAndClosesAndHoldsTheSlidersMeanwhile()
 	{
 		Open();
-		Tap("UIDynoBtnFree");
+		Fresh.Tap("UIDynoBtnFree");
 		string[] rows = { "1_BODY", "2_LAYOUT", "3_ENGINE_TYPE", "4_TRANS", "5_WHEEL", "6_LENGTH", "7_WEIDTH", "8_HEIGHT", "9_CURB", "10_ENGINE_SPEC" };
 		string[] values = { "body_style", "layout", "engine", "transmission", "wheel_base", "length", "width", "height", "curb_weigth", "engine_spec" };
 		for (int i = 0; i < rows.Length; i++)
@@ -253,7 +242,7 @@ public class UpgradeTests
 		Assert.Equal(0.5f, CAR_SPECS.GetSteeringSensitivity(CAR));
 		Assert.Equal(0.5f, Screen("UITuningPanel/UISteeringSensitivitySlider").GetComponent<UISlider>().Value);
 
-		Tap("UIDynoCloseBtn");
+		Fresh.Tap("UIDynoCloseBtn");
 		Assert.Null(Text("UIDynoPopup/UIDynoLayer/UITextLayer/1_BODY/VALUE"));
 		Assert.True(Screen("UIDynoPopup/UIDynoLayer/UIDynoGraph/car_tomahawk_600gt").GetComponent<UIButton>().IsHidden());
 		EngineHost.Seconds(0.5f);
@@ -265,12 +254,12 @@ public class UpgradeTests
 	public void BackClosesTheDynoFirstThenLeavesForTheVehicleSelection()
 	{
 		Open();
-		Tap("UIDynoBtnFree");
-		Tap("UILeftArrowBtn");
+		Fresh.Tap("UIDynoBtnFree");
+		Fresh.Tap("UILeftArrowBtn");
 		Assert.Null(Text("UIDynoPopup/UIDynoLayer/UITextLayer/1_BODY/VALUE"));
 		Assert.Equal(PERFMODS, Application.loadedLevelName);
 		EngineHost.Seconds(0.5f);
-		Tap("UILeftArrowBtn");
+		Fresh.Tap("UILeftArrowBtn");
 		Fresh.RunUntil(() => Application.loadedLevelName == "select_vehicle", 3);
 	}
 
@@ -278,10 +267,10 @@ public class UpgradeTests
 	public void UnlockAllPaysAndLetsThePanelsStagesBeBoughtForThisCar()
 	{
 		Open();
-		Tap("UIDrivetrainBtn");
-		Tap("UIUnlockAllBtnFree");
-		Assert.Equal("TEXT_UNLOCK_ALL_DRIVETRAIN", PopupText("UITextBody"));
-		Tap("UIRightBtn");
+		Fresh.Tap("UIDrivetrainBtn");
+		Fresh.Tap("UIUnlockAllBtnFree");
+		Assert.Equal("TEXT_UNLOCK_ALL_DRIVETRAIN", Fresh.PopupText("UITextBody"));
+		Fresh.Tap("UIRightBtn");
 		Assert.Equal(5000 - UNLOCKING.UNLOCK_ALL_PRICE, Player.Money);
 		for (int i = (int)eUpgrade.Clutch; i <= (int)eUpgrade.Flywheel; i++)
 		{
@@ -294,11 +283,11 @@ public class UpgradeTests
 		Assert.True(UNLOCKING.IsLocked(eUpgrade.Clutch, eUpgradeStage.Stage2));
 
 		// Stages 1 and 2 in turn, the second one no longer locked.
-		Tap("UIDrivetrainPanel/1_CLUTCH/STAGE_1/STAGE");
-		Tap("UIPopupPanel/UIButtonLayer/UIYesBtn");
-		Tap("UIDrivetrainPanel/1_CLUTCH/STAGE_2/STAGE");
+		Fresh.Tap("UIDrivetrainPanel/1_CLUTCH/STAGE_1/STAGE");
+		Fresh.Tap("UIPopupPanel/UIButtonLayer/UIYesBtn");
+		Fresh.Tap("UIDrivetrainPanel/1_CLUTCH/STAGE_2/STAGE");
 		Assert.Equal("$800", Text("UIPopupPanel/UITextLayer/UITextPrice"));
-		Tap("UIPopupPanel/UIButtonLayer/UIYesBtn");
+		Fresh.Tap("UIPopupPanel/UIButtonLayer/UIYesBtn");
 		Assert.True(Player.IsUpgradeStagePurchased(CAR, eUpgrade.Clutch, eUpgradeStage.Stage2));
 		Assert.Equal(5000 - UNLOCKING.UNLOCK_ALL_PRICE - 400 - 800, Player.Money);
 
@@ -306,11 +295,11 @@ public class UpgradeTests
 		Assert.False(Screen("UICommonLayer/UIUnlockAllBtnFree").gameObject.activeSelf);
 
 		// Short of its price, the shop is offered instead.
-		Tap("UIEngineBtn");
+		Fresh.Tap("UIEngineBtn");
 		Player.Money = UNLOCKING.UNLOCK_ALL_PRICE - 1;
-		Tap("UIUnlockAllBtnFree");
-		Assert.Equal(" $" + UNLOCKING.UNLOCK_ALL_PRICE.ToString("N0"), PopupText("UITextPrice", "UITextTrack"));
-		Tap("UILeftBtn");
+		Fresh.Tap("UIUnlockAllBtnFree");
+		Assert.Equal(" $" + UNLOCKING.UNLOCK_ALL_PRICE.ToString("N0"), Fresh.PopupText("UITextPrice", "UITextTrack"));
+		Fresh.Tap("UILeftBtn");
 		Assert.Equal(0, Player.GetUnlockAllCount(eUpgradeCategory.Performance));
 		Assert.False(Player.IsUpgradeAllUnlocked(CAR, eUpgrade.AirFilter));
 	}
@@ -330,9 +319,9 @@ public class UpgradeTests
 		Player.SetUnlockAllCount(eUpgradeCategory.Handling, before);
 		LoadPerfMods();
 		Fresh.WaitForScreen<RRVehicleUpgradeController>(PERFMODS);
-		Tap("UIHandlingBtn");
-		Tap("UIUnlockAllBtnFree");
-		Tap("UIRightBtn");
+		Fresh.Tap("UIHandlingBtn");
+		Fresh.Tap("UIUnlockAllBtnFree");
+		Fresh.Tap("UIRightBtn");
 		Assert.Equal(before + 1, Player.GetUnlockAllCount(eUpgradeCategory.Handling));
 		Assert.Equal(!careerWide, UNLOCKING.IsLocked(eUpgrade.WeightReduction, eUpgradeStage.Stage4));
 		Assert.True(UNLOCKING.IsLocked(eUpgrade.ECU, eUpgradeStage.Stage4));
@@ -344,7 +333,7 @@ public class UpgradeTests
 		Fresh.Launch();
 		GAME_SETTINGS.AppType = eAppType.lite;
 		Fresh.StartToMainMenu();
-		Tap("UIMultiplayerBtn");
+		Fresh.Tap("UIMultiplayerBtn");
 		Fresh.WaitForScreen<RRUpgradeController>("upgrade");
 	}
 
@@ -360,16 +349,16 @@ public class UpgradeTests
 		OpenLite();
 		Assert.Equal("MODE_TITLE_FULLVERSION", GameObject.Find("UPGRADE_1280(Clone)/UICommonLayer/UITextLayer/UITitleText").GetComponent<SpriteText>().Text);
 		Assert.False(LiteShown("UIRightArrowBtn"));
-		Tap("UIPurchaseBtn");
-		Assert.Equal("IN_APP_POPUP_TITLE_PURCHASE", PopupText("UITextTitle"));
-		Tap("UIRightBtn");
-		Assert.Equal("POPUP_INAPP_ERROR_TEXT", PopupText("UITextBody"));
+		Fresh.Tap("UIPurchaseBtn");
+		Assert.Equal("IN_APP_POPUP_TITLE_PURCHASE", Fresh.PopupText("UITextTitle"));
+		Fresh.Tap("UIRightBtn");
+		Assert.Equal("POPUP_INAPP_ERROR_TEXT", Fresh.PopupText("UITextBody"));
 		Assert.Equal(eAppType.lite, GAME_SETTINGS.AppType);
 		Assert.Equal(eAppType.lite, ksConstManager.APP_TYPE);
 		Assert.False(LiteShown("UIRightArrowBtn"));
 		Assert.True(LiteShown("UIPurchaseBtn"));
-		Tap("UIButtonLayer/UICloseBtn");
-		Tap("UILeftArrowBtn");
+		Fresh.Tap("UIButtonLayer/UICloseBtn");
+		Fresh.Tap("UILeftArrowBtn");
 		Fresh.RunUntil(() => Application.loadedLevelName == ksConstManager.MAIN_MENU, 3);
 	}
 
@@ -378,15 +367,15 @@ public class UpgradeTests
 	{
 		OpenLite();
 		RRPlugin.RRIAP.PaymentApproved = id => true;
-		Tap("UIPurchaseBtn");
-		Tap("UIRightBtn");
+		Fresh.Tap("UIPurchaseBtn");
+		Fresh.Tap("UIRightBtn");
 		Assert.Equal(eAppType.full, GAME_SETTINGS.AppType);
 		Assert.Equal(eAppType.full, ksConstManager.APP_TYPE);
-		Assert.Equal("TEXT_PURCHASED", PopupText("UITextTitle"));
+		Assert.Equal("TEXT_PURCHASED", Fresh.PopupText("UITextTitle"));
 		Assert.True(LiteShown("UIRightArrowBtn"));
 		Assert.False(LiteShown("UIPurchaseBtn"));
-		Tap("UIButtonLayer/UICloseBtn");
-		Tap("UIRightArrowBtn");
+		Fresh.Tap("UIButtonLayer/UICloseBtn");
+		Fresh.Tap("UIRightArrowBtn");
 		Fresh.RunUntil(() => Application.loadedLevelName == ksConstManager.MAIN_MENU, 3);
 	}
 
@@ -396,8 +385,8 @@ public class UpgradeTests
 		OpenLite();
 		RRPlugin.RRIAP.PaymentApproved = id => true;
 		Application.internetReachability = NetworkReachability.NotReachable;
-		Tap("UIPurchaseBtn");
-		Assert.Equal("POPUP_INAPP_ERROR_TEXT", PopupText("UITextBody"));
+		Fresh.Tap("UIPurchaseBtn");
+		Assert.Equal("POPUP_INAPP_ERROR_TEXT", Fresh.PopupText("UITextBody"));
 		Assert.Equal(eAppType.lite, GAME_SETTINGS.AppType);
 	}
 }

@@ -21,12 +21,6 @@ public class VehicleSelectTests
 		Fresh.WaitForScreen<RRVehicleSelectController>(SELECT);
 	}
 
-	static void Tap(string name, bool wanted = true)
-	{
-		Assert.True(wanted == UIManager.Tap(name), "tap " + name);
-		EngineHost.Frame();
-	}
-
 	static Transform Screen(string path)
 	{
 		return GameObject.Find("SELECT_VEHICLE_1280(Clone)").transform.Find(path);
@@ -44,11 +38,6 @@ public class VehicleSelectTests
 		return button.gameObject.activeInHierarchy && !button.IsHidden();
 	}
 
-	static string PopupText(string name)
-	{
-		return PopUpController.INSTANCE.IsPopupActive() ? GameObject.Find("POPUPS_1280(Clone)/UIRoot/UITextLayer/" + name).GetComponent<SpriteText>().Text : null;
-	}
-
 	[Fact]
 	public void EachTabSwitchesItsToggleOnTheOthersOffAndItsTitle()
 	{
@@ -56,7 +45,7 @@ public class VehicleSelectTests
 		string[] titles = { "text_select_vehicle", "text_stage_selection", "text_wheel_selection", "text_window_tint_selection", "text_spoiler_selection" };
 		for (int i = TABS.Length - 1; i >= 0; i--)
 		{
-			Tap(TABS[i]);
+			Fresh.Tap(TABS[i]);
 			for (int j = 0; j < TABS.Length; j++)
 			{
 				Assert.Equal(i == j ? "ON" : "OFF", Screen("UIButtonLayer/" + TABS[j]).GetComponent<UIStateToggleBtn>().StateName);
@@ -75,7 +64,7 @@ public class VehicleSelectTests
 		Assert.Null(Text("UICarPriceText"));
 
 		// A locked car shows its price and the purchase button, and is not kept.
-		Tap("UIMainRightArrowBtn");
+		Fresh.Tap("UIMainRightArrowBtn");
 		Assert.Equal("INTENZA GS", Text("UICarNameText"));
 		Assert.Equal("$8,000", Text("UICarPriceText"));
 		Assert.Null(Text("UICarInfoText"));
@@ -91,30 +80,30 @@ public class VehicleSelectTests
 		Assert.Equal(Mathf.RoundToInt(100f * braking / CAR_SPECS.GetCarMaxStats(eCarType.car_intenza_gs).MaxBrake) + "%", Screen("UICommonLayer/UIStatsPanel/BRAKE/TEXT/VALUE").GetComponent<SpriteText>().Text);
 
 		// An unlocked car is the current car at once; the arrows wrap round.
-		Tap("UIMainRightArrowBtn");
+		Fresh.Tap("UIMainRightArrowBtn");
 		Assert.Equal("MIZUCHI SRZ", Text("UICarNameText"));
 		Assert.Equal(2, CAR_SPECS.GetCurrentCarIndex());
-		Tap("UIMainLeftArrowBtn");
-		Tap("UIMainLeftArrowBtn");
-		Tap("UIMainLeftArrowBtn");
+		Fresh.Tap("UIMainLeftArrowBtn");
+		Fresh.Tap("UIMainLeftArrowBtn");
+		Fresh.Tap("UIMainLeftArrowBtn");
 		Assert.Equal("VULTURE", Text("UICarNameText"));
 		Assert.Equal("text_locked", Text("UICarInfoText"));
 
 		// The other tabs: a part the player has is kept, one to buy is only shown.
-		Tap("UIMainRightArrowBtn");
-		Tap("UIWheelsBtn");
-		Tap("UIMainRightArrowBtn");
+		Fresh.Tap("UIMainRightArrowBtn");
+		Fresh.Tap("UIWheelsBtn");
+		Fresh.Tap("UIMainRightArrowBtn");
 		Assert.Equal("WHEELS 1", Text("UICarNameText"));
 		Assert.Equal("$1,000", Text("UICarPriceText"));
 		UNLOCKING.UnlockItem(eItemKeys.wheel_first + 2);
-		Tap("UIMainRightArrowBtn");
+		Fresh.Tap("UIMainRightArrowBtn");
 		Assert.Equal("text_available", Text("UICarInfoText"));
 		Assert.Equal(2, CAR_CUSTOMIZATION.GetCarCostume(eCarType.car_tomahawk_600gt).wheel);
-		Tap("UISpoilersBtn");
-		Tap("UIMainLeftArrowBtn");
+		Fresh.Tap("UISpoilersBtn");
+		Fresh.Tap("UIMainLeftArrowBtn");
 		Assert.Equal("SPOILER 3", Text("UICarNameText"));
 		Assert.Equal("$1,500", Text("UICarPriceText"));
-		Tap("UIMainRightArrowBtn");
+		Fresh.Tap("UIMainRightArrowBtn");
 		Assert.Equal("text_no_spoiler", Text("UICarNameText"));
 		Assert.Equal(0, CAR_CUSTOMIZATION.GetCarCostume(eCarType.car_tomahawk_600gt).spoiler);
 	}
@@ -126,27 +115,27 @@ public class VehicleSelectTests
 		int colours = CAR_SPECS.GetCarSpecs(eCarType.car_tomahawk_600gt).Colors.Length;
 		UNLOCKING.UnlockCarColor(eCarType.car_tomahawk_600gt, 2);
 
-		Tap("UIChangeColorBtn");
+		Fresh.Tap("UIChangeColorBtn");
 		Assert.True(Shown("UICommonLayer/UIBotBar/UIPurchaseBtn"));
 		Assert.Equal(0, CAR_CUSTOMIZATION.GetCarCostume(eCarType.car_tomahawk_600gt).bodyColor);
-		Tap("UIChangeColorBtn");
+		Fresh.Tap("UIChangeColorBtn");
 		Assert.Equal(2, CAR_CUSTOMIZATION.GetCarCostume(eCarType.car_tomahawk_600gt).bodyColor);
 		Assert.False(Shown("UICommonLayer/UIBotBar/UIPurchaseBtn"));
-		Tap("UIChangeColorBtn");
+		Fresh.Tap("UIChangeColorBtn");
 		Assert.Equal(2, CAR_CUSTOMIZATION.GetCarCostume(eCarType.car_tomahawk_600gt).bodyColor);
 		for (int i = 3; i < colours; i++)
 		{
-			Tap("UIChangeColorBtn");
+			Fresh.Tap("UIChangeColorBtn");
 		}
 		Assert.Equal(0, CAR_CUSTOMIZATION.GetCarCostume(eCarType.car_tomahawk_600gt).bodyColor);
 
 		// Wheel colours are kept per wheel.
-		Tap("UIWheelsBtn");
+		Fresh.Tap("UIWheelsBtn");
 		UNLOCKING.UnlockWheelColor(0, 1);
-		Tap("UIChangeColorBtn");
+		Fresh.Tap("UIChangeColorBtn");
 		Assert.Equal(1, CAR_CUSTOMIZATION.GetWheelColor(eCarType.car_tomahawk_600gt, 0));
 		Assert.Equal(1, CAR_CUSTOMIZATION.GetCarCostume(eCarType.car_tomahawk_600gt).wheelColor);
-		Tap("UIChangeColorBtn");
+		Fresh.Tap("UIChangeColorBtn");
 		Assert.Equal(1, CAR_CUSTOMIZATION.GetWheelColor(eCarType.car_tomahawk_600gt, 0));
 	}
 
@@ -154,16 +143,16 @@ public class VehicleSelectTests
 	public void BuyingWithEnoughCashAsksThenUnlocksSavesAndPays()
 	{
 		Open(ePlayMode.playmode_career, 10000);
-		Tap("UIMainRightArrowBtn");
-		Tap("UIPurchaseBtn");
-		Assert.Equal("TEXT_BUY_CAR", PopupText("UITextBody"));
-		Assert.Equal(" $8,000", PopupText("UITextPrice"));
-		Tap("UILeftBtn");
+		Fresh.Tap("UIMainRightArrowBtn");
+		Fresh.Tap("UIPurchaseBtn");
+		Assert.Equal("TEXT_BUY_CAR", Fresh.PopupText("UITextBody"));
+		Assert.Equal(" $8,000", Fresh.PopupText("UITextPrice"));
+		Fresh.Tap("UILeftBtn");
 		Assert.True(CAR_SPECS.IsCarLocked(1));
 		Assert.Equal(10000, GameManager.Instance.Player.Money);
 
-		Tap("UIPurchaseBtn");
-		Tap("UIRightBtn");
+		Fresh.Tap("UIPurchaseBtn");
+		Fresh.Tap("UIRightBtn");
 		Assert.False(CAR_SPECS.IsCarLocked(1));
 		Assert.Equal(2000, GameManager.Instance.Player.Money);
 		Assert.Equal(1, CAR_SPECS.GetCurrentCarIndex());
@@ -172,17 +161,17 @@ public class VehicleSelectTests
 		Assert.True(Shown("UICommonLayer/UIBotBar/UIRightArrowBtn"));
 
 		// A body kit of the new car, a colour: each paid from what is left.
-		Tap("UIBodyKitsBtn");
-		Tap("UIMainRightArrowBtn");
-		Tap("UIPurchaseBtn");
-		Tap("UIRightBtn");
+		Fresh.Tap("UIBodyKitsBtn");
+		Fresh.Tap("UIMainRightArrowBtn");
+		Fresh.Tap("UIPurchaseBtn");
+		Fresh.Tap("UIRightBtn");
 		Assert.False(UNLOCKING.IsLocked(eItemKeys.bodykit_first + 3));
 		Assert.Equal(1, CAR_CUSTOMIZATION.GetCarCostume(eCarType.car_intenza_gs).bodyKit);
 		Assert.Equal(500, GameManager.Instance.Player.Money);
-		Tap("UIChangeColorBtn");
-		Tap("UIPurchaseBtn");
-		Assert.Equal("TEXT_BUY_CAR_COLOR", PopupText("UITextBody"));
-		Tap("UIRightBtn");
+		Fresh.Tap("UIChangeColorBtn");
+		Fresh.Tap("UIPurchaseBtn");
+		Assert.Equal("TEXT_BUY_CAR_COLOR", Fresh.PopupText("UITextBody"));
+		Fresh.Tap("UIRightBtn");
 		Assert.False(UNLOCKING.IsCarColorLocked(eCarType.car_intenza_gs, 1));
 		Assert.Equal(1, CAR_CUSTOMIZATION.GetCarCostume(eCarType.car_intenza_gs).bodyColor);
 		Assert.Equal(0, GameManager.Instance.Player.Money);
@@ -192,20 +181,20 @@ public class VehicleSelectTests
 	public void BuyingShortOfCashLeadsToTheShopAndBackToThePendingChoice()
 	{
 		Open();
-		Tap("UIMainRightArrowBtn");
-		Tap("UIMainRightArrowBtn");
-		Tap("UITintColorBtn");
-		Tap("UIMainRightArrowBtn");
+		Fresh.Tap("UIMainRightArrowBtn");
+		Fresh.Tap("UIMainRightArrowBtn");
+		Fresh.Tap("UITintColorBtn");
+		Fresh.Tap("UIMainRightArrowBtn");
 		Assert.Equal("WINDOW TINT 1", Text("UICarNameText"));
 
 		// A part of a locked car asks to buy the car first; the car costs more than the profile has.
-		Tap("UIPurchaseBtn");
-		Assert.Equal("TEXT_NEED_TO_BUY_CAR", PopupText("UITextBody"));
-		Tap("UIRightBtn");
+		Fresh.Tap("UIPurchaseBtn");
+		Assert.Equal("TEXT_NEED_TO_BUY_CAR", Fresh.PopupText("UITextBody"));
+		Fresh.Tap("UIRightBtn");
 		Assert.Equal(" $12,000", GameObject.Find("POPUPS_1280(Clone)/UIRoot/UITextTrack/UITextPrice").GetComponent<SpriteText>().Text);
-		Tap("UIRightBtn");
+		Fresh.Tap("UIRightBtn");
 		Fresh.WaitForScreen<RRShopController>("shop");
-		Tap("UILeftArrowBtn");
+		Fresh.Tap("UILeftArrowBtn");
 		Fresh.WaitForScreen<RRVehicleSelectController>(SELECT);
 
 		Assert.Equal("WINDOW TINT 1", Text("UICarNameText"));
@@ -213,7 +202,7 @@ public class VehicleSelectTests
 		Assert.Equal("$750", Text("UICarPriceText"));
 		Assert.Equal(0, CAR_SPECS.GetCurrentCarIndex());
 		Assert.Equal(5000, GameManager.Instance.Player.Money);
-		Tap("UICarSelectBtn");
+		Fresh.Tap("UICarSelectBtn");
 		Assert.Equal("MIZUCHI SRZ", Text("UICarNameText"));
 	}
 
@@ -224,7 +213,7 @@ public class VehicleSelectTests
 	public void ContinueGoesOnToTheModesNextScreen(ePlayMode mode, string next)
 	{
 		Open(mode);
-		Tap("UIRightArrowBtn");
+		Fresh.Tap("UIRightArrowBtn");
 		Fresh.RunUntil(() => Application.loadedLevelName == next, 3);
 		Assert.Equal(GameManager.GetLevelState(next), GameManager.Instance.GameState);
 	}
@@ -236,7 +225,7 @@ public class VehicleSelectTests
 	public void BackUpgradeAndGetCashLoadTheirScreens(string button, string next)
 	{
 		Open();
-		Tap(button);
+		Fresh.Tap(button);
 		Fresh.RunUntil(() => Application.loadedLevelName == next, 3);
 	}
 
@@ -244,10 +233,10 @@ public class VehicleSelectTests
 	public void UpgradeIsOfferedOnlyForAnUnlockedCar()
 	{
 		Open();
-		Tap("UIMainRightArrowBtn");
+		Fresh.Tap("UIMainRightArrowBtn");
 		Assert.False(Screen("UIButtonLayer/LITE/UIPerfModsBtn").gameObject.activeSelf);
-		Tap("UIPerfModsBtn", false);
-		Tap("UIMainLeftArrowBtn");
+		Fresh.Tap("UIPerfModsBtn", false);
+		Fresh.Tap("UIMainLeftArrowBtn");
 		Assert.True(Screen("UIButtonLayer/LITE/UIPerfModsBtn").gameObject.activeSelf);
 	}
 
@@ -256,25 +245,25 @@ public class VehicleSelectTests
 	{
 		Open();
 		string saves = Application.persistentDataPath;
-		Tap("UICameraBtn");
+		Fresh.Tap("UICameraBtn");
 		Assert.False(Screen("UICommonLayer").gameObject.activeSelf);
 		Assert.Equal("TOMAHAWK 600GT", Screen("UIScreenShot/UICarNameText").GetComponent<SpriteText>().Text);
 		Assert.False(Screen("UIScreenShot/UIShareBtn").gameObject.activeSelf);
 
-		Tap("UICaptureBtn");
+		Fresh.Tap("UICaptureBtn");
 		string picture = Path.Combine(saves, "car_tomahawk_600gt.png");
-		Fresh.RunUntil(() => PopupText("UITextBody") == "TEXT_IMAGE_ADDED", 10);
+		Fresh.RunUntil(() => Fresh.PopupText("UITextBody") == "TEXT_IMAGE_ADDED", 10);
 		Assert.Equal(new byte[] { 137, 80, 78, 71 }, File.ReadAllBytes(picture)[..4]);
-		Tap("UICloseBtn");
+		Fresh.Tap("UICloseBtn");
 
 		// Mail and Twitter refuse: mail with the code's failure question, Twitter's sign-in quietly;
 		// no share, no reward.
-		Tap("UIShareBtn");
-		Tap("UIEmailBtn");
-		Assert.Equal("TEXT_PROBLEM_IMAGE_SHARING", PopupText("UITextBody"));
-		Tap("UILeftBtn");
-		Tap("UIShareBtn");
-		Tap("UITWBtn");
+		Fresh.Tap("UIShareBtn");
+		Fresh.Tap("UIEmailBtn");
+		Assert.Equal("TEXT_PROBLEM_IMAGE_SHARING", Fresh.PopupText("UITextBody"));
+		Fresh.Tap("UILeftBtn");
+		Fresh.Tap("UIShareBtn");
+		Fresh.Tap("UITWBtn");
 		EngineHost.Seconds(4);
 		Assert.False(PopUpController.INSTANCE.IsPopupActive());
 		Assert.False(GAME_SETTINGS.GotShareImageReward);
@@ -292,10 +281,10 @@ public class VehicleSelectTests
 	public void TheVultureIsNotForSaleAndBackClosesThePopupFirst()
 	{
 		Open(ePlayMode.playmode_career, 1000000);
-		Tap("UIMainLeftArrowBtn");
+		Fresh.Tap("UIMainLeftArrowBtn");
 		Assert.Equal("VULTURE", Text("UICarNameText"));
-		Tap("UIPurchaseBtn");
-		Assert.Equal("TEXT_UNLOCK_VULTURE", PopupText("UITextBody"));
+		Fresh.Tap("UIPurchaseBtn");
+		Assert.Equal("TEXT_UNLOCK_VULTURE", Fresh.PopupText("UITextBody"));
 		EngineHost.PressKey(KeyCode.Escape);
 		EngineHost.Seconds(1);
 		Assert.False(PopUpController.INSTANCE.IsPopupActive());
@@ -304,14 +293,14 @@ public class VehicleSelectTests
 		Assert.Equal(1000000, GameManager.Instance.Player.Money);
 
 		// Its parts cannot be browsed while it is locked; the lite app skips it altogether.
-		Tap("UIWheelsBtn");
-		Tap("UIMainRightArrowBtn");
+		Fresh.Tap("UIWheelsBtn");
+		Fresh.Tap("UIMainRightArrowBtn");
 		Assert.Equal("STOCK WHEELS", Text("UICarNameText"));
-		Tap("UICarSelectBtn");
+		Fresh.Tap("UICarSelectBtn");
 		ksConstManager.APP_TYPE = eAppType.lite;
-		Tap("UIMainRightArrowBtn");
+		Fresh.Tap("UIMainRightArrowBtn");
 		Assert.Equal("TOMAHAWK 600GT", Text("UICarNameText"));
-		Tap("UIMainLeftArrowBtn");
+		Fresh.Tap("UIMainLeftArrowBtn");
 		Assert.Equal("NAMAZU GTS", Text("UICarNameText"));
 	}
 
@@ -319,13 +308,13 @@ public class VehicleSelectTests
 	public void WhatWasBoughtIsStillThereAfterARestart()
 	{
 		Open(ePlayMode.playmode_career, 9000);
-		Tap("UIMainRightArrowBtn");
-		Tap("UIPurchaseBtn");
-		Tap("UIRightBtn");
-		Tap("UIWheelsBtn");
-		Tap("UIMainRightArrowBtn");
-		Tap("UIPurchaseBtn");
-		Tap("UIRightBtn");
+		Fresh.Tap("UIMainRightArrowBtn");
+		Fresh.Tap("UIPurchaseBtn");
+		Fresh.Tap("UIRightBtn");
+		Fresh.Tap("UIWheelsBtn");
+		Fresh.Tap("UIMainRightArrowBtn");
+		Fresh.Tap("UIPurchaseBtn");
+		Fresh.Tap("UIRightBtn");
 		string saves = Application.persistentDataPath;
 		Application.Quit();
 
