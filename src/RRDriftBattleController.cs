@@ -155,7 +155,7 @@ public class RRDriftBattleController : UIBase
 
     private void OnBack()
     {
-        // Back acts on an open popup before anything else. A YESNO popup is finished with OnDone
+        // Back acts on an open popup before anything else. A QueryPopUp is finished with OnDone
         // and any other type is dismissed with OnCancel, so pressing back while a popup is up only
         // affects the popup.
         if( PopUpController.INSTANCE.IsPopupActive() )

@@ -197,8 +197,8 @@ public class RRGameSettingsController : UIBase {
         if (m_forceLanguageSelectTab) {
             OnLanguageSelection();
             m_forceLanguageSelectTab = false;
-            // Each language button is named after its LanguageCode, so the current language's
-            // ToString locates it.
+            // Each language button is named after its LanguageCode in capitals, so the current
+            // language's ToString().ToUpper() locates it.
             GameObject enObj = m_languageSettings.transform.FindChild(Language.CurrentLanguage().ToString().ToUpper()).gameObject;
             SetNavBy(enObj);
         } else
@@ -324,6 +324,8 @@ public class RRGameSettingsController : UIBase {
         RRIAP.OnProductRestoreFailedEvent -= queryInventoryFailedEvent;
 
         RRInput.Instance.UnbindNavigateEvent(OnChangeNavigation);
+        RRInput.Instance.UnbindActiveEvent(OnGamePadOpen);
+        RRInput.Instance.UnbindInactiveEvent(OnGamePadClose);
         RRInput.Instance.UnbindOkEvent(OnItemSelect);
         RRInput.Instance.UnbindUpdateEvent(OnXperiaUpdate);
 

@@ -71,7 +71,6 @@ public class RRInput : MonoBehaviour
 	private RRControllerBase.RRControllerNavEvent m_onNavigate = null;
 	private RRControllerBase.RRControllerEvent m_onOk = null;
 	private RRControllerBase.RRControllerEvent m_onCancel = null;
-	private RRControllerBase.RRControllerEvent m_onStart = null;
 	private RRControllerBase.RRControllerEvent m_onSelect = null;
 	private RRControllerBase.RRControllerEvent m_onDeviceBack = null;
 	private int m_deviceBackFrame = -1;
@@ -148,7 +147,6 @@ public class RRInput : MonoBehaviour
 		controller.onNavigation += RaiseNavigate;
 		controller.onOk += RaiseOk;
 		controller.onCancel += RaiseCancel;
-		controller.onStart += RaiseStart;
 		controller.onSelect += RaiseSelect;
 		controller.onDeviceBack += RaiseDeviceBack;
 		controller.onFocusChange += RaiseFocus;
@@ -293,14 +291,6 @@ public class RRInput : MonoBehaviour
 		}
 	}
 
-	private void RaiseStart()
-	{
-		if (m_onStart != null)
-		{
-			m_onStart();
-		}
-	}
-
 	private void RaiseSelect()
 	{
 		if (m_onSelect != null)
@@ -388,9 +378,6 @@ public class RRInput : MonoBehaviour
 	public void BindDeviceBackEvent(RRControllerBase.RRControllerEvent handler) { m_onDeviceBack += handler; }
 	public void UnbindDeviceBackEvent(RRControllerBase.RRControllerEvent handler) { m_onDeviceBack -= handler; }
 
-	public void BindStartEvent(RRControllerBase.RRControllerEvent handler) { m_onStart += handler; }
-	public void UnbindStartEvent(RRControllerBase.RRControllerEvent handler) { m_onStart -= handler; }
-
 	public void BindSelectEvent(RRControllerBase.RRControllerEvent handler) { m_onSelect += handler; }
 	public void UnbindSelectEvent(RRControllerBase.RRControllerEvent handler) { m_onSelect -= handler; }
 
@@ -401,7 +388,12 @@ public class RRInput : MonoBehaviour
 	public void UnbindUpdateEvent(RRControllerBase.RRControllerEvent handler) { m_onUpdate -= handler; }
 
 	public void BindFocusEvent(RRControllerBase.RRControllerBoolEvent handler) { m_onFocus += handler; }
-	public void UnbindFocusEvent(RRControllerBase.RRControllerBoolEvent handler) { m_onFocus -= handler; }
+
+	/// <summary>
+	/// The controllers' own events: a device awakes (active) or goes dormant (inactive).
+	/// </summary>
+	public void UnbindActiveEvent(RRControllerBase.RRControllerEvent handler) { m_controllers.ForEach(c => c.onActive -= handler); }
+	public void UnbindInactiveEvent(RRControllerBase.RRControllerEvent handler) { m_controllers.ForEach(c => c.onInactive -= handler); }
 
 	public void BindListenToActivity(Action<bool> handler) { m_onActivity += handler; }
 	public void UnbindListenToActivity(Action<bool> handler) { m_onActivity -= handler; }

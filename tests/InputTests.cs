@@ -27,7 +27,6 @@ public class InputTests
 		input.BindNavigateEvent(d => heard.Add(d.ToString()));
 		input.BindOkEvent(() => heard.Add("ok"));
 		input.BindCancelEvent(() => heard.Add("cancel"));
-		input.BindStartEvent(() => heard.Add("start"));
 		input.BindDeviceBackEvent(() => heard.Add("back"));
 		return input;
 	}
@@ -92,9 +91,8 @@ public class InputTests
 		{
 			Fresh.Press(key);
 		}
-		// Escape: the keyboard's start, and the device's back key heard once though the Xperia and
-		// the HID controller both report it.
-		Assert.Equal(new[] { "Left", "Right", "Up", "Down", "ok", "cancel", "back", "start" }, heard);
+		// Escape: the device's back key heard once though the Xperia and the HID controller both report it.
+		Assert.Equal(new[] { "Left", "Right", "Up", "Down", "ok", "cancel", "back" }, heard);
 		Assert.True(RRInput.AnyActiveController());
 	}
 
@@ -168,7 +166,7 @@ public class InputTests
 		Push("5th_Axis", -1f);
 		Fresh.Press(KeyCode.Return);
 		Fresh.Press(KeyCode.JoystickButton1);
-		Assert.Equal(new[] { "Down", "Left", "start", "cancel" }, heard);
+		Assert.Equal(new[] { "Down", "Left", "cancel" }, heard);
 		EngineHost.HoldKey(KeyCode.JoystickButton4, true);
 		EngineHost.Frame();
 		Assert.True(input.GetKey(eKey.Action1));
@@ -187,7 +185,7 @@ public class InputTests
 		Fresh.Press(KeyCode.Menu);
 		Push("Vertical3", 1f);
 		Push("Horizontal3", 1f);
-		Assert.Equal(new[] { "ok", "start", "Up", "Right" }, heard);
+		Assert.Equal(new[] { "ok", "Up", "Right" }, heard);
 	}
 
 	[Fact]

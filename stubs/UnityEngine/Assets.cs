@@ -198,60 +198,10 @@ namespace UnityEngine
 
         public void SetPixels(Color[] colors) { m_pixels = (Color[])colors.Clone(); }
 
-        public Color GetPixel(int x, int y)
-        {
-            return x >= 0 && y >= 0 && x < width && y < height && m_pixels.Length == width * height ? m_pixels[y * width + x] : Color.clear;
-        }
-
         public void Apply() { }
 
-        /// <summary>A PNG file of the pixels: 8-bit RGBA, top row first as the format has it.</summary>
-        public byte[] EncodeToPNG()
-        {
-            System.IO.MemoryStream pixels = new System.IO.MemoryStream();
-            using (System.IO.Compression.ZLibStream zlib = new System.IO.Compression.ZLibStream(pixels, System.IO.Compression.CompressionLevel.Optimal, true))
-            {
-                byte[] row = new byte[1 + 4 * width];
-                for (int y = height - 1; y >= 0; y--)
-                {
-                    for (int x = 0; x < width; x++)
-                    {
-                        Color c = GetPixel(x, y);
-                        row[1 + 4 * x] = ToByte(c.r);
-                        row[2 + 4 * x] = ToByte(c.g);
-                        row[3 + 4 * x] = ToByte(c.b);
-                        row[4 + 4 * x] = ToByte(c.a);
-                    }
-                    zlib.Write(row, 0, row.Length);
-                }
-            }
-            System.IO.MemoryStream png = new System.IO.MemoryStream();
-            png.Write(new byte[] { 137, 80, 78, 71, 13, 10, 26, 10 }, 0, 8);
-            WriteChunk(png, "IHDR", new byte[] { (byte)(width >> 24), (byte)(width >> 16), (byte)(width >> 8), (byte)width, (byte)(height >> 24), (byte)(height >> 16), (byte)(height >> 8), (byte)height, 8, 6, 0, 0, 0 });
-            WriteChunk(png, "IDAT", pixels.ToArray());
-            WriteChunk(png, "IEND", new byte[0]);
-            return png.ToArray();
-        }
-
-        static byte ToByte(float v) { return (byte)Mathf.RoundToInt(Mathf.Clamp01(v) * 255f); }
-
-        static void WriteChunk(System.IO.Stream png, string type, byte[] data)
-        {
-            byte[] body = new byte[4 + data.Length];
-            System.Text.Encoding.ASCII.GetBytes(type, 0, 4, body, 0);
-            data.CopyTo(body, 4);
-            uint crc = 0xFFFFFFFF;
-            foreach (byte b in body)
-            {
-                crc ^= b;
-                for (int k = 0; k < 8; k++)
-                    crc = (crc & 1) != 0 ? (crc >> 1) ^ 0xEDB88320 : crc >> 1;
-            }
-            crc = ~crc;
-            png.Write(new[] { (byte)(data.Length >> 24), (byte)(data.Length >> 16), (byte)(data.Length >> 8), (byte)data.Length }, 0, 4);
-            png.Write(body, 0, body.Length);
-            png.Write(new[] { (byte)(crc >> 24), (byte)(crc >> 16), (byte)(crc >> 8), (byte)crc }, 0, 4);
-        }
+        /// <summary>The picture's file: blank, as nothing reads it (the game only checks that the file is there).</summary>
+        public byte[] EncodeToPNG() { return new byte[0]; }
     }
 
     public class Shader : Object

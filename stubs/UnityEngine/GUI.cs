@@ -43,7 +43,6 @@ namespace UnityEngine
     {
         public static Color color { get; set; } = Color.white;
         public static Color contentColor { get; set; } = Color.white;
-        public static Color backgroundColor { get; set; } = Color.white;
 
         static List<string> s_labels = new List<string>();
         static int s_labelFrame = -1;
