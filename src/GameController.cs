@@ -615,6 +615,7 @@ public class GameController : MonoBehaviour {
     /// </summary>
     void CreatePlayer () {
 
+        m_managerInstance.Player.ApplyCarUpgrades(CONST.CAR_TYPE);
         GameObject player = CAR_SPECS.CreatePlayerCarPrefab();
 
         SetPlayer ((carController)player.GetComponent (typeof(carController)));

@@ -31,9 +31,16 @@ public class UPGRADES
 	};
 
 	/// <summary>
-	/// The share of a figure that the upgrades add, per eUpgradeType; the rest is the stock car.
+	/// The share of a figure that the upgrades add to the first car, per eUpgradeType; the rest is the
+	/// stock car.
 	/// </summary>
 	private static readonly float[] ar_upgradeMaxValue = new float[] { 0.30f, 0.25f, 0.30f, 0.30f };
+
+	/// <summary>
+	/// A car later in the unlock order comes nearer its full figures stock: its upgrades' share drops,
+	/// by this part of it for the last car.
+	/// </summary>
+	private const float LAST_CAR_SHARE_DROP = 0.5f;
 
 	/// <summary>
 	/// How one upgrade's share is split over its stages, per eUpgradeStage (None adds nothing).
@@ -84,7 +91,7 @@ public class UPGRADES
 
 	public static float GetCarUpgradeMaxValue(eCarType car, eUpgradeType type)
 	{
-		return ar_upgradeMaxValue[(int)type];
+		return ar_upgradeMaxValue[(int)type] * (1f - LAST_CAR_SHARE_DROP * CAR_SPECS.GetCarIndex(car) / (CAR_SPECS.GetProgressTotal() - 1));
 	}
 
 	public static float GetUpgradeValueRatio(eUpgrade upgrade, eUpgradeStage stage)
@@ -118,8 +125,8 @@ public class UPGRADES
 	}
 
 	/// <summary>
-	/// The points (percent of the car's full figure, as the stats show it) that the upgrade adds up
-	/// to this stage; 0 at None.
+	/// The points (percent of the current car's full figure, as the stats show it) that the upgrade
+	/// adds up to this stage; 0 at None.
 	/// </summary>
 	public static int GetUpgradeValue(eUpgrade upgrade, eUpgradeStage stage)
 	{
@@ -128,6 +135,6 @@ public class UPGRADES
 		{
 			ratio += ar_upgradeValueRatio[(int)upgrade, j];
 		}
-		return UnityEngine.Mathf.RoundToInt(100f * ratio * ar_upgradeMaxValue[(int)GetUpgradeType(upgrade)]);
+		return UnityEngine.Mathf.RoundToInt(100f * ratio * GetCarUpgradeMaxValue(CAR_SPECS.GetCurrentCar(), GetUpgradeType(upgrade)));
 	}
 }

@@ -38,6 +38,12 @@ public class carController : carBase
 	/// Below this forward speed the steering turns the car less.
 	/// </summary>
 	private const float FULL_STEER_SPEED = 10f;
+	/// <summary>
+	/// The upgrade screen's tuning sliders (0 to 1, 0.5 as delivered) scale by up to this either way:
+	/// the steering sensitivity the turning, the suspension the grip (stiffer grips less), the weight
+	/// distribution the slide angle the steering still turns at (more weight at the rear, wider).
+	/// </summary>
+	private const float TUNING_RANGE = 0.3f;
 
 	/// <summary>
 	/// The wrong way: faster than this (mph), against the track's direction.
@@ -79,6 +85,8 @@ public class carController : carBase
 	private float m_topSpeed;
 	private float m_grip;
 	private float m_brake;
+	private float m_yawRate;
+	private float m_maxSlideAngle;
 	/// <summary>
 	/// The input drives the car: from the start to the end of the race, unless paused.
 	/// </summary>
@@ -110,8 +118,15 @@ public class carController : carBase
 		CarStats stats = CAR_SPECS.CAR_STATS;
 		m_accel = ACCEL_BASE + ACCEL_PER_STAT * stats.MaxAcceleration;
 		m_topSpeed = TOP_SPEED_BASE + TOP_SPEED_PER_STAT * stats.MaxTopSpeed;
-		m_grip = GRIP_BASE + GRIP_PER_STAT * stats.MaxHandling;
+		m_grip = (GRIP_BASE + GRIP_PER_STAT * stats.MaxHandling) * Tuning(1f - CAR_SPECS.GetSuspensionAdjustment(CONST.CAR_TYPE));
 		m_brake = BRAKE_BASE + BRAKE_PER_STAT * stats.MaxBrake;
+		m_yawRate = MAX_YAW_RATE * Tuning(CAR_SPECS.GetSteeringSensitivity(CONST.CAR_TYPE));
+		m_maxSlideAngle = MAX_SLIDE_ANGLE * Tuning(CAR_SPECS.GetWeigthDistribution(CONST.CAR_TYPE));
+	}
+
+	static float Tuning(float slider)
+	{
+		return 1f + TUNING_RANGE * (2f * slider - 1f);
 	}
 
 	void Start()
@@ -273,8 +288,8 @@ public class carController : carBase
 			vf = Mathf.MoveTowards(vf, 0f, HANDBRAKE_DRAG * dt);
 		}
 		vs = Mathf.MoveTowards(vs, 0f, (handbrake ? HANDBRAKE_GRIP : m_grip) * dt);
-		float yawRate = Steer * MAX_YAW_RATE * Mathf.Clamp(vf / FULL_STEER_SPEED, -1f, 1f) * (handbrake ? HANDBRAKE_YAW : 1f)
-			* Mathf.Clamp01(1f - Mathf.Abs(MyAngle) / MAX_SLIDE_ANGLE);
+		float yawRate = Steer * m_yawRate * Mathf.Clamp(vf / FULL_STEER_SPEED, -1f, 1f) * (handbrake ? HANDBRAKE_YAW : 1f)
+			* Mathf.Clamp01(1f - Mathf.Abs(MyAngle) / m_maxSlideAngle);
 
 		m_body.velocity = forward * vf + right * vs;
 		m_body.angularVelocity = new Vector3(0f, yawRate * Mathf.Deg2Rad, 0f);

@@ -105,7 +105,7 @@ public partial class RaceTests
 	[Fact]
 	public void InTheReplayTheNearestReplayCameraLooksAtTheCarThenTheChaseCameraTakesOver()
 	{
-		// A drive of about 750 m, then the finish.
+		// A drive of about 900 m, then the finish.
 		StartRunning();
 		DriveOff();
 		Hold(KeyCode.UpArrow, 12f);
@@ -126,7 +126,7 @@ public partial class RaceTests
 		// car comes up to it.
 		Fresh.RunUntil(() => MainCamera.position != GameObject.Find("replaycam_01").transform.position, 2);
 		EngineHost.Frames(2);
-		Assert.True(Vector3.Distance(MainCamera.position, Car.transform.position) < 9f);
+		Assert.True(Vector3.Distance(MainCamera.position, Car.transform.position) < 10f);
 		float fov = Camera.main.fieldOfView;
 		EngineHost.Seconds(2f);
 		Assert.Equal(fov, Camera.main.fieldOfView);

@@ -69,7 +69,7 @@ public partial class RaceTests
 	{
 		EngineHost.PressKey(KeyCode.UpArrow);
 		EngineHost.Frames(3);
-		Hold(KeyCode.UpArrow, 3f);
+		Hold(KeyCode.UpArrow, 2f);
 	}
 
 	// At full throttle, a drift to the right (handbrake and full lock, then full lock alone), then
