@@ -9,8 +9,8 @@ public partial class RaceTests
 
 	// The race as the track selection starts it: car, track and mode set, the session reset, the
 	// track's scene loaded through LevelLoading. Pedal control unless the settings say otherwise:
-	// the car then stays put until driven.
-	internal static void StartRace(ePlayMode mode = ePlayMode.playmode_career, System.Action settings = null)
+	// the car then stays put until driven. atMainMenu runs on the main menu, before the track loads.
+	internal static void StartRace(ePlayMode mode = ePlayMode.playmode_career, System.Action settings = null, System.Action atMainMenu = null)
 	{
 		Fresh.Launch();
 		GAME_SETTINGS.ControlType = eControlType.pedal;
@@ -19,6 +19,10 @@ public partial class RaceTests
 			settings();
 		}
 		Fresh.StartToMainMenu();
+		if (atMainMenu != null)
+		{
+			atMainMenu();
+		}
 		GameManager.Instance.PlayMode = mode;
 		ksConstManager.TRACK_TYPE = eTrack.japan1;
 		ksConstManager.Session.Reset();
@@ -26,9 +30,9 @@ public partial class RaceTests
 		Fresh.RunUntil(() => Application.loadedLevelName == TRACK, 2);
 	}
 
-	static void StartRunning(ePlayMode mode = ePlayMode.playmode_career, System.Action settings = null)
+	static void StartRunning(ePlayMode mode = ePlayMode.playmode_career, System.Action settings = null, System.Action atMainMenu = null)
 	{
-		StartRace(mode, settings);
+		StartRace(mode, settings, atMainMenu);
 		Fresh.RunUntil(() => State == GameState.GameRunning, 15);
 	}
 
@@ -130,6 +134,39 @@ public partial class RaceTests
 
 		Hold(KeyCode.DownArrow, 2f);
 		Assert.True(Car.MySpeed < 25f);
+	}
+
+	// The stage 1 of each top speed upgrade, bought on the upgrade screen with the game's cash.
+	static void BuyTopSpeedStages()
+	{
+		GAME_SETTINGS.ShowUpgradeTip = 1;
+		GAME_SETTINGS.ShowUnlockTip = 1;
+		PopUpController.INSTANCE.StartCoroutine(PopUpController.INSTANCE.LoadLevelByName(eGameState.gamestate_perfmods));
+		Fresh.WaitForScreen<RRVehicleUpgradeController>("upgrade_vehicle");
+		string[] stages = { "UIEnginePanel/2_EXHAUST", "UIEnginePanel/3_ECU_MODULE", "UIDrivetrainPanel/2_LUBRICANTS", "UIDrivetrainPanel/3_TRANSMISSION" };
+		foreach (string stage in stages)
+		{
+			Fresh.Tap(stage.StartsWith("UIEngine") ? "UIEngineBtn" : "UIDrivetrainBtn");
+			Fresh.Tap(stage + "/STAGE_1/STAGE");
+			Fresh.Tap("UIPopupPanel/UIButtonLayer/UIYesBtn");
+		}
+		Assert.Equal(5000 - 2 * 500 - 2 * 400, GameManager.Instance.Player.Money);
+	}
+
+	[Fact]
+	public void TheCarRacesOnItsFiguresAndTheStagesBoughtRaiseItsTopSpeed()
+	{
+		int[] topSpeeds = new int[2];
+		for (int i = 0; i < 2; i++)
+		{
+			StartRunning(ePlayMode.playmode_career, null, i == 0 ? null : BuyTopSpeedStages);
+			DriveOff();
+			Hold(KeyCode.UpArrow, 15f);
+			topSpeeds[i] = Car.topSpeed;
+		}
+		// On no figures every car topped out at 30 m/s (108 km/h).
+		Assert.True(topSpeeds[0] > 108);
+		Assert.True(topSpeeds[1] > topSpeeds[0]);
 	}
 
 	[Fact]
