@@ -286,7 +286,8 @@ public class carController : carBase
 
 	/// <summary>
 	/// Progress, off the track and the wrong way, from the car's place between the last checkpoint
-	/// passed (or the start) and the next; passing the last checkpoint finishes the race.
+	/// passed (or the start) and the next; passing the last checkpoint finishes the race. The track
+	/// runs on along that line behind the last checkpoint, where a spawn point may put the car back.
 	/// </summary>
 	void UpdateTrackPosition()
 	{
@@ -311,9 +312,9 @@ public class carController : carBase
 		Vector3 from = m_nextCheckPoint == 0 ? m_startPosition : checkPoints[m_nextCheckPoint - 1].transform.position;
 		Vector3 segment = Vector3.Scale(next.transform.position - from, new Vector3(1f, 0f, 1f));
 		Vector3 offset = Vector3.Scale(position - from, new Vector3(1f, 0f, 1f));
-		float along = Mathf.Clamp(Vector3.Dot(offset, segment.normalized), 0f, segment.magnitude);
+		float along = Vector3.Dot(offset, segment.normalized);
 		float aside = (offset - segment.normalized * along).magnitude;
-		m_hud.ProgressPercent = Mathf.FloorToInt(100f * (m_nextCheckPoint + along / segment.magnitude) / checkPoints.Count);
+		m_hud.ProgressPercent = Mathf.FloorToInt(100f * (m_nextCheckPoint + Mathf.Clamp01(along / segment.magnitude)) / checkPoints.Count);
 
 		bool isOffTrack = aside > next.m_halfWidth;
 		if (isOffTrack && !m_isOffTrack)

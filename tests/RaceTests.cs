@@ -333,23 +333,28 @@ public partial class RaceTests
 		Assert.True(ksConstManager.Session.STAT.RACE_TIME > 20);
 	}
 
+	// Off the road to the left after the first checkpoint, the car is put back at the nearest spawn
+	// point, behind that checkpoint: back on the road, it drives on.
 	[Fact]
 	public void LeavingTheTrackCountsOnceAndPutsTheCarBackAndTheWrongWayBreaksTheCombo()
 	{
 		StartRunning();
 		DriveOff();
 		EngineHost.HoldKey(KeyCode.UpArrow, true);
-		Hold(KeyCode.RightArrow, 1.2f);
-		Fresh.RunUntil(() => Car.transform.position.x > 40f, 5);
+		Fresh.RunUntil(() => Car.transform.position.z > 260f, 5);
+		Hold(KeyCode.LeftArrow, 1.2f);
+		Fresh.RunUntil(() => Car.transform.position.x < -40f, 5);
 		EngineHost.Frames(2);
 		Assert.Equal(1, Car.offtrackCount);
 		EngineHost.HoldKey(KeyCode.UpArrow, false);
-		Fresh.RunUntil(() => Car.transform.position.x == 0f, 5);
+		Fresh.RunUntil(() => Car.transform.position.x == 0f, 8);
+		Assert.Equal(0f, Car.transform.position.z);
+		Hold(KeyCode.UpArrow, 12f);
+		Assert.True(Car.transform.position.z > 500f);
+		Assert.Equal(Mathf.FloorToInt(100f * Car.transform.position.z / 2000f) + "%", Text("HUD_TEXTS/TEXT_PROGRESS"));
 		Assert.Equal(1, Car.offtrackCount);
-		Assert.Contains(Car.transform.position.z, new[] { 0f, 750f, 1500f });
 
 		// A combo under way, then backing: the wrong way breaks it.
-		DriveOff();
 		Drift();
 		Hold(KeyCode.DownArrow, 2f);
 		EngineHost.Seconds(2.5f);
