@@ -69,18 +69,19 @@ public static class SceneTable
 	}
 
 	// The tracks' art and layout are absent; every track has this one: a straight road north from
-	// the start, checkpoints every 250 m to the finish at 2 km, spawn points on it, replay cameras, and the
+	// the start, 80 m wide, checkpoints every 250 m to the finish at 2 km, spawn points on it, replay cameras, and the
 	// environment with its sections (each with its scenery, its ground and wall colliders on the
-	// environment layer 10); two dynamic objects, two crowds with their sound, a reverb zone's
-	// triggers (layer 19) and the minimap's corners.
+	// environment layer 10: the road's ground, 700 m of it from 50 m behind the section, and a wall
+	// along the road's right edge; its left edge is open); two dynamic objects (1 m boxes), two crowds
+	// with their sound, a reverb zone's triggers across the road (layer 19) and the minimap's corners.
 	static void BuildTrack()
 	{
-		Place("dynamic_01", 3f, 120f, typeof(Rigidbody));
-		Place("dynamic_02", -3f, 300f, typeof(Rigidbody));
+		Box(Place("dynamic_01", 3f, 120f, typeof(Rigidbody), typeof(Collider)), 1f, 1f, false);
+		Box(Place("dynamic_02", -3f, 300f, typeof(Rigidbody), typeof(Collider)), 1f, 1f, false);
 		Place("crowd_01", -15f, 200f, typeof(MeshRenderer), typeof(AudioSource), typeof(setVolumeEffect));
 		Place("crowd_02", 15f, 1000f, typeof(MeshRenderer), typeof(AudioSource), typeof(setVolumeEffect));
-		Place("rev_on", 0f, 900f, typeof(Collider)).layer = 19;
-		Place("rev_off", 0f, 1100f, typeof(Collider)).layer = 19;
+		Box(Place("rev_on", 0f, 900f, typeof(Collider)), 80f, 1f, true).layer = 19;
+		Box(Place("rev_off", 0f, 1100f, typeof(Collider)), 80f, 1f, true).layer = 19;
 		Place("locator_nw", -1100f, 2100f);
 		Place("locator_se", 1100f, -100f);
 		Place("startposition_1", 0f, 0f);
@@ -98,9 +99,20 @@ public static class SceneTable
 			GameObject section = Place(string.Format("section_{0:D2}", i), 0f, 700f * (i - 1));
 			section.transform.parent = environment.transform;
 			Place("scenery", 0f, 700f * (i - 1)).transform.parent = section.transform;
-			Place(string.Format("ground_{0:D4}_col", i), 0f, 700f * (i - 1), typeof(MeshCollider)).layer = 10;
-			Place(string.Format("wall_{0:D4}_col", i), 0f, 700f * (i - 1), typeof(MeshCollider)).layer = 10;
+			GameObject ground = Box(Place(string.Format("ground_{0:D4}_col", i), 0f, 700f * i - 400f, typeof(MeshCollider)), 80f, 700f, false);
+			ground.transform.position += Vector3.down;
+			ground.layer = 10;
+			Box(Place(string.Format("wall_{0:D4}_col", i), 40.5f, 700f * i - 400f, typeof(MeshCollider)), 1f, 700f, false).layer = 10;
 		}
+	}
+
+	// The object's collider: a box this wide and long, 2 m high.
+	static GameObject Box(GameObject go, float width, float length, bool isTrigger)
+	{
+		Collider box = go.GetComponent<Collider>();
+		box.size = new Vector3(width, 2f, length);
+		box.isTrigger = isTrigger;
+		return go;
 	}
 
 	static GameObject Place(string name, float x, float z, params Type[] components)

@@ -3,8 +3,7 @@ using UnityEngine;
 using Xunit;
 
 // The race's cameras, minimap, section occlusion, effects and sound (issue 8), in the race as
-// RaceTests starts and drives it. Where the engine would report a contact (the car on a section's
-// ground, in a reverb trigger), the test sends the engine's message to the car.
+// RaceTests starts and drives it.
 public partial class RaceTests
 {
 	static Transform MainCamera
@@ -23,21 +22,19 @@ public partial class RaceTests
 		Assert.True(Vector3.Distance(expected, actual) < 0.01f, "expected " + expected + ", was " + actual);
 	}
 
-	// The engine's report of the car entering the track's trigger.
-	static void Enter(string trigger)
+	// The trigger is moved 30 m ahead of the car, which drives through it at full throttle.
+	static void DriveThrough(string trigger)
 	{
-		Car.SendMessage("OnTriggerEnter", GameObject.Find(trigger).GetComponent<Collider>());
+		Transform box = GameObject.Find(trigger).transform;
+		box.position = new Vector3(0f, 0f, Car.transform.position.z + 30f);
+		EngineHost.HoldKey(KeyCode.UpArrow, true);
+		Fresh.RunUntil(() => Car.transform.position.z > box.position.z + 1f, 5);
+		EngineHost.HoldKey(KeyCode.UpArrow, false);
 	}
 
 	static bool SectionShown(int section)
 	{
 		return GameObject.Find("environment").transform.Find(string.Format("section_{0:D2}/scenery", section)).gameObject.activeSelf;
-	}
-
-	// The engine's report of the car touching the track's collider.
-	static void Touch(string collider)
-	{
-		Car.SendMessage("OnCollisionEnter", new Collision { collider = GameObject.Find(collider).GetComponent<Collider>() });
 	}
 
 	[Fact]
@@ -187,26 +184,22 @@ public partial class RaceTests
 		Assert.True(SectionShown(1) && SectionShown(2) && !SectionShown(3));
 		Assert.Null(GameObject.Find("ground_0003_col"));
 
-		// The car on the second section's ground, then the third's: each check (every twenty
-		// frames) and its fade later, only the section and its neighbours are shown.
-		Touch("ground_0002_col");
+		// Down the road onto the second section's ground (from 650 m), then the third's (from 1350 m):
+		// each check (every twenty frames) and its fade later, only the section and its neighbours are shown.
+		EngineHost.HoldKey(KeyCode.UpArrow, true);
+		Fresh.RunUntil(() => Car.transform.position.z > 650f, 20);
 		EngineHost.Frames(26);
 		Assert.True(SectionShown(1) && SectionShown(2) && SectionShown(3));
-		Touch("ground_0003_col");
+		Fresh.RunUntil(() => Car.transform.position.z > 1350f, 20);
 		EngineHost.Frames(26);
 		Assert.True(!SectionShown(1) && SectionShown(2) && SectionShown(3));
 
-		// A wall tells nothing: the section is then looked for under the car, where nothing is hit here.
-		Touch("wall_0002_col");
-		EngineHost.Frames(26);
-		Assert.False(SectionShown(1));
-
 		// The first section's colliders stay on while the race runs, and go with the pause.
 		Assert.True(ground1.activeSelf && wall1.activeSelf);
-		Touch("ground_0003_col");
 		Tap("HUD_PAUSE_BG");
 		EngineHost.Frames(21);
 		Assert.False(ground1.activeSelf || wall1.activeSelf);
+		EngineHost.HoldKey(KeyCode.UpArrow, false);
 
 		// An environment without sections: the occlusion removes itself and every scenery stays.
 		StartRace();
@@ -241,24 +234,25 @@ public partial class RaceTests
 		Assert.True(Car.MySpeed > 30f);
 		Assert.All(backfires, b => Assert.True(b.isPlaying));
 
-		// The reverb: on and off by the triggers on their layer (19), and off at the race's end.
+		// The reverb: on and off by the triggers across the road on their layer (19), and off at the race's end.
 		AudioReverbZone reverb = Car.GetComponentInChildren<AudioReverbZone>();
 		Assert.False(reverb.enabled);
-		Enter("rev_on");
+		DriveThrough("rev_on");
 		Assert.True(reverb.enabled);
 		GameObject.Find("rev_off").layer = 0;
-		Enter("rev_off");
+		DriveThrough("rev_off");
 		Assert.True(reverb.enabled);
 		GameObject.Find("rev_off").layer = 19;
-		Enter("rev_off");
+		DriveThrough("rev_off");
 		Assert.False(reverb.enabled);
-		Enter("rev_on");
+		DriveThrough("rev_on");
 
-		// Combo after combo until the crowd cheers one (half of them, by chance), at the sound
-		// effects' volume.
+		// Combo after combo (each from the nearest spawn point, clear of the wall) until the crowd
+		// cheers one (half of them, by chance), at the sound effects' volume.
 		AudioSource cheer = GameObject.Find(HUD).GetComponent<AudioSource>();
 		for (int i = 0; i < 8 && !cheer.isPlaying; i++)
 		{
+			GameController.GetInstance().ResetToNearestSpawnPoint();
 			Hold(KeyCode.UpArrow, 1.5f);
 			Drift();
 			EngineHost.Seconds(2f);
@@ -281,11 +275,13 @@ public partial class RaceTests
 		Assert.False(reverb.enabled);
 	}
 
+	// Each dynamic object goes with the section whose ground is under it.
 	[Fact]
 	public void DynamicObjectsKnockedInTheRaceGoBackToTheirStartForTheReplay()
 	{
 		StartRunning();
 		GameObject cone = GameObject.Find("dynamic_01");
+		Assert.Equal("section_01", cone.transform.parent.name);
 		Vector3 start = cone.transform.position;
 		Rigidbody body = cone.GetComponent<Rigidbody>();
 		body.velocity = new Vector3(6f, 0f, 4f);

@@ -186,12 +186,15 @@ public partial class RaceTests
 		Assert.True(Combo.LongestDrift > 0.5f);
 		Assert.Equal(points.ToString("N0"), Text("HUD_TEXTS/TEXT_TOTAL_SCORE"));
 
+		// The next drift ends in the wall along the road's right edge: the car stops, damaged by the
+		// impact's speed.
 		Hold(KeyCode.UpArrow, 1f);
 		Drift();
-		Car.SendMessage("OnCollisionEnter", new Collision { relativeVelocity = new Vector3(0f, 0f, 20f) });
 		EngineHost.Seconds(2.5f);
 		Assert.Equal(points, Combo.TotalPoints);
-		Assert.Equal(0.08f, Car.Damage, 3);
+		Assert.Equal("wall_0001_col", Car.lastCollider.name);
+		Assert.True(Car.v3ImpactVelocity.magnitude > 10f && Car.MySpeed == 0f);
+		Assert.Equal(Car.v3ImpactVelocity.magnitude * 0.004f, Car.Damage, 3);
 		Assert.False(Hud("HUD_COMBO/TEXT_DRIFT").activeInHierarchy);
 	}
 
@@ -276,14 +279,18 @@ public partial class RaceTests
 		DriveOff();
 		Drift();
 		EngineHost.Seconds(2.5f);
-		Car.SendMessage("OnCollisionEnter", new Collision { relativeVelocity = new Vector3(0f, 0f, 25f) });
+		// Into the wall, then backing away from it.
+		EngineHost.HoldKey(KeyCode.UpArrow, true);
+		Hold(KeyCode.RightArrow, 2f);
+		EngineHost.HoldKey(KeyCode.UpArrow, false);
 		Hold(KeyCode.DownArrow, 4f);
 		Fresh.RunUntil(() => State == GameState.GameFinished, 125);
 		Assert.Equal("0:00", Text("HUD_TEXTS/TEXT_TIMER"));
 		Assert.True(ksConstManager.Session.IS_TIME_UP);
 		Assert.Equal(0, ksConstManager.Session.STAT.TIME_LEFT);
 		Assert.Equal(120, ksConstManager.Session.STAT.RACE_TIME);
-		Assert.Equal(10, ksConstManager.Session.STAT.VEHCLE_DMG);
+		Assert.True(Car.Damage > 0.01f);
+		Assert.Equal((int)(Car.Damage * 100), ksConstManager.Session.STAT.VEHCLE_DMG);
 		Assert.True(ksConstManager.Session.STAT.BEST_COMBO > 0 && ksConstManager.Session.STAT.BEST_COMBO == Combo.BestCombo);
 		Assert.True(ksConstManager.Session.STAT.LONGEST_DRIFT > 0 && ksConstManager.Session.STAT.TOTAL_DRIFT_LEN >= ksConstManager.Session.STAT.LONGEST_DRIFT);
 		Assert.Equal(Car.topSpeed, ksConstManager.Session.STAT.TOP_SPEED);
