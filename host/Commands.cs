@@ -1,6 +1,6 @@
 /*
  * The host's commands, one a line: tap <control name or path>, key <KeyCode>,
- * hold <KeyCode> <seconds>, wait <seconds>, look, quit.
+ * hold <KeyCode>[+<KeyCode>...] <seconds>, wait <seconds>, look, quit.
  */
 using System;
 using System.Globalization;
@@ -45,10 +45,10 @@ public static class Commands
 				break;
 			case "hold":
 				string[] hold = arg.Split(' ');
-				KeyCode key = ParseKey(hold[0]);
-				EngineHost.HoldKey(key, true);
+				KeyCode[] keys = Array.ConvertAll(hold[0].Split('+'), ParseKey);
+				Array.ForEach(keys, key => EngineHost.HoldKey(key, true));
 				EngineHost.Seconds(ParseSeconds(hold[1]));
-				EngineHost.HoldKey(key, false);
+				Array.ForEach(keys, key => EngineHost.HoldKey(key, false));
 				EngineHost.Frames(2);
 				break;
 			case "wait":
