@@ -223,12 +223,15 @@ public partial class RaceTests
 		Assert.True(Combo.LongestDrift > 0.5f);
 		Assert.Equal(points.ToString("N0"), Text("HUD_TEXTS/TEXT_TOTAL_SCORE"));
 
+		// The next drift ends in the wall along the road's right edge: the car stops, damaged by the
+		// impact's speed.
 		Hold(KeyCode.UpArrow, 1f);
 		Drift();
-		Car.SendMessage("OnCollisionEnter", new Collision { relativeVelocity = new Vector3(0f, 0f, 20f) });
 		EngineHost.Seconds(2.5f);
 		Assert.Equal(points, Combo.TotalPoints);
-		Assert.Equal(0.08f, Car.Damage, 3);
+		Assert.Equal("wall_0001_col", Car.lastCollider.name);
+		Assert.True(Car.v3ImpactVelocity.magnitude > 10f && Car.MySpeed == 0f);
+		Assert.Equal(Car.v3ImpactVelocity.magnitude * 0.004f, Car.Damage, 3);
 		Assert.False(Hud("HUD_COMBO/TEXT_DRIFT").activeInHierarchy);
 	}
 
@@ -313,14 +316,18 @@ public partial class RaceTests
 		DriveOff();
 		Drift();
 		EngineHost.Seconds(2.5f);
-		Car.SendMessage("OnCollisionEnter", new Collision { relativeVelocity = new Vector3(0f, 0f, 25f) });
+		// Into the wall, then backing away from it.
+		EngineHost.HoldKey(KeyCode.UpArrow, true);
+		Hold(KeyCode.RightArrow, 2f);
+		EngineHost.HoldKey(KeyCode.UpArrow, false);
 		Hold(KeyCode.DownArrow, 4f);
 		Fresh.RunUntil(() => State == GameState.GameFinished, 125);
 		Assert.Equal("0:00", Text("HUD_TEXTS/TEXT_TIMER"));
 		Assert.True(ksConstManager.Session.IS_TIME_UP);
 		Assert.Equal(0, ksConstManager.Session.STAT.TIME_LEFT);
 		Assert.Equal(120, ksConstManager.Session.STAT.RACE_TIME);
-		Assert.Equal(10, ksConstManager.Session.STAT.VEHCLE_DMG);
+		Assert.True(Car.Damage > 0.01f);
+		Assert.Equal((int)(Car.Damage * 100), ksConstManager.Session.STAT.VEHCLE_DMG);
 		Assert.True(ksConstManager.Session.STAT.BEST_COMBO > 0 && ksConstManager.Session.STAT.BEST_COMBO == Combo.BestCombo);
 		Assert.True(ksConstManager.Session.STAT.LONGEST_DRIFT > 0 && ksConstManager.Session.STAT.TOTAL_DRIFT_LEN >= ksConstManager.Session.STAT.LONGEST_DRIFT);
 		Assert.Equal(Car.topSpeed, ksConstManager.Session.STAT.TOP_SPEED);
@@ -370,23 +377,28 @@ public partial class RaceTests
 		Assert.True(ksConstManager.Session.STAT.RACE_TIME > 20);
 	}
 
+	// Off the road to the left after the first checkpoint, the car is put back at the nearest spawn
+	// point, behind that checkpoint: back on the road, it drives on.
 	[Fact]
 	public void LeavingTheTrackCountsOnceAndPutsTheCarBackAndTheWrongWayBreaksTheCombo()
 	{
 		StartRunning();
 		DriveOff();
 		EngineHost.HoldKey(KeyCode.UpArrow, true);
-		Hold(KeyCode.RightArrow, 1.2f);
-		Fresh.RunUntil(() => Car.transform.position.x > 40f, 5);
+		Fresh.RunUntil(() => Car.transform.position.z > 260f, 5);
+		Hold(KeyCode.LeftArrow, 1.2f);
+		Fresh.RunUntil(() => Car.transform.position.x < -40f, 5);
 		EngineHost.Frames(2);
 		Assert.Equal(1, Car.offtrackCount);
 		EngineHost.HoldKey(KeyCode.UpArrow, false);
-		Fresh.RunUntil(() => Car.transform.position.x == 0f, 5);
+		Fresh.RunUntil(() => Car.transform.position.x == 0f, 8);
+		Assert.Equal(0f, Car.transform.position.z);
+		Hold(KeyCode.UpArrow, 12f);
+		Assert.True(Car.transform.position.z > 500f);
+		Assert.Equal(Mathf.FloorToInt(100f * Car.transform.position.z / 2000f) + "%", Text("HUD_TEXTS/TEXT_PROGRESS"));
 		Assert.Equal(1, Car.offtrackCount);
-		Assert.Contains(Car.transform.position.z, new[] { 0f, 750f, 1500f });
 
 		// A combo under way, then backing: the wrong way breaks it.
-		DriveOff();
 		Drift();
 		Hold(KeyCode.DownArrow, 2f);
 		EngineHost.Seconds(2.5f);
