@@ -188,7 +188,7 @@ public partial class RaceTests
 		// Tilt steering and automatic acceleration: the car goes off by itself and turns with the device.
 		StartRunning(ePlayMode.playmode_career, () => GAME_SETTINGS.ControlType = eControlType.autoaccel);
 		EngineHost.SetAcceleration(new Vector3(0.3f, 0f, -1f));
-		EngineHost.Seconds(2f);
+		EngineHost.Seconds(1f);
 		Assert.Equal(0.6f, Car.Steer, 3);
 		Assert.True(Car.MySpeed > 20f && Car.transform.position.x > 1f);
 
