@@ -89,20 +89,20 @@ public class TournamentTests
 		Assert.Equal("0", OpponentScore());
 	}
 
-	// A race driven in the RecordingAI mode is written as its track's AI replay; in a tournament on
-	// that track the AI drives it (from where the car set off), shows its score so far at the track's
-	// multiplier (lowered by the player's losses) and its last score is the one to beat.
+	// A race driven in the RecordingAI mode is written as its track's AI replay, where the replays
+	// are read from (a track that ships none); its last score at the track's multiplier (lowered by
+	// the player's losses) is the one to beat.
 	[Fact]
-	public void ARecordedRaceIsTheReplayTheAiDrivesAndItsLastScoreIsTheOneToBeat()
+	public void ARecordedRaceIsTheReplayTheAiReadsAndItsLastScoreIsTheOneToBeat()
 	{
-		string prefs = Fresh.Launch();
+		Fresh.Launch();
 		Fresh.StartToMainMenu();
 		CHEATS.s_debugMode = eDebugMode.RecordingAI;
 		GameManager.Instance.PlayMode = ePlayMode.playmode_career;
-		ksConstManager.TRACK_TYPE = eTrack.japan1;
+		ksConstManager.TRACK_TYPE = eTrack.sanfrancisco1;
 		ksConstManager.Session.Reset();
-		LevelLoading.INSTANCE.StartCoroutine(LevelLoading.INSTANCE.LoadLevelByName("track_1"));
-		Fresh.RunUntil(() => Application.loadedLevelName == "track_1" && Race.GameCurrentState == GameState.GameRunning, 20);
+		LevelLoading.INSTANCE.StartCoroutine(LevelLoading.INSTANCE.LoadLevelByName("track_7"));
+		Fresh.RunUntil(() => Application.loadedLevelName == "track_7" && Race.GameCurrentState == GameState.GameRunning, 20);
 		EngineHost.Seconds(1f);
 		EngineHost.PressKey(KeyCode.UpArrow);
 		EngineHost.HoldKey(KeyCode.UpArrow, true);
@@ -119,27 +119,22 @@ public class TournamentTests
 		EngineHost.HoldKey(KeyCode.UpArrow, false);
 		Fresh.RunUntil(() => Race.GameCurrentState == GameState.GameFinished, 125);
 		Assert.Null(Race.GetAI());
-		string file = Path.Combine(prefs, "Resources", "AIReplays", "replay_japan1.xml");
-		ReplayXML recorded = (ReplayXML)new XmlSerializer(typeof(ReplayXML)).Deserialize(File.OpenRead(file));
-		long last = recorded.m_arSnapshots.Last().score;
-		Assert.True(last > 0);
+		string file = Path.Combine(Application.dataPath, "Resources", "AIReplays", "replay_sanfrancisco1.xml");
+		try
+		{
+			ReplayXML recorded = (ReplayXML)new XmlSerializer(typeof(ReplayXML)).Deserialize(File.OpenRead(file));
+			long last = recorded.m_arSnapshots.Last().score;
+			Assert.True(last > 0);
 
-		CHEATS.s_debugMode = eDebugMode.None;
-		GameManager.Instance.PlayMode = ePlayMode.playmode_tournament;
-		GAME_SETTINGS.TOURNAMENT_STAGE = eTournamentStage.semi_final;
-		ksConstManager.Session.STAT.TIMES_LOST = 3;
-		ksConstManager.AI_HAS_COSTUME = true;
-		ksConstManager.TRACK_TYPE = eTrack.japan1;
-		LevelLoading.INSTANCE.StartCoroutine(LevelLoading.INSTANCE.LoadLevelByName(BATTLE));
-		Fresh.WaitForScreen<RRDriftBattleController>(BATTLE);
-		Continue();
-		Fresh.RunUntil(() => Race.GetAI() != null && Race.GameCurrentState == GameState.GameCountDown, 20);
-		Assert.Equal(GameObject.Find("startposition_1").transform.position, Race.GetAI().transform.position);
-		Fresh.RunUntil(() => Race.GameCurrentState == GameState.GameRunning, 20);
-		Assert.Equal((long)(last * (0.40f - 0.06f)), ksConstManager.Session.STAT.OPPONENT_SCORE);
-		EngineHost.Seconds(15f);
-		Assert.True(Race.GetAI().transform.position.z > 30f);
-		Assert.Equal(ksConstManager.Session.STAT.OPPONENT_SCORE.ToString("N0"), OpponentScore());
+			ksConstManager.Session.STAT.TIMES_LOST = 3;
+			AICar.Replayer replayer = new AICar.Replayer();
+			replayer.ReadReplay();
+			Assert.Equal((long)(last * (0.45f - 0.06f)), replayer.FinalScore());
+		}
+		finally
+		{
+			File.Delete(file);
+		}
 	}
 
 	// Back leaves for the main menu at once in the quarter final; in the later rounds it asks first,

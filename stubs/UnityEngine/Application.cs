@@ -41,8 +41,8 @@ namespace UnityEngine
         public static bool isWebPlayer { get { return false; } }
         public static string version { get { return "1.0"; } }
         public static string persistentDataPath { get { return EngineHost.PrefsFolder; } }
-        /// <summary>The project's assets folder: here the game's data folder too.</summary>
-        public static string dataPath { get { return EngineHost.PrefsFolder; } }
+        /// <summary>The game's data folder: the program's own folder, where the build copies src/Resources.</summary>
+        public static string dataPath { get { return System.AppContext.BaseDirectory.TrimEnd(System.IO.Path.DirectorySeparatorChar); } }
         public static string loadedLevelName { get { return s_loadedLevelName; } }
 
         /// <summary>Takes effect at the end of the frame.</summary>

@@ -1,6 +1,7 @@
 // Stands in for the engine's asset loading (Resources, AssetBundle, WWW, WWWForm) and asset
-// types (AudioClip, Texture, Texture2D, Material, Shader, TextAsset). The game's assets are absent:
-// prefabs load as placeholder GameObjects, other assets as blank instances, text as missing.
+// types (AudioClip, Texture, Texture2D, Material, Shader, TextAsset). The game's art is absent:
+// prefabs load as placeholder GameObjects, other assets as blank instances; its text data ships in
+// src/Resources.
 using System;
 using System.Collections.Generic;
 
@@ -35,8 +36,8 @@ namespace UnityEngine
 
         /// <summary>
         /// A placeholder prefab for GameObject (or no type); the prefab's component for a component
-        /// type; for TextAsset the file path + ".xml" under Application.dataPath/Resources if one was
-        /// written there, else null (the game's text data is absent); else a blank asset of the type.
+        /// type; for TextAsset the file of that path (with any extension) under Application.dataPath/Resources,
+        /// else null; else a blank asset of the type.
         /// </summary>
         public static Object Load(string path, Type systemTypeInstance)
         {
@@ -46,7 +47,7 @@ namespace UnityEngine
             if (typeof(Component).IsAssignableFrom(type))
                 return Prefab(path).GetComponent(type);
             if (type == typeof(TextAsset))
-                return TextAsset.FromFile(System.IO.Path.Combine(Application.dataPath, "Resources", path + ".xml"));
+                return TextAsset.FromFile(System.IO.Path.Combine(Application.dataPath, "Resources", path));
             if (type == typeof(Texture))
                 type = typeof(Texture2D);
             if (type.IsAbstract || !typeof(Object).IsAssignableFrom(type))
@@ -149,9 +150,12 @@ namespace UnityEngine
     {
         string m_text = string.Empty;
 
-        internal static TextAsset FromFile(string file)
+        /// <summary>The text file at that path with any extension (.txt, .xml, ...), as the engine imports them.</summary>
+        internal static TextAsset FromFile(string path)
         {
-            return System.IO.File.Exists(file) ? new TextAsset { m_text = System.IO.File.ReadAllText(file) } : null;
+            string folder = System.IO.Path.GetDirectoryName(path);
+            string[] files = System.IO.Directory.Exists(folder) ? System.IO.Directory.GetFiles(folder, System.IO.Path.GetFileName(path) + ".*") : new string[0];
+            return files.Length > 0 ? new TextAsset { m_text = System.IO.File.ReadAllText(files[0]) } : null;
         }
 
         public string text { get { return m_text; } }
