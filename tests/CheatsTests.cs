@@ -176,7 +176,7 @@ public class CheatsTests
 		Fresh.StartTo(ksConstManager.MAIN_MENU);
 		player = GameManager.Instance.Player;
 		Assert.Equal(PlayerProfile.BASE_MONEY, player.Money);
-		Assert.Equal("DEFAULT_PLAYER_NAME", player.Name);
+		Assert.Equal("PLAYER", player.Name);
 	}
 
 	[Fact]

@@ -85,10 +85,11 @@ public static class Fresh
 		RunUntil(() => Application.loadedLevelName == scene, maxSeconds);
 	}
 
-	/// <summary>Starts past the tutorial to the main menu and closes the day's reward popup there.</summary>
+	/// <summary>Starts past the tutorial and the name prompt to the main menu and closes the day's reward popup there.</summary>
 	public static void StartToMainMenu()
 	{
 		GAME_SETTINGS.ShowTutorial = 1;
+		GAME_SETTINGS.HasShownCreateProfilePopup = true;
 		StartTo(ksConstManager.MAIN_MENU);
 		RunUntil(() => PopUpController.INSTANCE.IsPopupActive(), 1);
 		PopUpController.INSTANCE.OnDone();

@@ -91,6 +91,7 @@ public class LeaderboardsTests
 	{
 		Fresh.Launch();
 		Fresh.StartToMainMenu();
+		GameManager.Instance.Player.Name = "DRIFTKINGOFTHEHILLS";
 		string me = GameManager.Instance.Player.Name;
 		ksConstManager.Session.STAT.RACE_TIME = 80;
 		ksConstManager.Session.RECORD.TOTAL_SCORE = 2000000;

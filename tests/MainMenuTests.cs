@@ -18,8 +18,13 @@ public class MainMenuTests
 		return StartMenu(true);
 	}
 
+	// Closing the day's reward, the first run's name prompt is passed over as answered before.
 	static RRMainMenuController StartMenu(bool closeDailyReward)
 	{
+		if (closeDailyReward)
+		{
+			GAME_SETTINGS.HasShownCreateProfilePopup = true;
+		}
 		Fresh.StartTo(ksConstManager.MAIN_MENU);
 		RRMainMenuController menu = Object.FindObjectOfType<RRMainMenuController>();
 		Fresh.RunUntil(() => menu.isInit, 1);
@@ -237,18 +242,16 @@ public class MainMenuTests
 		}
 		else
 		{
-			// On to the next start-up popup: the day's reward.
-			Assert.Equal("DAILY_REWARD_TITLE", Text(POPUP + "UITextLayer/UITextTitle"));
+			// On to the next start-up popup: the name, as the default one is not valid.
+			Assert.Equal("PROFILE_NAME_TITLE", Text(INPUT + "UITextLayer/UITextTitle"));
 		}
 	}
 
-	// A profile from an earlier run whose language named the player PLAYER, not a valid name.
+	// The first run past the tutorial: the default name, PLAYER, is not a valid one.
 	static void StartWithUnnamedProfile()
 	{
 		Fresh.Launch();
 		GAME_SETTINGS.ShowTutorial = 1;
-		PlayerPrefsExt.SetInt(ksConstManager.KEY_APP_RUN_COUNT, 1);
-		PlayerPrefsExt.SetString(ksConstManager.KEY_PROFILE_NAME, "PLAYER");
 		StartMenu(false);
 		Assert.Equal("PROFILE_NAME_TITLE", Text(INPUT + "UITextLayer/UITextTitle"));
 		EngineHost.Frame();
@@ -311,6 +314,7 @@ public class MainMenuTests
 		Fresh.Launch();
 		GAME_SETTINGS.ShowTutorial = 1;
 		RRMediation.RRMediationController.PendingReward = 700;
+		GAME_SETTINGS.HasShownCreateProfilePopup = true;
 		StartMenu(false);
 		int money = GameManager.Instance.Player.Money;
 		Fresh.Tap(POPUP + "UIButtonLayer/UICloseBtn");

@@ -183,7 +183,7 @@ public class MultiplayerTests
 		Assert.Equal(eTrack.japan1, ksConstManager.TRACK_TYPE);
 		Assert.Equal(eMMType.online, ksConstManager.MM_TYPE);
 		Assert.Equal("The Lobby", SmartFoxConnection.Connection.LastJoinedRoom.Name);
-		Assert.Contains("extension request host_game {private=False, host_id=DEFAULT_PLAYER_NAME}", log);
+		Assert.Contains("extension request host_game {private=False, host_id=PLAYER}", log);
 		Assert.Equal("TEXT_PLEASE_WAIT", Text(POPUP + "UITextLayer/UITextTitle"));
 		Assert.True(PopupShown("MM_LOOKING_OPPONENT\n\n20"));
 	}
@@ -240,7 +240,7 @@ public class MultiplayerTests
 		string log = Fresh.Logged(() => PairIn("game_HOSTNAME"));
 		Assert.Equal(GameKitSessionMode.Client, ksConstManager.SESSION_MODE);
 		Assert.Contains("extension request sendUserInfo {payload={", log);
-		Assert.Contains("\"name\":\"DEFAULT_PLAYER_NAME\"", log);
+		Assert.Contains("\"name\":\"PLAYER\"", log);
 
 		Reply("userinfo", 99, RIVAL);
 		Assert.Equal("RIVAL", ConnectionManager.INSTANCE.RemotePlayerName);

@@ -10,7 +10,7 @@ public class ProfileTests
 		Fresh.StartTo("tutorial");
 		PlayerProfile player = GameManager.Instance.Player;
 		Assert.Equal(PlayerProfile.BASE_MONEY, player.Money);
-		Assert.Equal("DEFAULT_PLAYER_NAME", player.Name);
+		Assert.Equal("PLAYER", player.Name);
 		Assert.InRange(player.Progress, 0, 10);
 
 		player.Name = "drifter";

@@ -257,7 +257,6 @@ public class RaceResultTests
 	public void TheScoreIsSavedLocallyAndPostedToTheScoreServerAfterTheAutoSubmitQuestionAndTheName()
 	{
 		Start();
-		GameManager.Instance.Player.Name = "PLAYER";
 		Finish(150000);
 		Paid();
 		Tap(MEDAL_CLOSE);
@@ -290,6 +289,7 @@ public class RaceResultTests
 	public void OnlyAValidScoreOnlineIsPostedAndDecliningSubmitsNothing()
 	{
 		Start();
+		GameManager.Instance.Player.Name = "DRIFTER";
 		GAME_SETTINGS.LBAutoMode = eActiveState.enabled;
 		Finish(150000);
 		Paid();

@@ -65,7 +65,7 @@ public partial class RaceTests
 	}
 
 	// The first arrow press makes the keyboard the controller in use; then up to speed (about 45 mph).
-	static void DriveOff()
+	internal static void DriveOff()
 	{
 		EngineHost.PressKey(KeyCode.UpArrow);
 		EngineHost.Frames(3);
@@ -74,7 +74,7 @@ public partial class RaceTests
 
 	// At full throttle, a drift to the right (handbrake and full lock, then full lock alone), then
 	// one to the left, which brings the car back along the road.
-	static void Drift()
+	internal static void Drift()
 	{
 		EngineHost.HoldKey(KeyCode.UpArrow, true);
 		EngineHost.HoldKey(KeyCode.RightArrow, true);

@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Xml.Serialization;
@@ -47,9 +48,9 @@ public class TournamentTests
 		Fresh.RunUntil(() => Application.loadedLevelName == track, 3);
 	}
 
-	static string OpponentScore()
+	static long OpponentScore()
 	{
-		return GameObject.Find(HUD).transform.Find("HUD_TEXTS/TEXT_TOTAL_SCORE_OPPONENT").GetComponent<SpriteText>().Text;
+		return long.Parse(GameObject.Find(HUD).transform.Find("HUD_TEXTS/TEXT_TOTAL_SCORE_OPPONENT").GetComponent<SpriteText>().Text, NumberStyles.AllowThousands);
 	}
 
 	[Theory]
@@ -68,7 +69,9 @@ public class TournamentTests
 	}
 
 	// Continue: a fresh, valid session; the round's track with the AI car at the first start, the
-	// player at the second, the AI held still until the race runs.
+	// player at the second, the AI held still until the race runs. Then it drives the track's shipped
+	// replay up the road, the HUD showing its score so far; the replay's last score (the track's
+	// bronze points) at the track's multiplier is the one to beat.
 	[Fact]
 	public void ContinueResetsTheSessionAndLoadsTheRoundsTrackWithTheAiAtItsStart()
 	{
@@ -82,11 +85,43 @@ public class TournamentTests
 		Assert.Equal(GameObject.Find("startposition_1").transform.position, Race.GetAI().transform.position);
 		Assert.Equal(GameObject.Find("startposition_2").transform.position, Race.GetPlayer().transform.position);
 		Fresh.RunUntil(() => Race.GameCurrentState == GameState.GameRunning, 15);
-		EngineHost.Seconds(2f);
-		// No recording for this track: the AI stays at its start and scores nothing.
-		Assert.Equal(GameObject.Find("startposition_1").transform.position, Race.GetAI().transform.position);
-		Assert.Equal(0, ksConstManager.Session.STAT.OPPONENT_SCORE);
-		Assert.Equal("0", OpponentScore());
+		eTrack track = ksConstManager.TRACK_TYPE;
+		Assert.Equal((long)(RRTracksManager.GetTrackDiffSpec(track, eGameDifficulty.medium).m_bronzeCupPts * GAME_SETTINGS.GetAiCarScoreMultiplier(track, eGameDifficulty.medium)), ksConstManager.Session.STAT.OPPONENT_SCORE);
+		EngineHost.Seconds(6f);
+		float z = Race.GetAI().transform.position.z;
+		long score = OpponentScore();
+		EngineHost.Seconds(10f);
+		Assert.True(z > 0f && Race.GetAI().transform.position.z > z);
+		Assert.True(score > 0 && OpponentScore() > score);
+	}
+
+	// A round driven without a drift scores nothing and is lost, offering to try again; one with a
+	// drift on the way to the finish beats the quarter final's opponent and is won.
+	[Theory]
+	[InlineData(false)]
+	[InlineData(true)]
+	public void ARoundDrivenBadlyIsLostAndOneDrivenWellIsWon(bool drift)
+	{
+		OpenBattle(eTournamentStage.quater_final);
+		Continue();
+		Fresh.RunUntil(() => Race.GameCurrentState == GameState.GameRunning, 20);
+		RaceTests.DriveOff();
+		if (drift)
+		{
+			RaceTests.Drift();
+		}
+		EngineHost.HoldKey(KeyCode.UpArrow, true);
+		Fresh.RunUntil(() => Race.GameCurrentState == GameState.GameFinished, 60);
+		Fresh.RunUntil(() => Application.loadedLevelName == "race_results", 60);
+		Fresh.RunUntil(() => !ksConstManager.Session.VALID, 10);
+		if (Fresh.PopupText("UITextBody") == Language.Get("daily_reward_consumed").ToUpper())
+		{
+			Fresh.Tap("UIButtonLayer/UICloseBtn", seconds: 0.5f);
+		}
+		string body = drift ? string.Format(Language.Get("text_torunament_win"), 1) : Language.Get("text_tournament_lost");
+		Fresh.RunUntil(() => Fresh.PopupText("UITextBody") == body.ToUpper(), 10);
+		Assert.Equal(drift ? eTournamentStage.semi_final : eTournamentStage.quater_final, GAME_SETTINGS.TOURNAMENT_STAGE);
+		Assert.Equal(drift ? 0 : 1, ksConstManager.Session.STAT.TIMES_LOST);
 	}
 
 	// A race driven in the RecordingAI mode is written as its track's AI replay, where the replays
