@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Xml.Serialization;
@@ -47,9 +48,9 @@ public class TournamentTests
 		Fresh.RunUntil(() => Application.loadedLevelName == track, 3);
 	}
 
-	static string OpponentScore()
+	static long OpponentScore()
 	{
-		return GameObject.Find(HUD).transform.Find("HUD_TEXTS/TEXT_TOTAL_SCORE_OPPONENT").GetComponent<SpriteText>().Text;
+		return long.Parse(GameObject.Find(HUD).transform.Find("HUD_TEXTS/TEXT_TOTAL_SCORE_OPPONENT").GetComponent<SpriteText>().Text, NumberStyles.AllowThousands);
 	}
 
 	[Theory]
@@ -68,7 +69,9 @@ public class TournamentTests
 	}
 
 	// Continue: a fresh, valid session; the round's track with the AI car at the first start, the
-	// player at the second, the AI held still until the race runs.
+	// player at the second, the AI held still until the race runs. Then it drives the track's shipped
+	// replay up the road, the HUD showing its score so far; the replay's last score (the track's
+	// bronze points) at the track's multiplier is the one to beat.
 	[Fact]
 	public void ContinueResetsTheSessionAndLoadsTheRoundsTrackWithTheAiAtItsStart()
 	{
@@ -82,27 +85,59 @@ public class TournamentTests
 		Assert.Equal(GameObject.Find("startposition_1").transform.position, Race.GetAI().transform.position);
 		Assert.Equal(GameObject.Find("startposition_2").transform.position, Race.GetPlayer().transform.position);
 		Fresh.RunUntil(() => Race.GameCurrentState == GameState.GameRunning, 15);
-		EngineHost.Seconds(2f);
-		// No recording for this track: the AI stays at its start and scores nothing.
-		Assert.Equal(GameObject.Find("startposition_1").transform.position, Race.GetAI().transform.position);
-		Assert.Equal(0, ksConstManager.Session.STAT.OPPONENT_SCORE);
-		Assert.Equal("0", OpponentScore());
+		eTrack track = ksConstManager.TRACK_TYPE;
+		Assert.Equal((long)(RRTracksManager.GetTrackDiffSpec(track, eGameDifficulty.medium).m_bronzeCupPts * GAME_SETTINGS.GetAiCarScoreMultiplier(track, eGameDifficulty.medium)), ksConstManager.Session.STAT.OPPONENT_SCORE);
+		EngineHost.Seconds(6f);
+		float z = Race.GetAI().transform.position.z;
+		long score = OpponentScore();
+		EngineHost.Seconds(10f);
+		Assert.True(z > 0f && Race.GetAI().transform.position.z > z);
+		Assert.True(score > 0 && OpponentScore() > score);
 	}
 
-	// A race driven in the RecordingAI mode is written as its track's AI replay; in a tournament on
-	// that track the AI drives it (from where the car set off), shows its score so far at the track's
-	// multiplier (lowered by the player's losses) and its last score is the one to beat.
-	[Fact]
-	public void ARecordedRaceIsTheReplayTheAiDrivesAndItsLastScoreIsTheOneToBeat()
+	// A round driven without a drift scores nothing and is lost, offering to try again; one with a
+	// drift on the way to the finish beats the quarter final's opponent and is won.
+	[Theory]
+	[InlineData(false)]
+	[InlineData(true)]
+	public void ARoundDrivenBadlyIsLostAndOneDrivenWellIsWon(bool drift)
 	{
-		string prefs = Fresh.Launch();
+		OpenBattle(eTournamentStage.quater_final);
+		Continue();
+		Fresh.RunUntil(() => Race.GameCurrentState == GameState.GameRunning, 20);
+		RaceTests.DriveOff();
+		if (drift)
+		{
+			RaceTests.Drift();
+		}
+		EngineHost.HoldKey(KeyCode.UpArrow, true);
+		Fresh.RunUntil(() => Race.GameCurrentState == GameState.GameFinished, 60);
+		Fresh.RunUntil(() => Application.loadedLevelName == "race_results", 60);
+		Fresh.RunUntil(() => !ksConstManager.Session.VALID, 10);
+		if (Fresh.PopupText("UITextBody") == Language.Get("daily_reward_consumed").ToUpper())
+		{
+			Fresh.Tap("UIButtonLayer/UICloseBtn", seconds: 0.5f);
+		}
+		string body = drift ? string.Format(Language.Get("text_torunament_win"), 1) : Language.Get("text_tournament_lost");
+		Fresh.RunUntil(() => Fresh.PopupText("UITextBody") == body.ToUpper(), 10);
+		Assert.Equal(drift ? eTournamentStage.semi_final : eTournamentStage.quater_final, GAME_SETTINGS.TOURNAMENT_STAGE);
+		Assert.Equal(drift ? 0 : 1, ksConstManager.Session.STAT.TIMES_LOST);
+	}
+
+	// A race driven in the RecordingAI mode is written as its track's AI replay, where the replays
+	// are read from (a track that ships none); its last score at the track's multiplier (lowered by
+	// the player's losses) is the one to beat.
+	[Fact]
+	public void ARecordedRaceIsTheReplayTheAiReadsAndItsLastScoreIsTheOneToBeat()
+	{
+		Fresh.Launch();
 		Fresh.StartToMainMenu();
 		CHEATS.s_debugMode = eDebugMode.RecordingAI;
 		GameManager.Instance.PlayMode = ePlayMode.playmode_career;
-		ksConstManager.TRACK_TYPE = eTrack.japan1;
+		ksConstManager.TRACK_TYPE = eTrack.sanfrancisco1;
 		ksConstManager.Session.Reset();
-		LevelLoading.INSTANCE.StartCoroutine(LevelLoading.INSTANCE.LoadLevelByName("track_1"));
-		Fresh.RunUntil(() => Application.loadedLevelName == "track_1" && Race.GameCurrentState == GameState.GameRunning, 20);
+		LevelLoading.INSTANCE.StartCoroutine(LevelLoading.INSTANCE.LoadLevelByName("track_7"));
+		Fresh.RunUntil(() => Application.loadedLevelName == "track_7" && Race.GameCurrentState == GameState.GameRunning, 20);
 		EngineHost.Seconds(1f);
 		EngineHost.PressKey(KeyCode.UpArrow);
 		EngineHost.HoldKey(KeyCode.UpArrow, true);
@@ -119,27 +154,22 @@ public class TournamentTests
 		EngineHost.HoldKey(KeyCode.UpArrow, false);
 		Fresh.RunUntil(() => Race.GameCurrentState == GameState.GameFinished, 125);
 		Assert.Null(Race.GetAI());
-		string file = Path.Combine(prefs, "Resources", "AIReplays", "replay_japan1.xml");
-		ReplayXML recorded = (ReplayXML)new XmlSerializer(typeof(ReplayXML)).Deserialize(File.OpenRead(file));
-		long last = recorded.m_arSnapshots.Last().score;
-		Assert.True(last > 0);
+		string file = Path.Combine(Application.dataPath, "Resources", "AIReplays", "replay_sanfrancisco1.xml");
+		try
+		{
+			ReplayXML recorded = (ReplayXML)new XmlSerializer(typeof(ReplayXML)).Deserialize(File.OpenRead(file));
+			long last = recorded.m_arSnapshots.Last().score;
+			Assert.True(last > 0);
 
-		CHEATS.s_debugMode = eDebugMode.None;
-		GameManager.Instance.PlayMode = ePlayMode.playmode_tournament;
-		GAME_SETTINGS.TOURNAMENT_STAGE = eTournamentStage.semi_final;
-		ksConstManager.Session.STAT.TIMES_LOST = 3;
-		ksConstManager.AI_HAS_COSTUME = true;
-		ksConstManager.TRACK_TYPE = eTrack.japan1;
-		LevelLoading.INSTANCE.StartCoroutine(LevelLoading.INSTANCE.LoadLevelByName(BATTLE));
-		Fresh.WaitForScreen<RRDriftBattleController>(BATTLE);
-		Continue();
-		Fresh.RunUntil(() => Race.GetAI() != null && Race.GameCurrentState == GameState.GameCountDown, 20);
-		Assert.Equal(GameObject.Find("startposition_1").transform.position, Race.GetAI().transform.position);
-		Fresh.RunUntil(() => Race.GameCurrentState == GameState.GameRunning, 20);
-		Assert.Equal((long)(last * (0.40f - 0.06f)), ksConstManager.Session.STAT.OPPONENT_SCORE);
-		EngineHost.Seconds(15f);
-		Assert.True(Race.GetAI().transform.position.z > 30f);
-		Assert.Equal(ksConstManager.Session.STAT.OPPONENT_SCORE.ToString("N0"), OpponentScore());
+			ksConstManager.Session.STAT.TIMES_LOST = 3;
+			AICar.Replayer replayer = new AICar.Replayer();
+			replayer.ReadReplay();
+			Assert.Equal((long)(last * (0.45f - 0.06f)), replayer.FinalScore());
+		}
+		finally
+		{
+			File.Delete(file);
+		}
 	}
 
 	// Back leaves for the main menu at once in the quarter final; in the later rounds it asks first,
