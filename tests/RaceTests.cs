@@ -77,15 +77,15 @@ public partial class RaceTests
 	}
 
 	// At full throttle, a drift to the right (handbrake and full lock, then full lock alone), then
-	// one to the left, which brings the car back along the road.
-	internal static void Drift()
+	// one to the left, which brings the car back along the road (or the other way round).
+	internal static void Drift(KeyCode first = KeyCode.RightArrow, KeyCode then = KeyCode.LeftArrow)
 	{
 		EngineHost.HoldKey(KeyCode.UpArrow, true);
-		EngineHost.HoldKey(KeyCode.RightArrow, true);
+		EngineHost.HoldKey(first, true);
 		Hold(KeyCode.Space, 0.3f);
 		EngineHost.Seconds(0.5f);
-		EngineHost.HoldKey(KeyCode.RightArrow, false);
-		Hold(KeyCode.LeftArrow, 0.8f);
+		EngineHost.HoldKey(first, false);
+		Hold(then, 0.8f);
 		EngineHost.HoldKey(KeyCode.UpArrow, false);
 	}
 

@@ -108,7 +108,14 @@ public class TournamentTests
 		RaceTests.DriveOff();
 		if (drift)
 		{
-			RaceTests.Drift();
+			// To the left first, away from the wall on the right (the player starts right of the AI);
+			// the combo is banked while the car coasts, then a touch of left steering. Should the car
+			// slide off the road on the left, it is put back on it and goes on to the finish.
+			RaceTests.Drift(KeyCode.LeftArrow, KeyCode.RightArrow);
+			EngineHost.Seconds(2.5f);
+			EngineHost.HoldKey(KeyCode.LeftArrow, true);
+			EngineHost.Frames(2);
+			EngineHost.HoldKey(KeyCode.LeftArrow, false);
 		}
 		EngineHost.HoldKey(KeyCode.UpArrow, true);
 		Fresh.RunUntil(() => Race.GameCurrentState == GameState.GameFinished, 60);
