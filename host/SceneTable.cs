@@ -19,8 +19,8 @@ public static class SceneTable
 		{ ksConstManager.INTRO_LOADING, new[] { typeof(RRIntroLoadingHandler) } },
 		{ ksConstManager.DUMMY_SCENE, new[] { typeof(RRDummyLoader) } },
 		{ ksConstManager.MAIN_MENU, new[] { typeof(LevelLoading), typeof(IAPController), typeof(RRMainMenuController) } },
-		// The tutorial's slides: no scene of the game's loads them; their last one goes on to the drive.
-		{ "tutorial_slides", new[] { typeof(LevelLoading), typeof(RRTutorialController) } },
+		// The tutorial's slides (each quality's scene); their last one goes on to the drive on the parking track.
+		{ "tutorial", new[] { typeof(LevelLoading), typeof(RRTutorialController) } },
 		{ "extra", new[] { typeof(LevelLoading), typeof(RRExtraController) } },
 		{ "shop", new[] { typeof(LevelLoading), typeof(IAPController), typeof(RRShopController) } },
 		{ "select_vehicle", new[] { typeof(LevelLoading), typeof(RRVehicleSelectController) } },
@@ -41,7 +41,7 @@ public static class SceneTable
 		{ "select_vehicle", new[] { ("PLACE_HOLDER", new Type[0]), ("CAR_TARP", new Type[0]), ("ipad_0001_cam", new Type[0]), ("Iphone_0001_cam", new Type[0]), ("3DCamera", new[] { typeof(Camera), typeof(IndexToFOV) }) } },
 	};
 
-	// Every track scene (track_1 to track_13 and the tutorial drive's, each quality's): the race's controllers, and the
+	// Every track scene (track_1 to track_13, each quality's): the race's controllers, and the
 	// blank objects the race finds by name (BuildTrack).
 	static readonly Type[] s_trackParts = { typeof(LevelLoading), typeof(GameController), typeof(HUDController) };
 
@@ -62,10 +62,16 @@ public static class SceneTable
 		EngineHost.PrefabBuilder = BuildPrefab;
 	}
 
+	// A scene's name without its quality suffix.
+	static string Unsuffixed(string scene)
+	{
+		return scene.Replace("_lowres", string.Empty).Replace("_large", string.Empty);
+	}
+
 	static bool IsTrack(string scene)
 	{
-		eGameState state = GameManager.GetLevelState(scene.Replace("_lowres", string.Empty).Replace("_large", string.Empty));
-		return state >= eGameState.gamestate_track_1 && state <= eGameState.gamestate_track_13 || state == eGameState.gamestate_tutorial;
+		eGameState state = GameManager.GetLevelState(Unsuffixed(scene));
+		return state >= eGameState.gamestate_track_1 && state <= eGameState.gamestate_track_13;
 	}
 
 	// The tracks' art and layout are absent; every track has this one: a straight road north from
@@ -132,7 +138,7 @@ public static class SceneTable
 			BuildTrack();
 			parts = s_trackParts;
 		}
-		else if (!s_scenes.TryGetValue(scene, out parts))
+		else if (!s_scenes.TryGetValue(Unsuffixed(scene), out parts))
 		{
 			Debug.LogWarning("Scene table: no scene named " + scene);
 			return;

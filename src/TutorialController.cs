@@ -1,8 +1,9 @@
 /*
- * Runs the tutorial drive, in the tutorial's track scene (GameController adds it there in tutorial
- * mode). The scene that opened the tutorial (LOADED_FROM, when the opener names it) becomes the
- * scene the drive returns to (CONST.TUTORIAL_LOADED_BY); at the race's start the chase camera takes
- * the tutorial's low mode, and the race's end closes the tutorial.
+ * Runs the tutorial drive, in the parking track's scene that the slides' last page loads
+ * (GameController adds it there in tutorial mode). The drive returns to CONST.TUTORIAL_LOADED_BY as
+ * the slides set it, unless the opener named its scene in LOADED_FROM; LOADED_FROM is taken once, so
+ * no older value holds for a later drive. At the race's start the chase camera takes the tutorial's
+ * low mode, and the race's end closes the tutorial.
  */
 using System.Collections;
 using UnityEngine;

@@ -275,9 +275,8 @@ public class GameSettingsTests
 		OpenFromMenu();
 		Fresh.Tap("UIHowToPlayBtn");
 		Fresh.Tap("UIRightBtn");
-		Fresh.RunUntil(() => Application.loadedLevelName == "tutorial", 3);
-		// The drive takes the opener's scene as the one to return to.
-		Assert.Equal("game_options", ksConstManager.TUTORIAL_LOADED_BY);
+		// The tutorial's slides (TutorialTests go through them to the drive).
+		Fresh.WaitForScreen<RRTutorialController>("tutorial");
 		Assert.Equal(ePlayMode.playmode_tutorial, GameManager.Instance.PlayMode);
 	}
 }

@@ -21,9 +21,8 @@ public class StartTests
 		// The store answers and the game network's refusal counts as loaded: no 30 s time-out.
 		Fresh.RunUntil(() => Application.loadedLevelName == "tutorial", 3);
 		Assert.Equal(ePlayMode.playmode_tutorial, GameManager.Instance.PlayMode);
-		// The tutorial drive takes the scene it was loaded from as the one it returns to.
-		Assert.Equal(ksConstManager.MAIN_MENU, ksConstManager.TUTORIAL_LOADED_BY);
-		Assert.Equal(string.Empty, TutorialController.LOADED_FROM);
+		// The tutorial's slides; the first launch names the main menu for the drive to return to.
+		Assert.Equal(ksConstManager.MAIN_MENU, TutorialController.LOADED_FROM);
 
 		Application.Quit();
 		Fresh.Relaunch(prefs);
