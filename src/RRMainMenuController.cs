@@ -349,6 +349,7 @@ public class RRMainMenuController : UIBase
     void OnStartTutorial()
     {
         RRPlugin.RRPlugins.GetInstance().ActivityView.SetActivityViewEnabled(true, 5f);
+        TutorialController.LOADED_FROM = CONST.MAIN_MENU;
         GameManager.Instance.PlayMode = ePlayMode.playmode_tutorial;
         string track = "tutorial";
         track += QUALITY_SPECS.GetTrackQualitySuffix();

@@ -168,6 +168,8 @@ public class TutorialTests
 		Assert.Equal(2f, Time.timeScale);
 	}
 
+	// The offer loads the slides without the loader, so the scene before the menu is still the
+	// previous one; the offer names the menu for the drive to return to.
 	[Fact]
 	public void TheMainMenusOfferOpensTheSlidesWhoseDriveReturnsToTheMenu()
 	{
@@ -180,5 +182,6 @@ public class TutorialTests
 		Fresh.Tap("UIRightBtn");
 		Fresh.WaitForScreen<RRTutorialController>("tutorial");
 		ContinueToTheDrive();
+		Assert.Equal(ksConstManager.MAIN_MENU, ksConstManager.TUTORIAL_LOADED_BY);
 	}
 }
