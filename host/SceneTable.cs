@@ -193,6 +193,11 @@ public static class SceneTable
 		{
 			LabelledButton(instance, "UIButtonLayer/UIMultiplayerBtn");
 		}
+		else if (name.StartsWith("POPUPS_"))
+		{
+			LabelledButton(instance, "UIRoot/UIButtonLayer/UILeftBtn");
+			LabelledButton(instance, "UIRoot/UIButtonLayer/UIRightBtn");
+		}
 		else if (name.StartsWith("PROFILE_INPUT_"))
 		{
 			LabelledButton(instance, "UIButtonLayer/UICancelBtn");

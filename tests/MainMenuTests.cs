@@ -188,6 +188,7 @@ public class MainMenuTests
 		EngineHost.Frames(3);
 		Assert.True(PopupShown());
 		Assert.Equal("TEXT_DO_YOU_WANT", Text(POPUP + "UITextLayer/UITextBody"));
+		Assert.Equal(new[] { "CANCEL", "CONFIRM" }, new[] { Text(POPUP + "UIButtonLayer/UILeftBtn"), Text(POPUP + "UIButtonLayer/UIRightBtn") });
 		EngineHost.PressKey(KeyCode.Backspace);
 		EngineHost.Frames(3);
 		Assert.False(PopupShown());
