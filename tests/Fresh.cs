@@ -142,7 +142,7 @@ public static class Fresh
 		EngineHost.Frames(3);
 	}
 
-	/// <summary>Types on the on-screen keyboard of the open input dialog and closes the keyboard.</summary>
+	/// <summary>Types on the on-screen keyboard of the open input dialog (\b deletes) and closes the keyboard.</summary>
 	public static void Type(string keys)
 	{
 		foreach (char c in keys)

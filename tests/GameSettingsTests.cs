@@ -153,6 +153,12 @@ public class GameSettingsTests
 		Assert.Equal("DRIFTKINGOFH", GameManager.Instance.Player.Name);
 		Assert.Equal("DRIFTKINGOFH", Label("PROFILE_MANAGER/UIEditProfileLayer/UITextLayer/UINameText"));
 		Assert.Equal("DRIFTKINGOFH", Label("UICommonLayer/UITextLayer/PROFILE_INFO/UITextNameValue"));
+
+		// The saved name starts the field: Backspace deletes it, and only the keyboard takes the keys.
+		Fresh.Tap("UINameBtn");
+		Enter(new string('\b', 12) + "king");
+		Assert.Equal("KING", GameManager.Instance.Player.Name);
+		Assert.Equal("game_options", Application.loadedLevelName);
 	}
 
 	[Fact]

@@ -110,6 +110,7 @@ public abstract class UIControl : SpriteRoot
 	// A tap as a touch does it; the host and tests reach it through UIManager.Tap.
 	internal virtual void Tap()
 	{
+		TouchScreenKeyboard.LoseFocus();
 		RaiseInput(POINTER_INFO.INPUT_EVENT.TAP);
 		RaiseValueChanged();
 		InvokeMethod();

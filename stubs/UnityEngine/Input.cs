@@ -74,6 +74,7 @@ namespace UnityEngine
         /// <summary>
         /// Frame start: held keys are down; a fed press is down for this one frame (so up the next).
         /// A press of a key that was down last frame waits a frame, so that it still has its down edge.
+        /// The open on-screen keyboard takes its keys first: the game does not see them.
         /// </summary>
         internal static void BeginFrame()
         {
@@ -81,7 +82,19 @@ namespace UnityEngine
             s_downBefore = s_down;
             s_down = swap;
             s_down.Clear();
-            s_down.UnionWith(s_held);
+            foreach (KeyCode k in s_presses.ToArray())
+            {
+                if (TouchScreenKeyboard.Takes(k))
+                {
+                    TouchScreenKeyboard.Type(k);
+                    s_presses.Remove(k);
+                }
+            }
+            foreach (KeyCode k in s_held)
+            {
+                if (!TouchScreenKeyboard.Takes(k))
+                    s_down.Add(k);
+            }
             foreach (KeyCode k in s_presses.ToArray())
             {
                 if (!s_downBefore.Contains(k) && !s_down.Contains(k))
@@ -117,6 +130,7 @@ namespace UnityEngine
         {
             s_held.Clear();
             s_presses.Clear();
+            TouchScreenKeyboard.LoseFocus();
             s_axes.Clear();
             s_down.Clear();
             s_downBefore.Clear();

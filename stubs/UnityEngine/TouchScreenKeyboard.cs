@@ -1,7 +1,11 @@
 // Stands in for the device's on-screen keyboard. None is shown on this machine: while it is open,
 // the letter and digit keys that the host feeds type into it (lower case, as without shift), and
-// so do @ . - _ (for e-mail addresses); Return closes it (done). Keys pressed in the frame it opens
-// belong to what was before.
+// so do @ . - _ (for e-mail addresses); Backspace deletes the last character and Return closes it
+// (done). The keys it takes go to it alone: the game's Input does not see them while it is open.
+// Keys pressed in the frame it opens belong to what was before. A tap on the game's screen is a
+// tap outside it: it closes without being done.
+using System.Collections.Generic;
+
 namespace UnityEngine
 {
     public enum TouchScreenKeyboardType
@@ -18,51 +22,60 @@ namespace UnityEngine
 
     public class TouchScreenKeyboard
     {
+        static TouchScreenKeyboard s_open;
+        static readonly HashSet<KeyCode> s_signs = new HashSet<KeyCode> { KeyCode.At, KeyCode.Period, KeyCode.Minus, KeyCode.Underscore, KeyCode.Backspace, KeyCode.Return };
+
         string m_text;
         bool m_done;
-        int m_lastFrame;
 
         public static TouchScreenKeyboard Open(string text, TouchScreenKeyboardType keyboardType)
         {
             TouchScreenKeyboard keyboard = new TouchScreenKeyboard();
             keyboard.m_text = text ?? string.Empty;
-            keyboard.m_lastFrame = Time.frameCount;
+            s_open = keyboard;
             return keyboard;
         }
 
         public string text
         {
-            get { TakeKeys(); return m_text; }
+            get { return m_text; }
             set { m_text = value ?? string.Empty; }
         }
 
-        public bool done { get { TakeKeys(); return m_done; } }
+        public bool done { get { return m_done; } }
 
-        public bool active { get { return !done; } }
+        public bool active { get { return s_open == this; } }
 
-        // The keys pressed since it last looked, once a frame.
-        void TakeKeys()
+        /// <summary>Whether the open keyboard takes that key (so the game does not see it).</summary>
+        internal static bool Takes(KeyCode k)
         {
-            if (m_done || m_lastFrame == Time.frameCount)
-                return;
-            m_lastFrame = Time.frameCount;
-            for (KeyCode k = KeyCode.A; k <= KeyCode.Z; k++)
+            return s_open != null && (k >= KeyCode.A && k <= KeyCode.Z || k >= KeyCode.Alpha0 && k <= KeyCode.Alpha9 || s_signs.Contains(k));
+        }
+
+        /// <summary>A press of a key the open keyboard takes.</summary>
+        internal static void Type(KeyCode k)
+        {
+            TouchScreenKeyboard keyboard = s_open;
+            if (k == KeyCode.Return)
             {
-                if (Input.GetKeyDown(k))
-                    m_text += (char)k;
+                keyboard.m_done = true;
+                s_open = null;
             }
-            for (KeyCode k = KeyCode.Alpha0; k <= KeyCode.Alpha9; k++)
+            else if (k == KeyCode.Backspace)
             {
-                if (Input.GetKeyDown(k))
-                    m_text += (char)('0' + (k - KeyCode.Alpha0));
+                if (keyboard.m_text.Length > 0)
+                    keyboard.m_text = keyboard.m_text.Substring(0, keyboard.m_text.Length - 1);
             }
-            foreach (KeyCode k in new[] { KeyCode.At, KeyCode.Period, KeyCode.Minus, KeyCode.Underscore })
+            else
             {
-                if (Input.GetKeyDown(k))
-                    m_text += (char)k;
+                keyboard.m_text += (char)k;
             }
-            if (Input.GetKeyDown(KeyCode.Return))
-                m_done = true;
+        }
+
+        /// <summary>A tap outside the keyboard closes it, not done.</summary>
+        internal static void LoseFocus()
+        {
+            s_open = null;
         }
     }
 }
