@@ -168,7 +168,7 @@ public class RRRaceResultController : UIBase {
     }
 
     void OnItemSelect() {
-        if (UIManager.instance.m_isXamlOverride || m_inputController.IsActive()) {
+        if (UIManager.instance.m_isXamlOverride) {
             return;
         }
         if (localPopupIsActive) {
