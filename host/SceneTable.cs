@@ -19,8 +19,8 @@ public static class SceneTable
 		{ ksConstManager.INTRO_LOADING, new[] { typeof(RRIntroLoadingHandler) } },
 		{ ksConstManager.DUMMY_SCENE, new[] { typeof(RRDummyLoader) } },
 		{ ksConstManager.MAIN_MENU, new[] { typeof(LevelLoading), typeof(IAPController), typeof(RRMainMenuController) } },
-		// The tutorial's slides: no scene of the game's loads them; their last one goes on to the drive.
-		{ "tutorial_slides", new[] { typeof(LevelLoading), typeof(RRTutorialController) } },
+		// The tutorial's slides (each quality's scene); their last one goes on to the drive on the parking track.
+		{ "tutorial", new[] { typeof(LevelLoading), typeof(RRTutorialController) } },
 		{ "extra", new[] { typeof(LevelLoading), typeof(RRExtraController) } },
 		{ "shop", new[] { typeof(LevelLoading), typeof(IAPController), typeof(RRShopController) } },
 		{ "select_vehicle", new[] { typeof(LevelLoading), typeof(RRVehicleSelectController) } },
@@ -41,7 +41,7 @@ public static class SceneTable
 		{ "select_vehicle", new[] { ("PLACE_HOLDER", new Type[0]), ("CAR_TARP", new Type[0]), ("ipad_0001_cam", new Type[0]), ("Iphone_0001_cam", new Type[0]), ("3DCamera", new[] { typeof(Camera), typeof(IndexToFOV) }) } },
 	};
 
-	// Every track scene (track_1 to track_13 and the tutorial drive's, each quality's): the race's controllers, and the
+	// Every track scene (track_1 to track_13, each quality's): the race's controllers, and the
 	// blank objects the race finds by name (BuildTrack).
 	static readonly Type[] s_trackParts = { typeof(LevelLoading), typeof(GameController), typeof(HUDController) };
 
@@ -62,25 +62,32 @@ public static class SceneTable
 		EngineHost.PrefabBuilder = BuildPrefab;
 	}
 
+	// A scene's name without its quality suffix.
+	static string Unsuffixed(string scene)
+	{
+		return scene.Replace("_lowres", string.Empty).Replace("_large", string.Empty);
+	}
+
 	static bool IsTrack(string scene)
 	{
-		eGameState state = GameManager.GetLevelState(scene.Replace("_lowres", string.Empty).Replace("_large", string.Empty));
-		return state >= eGameState.gamestate_track_1 && state <= eGameState.gamestate_track_13 || state == eGameState.gamestate_tutorial;
+		eGameState state = GameManager.GetLevelState(Unsuffixed(scene));
+		return state >= eGameState.gamestate_track_1 && state <= eGameState.gamestate_track_13;
 	}
 
 	// The tracks' art and layout are absent; every track has this one: a straight road north from
-	// the start, checkpoints every 250 m to the finish at 2 km, spawn points on it, replay cameras, and the
+	// the start, 80 m wide, checkpoints every 250 m to the finish at 2 km, spawn points on it, replay cameras, and the
 	// environment with its sections (each with its scenery, its ground and wall colliders on the
-	// environment layer 10); two dynamic objects, two crowds with their sound, a reverb zone's
-	// triggers (layer 19) and the minimap's corners.
+	// environment layer 10: the road's ground, 700 m of it from 50 m behind the section, and a wall
+	// along the road's right edge; its left edge is open); two dynamic objects (1 m boxes), two crowds
+	// with their sound, a reverb zone's triggers across the road (layer 19) and the minimap's corners.
 	static void BuildTrack()
 	{
-		Place("dynamic_01", 3f, 120f, typeof(Rigidbody));
-		Place("dynamic_02", -3f, 300f, typeof(Rigidbody));
+		Box(Place("dynamic_01", 3f, 120f, typeof(Rigidbody), typeof(Collider)), 1f, 1f, false);
+		Box(Place("dynamic_02", -3f, 300f, typeof(Rigidbody), typeof(Collider)), 1f, 1f, false);
 		Place("crowd_01", -15f, 200f, typeof(MeshRenderer), typeof(AudioSource), typeof(setVolumeEffect));
 		Place("crowd_02", 15f, 1000f, typeof(MeshRenderer), typeof(AudioSource), typeof(setVolumeEffect));
-		Place("rev_on", 0f, 900f, typeof(Collider)).layer = 19;
-		Place("rev_off", 0f, 1100f, typeof(Collider)).layer = 19;
+		Box(Place("rev_on", 0f, 900f, typeof(Collider)), 80f, 1f, true).layer = 19;
+		Box(Place("rev_off", 0f, 1100f, typeof(Collider)), 80f, 1f, true).layer = 19;
 		Place("locator_nw", -1100f, 2100f);
 		Place("locator_se", 1100f, -100f);
 		Place("startposition_1", 0f, 0f);
@@ -98,9 +105,20 @@ public static class SceneTable
 			GameObject section = Place(string.Format("section_{0:D2}", i), 0f, 700f * (i - 1));
 			section.transform.parent = environment.transform;
 			Place("scenery", 0f, 700f * (i - 1)).transform.parent = section.transform;
-			Place(string.Format("ground_{0:D4}_col", i), 0f, 700f * (i - 1), typeof(MeshCollider)).layer = 10;
-			Place(string.Format("wall_{0:D4}_col", i), 0f, 700f * (i - 1), typeof(MeshCollider)).layer = 10;
+			GameObject ground = Box(Place(string.Format("ground_{0:D4}_col", i), 0f, 700f * i - 400f, typeof(MeshCollider)), 80f, 700f, false);
+			ground.transform.position += Vector3.down;
+			ground.layer = 10;
+			Box(Place(string.Format("wall_{0:D4}_col", i), 40.5f, 700f * i - 400f, typeof(MeshCollider)), 1f, 700f, false).layer = 10;
 		}
+	}
+
+	// The object's collider: a box this wide and long, 2 m high.
+	static GameObject Box(GameObject go, float width, float length, bool isTrigger)
+	{
+		Collider box = go.GetComponent<Collider>();
+		box.size = new Vector3(width, 2f, length);
+		box.isTrigger = isTrigger;
+		return go;
 	}
 
 	static GameObject Place(string name, float x, float z, params Type[] components)
@@ -132,7 +150,7 @@ public static class SceneTable
 			BuildTrack();
 			parts = s_trackParts;
 		}
-		else if (!s_scenes.TryGetValue(scene, out parts))
+		else if (!s_scenes.TryGetValue(Unsuffixed(scene), out parts))
 		{
 			Debug.LogWarning("Scene table: no scene named " + scene);
 			return;
@@ -192,6 +210,11 @@ public static class SceneTable
 		else if (name.StartsWith("MAIN_MENU_"))
 		{
 			LabelledButton(instance, "UIButtonLayer/UIMultiplayerBtn");
+		}
+		else if (name.StartsWith("POPUPS_"))
+		{
+			LabelledButton(instance, "UIRoot/UIButtonLayer/UILeftBtn");
+			LabelledButton(instance, "UIRoot/UIButtonLayer/UIRightBtn");
 		}
 		else if (name.StartsWith("PROFILE_INPUT_"))
 		{

@@ -153,6 +153,12 @@ public class GameSettingsTests
 		Assert.Equal("DRIFTKINGOFH", GameManager.Instance.Player.Name);
 		Assert.Equal("DRIFTKINGOFH", Label("PROFILE_MANAGER/UIEditProfileLayer/UITextLayer/UINameText"));
 		Assert.Equal("DRIFTKINGOFH", Label("UICommonLayer/UITextLayer/PROFILE_INFO/UITextNameValue"));
+
+		// The saved name starts the field: Backspace deletes it, and only the keyboard takes the keys.
+		Fresh.Tap("UINameBtn");
+		Enter(new string('\b', 12) + "king");
+		Assert.Equal("KING", GameManager.Instance.Player.Name);
+		Assert.Equal("game_options", Application.loadedLevelName);
 	}
 
 	[Fact]
@@ -275,9 +281,8 @@ public class GameSettingsTests
 		OpenFromMenu();
 		Fresh.Tap("UIHowToPlayBtn");
 		Fresh.Tap("UIRightBtn");
-		Fresh.RunUntil(() => Application.loadedLevelName == "tutorial", 3);
-		// The drive takes the opener's scene as the one to return to.
-		Assert.Equal("game_options", ksConstManager.TUTORIAL_LOADED_BY);
+		// The tutorial's slides (TutorialTests go through them to the drive).
+		Fresh.WaitForScreen<RRTutorialController>("tutorial");
 		Assert.Equal(ePlayMode.playmode_tutorial, GameManager.Instance.PlayMode);
 	}
 }

@@ -9,8 +9,8 @@ public partial class RaceTests
 
 	// The race as the track selection starts it: car, track and mode set, the session reset, the
 	// track's scene loaded through LevelLoading. Pedal control unless the settings say otherwise:
-	// the car then stays put until driven.
-	internal static void StartRace(ePlayMode mode = ePlayMode.playmode_career, System.Action settings = null)
+	// the car then stays put until driven. atMainMenu runs on the main menu, before the track loads.
+	internal static void StartRace(ePlayMode mode = ePlayMode.playmode_career, System.Action settings = null, System.Action atMainMenu = null)
 	{
 		Fresh.Launch();
 		GAME_SETTINGS.ControlType = eControlType.pedal;
@@ -19,6 +19,10 @@ public partial class RaceTests
 			settings();
 		}
 		Fresh.StartToMainMenu();
+		if (atMainMenu != null)
+		{
+			atMainMenu();
+		}
 		GameManager.Instance.PlayMode = mode;
 		ksConstManager.TRACK_TYPE = eTrack.japan1;
 		ksConstManager.Session.Reset();
@@ -26,9 +30,9 @@ public partial class RaceTests
 		Fresh.RunUntil(() => Application.loadedLevelName == TRACK, 2);
 	}
 
-	static void StartRunning(ePlayMode mode = ePlayMode.playmode_career, System.Action settings = null)
+	static void StartRunning(ePlayMode mode = ePlayMode.playmode_career, System.Action settings = null, System.Action atMainMenu = null)
 	{
-		StartRace(mode, settings);
+		StartRace(mode, settings, atMainMenu);
 		Fresh.RunUntil(() => State == GameState.GameRunning, 15);
 	}
 
@@ -65,23 +69,23 @@ public partial class RaceTests
 	}
 
 	// The first arrow press makes the keyboard the controller in use; then up to speed (about 45 mph).
-	static void DriveOff()
+	internal static void DriveOff()
 	{
 		EngineHost.PressKey(KeyCode.UpArrow);
 		EngineHost.Frames(3);
-		Hold(KeyCode.UpArrow, 3f);
+		Hold(KeyCode.UpArrow, 2f);
 	}
 
 	// At full throttle, a drift to the right (handbrake and full lock, then full lock alone), then
-	// one to the left, which brings the car back along the road.
-	static void Drift()
+	// one to the left, which brings the car back along the road (or the other way round).
+	internal static void Drift(KeyCode first = KeyCode.RightArrow, KeyCode then = KeyCode.LeftArrow)
 	{
 		EngineHost.HoldKey(KeyCode.UpArrow, true);
-		EngineHost.HoldKey(KeyCode.RightArrow, true);
+		EngineHost.HoldKey(first, true);
 		Hold(KeyCode.Space, 0.3f);
 		EngineHost.Seconds(0.5f);
-		EngineHost.HoldKey(KeyCode.RightArrow, false);
-		Hold(KeyCode.LeftArrow, 0.8f);
+		EngineHost.HoldKey(first, false);
+		Hold(then, 0.8f);
 		EngineHost.HoldKey(KeyCode.UpArrow, false);
 	}
 
@@ -132,6 +136,39 @@ public partial class RaceTests
 		Assert.True(Car.MySpeed < 25f);
 	}
 
+	// The stage 1 of each top speed upgrade, bought on the upgrade screen with the game's cash.
+	static void BuyTopSpeedStages()
+	{
+		GAME_SETTINGS.ShowUpgradeTip = 1;
+		GAME_SETTINGS.ShowUnlockTip = 1;
+		PopUpController.INSTANCE.StartCoroutine(PopUpController.INSTANCE.LoadLevelByName(eGameState.gamestate_perfmods));
+		Fresh.WaitForScreen<RRVehicleUpgradeController>("upgrade_vehicle");
+		string[] stages = { "UIEnginePanel/2_EXHAUST", "UIEnginePanel/3_ECU_MODULE", "UIDrivetrainPanel/2_LUBRICANTS", "UIDrivetrainPanel/3_TRANSMISSION" };
+		foreach (string stage in stages)
+		{
+			Fresh.Tap(stage.StartsWith("UIEngine") ? "UIEngineBtn" : "UIDrivetrainBtn");
+			Fresh.Tap(stage + "/STAGE_1/STAGE");
+			Fresh.Tap("UIPopupPanel/UIButtonLayer/UIYesBtn");
+		}
+		Assert.Equal(5000 - 2 * 500 - 2 * 400, GameManager.Instance.Player.Money);
+	}
+
+	[Fact]
+	public void TheCarRacesOnItsFiguresAndTheStagesBoughtRaiseItsTopSpeed()
+	{
+		int[] topSpeeds = new int[2];
+		for (int i = 0; i < 2; i++)
+		{
+			StartRunning(ePlayMode.playmode_career, null, i == 0 ? null : BuyTopSpeedStages);
+			DriveOff();
+			Hold(KeyCode.UpArrow, 15f);
+			topSpeeds[i] = Car.topSpeed;
+		}
+		// On no figures every car topped out at 30 m/s (108 km/h).
+		Assert.True(topSpeeds[0] > 108);
+		Assert.True(topSpeeds[1] > topSpeeds[0]);
+	}
+
 	[Fact]
 	public void APluggedInGamepadDrivesTheCarWithItsButtonAndStick()
 	{
@@ -151,7 +188,7 @@ public partial class RaceTests
 		// Tilt steering and automatic acceleration: the car goes off by itself and turns with the device.
 		StartRunning(ePlayMode.playmode_career, () => GAME_SETTINGS.ControlType = eControlType.autoaccel);
 		EngineHost.SetAcceleration(new Vector3(0.3f, 0f, -1f));
-		EngineHost.Seconds(2f);
+		EngineHost.Seconds(1f);
 		Assert.Equal(0.6f, Car.Steer, 3);
 		Assert.True(Car.MySpeed > 20f && Car.transform.position.x > 1f);
 
@@ -186,12 +223,15 @@ public partial class RaceTests
 		Assert.True(Combo.LongestDrift > 0.5f);
 		Assert.Equal(points.ToString("N0"), Text("HUD_TEXTS/TEXT_TOTAL_SCORE"));
 
+		// The next drift ends in the wall along the road's right edge: the car stops, damaged by the
+		// impact's speed.
 		Hold(KeyCode.UpArrow, 1f);
 		Drift();
-		Car.SendMessage("OnCollisionEnter", new Collision { relativeVelocity = new Vector3(0f, 0f, 20f) });
 		EngineHost.Seconds(2.5f);
 		Assert.Equal(points, Combo.TotalPoints);
-		Assert.Equal(0.08f, Car.Damage, 3);
+		Assert.Equal("wall_0001_col", Car.lastCollider.name);
+		Assert.True(Car.v3ImpactVelocity.magnitude > 10f && Car.MySpeed == 0f);
+		Assert.Equal(Car.v3ImpactVelocity.magnitude * 0.004f, Car.Damage, 3);
 		Assert.False(Hud("HUD_COMBO/TEXT_DRIFT").activeInHierarchy);
 	}
 
@@ -276,14 +316,18 @@ public partial class RaceTests
 		DriveOff();
 		Drift();
 		EngineHost.Seconds(2.5f);
-		Car.SendMessage("OnCollisionEnter", new Collision { relativeVelocity = new Vector3(0f, 0f, 25f) });
+		// Into the wall, then backing away from it.
+		EngineHost.HoldKey(KeyCode.UpArrow, true);
+		Hold(KeyCode.RightArrow, 2f);
+		EngineHost.HoldKey(KeyCode.UpArrow, false);
 		Hold(KeyCode.DownArrow, 4f);
 		Fresh.RunUntil(() => State == GameState.GameFinished, 125);
 		Assert.Equal("0:00", Text("HUD_TEXTS/TEXT_TIMER"));
 		Assert.True(ksConstManager.Session.IS_TIME_UP);
 		Assert.Equal(0, ksConstManager.Session.STAT.TIME_LEFT);
 		Assert.Equal(120, ksConstManager.Session.STAT.RACE_TIME);
-		Assert.Equal(10, ksConstManager.Session.STAT.VEHCLE_DMG);
+		Assert.True(Car.Damage > 0.01f);
+		Assert.Equal((int)(Car.Damage * 100), ksConstManager.Session.STAT.VEHCLE_DMG);
 		Assert.True(ksConstManager.Session.STAT.BEST_COMBO > 0 && ksConstManager.Session.STAT.BEST_COMBO == Combo.BestCombo);
 		Assert.True(ksConstManager.Session.STAT.LONGEST_DRIFT > 0 && ksConstManager.Session.STAT.TOTAL_DRIFT_LEN >= ksConstManager.Session.STAT.LONGEST_DRIFT);
 		Assert.Equal(Car.topSpeed, ksConstManager.Session.STAT.TOP_SPEED);
@@ -333,23 +377,28 @@ public partial class RaceTests
 		Assert.True(ksConstManager.Session.STAT.RACE_TIME > 20);
 	}
 
+	// Off the road to the left after the first checkpoint, the car is put back at the nearest spawn
+	// point, behind that checkpoint: back on the road, it drives on.
 	[Fact]
 	public void LeavingTheTrackCountsOnceAndPutsTheCarBackAndTheWrongWayBreaksTheCombo()
 	{
 		StartRunning();
 		DriveOff();
 		EngineHost.HoldKey(KeyCode.UpArrow, true);
-		Hold(KeyCode.RightArrow, 1.2f);
-		Fresh.RunUntil(() => Car.transform.position.x > 40f, 5);
+		Fresh.RunUntil(() => Car.transform.position.z > 260f, 5);
+		Hold(KeyCode.LeftArrow, 1.2f);
+		Fresh.RunUntil(() => Car.transform.position.x < -40f, 5);
 		EngineHost.Frames(2);
 		Assert.Equal(1, Car.offtrackCount);
 		EngineHost.HoldKey(KeyCode.UpArrow, false);
-		Fresh.RunUntil(() => Car.transform.position.x == 0f, 5);
+		Fresh.RunUntil(() => Car.transform.position.x == 0f, 8);
+		Assert.Equal(0f, Car.transform.position.z);
+		Hold(KeyCode.UpArrow, 12f);
+		Assert.True(Car.transform.position.z > 500f);
+		Assert.Equal(Mathf.FloorToInt(100f * Car.transform.position.z / 2000f) + "%", Text("HUD_TEXTS/TEXT_PROGRESS"));
 		Assert.Equal(1, Car.offtrackCount);
-		Assert.Contains(Car.transform.position.z, new[] { 0f, 750f, 1500f });
 
 		// A combo under way, then backing: the wrong way breaks it.
-		DriveOff();
 		Drift();
 		Hold(KeyCode.DownArrow, 2f);
 		EngineHost.Seconds(2.5f);
