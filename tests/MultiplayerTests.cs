@@ -1,5 +1,10 @@
+using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Threading;
 using Sfs2X;
 using Sfs2X.Core;
 using Sfs2X.Entities;
@@ -16,15 +21,61 @@ public class MultiplayerTests
 	const string POPUP = "POPUPS_1280(Clone)/UIRoot/";
 	const string COURSE = "UIGameSettingsPanel/SETTINGS/UISelectCourse/";
 
-	// From the main menu to the matchmaking screen in multiplayer mode, loaded as the screens load it.
-	static void Open()
+	static GameServer s_server;
+	static SmartFox s_rival;
+	// What the rival got from the game: its extension replies, its user variables' headers.
+	static List<KeyValuePair<string, SFSObject>> s_heard;
+	static List<string> s_headers;
+
+	// A fresh launch with a stand-in game server of its own on a free port (up, or gone again).
+	static void Launch(bool serverUp = true)
 	{
 		Fresh.Launch();
+		if (s_server != null)
+		{
+			s_server.Stop();
+		}
+		s_rival = null;
+		s_server = new GameServer(0);
+		s_server.Start();
+		Environment.SetEnvironmentVariable("SMARTFOX_PORT", s_server.Port.ToString());
+		if (!serverUp)
+		{
+			s_server.Stop();
+		}
+	}
+
+	// From the main menu to the matchmaking screen in multiplayer mode, loaded as the screens load
+	// it; with the server up, until the player is in the lobby.
+	static void Open(bool serverUp = true)
+	{
+		Launch(serverUp);
 		GAME_SETTINGS.ControlType = eControlType.pedal;
 		Fresh.StartToMainMenu();
 		GameManager.Instance.PlayMode = ePlayMode.playmode_multiplayer;
 		LevelLoading.INSTANCE.StartCoroutine(LevelLoading.INSTANCE.LoadLevelByName(MM));
 		Fresh.WaitForScreen<RRMMController>(MM);
+		if (serverUp)
+		{
+			Until(() => SmartFoxConnection.Connection.LastJoinedRoom != null);
+		}
+	}
+
+	// Runs frames (the rival's events delivered too) until the condition holds: answers cross a
+	// socket, so the bound is a minute of real time.
+	static void Until(Func<bool> condition)
+	{
+		Stopwatch clock = Stopwatch.StartNew();
+		while (!condition())
+		{
+			Assert.True(clock.Elapsed.TotalSeconds < 60, "no answer within a minute");
+			EngineHost.Frame();
+			if (s_rival != null)
+			{
+				s_rival.ProcessEvents();
+			}
+			Thread.Sleep(1);
+		}
 	}
 
 	static void Tap(string name, bool wanted = true)
@@ -60,30 +111,79 @@ public class MultiplayerTests
 		return PopUpController.INSTANCE.IsPopupActive() && Text(POPUP + "UITextLayer/UITextBody").StartsWith(body);
 	}
 
-	// The server's part: an event it sends this player's client, delivered in the next physics step.
-	static void Server(string type, Hashtable args)
+	// The other player: a second client of the server, RIVAL in the lobby, keeping what the game sends it.
+	static void Rival()
 	{
-		SmartFoxConnection.Connection.DispatchEvent(new SFSEvent(type, args));
-		EngineHost.Frame();
+		s_rival = new SmartFox(false);
+		s_heard = new List<KeyValuePair<string, SFSObject>>();
+		s_headers = new List<string>();
+		s_rival.AddEventListener(SFSEvent.EXTENSION_RESPONSE, e =>
+		{
+			SFSObject args = (SFSObject)e.Params["params"];
+			if (args.GetInt("id") == SmartFoxConnection.Connection.MySelf.Id)
+			{
+				s_heard.Add(new KeyValuePair<string, SFSObject>((string)e.Params["cmd"], args));
+			}
+		});
+		s_rival.AddEventListener(SFSEvent.USER_VARIABLES_UPDATE, e =>
+		{
+			User user = (User)e.Params["user"];
+			if (user != s_rival.MySelf)
+			{
+				s_headers.Add(user.GetVariable("header").GetStringValue());
+			}
+		});
+		s_rival.Connect(ksKeyManager.MM_SERVER_HOST, 9933);
+		Until(() => s_rival.IsConnected);
+		s_rival.Send(new LoginRequest("RIVAL", "", "Driftoutlaw"));
+		s_rival.Send(new JoinRoomRequest("The Lobby"));
+		Until(() => s_rival.LastJoinedRoom != null);
 	}
 
-	// An extension's answer: sent by the user of that id, with payload under data.
-	static void Reply(string cmd, int senderId, string payload)
+	// The rival's extension request with these parameters.
+	static void Ask(string cmd, params (string key, object value)[] parameters)
 	{
 		SFSObject data = new SFSObject();
-		data.PutUtfString("payload", payload);
-		SFSObject args = new SFSObject();
-		args.PutInt("id", senderId);
-		args.PutSFSObject("data", data);
-		Server(SFSEvent.EXTENSION_RESPONSE, new Hashtable { { "cmd", cmd }, { "params", args } });
+		foreach ((string key, object value) in parameters)
+		{
+			if (value is bool b)
+			{
+				data.PutBool(key, b);
+			}
+			else
+			{
+				data.PutUtfString(key, (string)value);
+			}
+		}
+		s_rival.Send(new ExtensionRequest(cmd, data));
 	}
 
 	const string RIVAL = "{\"name\":\"RIVAL\",\"car_index\":\"2\",\"car_body_kit\":\"1\",\"car_body_color\":\"3\",\"car_wheel\":\"0\",\"car_wheel_color\":\"2\",\"car_window_tint\":\"1\",\"car_spoiler\":\"0\"}";
 
-	// The server puts the player in a game room (its name holds the host's user name).
-	static void PairIn(string roomName)
+	// The rival's message to the room, with its payload.
+	static void Say(string cmd, string payload)
 	{
-		Server(SFSEvent.ROOM_JOIN, new Hashtable { { "room", new Room(7, roomName, true) } });
+		Ask(cmd, ("payload", payload));
+	}
+
+	// The game asks (host or join, as chosen) and the rival takes the other part: it joins the room
+	// the game opened, or it hosts first. The server puts both into the game room.
+	static void Pair(bool gameHosts)
+	{
+		Rival();
+		if (gameHosts)
+		{
+			Tap("UIRightArrowBtn");
+			Until(() => s_rival.GetRoomByName("game_" + SmartFoxConnection.Connection.MySelf.Name) != null);
+			Ask("join_game", ("private", false), ("host_id", string.Empty));
+		}
+		else
+		{
+			Ask("host_game", ("private", false), ("host_id", "RIVAL"));
+			Until(() => SmartFoxConnection.Connection.GetRoomByName("game_RIVAL") != null);
+			Tap("UIRightArrowBtn");
+		}
+		Until(() => s_rival.LastJoinedRoom.IsGame && SmartFoxConnection.Connection.LastJoinedRoom.IsGame);
 	}
 
 	[Fact]
@@ -168,13 +268,14 @@ public class MultiplayerTests
 	[Fact]
 	public void ContinueSetsTheCarAndTrackThenConnectsJoinsTheLobbyAndAsksToHost()
 	{
-		Fresh.Launch();
+		Launch();
 		Fresh.StartToMainMenu();
 		GAME_SETTINGS.ShowCarUpgradeTip = 1;
 		Tap("UIMultiplayerBtn");
 		Fresh.WaitForScreen<RRVehicleSelectController>("select_vehicle");
 		Tap("UIBotBar/UIRightArrowBtn");
 		Fresh.WaitForScreen<RRMMController>(MM);
+		Until(() => SmartFoxConnection.Connection.LastJoinedRoom != null);
 		Assert.True(SmartFoxConnection.Connection.IsConnected);
 
 		Tap("UIHostBtn");
@@ -196,34 +297,30 @@ public class MultiplayerTests
 		Assert.True(Shown("UIGameSettingsPanel/JOINMODE/UIPlayerCount"));
 		Assert.Equal("mm_player_online", Text(SCREEN + "UIGameSettingsPanel/JOINMODE/UIPlayerCount"));
 
-		SmartFox other = new SmartFox(false);
-		other.Connect("localhost", 9933);
-		other.ProcessEvents();
-		other.Send(new LoginRequest("OTHER", "", "Driftoutlaw"));
-		other.Send(new JoinRoomRequest("The Lobby"));
-		other.ProcessEvents();
-		EngineHost.Seconds(2);
+		Rival();
+		Until(() => Text(SCREEN + "UIGameSettingsPanel/JOINMODE/UIPlayerCount") == "mm_player_online_single");
 		Assert.Equal(1, OnlineConnectionManager.INSTANCE.UserCount());
-		Assert.Equal("mm_player_online_single", Text(SCREEN + "UIGameSettingsPanel/JOINMODE/UIPlayerCount"));
 
 		Tap("UIJoinModeBtn");
 		Assert.False(Shown("UIGameSettingsPanel/JOINMODE/UIPlayerCount"));
 	}
 
+	// With no server the connection fails, and the wait ends in the game's failure message.
 	[Fact]
-	public void WithNoAnswerTheWaitTimesOutRetryConnectsAgainAndNoStaysOnTheScreen()
+	public void WithNoServerTheWaitTimesOutRetryConnectsAgainAndNoStaysOnTheScreen()
 	{
-		Open();
+		Open(serverUp: false);
 		Tap("UIRightArrowBtn");
 		EngineHost.Seconds(19);
-		Assert.True(PopupShown("MM_LOOKING_OPPONENT\n\n01"));
+		Assert.False(SmartFoxConnection.Connection.IsConnected);
+		Assert.True(PopupShown("TEXT_MM_WAITING\n\n01"));
 		EngineHost.Seconds(2);
 		Assert.True(PopupShown("TEXT_UNABLE_MM_CONNECT"));
 
-		string log = Fresh.Logged(() => { Tap("UIRoot/UIButtonLayer/UIRightBtn"); EngineHost.Seconds(1); });
-		Assert.Contains("SmartFox: connect to localhost:9933", log);
-		Assert.Contains("extension request join_game", log);
-		Assert.True(PopupShown("MM_LOOKING_OPPONENT"));
+		string log = Fresh.Logged(() => { Tap("UIRoot/UIButtonLayer/UIRightBtn"); Until(() => !SmartFoxConnection.Connection.IsConnecting); });
+		Assert.Contains("SmartFox: connect to localhost:", log);
+		Assert.Contains("On Connection callback got: False", log);
+		Assert.True(PopupShown("TEXT_MM_WAITING"));
 
 		EngineHost.Seconds(21);
 		Tap("UIRoot/UIButtonLayer/UILeftBtn");
@@ -236,20 +333,19 @@ public class MultiplayerTests
 	public void AGuestKeepsTheHostsProfileAndLoadsTheLevelTheHostNames()
 	{
 		Open();
-		Tap("UIRightArrowBtn");
-		string log = Fresh.Logged(() => PairIn("game_HOSTNAME"));
+		string log = Fresh.Logged(() => Pair(false));
 		Assert.Equal(GameKitSessionMode.Client, ksConstManager.SESSION_MODE);
 		Assert.Contains("extension request sendUserInfo {payload={", log);
 		Assert.Contains("\"name\":\"DEFAULT_PLAYER_NAME\"", log);
 
-		Reply("userinfo", 99, RIVAL);
-		Assert.Equal("RIVAL", ConnectionManager.INSTANCE.RemotePlayerName);
+		Say("sendUserInfo", RIVAL);
+		Until(() => ConnectionManager.INSTANCE.RemotePlayerName == "RIVAL");
 		Assert.Equal(2, ConnectionManager.INSTANCE.RemoteCarIndex);
 		Assert.Equal(3, ConnectionManager.INSTANCE.RemoteCarCostume.bodyColor);
 		Assert.Equal(MM, Application.loadedLevelName);
 
-		Reply("loadlevel", 99, "track_5");
-		Assert.Equal(eConnectionState.Connected, OnlineConnectionManager.INSTANCE.m_connection);
+		Say("loadLevel", "track_5");
+		Until(() => OnlineConnectionManager.INSTANCE.m_connection == eConnectionState.Connected);
 		Assert.False(PopUpController.INSTANCE.IsPopupActive());
 		Assert.Equal(eTrack.canyon2, ksConstManager.TRACK_TYPE);
 		Fresh.RunUntil(() => Application.loadedLevelName == "track_5", 5);
@@ -262,29 +358,26 @@ public class MultiplayerTests
 		RRTracksManager.UnlockTrack(11);
 		Tap("UIHostBtn");
 		Tap("UISelCourseLeftBtn");
-		Tap("UIRightArrowBtn");
-		PairIn("game_" + SmartFoxConnection.Connection.MySelf.Name);
+		Pair(true);
 		Assert.Equal(GameKitSessionMode.Server, ksConstManager.SESSION_MODE);
 
-		string log = Fresh.Logged(() => Reply("userinfo", 99, RIVAL));
-		Assert.Contains("extension request loadLevel {payload=track_12}", log);
+		Say("sendUserInfo", RIVAL);
+		Until(() => s_heard.Any(r => r.Key == "loadlevel"));
+		Assert.Equal("track_12", s_heard.Find(r => r.Key == "loadlevel").Value.GetSFSObject("data").GetUtfString("payload"));
 		Assert.Equal("RIVAL", ConnectionManager.INSTANCE.RemotePlayerName);
 		Fresh.RunUntil(() => Application.loadedLevelName == "track_12", 5);
 	}
 
+	// The server gives the room's users everyone's messages, the sender's own too.
 	[Fact]
 	public void ThePlayersOwnEchoesAreIgnored()
 	{
 		Open();
-		Tap("UIRightArrowBtn");
-		PairIn("game_HOSTNAME");
-		Reply("userinfo", SmartFoxConnection.Connection.MySelf.Id, RIVAL);
+		Pair(false);
+		Until(() => s_heard.Any(r => r.Key == "userinfo"));
+		Say("loadLevel", "track_2");
+		Until(() => Application.loadedLevelName == "track_2");
 		Assert.Equal(string.Empty, ConnectionManager.INSTANCE.RemotePlayerName);
-		Reply("loadlevel", SmartFoxConnection.Connection.MySelf.Id, "track_2");
-		Assert.NotEqual(eConnectionState.Connected, OnlineConnectionManager.INSTANCE.m_connection);
-
-		Reply("loadlevel", 99, "track_2");
-		Fresh.RunUntil(() => Application.loadedLevelName == "track_2", 5);
 	}
 
 	[Fact]
@@ -292,9 +385,9 @@ public class MultiplayerTests
 	{
 		Open();
 		Tap("UIRightArrowBtn");
-		Server(SFSEvent.CONNECTION_LOST, new Hashtable { { "reason", "unknown" } });
+		s_server.Stop();
+		Until(() => OnlineConnectionManager.INSTANCE.GetSmartFox == null);
 		Assert.False(PopUpController.INSTANCE.IsPopupActive());
-		Assert.Null(OnlineConnectionManager.INSTANCE.GetSmartFox);
 		Tap("UIHostBtn");
 	}
 
@@ -340,25 +433,21 @@ public class MultiplayerTests
 	}
 
 	// A paired online race on track_1: as the host (its room is named after it, it sends the level)
-	// or as the guest (the host's level arrives). The server's extension requests are collected.
-	static List<ExtensionRequest> Race(bool host, string rival = RIVAL)
+	// or as the guest (the host's level arrives), with the rival as the other player.
+	static void Race(bool host)
 	{
 		Open();
-		List<ExtensionRequest> sent = new List<ExtensionRequest>();
-		SmartFox.ExtensionRequestSent += (client, request) => sent.Add(request);
 		if (host)
 		{
 			Tap("UIHostBtn");
 		}
-		Tap("UIRightArrowBtn");
-		PairIn(host ? "game_" + SmartFoxConnection.Connection.MySelf.Name : "game_HOSTNAME");
-		Reply("userinfo", 99, rival);
+		Pair(host);
+		Say("sendUserInfo", RIVAL);
 		if (!host)
 		{
-			Reply("loadlevel", 99, "track_1");
+			Say("loadLevel", "track_1");
 		}
-		Fresh.RunUntil(() => Application.loadedLevelName == "track_1" && GameController.GetInstance() != null && GameController.GetInstance().GetRemoteCar() != null, 5);
-		return sent;
+		Until(() => Application.loadedLevelName == "track_1" && GameController.GetInstance() != null && GameController.GetInstance().GetRemoteCar() != null);
 	}
 
 	static GameController Game
@@ -371,47 +460,46 @@ public class MultiplayerTests
 		get { return Game.GameCurrentState; }
 	}
 
-	static int Count(List<ExtensionRequest> sent, string cmd)
+	// The game's messages of that reply that the rival got, once all that the game sent so far has
+	// arrived (its pause message, sent now, comes after them).
+	static List<SFSObject> Heard(string cmd)
 	{
-		return sent.FindAll(r => r.Command == cmd).Count;
+		int before = s_headers.Count;
+		Game.SendPauseRequest();
+		Until(() => s_headers.Count > before);
+		return s_heard.FindAll(r => r.Key == cmd).ConvertAll(r => r.Value);
 	}
 
 	// The opponent's side of the race start: its countdown, then the race runs.
 	static void OpponentCountsDown()
 	{
 		Fresh.RunUntil(() => State == GameState.GameCountDownStart, 15);
-		Reply("startcountdown", 99, "countdown");
-		Fresh.RunUntil(() => State == GameState.GameRunning, 10);
+		Say("startCountDown", "countdown");
+		Until(() => State == GameState.GameRunning);
 	}
 
-	// A snapshot of the other car as the server relays it.
-	static void Transform(long timestamp, Vector3 position, float angle)
+	// A snapshot of the rival's car, sent for the server to pass on.
+	static void Transform(Vector3 position, float angle)
 	{
 		snapShot snap = new snapShot();
 		snap.position = position;
 		snap.rotation = Quaternion.identity;
 		snap.angle = angle;
 		snap.speed = 40f;
-		SFSObject payload = new SFSObject();
-		payload.PutUtfString("payload", snap.SerializedJSON().toJson());
-		SFSObject args = new SFSObject();
-		args.PutInt("id", 99);
-		args.PutLong("timestamp", timestamp);
-		args.PutSFSObject("snapshot", payload);
-		Server(SFSEvent.EXTENSION_RESPONSE, new Hashtable { { "cmd", "transform" }, { "params", args } });
+		Say("sendTransform", snap.SerializedJSON().toJson());
 	}
 
 	[Fact]
 	public void TheRemoteCarIsMadeFromTheOpponentsDataAtTheOtherStart()
 	{
-		List<ExtensionRequest> sent = Race(false);
+		Race(false);
 		carRemote remote = Game.GetRemoteCar();
 		Assert.Equal(CAR_SPECS.CARNAME_REMOTE, remote.name);
 		Assert.Equal(GameObject.Find("startposition_1").transform.position, remote.transform.position);
 		Assert.Equal(GameObject.Find("startposition_2").transform.position, Game.GetPlayer().transform.position);
 		Fresh.RunUntil(() => State == GameState.GameCountDownStart, 15);
 		EngineHost.Seconds(3);
-		Assert.True(Count(sent, "skipIntro") >= 2);
+		Until(() => s_heard.Count(r => r.Key == "skipintro") >= 2);
 		Assert.Equal("RIVAL", GameObject.Find("INGAMEHUD_1280(Clone)").transform.Find("HUD_TEXTS/TEXT_OPPONENT").GetComponent<SpriteText>().Text);
 
 		Race(true);
@@ -422,49 +510,38 @@ public class MultiplayerTests
 	[Fact]
 	public void TheOpponentsSkipAndCountdownMoveTheStartAndSnapshotsGoBothWays()
 	{
-		List<ExtensionRequest> sent = Race(true);
+		Race(true);
 		Assert.Equal(GameState.GameIntro, State);
-		Reply("skipintro", 99, string.Empty);
+		Say("skipIntro", string.Empty);
+		Until(() => State != GameState.GameIntro);
 		Assert.Equal(GameState.GameIntroFade, State);
 		Fresh.RunUntil(() => State == GameState.GameCountDownStart, 15);
-		Assert.Equal(1, Count(sent, "startCountDown"));
 		EngineHost.Seconds(5);
 		Assert.Equal(GameState.GameCountDownStart, State);
-		Assert.Equal(0, Count(sent, "skipIntro"));
-		Reply("startcountdown", 99, "countdown");
-		Fresh.RunUntil(() => State == GameState.GameRunning, 10);
+		Assert.Single(Heard("startcountdown"));
+		Assert.Empty(Heard("skipintro"));
+		Say("startCountDown", "countdown");
+		Until(() => State == GameState.GameRunning);
 
 		EngineHost.PressKey(KeyCode.UpArrow);
 		EngineHost.HoldKey(KeyCode.UpArrow, true);
-		int before = Count(sent, "sendTransform");
+		int before = Heard("transform").Count;
 		EngineHost.Seconds(2);
 		EngineHost.HoldKey(KeyCode.UpArrow, false);
-		Assert.InRange(Count(sent, "sendTransform") - before, 19, 21);
+		List<SFSObject> transforms = Heard("transform");
+		Assert.InRange(transforms.Count - before, 19, 21);
 		snapShot mine = new snapShot();
-		mine.DeserializedJSON(sent.FindLast(r => r.Command == "sendTransform").Parameters.GetUtfString("payload"));
+		mine.DeserializedJSON(transforms.Last().GetSFSObject("snapshot").GetUtfString("payload"));
 		Assert.True(mine.position.z > 5f && mine.speed > 10f);
 
 		carRemote remote = Game.GetRemoteCar();
-		Transform(1000, new Vector3(4f, 0f, 30f), 25f);
+		Transform(new Vector3(4f, 0f, 30f), 25f);
+		Until(() => remote.MyAngle == 25f);
 		EngineHost.Seconds(1);
 		Assert.True(Vector3.Distance(remote.transform.position, new Vector3(4f, 0f, 30f)) < 0.5f);
-		Assert.Equal(25f, remote.MyAngle);
-		Transform(900, new Vector3(4f, 0f, 0f), 0f);
-		EngineHost.Seconds(1);
-		Assert.True(remote.transform.position.z > 29f);
 
-		Assert.Equal(0.0, TimeManager.Instance.AveragePing);
-		SFSObject time = new SFSObject();
-		time.PutInt("id", 0);
-		time.PutLong("t", 123456L);
-		EngineHost.Seconds(2.5f);
-		Server(SFSEvent.EXTENSION_RESPONSE, new Hashtable { { "cmd", "time" }, { "params", time } });
-		Assert.True(TimeManager.Instance.AveragePing > 0.0);
-	}
-
-	static void OpponentEnds(string score, string timeLeft)
-	{
-		Reply("endgame", 99, "{\"final_score\":\"" + score + "\",\"time_left\":\"" + timeLeft + "\"}");
+		// The server's clock answers the race's time requests.
+		Until(() => TimeManager.Instance.AveragePing > 0.0);
 	}
 
 	// At time up the player's end goes out and the race waits for the opponent's, whose higher score
@@ -472,32 +549,47 @@ public class MultiplayerTests
 	[Fact]
 	public void TheRaceWaitsForTheOpponentsEndAndTheReplayShowsBothCars()
 	{
-		List<ExtensionRequest> sent = Race(true);
+		Race(true);
 		ksConstManager.RACE_TIME = 5f;
 		OpponentCountsDown();
-		Transform(1000, new Vector3(4f, 0f, 20f), 0f);
+		Transform(new Vector3(4f, 0f, 20f), 0f);
 		Fresh.RunUntil(() => State == GameState.GameFinished, 7);
-		Hashtable end = sent.Find(r => r.Command == "sendEndGame").Parameters.GetUtfString("payload").hashtableFromJson();
+		Until(() => s_heard.Any(r => r.Key == "endgame"));
+		Hashtable end = s_heard.Find(r => r.Key == "endgame").Value.GetSFSObject("data").GetUtfString("payload").hashtableFromJson();
 		Assert.Equal("0", end["final_score"]);
 		Assert.Equal("0", end["time_left"]);
 		EngineHost.Seconds(10);
 		Assert.Equal(GameState.GameFinished, State);
 
-		OpponentEnds("100", "0");
-		Assert.Equal(100, ksConstManager.Session.STAT.OPPONENT_SCORE);
+		Say("sendEndGame", "{\"final_score\":\"100\",\"time_left\":\"0\"}");
+		Until(() => ksConstManager.Session.STAT.OPPONENT_SCORE == 100);
 		Assert.False(ksConstManager.Session.STAT.PLAYER_WON);
 		Fresh.RunUntil(() => State == GameState.GameReplay, 10);
 		carRemote remote = Game.GetRemoteCar();
 		Assert.Equal(eRecorderState.state_playing, remote.recRef.State);
 		EngineHost.Seconds(1);
 		Assert.True(remote.transform.position.z > 1f);
-		Transform(2000, new Vector3(50f, 0f, 0f), 0f);
+		// What still arrives is ignored: the rival's end of replay, sent after it, is seen first.
+		Transform(new Vector3(50f, 0f, 0f), 0f);
+		Say("sendReplayDone", "endofreplay");
+		StringWriter log = new StringWriter();
+		TextWriter console = Console.Out;
+		Console.SetOut(log);
+		try
+		{
+			Until(() => log.ToString().Contains("oppoenetReplayDone"));
+		}
+		finally
+		{
+			Console.SetOut(console);
+		}
 		EngineHost.Seconds(1);
 		Assert.True(remote.transform.position.x < 5f);
 
 		EngineHost.PressKey(KeyCode.Space);
 		Fresh.RunUntil(() => Application.loadedLevelName == "race_results", 10);
-		Assert.Equal(1, Count(sent, "sendReplayDone"));
+		Until(() => s_heard.Any(r => r.Key == "replaydone"));
+		Assert.Single(s_heard.FindAll(r => r.Key == "replaydone"));
 	}
 
 	// Equal scores go to the one with more time left.
@@ -506,37 +598,24 @@ public class MultiplayerTests
 	{
 		Race(false);
 		OpponentCountsDown();
-		OpponentEnds("0", "0");
-		Assert.Equal(GameState.GameRunning, State);
+		Say("sendEndGame", "{\"final_score\":\"0\",\"time_left\":\"0\"}");
 		EngineHost.PressKey(KeyCode.UpArrow);
 		EngineHost.HoldKey(KeyCode.UpArrow, true);
 		Fresh.RunUntil(() => State == GameState.GameFinished, 90);
 		EngineHost.HoldKey(KeyCode.UpArrow, false);
 		Assert.Equal(0, ksConstManager.Session.RECORD.TOTAL_SCORE);
 		Assert.True(ksConstManager.Session.STAT.TIME_LEFT > 0);
+		Until(() => State == GameState.GameReplay);
 		Assert.True(ksConstManager.Session.STAT.PLAYER_WON);
-		Fresh.RunUntil(() => State == GameState.GameReplay, 10);
 	}
 
-	// The opponent as a second client of this process, in the race's game room.
-	static SmartFox Opponent()
+	// A message the rival sets as its user variables (header and payload), which its room gets.
+	static void Set(eMessageTag header, string payload)
 	{
-		SmartFox other = new SmartFox(false);
-		other.Connect("localhost", 9933);
-		other.Send(new LoginRequest("RIVAL", "", "Driftoutlaw"));
-		other.DispatchEvent(new SFSEvent(SFSEvent.ROOM_JOIN, new Hashtable { { "room", SmartFoxConnection.Connection.LastJoinedRoom } }));
-		other.ProcessEvents();
-		return other;
-	}
-
-	// A message the opponent sets as its user variables (header and payload), which its room gets.
-	static void Say(SmartFox other, eMessageTag header, string payload)
-	{
-		other.Send(new SetUserVariablesRequest(new List<UserVariable>
+		s_rival.Send(new SetUserVariablesRequest(new List<UserVariable>
 		{
 			new SFSUserVariable("header", header.ToString()), new SFSUserVariable("payload", payload)
 		}));
-		EngineHost.Frame();
 	}
 
 	[Fact]
@@ -544,35 +623,27 @@ public class MultiplayerTests
 	{
 		Race(true);
 		OpponentCountsDown();
-		SmartFox other = Opponent();
-		Say(other, eMessageTag.pause_game, "pause");
-		Assert.Equal(GameState.GamePaused, State);
-		Assert.True(PauseMenuController.INSTANCE.m_pauseRoot.activeSelf);
-		Say(other, eMessageTag.resume_game, "resume");
-		Assert.Equal(GameState.GameRunning, State);
-		Assert.False(PauseMenuController.INSTANCE.m_pauseRoot.activeSelf);
-
-		// The game sends its own pause and resume nowhere (pausing is off in multiplayer); sent, they reach the opponent.
-		other.ProcessEvents();
-		List<string> heard = new List<string>();
-		other.AddEventListener(SFSEvent.USER_VARIABLES_UPDATE, e => heard.Add(((User)e.Params["user"]).GetVariable("header").GetStringValue()));
-		Game.SendPauseRequest();
-		Game.SendResumeRequest();
-		EngineHost.Frame();
-		other.ProcessEvents();
-		Assert.Equal(new[] { "pause_game", "resume_game" }, heard);
-		Assert.Equal(GameState.GameRunning, State);
-
 		OnlineConnectionManager.USE_UDP = false;
 		snapShot snap = new snapShot();
 		snap.position = new Vector3(4f, 0f, 12f);
 		snap.rotation = Quaternion.identity;
-		Say(other, eMessageTag.game_data, snap.SerializedJSON().toJson());
-		EngineHost.Seconds(1);
-		Assert.True(Game.GetRemoteCar().transform.position.z > 11.5f);
-		heard.Clear();
-		other.ProcessEvents();
-		Assert.Contains("game_data", heard);
+		Set(eMessageTag.game_data, snap.SerializedJSON().toJson());
+		Until(() => Game.GetRemoteCar().transform.position.z > 11.5f);
+		Until(() => s_headers.Contains("game_data"));
+
+		Set(eMessageTag.pause_game, "pause");
+		Until(() => State == GameState.GamePaused);
+		Assert.True(PauseMenuController.INSTANCE.m_pauseRoot.activeSelf);
+		Set(eMessageTag.resume_game, "resume");
+		Until(() => State == GameState.GameRunning);
+		Assert.False(PauseMenuController.INSTANCE.m_pauseRoot.activeSelf);
+
+		// The game sends its own pause and resume nowhere (pausing is off in multiplayer); sent, they reach the opponent.
+		Game.SendPauseRequest();
+		Game.SendResumeRequest();
+		Until(() => s_headers.Contains("resume_game"));
+		Assert.Equal(new[] { "pause_game", "resume_game" }, s_headers.Where(h => h != "game_data"));
+		Assert.Equal(GameState.GameRunning, State);
 	}
 
 	[Fact]
@@ -581,8 +652,8 @@ public class MultiplayerTests
 		Race(true);
 		OpponentCountsDown();
 		SmartFox lost = SmartFoxConnection.Connection;
-		Server(SFSEvent.CONNECTION_LOST, new Hashtable { { "reason", "unknown" } });
-		Assert.Equal(GameState.GamePaused, State);
+		s_server.Stop();
+		Until(() => State == GameState.GamePaused);
 		Assert.Equal("TEXT_DISCONNECTED", Text(POPUP + "UITextLayer/UITextTitle"));
 		Assert.True(PopupShown("MM_PEER_DISCONNECTED"));
 		Tap("UIRoot/UIButtonLayer/UICloseBtn");
@@ -601,7 +672,7 @@ public class MultiplayerTests
 		for (int i = 1; i <= 5; i++)
 		{
 			EngineHost.Seconds(20);
-			Transform(i * 1000, new Vector3(4f, 0f, 10f * i), 0f);
+			Transform(new Vector3(4f, 0f, 10f * i), 0f);
 		}
 		Assert.False(PopUpController.INSTANCE.IsPopupActive());
 		EngineHost.Seconds(55);

@@ -1,6 +1,6 @@
 // Stands in for the SmartFoxServer 2X client library's events, users, rooms, data objects, user
-// variables and requests (the part the game names). A request's ToString is what the stand-in
-// server logs of it.
+// variables and requests (the part the game names). A request's ToString is what the client
+// stand-in logs of it; a data object travels to the server stand-in with its values' types.
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
@@ -78,34 +78,30 @@ namespace Sfs2X.Entities
             m_variables[variable.Name] = variable;
         }
 
-        internal User Copy()
+        internal void CopyVariablesTo(User user)
         {
-            User copy = new User(Id, Name);
             foreach (UserVariable variable in m_variables.Values)
             {
-                copy.SetVariable(variable);
+                user.SetVariable(variable);
             }
-            return copy;
         }
     }
 
     public class Room
     {
-        public Room(int id, string name, bool isGame)
+        public Room(int id, string name, bool isGame, int userCount)
         {
             Id = id;
             Name = name;
             IsGame = isGame;
+            UserCount = userCount;
         }
 
         public int Id { get; private set; }
         public string Name { get; private set; }
         public bool IsGame { get; private set; }
 
-        public int UserCount
-        {
-            get { return SmartFox.CountIn(Name); }
-        }
+        public int UserCount { get; private set; }
     }
 }
 
@@ -135,6 +131,8 @@ namespace Sfs2X.Entities.Variables
 
 namespace Sfs2X.Entities.Data
 {
+    using System.Text.Json.Nodes;
+
     public interface ISFSObject
     {
         bool ContainsKey(string key);
@@ -165,6 +163,42 @@ namespace Sfs2X.Entities.Data
         public long GetLong(string key) { return (long)m_data[key]; }
         public string GetUtfString(string key) { return (string)m_data[key]; }
         public ISFSObject GetSFSObject(string key) { return (ISFSObject)m_data[key]; }
+
+        // {"key":{"int":1}, ...}: each value under its type's name.
+        internal JsonObject ToWire()
+        {
+            JsonObject wire = new JsonObject();
+            foreach (KeyValuePair<string, object> p in m_data)
+            {
+                wire[p.Key] = p.Value switch
+                {
+                    bool b => new JsonObject { ["bool"] = b },
+                    int i => new JsonObject { ["int"] = i },
+                    long l => new JsonObject { ["long"] = l },
+                    string s => new JsonObject { ["utf"] = s },
+                    _ => new JsonObject { ["obj"] = ((SFSObject)p.Value).ToWire() }
+                };
+            }
+            return wire;
+        }
+
+        internal static SFSObject FromWire(JsonObject wire)
+        {
+            SFSObject data = new SFSObject();
+            foreach (KeyValuePair<string, JsonNode> p in wire)
+            {
+                KeyValuePair<string, JsonNode> typed = p.Value.AsObject().First();
+                data.m_data[p.Key] = typed.Key switch
+                {
+                    "bool" => (bool)typed.Value,
+                    "int" => (int)typed.Value,
+                    "long" => (long)typed.Value,
+                    "utf" => (string)typed.Value,
+                    _ => FromWire(typed.Value.AsObject())
+                };
+            }
+            return data;
+        }
 
         public override string ToString()
         {

@@ -1,16 +1,21 @@
-// Stands in for the SmartFoxServer 2X client (Sfs2X.SmartFox) and the server it talks to, in
-// process: no socket is opened, whatever address is named. Connect, login (a guest name when none
-// is given), UDP init and joining a room succeed with the events the client waits for; the lobby
-// "The Lobby" and the game rooms hold the users of this process (each connected client in it).
-// User variables go to the clients of this process in the sender's room. Extension requests reach
-// no game server: they get no answer (each command is logged the first time a client sends it).
-// Events queue and reach the listeners in ProcessEvents, as in the real client; DispatchEvent
-// queues one as if the server had sent it, and ExtensionRequestSent hands the requests on (a test
-// plays the server's part with them).
+// Stands in for the SmartFoxServer 2X client (Sfs2X.SmartFox). It talks to the game server's
+// stand-in (stubs/SmartFoxServer/) over TCP, one JSON object a line each way (see GameServer):
+// Connect opens the socket on a thread of its own (the port SMARTFOX_PORT names, if set, else the
+// one given), and with no server there the connection event says it failed, as the real client's
+// does; the server's events then queue as they arrive and reach the listeners in ProcessEvents, on
+// the caller's thread, as in the real client. The client keeps its own user, its zone, the room it
+// last joined and the room list the server sends. Each extension command is logged the first time
+// the client sends it.
 using System.Collections;
 using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net.Sockets;
+using System.Text.Json.Nodes;
+using System.Threading;
 using Sfs2X.Core;
 using Sfs2X.Entities;
+using Sfs2X.Entities.Data;
 using Sfs2X.Entities.Variables;
 using Sfs2X.Logging;
 using Sfs2X.Requests;
@@ -20,20 +25,15 @@ namespace Sfs2X
 {
     public class SmartFox
     {
-        public const string LOBBY = "The Lobby";
-
-        // The clients of this process that are connected: the users the server knows.
-        private static List<SmartFox> s_clients = new List<SmartFox>();
-        private static int s_lastId = 0;
+        // The server's room list (each room's users counted), which the client keeps.
+        private const string ROOM_LIST = "roomList";
 
         private readonly Dictionary<string, List<EventListenerDelegate>> m_listeners = new Dictionary<string, List<EventListenerDelegate>>();
         private readonly Queue<BaseEvent> m_events = new Queue<BaseEvent>();
         private readonly HashSet<string> m_loggedCommands = new HashSet<string>();
-
-        /// <summary>
-        /// The game server's part, which a test may play: it gets each extension request sent.
-        /// </summary>
-        public static event System.Action<SmartFox, ExtensionRequest> ExtensionRequestSent;
+        private Dictionary<string, Room> m_rooms = new Dictionary<string, Room>();
+        private TcpClient m_socket;
+        private StreamWriter m_writer;
 
         public SmartFox(bool debug)
         {
@@ -68,72 +68,157 @@ namespace Sfs2X
 
         public void Connect(string host, int port)
         {
-            Debug.Log("SmartFox: connect to " + host + ":" + port + " (in process, no socket)");
+            string setting = System.Environment.GetEnvironmentVariable("SMARTFOX_PORT");
+            port = string.IsNullOrEmpty(setting) ? port : int.Parse(setting);
+            Debug.Log("SmartFox: connect to " + host + ":" + port);
             IsConnecting = true;
-            DispatchEvent(new SFSEvent(SFSEvent.CONNECTION, new Hashtable { { "success", true } }));
+            new Thread(() => Receive(host, port)) { IsBackground = true }.Start();
+        }
+
+        // The socket's thread: connects, then queues each event the server sends until the connection ends.
+        private void Receive(string host, int port)
+        {
+            try
+            {
+                m_socket = new TcpClient(host, port);
+                m_writer = new StreamWriter(m_socket.GetStream()) { AutoFlush = true };
+            }
+            catch (SocketException e)
+            {
+                Queue(new SFSEvent(SFSEvent.CONNECTION, new Hashtable { { "success", false }, { "error", e.Message } }));
+                return;
+            }
+            try
+            {
+                StreamReader reader = new StreamReader(m_socket.GetStream());
+                string line;
+                while ((line = reader.ReadLine()) != null)
+                {
+                    Queue(ToEvent(JsonNode.Parse(line).AsObject()));
+                }
+            }
+            catch (System.Exception e) when (e is IOException || e is System.ObjectDisposedException)
+            {
+            }
+            Queue(new SFSEvent(SFSEvent.CONNECTION_LOST, new Hashtable { { "reason", "unknown" } }));
+        }
+
+        private void Queue(BaseEvent evt)
+        {
+            lock (m_events)
+            {
+                m_events.Enqueue(evt);
+            }
+        }
+
+        // A server's event with its parameters as the client library gives them.
+        private static BaseEvent ToEvent(JsonObject message)
+        {
+            Hashtable args = new Hashtable();
+            foreach (KeyValuePair<string, JsonNode> p in message)
+            {
+                switch (p.Key)
+                {
+                    case "event":
+                        break;
+                    case "user":
+                        args[p.Key] = ToUser(p.Value);
+                        break;
+                    case "room":
+                        args[p.Key] = ToRoom(p.Value);
+                        break;
+                    case "rooms":
+                        args[p.Key] = p.Value.AsArray().Select(ToRoom).ToList();
+                        break;
+                    case "params":
+                        args[p.Key] = SFSObject.FromWire(p.Value.AsObject());
+                        break;
+                    default:
+                        args[p.Key] = p.Value.GetValueKind() == System.Text.Json.JsonValueKind.String ? (object)(string)p.Value : (bool)p.Value;
+                        break;
+                }
+            }
+            return new SFSEvent((string)message["event"], args);
+        }
+
+        private static User ToUser(JsonNode node)
+        {
+            User user = new User((int)node["id"], (string)node["name"]);
+            foreach (KeyValuePair<string, JsonNode> variable in node["variables"].AsObject())
+            {
+                user.SetVariable(new SFSUserVariable(variable.Key, (string)variable.Value));
+            }
+            return user;
+        }
+
+        private static Room ToRoom(JsonNode node)
+        {
+            return new Room((int)node["id"], (string)node["name"], (bool)node["isGame"], (int)node["userCount"]);
         }
 
         public void InitUDP(string host, int port)
         {
-            DispatchEvent(new SFSEvent(SFSEvent.UDP_INIT, new Hashtable { { "success", true } }));
+            Write(new JsonObject { ["request"] = "udpInit" });
         }
 
         public void Send(IRequest request)
         {
             if (request is LoginRequest login)
             {
-                int id = ++s_lastId;
-                User user = new User(id, login.UserName != string.Empty ? login.UserName : "Guest#" + id);
-                DispatchEvent(new SFSEvent(SFSEvent.LOGIN, new Hashtable { { "user", user }, { "zone", login.ZoneName } }));
+                Write(new JsonObject { ["request"] = "login", ["userName"] = login.UserName, ["zoneName"] = login.ZoneName });
             }
             else if (request is JoinRoomRequest join)
             {
-                Room room = FindRoom(join.Id);
-                DispatchEvent(room != null
-                    ? new SFSEvent(SFSEvent.ROOM_JOIN, new Hashtable { { "room", room } })
-                    : new SFSEvent(SFSEvent.ROOM_JOIN_ERROR, new Hashtable { { "errorMessage", "no room " + join.Id } }));
+                Write(new JsonObject { ["request"] = "joinRoom", ["id"] = join.Id is int id ? id : join.Id.ToString() });
             }
             else if (request is SetUserVariablesRequest variables)
             {
+                JsonObject values = new JsonObject();
                 foreach (UserVariable variable in variables.Variables)
                 {
-                    MySelf.SetVariable(variable);
+                    values[variable.Name] = variable.GetStringValue();
                 }
-                // The others get the user as it is now; this client gets its own MySelf.
-                foreach (SmartFox client in s_clients)
-                {
-                    if (client.LastJoinedRoom != null && LastJoinedRoom != null && client.LastJoinedRoom.Name == LastJoinedRoom.Name)
-                    {
-                        User user = client == this ? MySelf : MySelf.Copy();
-                        client.DispatchEvent(new SFSEvent(SFSEvent.USER_VARIABLES_UPDATE, new Hashtable { { "user", user } }));
-                    }
-                }
+                Write(new JsonObject { ["request"] = "setUserVariables", ["variables"] = values });
             }
             else if (request is ExtensionRequest extension)
             {
-                if (ExtensionRequestSent != null)
-                {
-                    ExtensionRequestSent(this, extension);
-                }
                 if (m_loggedCommands.Add(extension.Command))
                 {
-                    Debug.Log("SmartFox: " + request + " (no game server here: no answer; this client's next " + extension.Command + " requests go unlogged)");
+                    Debug.Log("SmartFox: " + request + " (this client's next " + extension.Command + " requests go unlogged)");
                 }
+                Write(new JsonObject { ["request"] = "extension", ["cmd"] = extension.Command, ["params"] = ((SFSObject)extension.Parameters).ToWire() });
             }
         }
 
-        // An event as the server would send it, delivered at the next ProcessEvents.
-        public void DispatchEvent(BaseEvent evt)
+        // A request to the server; none while not connected (a lost connection's event is on its way).
+        private void Write(JsonObject request)
         {
-            m_events.Enqueue(evt);
+            try
+            {
+                if (IsConnected)
+                {
+                    m_writer.WriteLine(request.ToJsonString());
+                }
+            }
+            catch (IOException)
+            {
+            }
         }
 
         // Delivers the queued events: the client's state changes as each arrives, then its listeners run.
         public void ProcessEvents()
         {
-            while (m_events.Count > 0)
+            while (true)
             {
-                BaseEvent evt = m_events.Dequeue();
+                BaseEvent evt;
+                lock (m_events)
+                {
+                    if (m_events.Count == 0)
+                    {
+                        return;
+                    }
+                    evt = m_events.Dequeue();
+                }
                 Apply(evt);
                 List<EventListenerDelegate> listeners;
                 if (m_listeners.TryGetValue(evt.Type, out listeners))
@@ -153,17 +238,14 @@ namespace Sfs2X
                 case SFSEvent.CONNECTION:
                     IsConnecting = false;
                     IsConnected = (bool)evt.Params["success"];
-                    SessionToken = IsConnected ? "session" + (s_lastId + 1) : null;
-                    if (IsConnected && !s_clients.Contains(this))
-                    {
-                        s_clients.Add(this);
-                    }
+                    SessionToken = (string)evt.Params["token"];
                     break;
                 case SFSEvent.CONNECTION_LOST:
                     IsConnected = false;
                     CurrentZone = null;
                     LastJoinedRoom = null;
-                    s_clients.Remove(this);
+                    m_rooms.Clear();
+                    m_socket.Close();
                     break;
                 case SFSEvent.LOGIN:
                     MySelf = (User)evt.Params["user"];
@@ -172,36 +254,25 @@ namespace Sfs2X
                 case SFSEvent.ROOM_JOIN:
                     LastJoinedRoom = (Room)evt.Params["room"];
                     break;
+                case ROOM_LIST:
+                    m_rooms = ((List<Room>)evt.Params["rooms"]).ToDictionary(r => r.Name);
+                    break;
+                case SFSEvent.USER_VARIABLES_UPDATE:
+                    // This client's own user is MySelf.
+                    User user = (User)evt.Params["user"];
+                    if (MySelf != null && user.Id == MySelf.Id)
+                    {
+                        user.CopyVariablesTo(MySelf);
+                        evt.Params["user"] = MySelf;
+                    }
+                    break;
             }
         }
 
         public Room GetRoomByName(string name)
         {
-            return CurrentZone != null ? FindRoom(name) : null;
-        }
-
-        // The lobby, or a room that a user of this process is in, by name or id.
-        private static Room FindRoom(object nameOrId)
-        {
-            if (LOBBY.Equals(nameOrId) || nameOrId.Equals(1))
-            {
-                return new Room(1, LOBBY, false);
-            }
-            foreach (SmartFox client in s_clients)
-            {
-                Room room = client.LastJoinedRoom;
-                if (room != null && (room.Name.Equals(nameOrId) || nameOrId.Equals(room.Id)))
-                {
-                    return room;
-                }
-            }
-            return null;
-        }
-
-        // The users of this process in the named room.
-        internal static int CountIn(string roomName)
-        {
-            return s_clients.FindAll(c => c.LastJoinedRoom != null && c.LastJoinedRoom.Name == roomName).Count;
+            Room room;
+            return CurrentZone != null && m_rooms.TryGetValue(name, out room) ? room : null;
         }
     }
 }
