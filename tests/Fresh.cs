@@ -62,6 +62,8 @@ public static class Fresh
 	{
 		string prefs = Path.Combine(Path.GetTempPath(), "drift-test-" + Guid.NewGuid().ToString("N"));
 		Directory.CreateDirectory(prefs);
+		// The web server stand-in's boards start empty too; a relaunch keeps them, as it keeps the saves.
+		Environment.SetEnvironmentVariable("WEB_SERVER_DIR", prefs + "-server");
 		return Relaunch(prefs);
 	}
 

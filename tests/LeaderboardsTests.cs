@@ -89,7 +89,7 @@ public class LeaderboardsTests
 	[Fact]
 	public void WorldBoardsShowWhatWasPostedBestFirstWithTheRank()
 	{
-		Fresh.Launch();
+		string prefs = Fresh.Launch();
 		Fresh.StartToMainMenu();
 		string me = GameManager.Instance.Player.Name;
 		ksConstManager.Session.STAT.RACE_TIME = 80;
@@ -100,6 +100,11 @@ public class LeaderboardsTests
 		// A lower score does not replace the player's best.
 		ksConstManager.Session.RECORD.TOTAL_SCORE = 10;
 		Post(SCORE.FormattedPostDataForTrack(me, 3));
+		// The server keeps its boards over a restart of the game.
+		Application.Quit();
+		Fresh.Relaunch(prefs);
+		Fresh.StartTo(ksConstManager.MAIN_MENU);
+		EngineHost.Seconds(1);
 		GAME_SETTINGS.LBDefaultMode = eLBType.online;
 		Leaderboards();
 

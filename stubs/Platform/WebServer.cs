@@ -4,10 +4,13 @@
 // record posted to it, and the score server, which keeps each player's best score per board
 // ("board\tname\tcar\tdate\tscore\tseconds") and answers a board request ("board\tname") with
 // {"rank":"n","payload":[{name,car_model,date,score,time}...]}, the best 15 first, rank "0" when
-// the player has none. An address it does not serve answers "404 Not Found".
+// the player has none. An address it does not serve answers "404 Not Found". The boards are kept
+// in a file of the server's own (scores.txt, one row a line as posted, in the folder WEB_SERVER_DIR
+// names, else ~/.local/share/driftgame-server), so they outlast a restart of the game.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.IO;
 using System.Linq;
 using System.Text.Json;
 
@@ -18,7 +21,6 @@ public static class WebServer
 	private const string SCORE_SERVER = "http://localhost/driftgame/scores";
 
 	private static List<string> s_emailRecords = new List<string>();
-	private static Dictionary<string, List<string[]>> s_boards = new Dictionary<string, List<string[]>>();
 
 	/// <summary>Set by tests: the score server answers with nothing.</summary>
 	public static bool ScoreServerSilent;
@@ -57,13 +59,21 @@ public static class WebServer
 		return null;
 	}
 
+	static string BoardsFile
+	{
+		get
+		{
+			string folder = Environment.GetEnvironmentVariable("WEB_SERVER_DIR");
+			return Path.Combine(!string.IsNullOrEmpty(folder) ? folder
+				: Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".local", "share", "driftgame-server"), "scores.txt");
+		}
+	}
+
 	static string Scores(string[] data)
 	{
-		List<string[]> board;
-		if (!s_boards.TryGetValue(data[0], out board))
-		{
-			board = s_boards[data[0]] = new List<string[]>();
-		}
+		string file = BoardsFile;
+		List<string[]> rows = File.Exists(file) ? File.ReadAllLines(file).Select(l => l.Split('\t')).ToList() : new List<string[]>();
+		List<string[]> board = rows.Where(r => r[0] == data[0]).Select(r => r.Skip(1).ToArray()).ToList();
 		int mine = board.FindIndex(r => r[0] == data[1]);
 		if (data.Length == 6)
 		{
@@ -72,6 +82,8 @@ public static class WebServer
 				board.RemoveAll(r => r[0] == data[1]);
 				board.Add(data.Skip(1).ToArray());
 				board.Sort((a, b) => long.Parse(b[3]).CompareTo(long.Parse(a[3])));
+				Directory.CreateDirectory(Path.GetDirectoryName(file));
+				File.WriteAllLines(file, rows.Where(r => r[0] != data[0]).Concat(board.Select(r => new[] { data[0] }.Concat(r).ToArray())).Select(r => string.Join("\t", r)));
 			}
 			return "OK";
 		}
