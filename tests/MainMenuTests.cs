@@ -7,7 +7,8 @@ using Object = UnityEngine.Object;
 
 public class MainMenuTests
 {
-	const string POPUP = "UIRoot/";
+	// The popups' path from the root, as look prints it (taps take it whole).
+	const string POPUP = "POPUPS_1280(Clone)/UIRoot/";
 	const string INPUT = "PROFILE_INPUT_1280(Clone)/";
 
 	// A launch to the main menu past the tutorial, with the day's reward popup closed.

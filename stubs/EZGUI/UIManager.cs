@@ -81,7 +81,8 @@ public class UIManager : MonoBehaviour
 	}
 
 	// Taps the live, active button or toggle whose GameObject is named nameOrPath or whose path
-	// ends with it ("UIRoot/UIButtonLayer/UIRightBtn"). Returns false, and logs why, when there
+	// ends with it ("UIRoot/UIButtonLayer/UIRightBtn"), the whole path from the root as PathOf
+	// gives it included. Returns false, and logs why, when there
 	// is none or it refuses the touch (hidden, disabled, inactive, input locked or blocked).
 	public static bool Tap(string nameOrPath)
 	{
@@ -146,7 +147,7 @@ public class UIManager : MonoBehaviour
 		{
 			return true;
 		}
-		return PathOf(t).EndsWith("/" + nameOrPath);
+		return ("/" + PathOf(t)).EndsWith("/" + nameOrPath);
 	}
 
 	public static string PathOf(Transform t)
