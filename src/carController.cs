@@ -100,9 +100,6 @@ public class carController : carBase
 	protected override void Awake()
 	{
 		base.Awake();
-		// The race runs at timeScale 2, the game's normal speed: its timings, the race time and the
-		// replay count on it.
-		Time.timeScale = Timer.RACE_TIME_SCALE;
 		m_tiltSteer = new carAndroidSteer(this);
 		m_backfire = new BackfireController(gameObject);
 		gameObject.AddComponent<ReverbController>();

@@ -69,10 +69,11 @@ public class ExtraTests
 		Transform credits = Screen().Find("CREDITS_TAB/UIDevelopedPanel/UITextLayer/CREDITS_ROOT");
 		float start = credits.position.y;
 
-		// At the top the scroll turns at once, so it waits its three idle seconds twice.
-		EngineHost.Seconds(5.5f);
+		// At the top the scroll turns at once, so it waits its three idle seconds twice (counted
+		// times the time scale: 0.75 real seconds each at the game's speed).
+		EngineHost.Seconds(1.4f);
 		Assert.True(credits.position.y <= start);
-		EngineHost.Seconds(1.5f);
+		EngineHost.Seconds(0.5f);
 		Assert.True(credits.position.y > start);
 	}
 

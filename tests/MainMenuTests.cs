@@ -71,8 +71,8 @@ public class MainMenuTests
 		Assert.Equal(0.5f, road["Selection_mainmenu"].speed);
 		Assert.Equal(WrapMode.Once, road.wrapMode);
 
-		// The blank clip gives the wait its one added second.
-		EngineHost.Seconds(0.8f);
+		// The blank clip gives the wait its one added second, half a real one at the game's speed.
+		EngineHost.Seconds(0.4f);
 		Assert.Equal(eGameState.gamestate_main_menu, GameManager.Instance.GameState);
 		Fresh.RunUntil(() => Application.loadedLevelName == "select_vehicle", 2);
 		Assert.Equal(eGameState.gamestate_select_vehicle, GameManager.Instance.GameState);
@@ -107,7 +107,7 @@ public class MainMenuTests
 		float idlePitch = engine.pitch;
 
 		Fresh.Tap("UIPracticeBtn");
-		EngineHost.Seconds(0.5f);
+		EngineHost.Seconds(0.25f);
 		// Half-way through the wait: the loudest point, the revs and the wheels on their way up.
 		Assert.InRange(sound.VolumeEngineMult, 1.1f, 1.2f);
 		Assert.InRange(wheel.m_rotationSpeed, 0.2f, 0.26f);

@@ -11,6 +11,8 @@ public class StartTests
 		Assert.Equal(1, ksConstManager.APP_RUN_COUNT);
 		Assert.NotNull(GameManager.Instance.Player);
 		Assert.True(PopUpController.INSTANCE != null);
+		// As on a device, the application gained the focus as it started: the game's normal speed.
+		Assert.Equal(2f, Time.timeScale);
 
 		// The loading screen is built from its (placeholder) prefab, scaled and initialised.
 		RRIntroLoadingHandler handler = Object.FindObjectOfType<RRIntroLoadingHandler>();

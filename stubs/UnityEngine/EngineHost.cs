@@ -34,9 +34,11 @@ namespace UnityEngine
         internal static bool s_inFrame;
         internal static bool s_inEndOfFrame;
         internal static string s_pendingScene;
+        static bool s_started;
 
         /// <summary>
-        /// One frame: pending Starts, FixedUpdate, Update, coroutines and Invoke timers, LateUpdate,
+        /// One frame: pending Starts (on the first frame, then the application gains the focus, as on a
+        /// device when it starts), FixedUpdate, Update, coroutines and Invoke timers, LateUpdate,
         /// OnGUI, then the end of frame (WaitForEndOfFrame, Destroy, a pending scene load) and the
         /// clock's step of 1/30 s (times timeScale for game time).
         /// </summary>
@@ -47,6 +49,11 @@ namespace UnityEngine
             {
                 Input.BeginFrame();
                 Engine.RunPendingStarts();
+                if (!s_started)
+                {
+                    s_started = true;
+                    SetFocus(true);
+                }
                 Engine.Broadcast("FixedUpdate");
                 Rigidbody.Simulate();
                 Engine.Broadcast("Update");
@@ -113,6 +120,7 @@ namespace UnityEngine
             Scheduler.Clear(); // again: OnDisable/OnDestroy may have scheduled more
             Object.ResetIds();
             s_pendingScene = null;
+            s_started = false;
             s_inFrame = false;
             s_inEndOfFrame = false;
             Time.Reset();
