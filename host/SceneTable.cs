@@ -41,9 +41,10 @@ public static class SceneTable
 		{ "select_vehicle", new[] { ("PLACE_HOLDER", new Type[0]), ("CAR_TARP", new Type[0]), ("ipad_0001_cam", new Type[0]), ("Iphone_0001_cam", new Type[0]), ("3DCamera", new[] { typeof(Camera), typeof(IndexToFOV) }) } },
 	};
 
-	// Every track scene (track_1 to track_13 and the tutorial drive's, each quality's): the race's controllers, and the
+	// Every track scene (track_1 to track_13 and the tutorial drive's, each quality's): the CHEATS object with its
+	// inspector defaults (which GameController applies as it wakes), the race's controllers, and the
 	// blank objects the race finds by name (BuildTrack).
-	static readonly Type[] s_trackParts = { typeof(LevelLoading), typeof(GameController), typeof(HUDController) };
+	static readonly Type[] s_trackParts = { typeof(CHEATS), typeof(LevelLoading), typeof(GameController), typeof(HUDController) };
 
 	// The upgrade screen's upgrades, each with its stages STAGE_1..4, by panel.
 	static readonly string[] s_upgradeStages =

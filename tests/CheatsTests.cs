@@ -6,9 +6,10 @@ public class CheatsTests
 {
 	const string TRACK = "track_1";
 
-	// A race on a track scene that holds a CHEATS object, made before the scene's other objects as a
-	// development scene holds it, with the inspector values that set gives it. RaceTests' start, the
-	// scene builder wrapped from the launch on (the scenes before the track pass through it unchanged).
+	// A race on a track scene, which holds a CHEATS object with its inspector defaults; given set, a
+	// development scene's CHEATS object too, made before the scene's own (so the one GameController
+	// finds), with the inspector values that set gives it. RaceTests' start, the scene builder
+	// wrapped from the launch on (the scenes before the track pass through it unchanged).
 	static void StartRace(Action<CHEATS> set = null)
 	{
 		RaceTests.StartRace(ePlayMode.playmode_career, () =>
@@ -25,12 +26,11 @@ public class CheatsTests
 		});
 	}
 
-	// A running race, with a CHEATS object added to it there: its keys toggle from the race's speed.
+	// A running race: the scene's CHEATS keys toggle from the speed it woke at, the race's.
 	static void CheatInRunningRace()
 	{
 		StartRace();
 		Fresh.RunUntil(() => GameController.GetInstance().GameCurrentState == GameState.GameRunning, 15);
-		new GameObject("CHEATS").AddComponent<CHEATS>();
 	}
 
 	// The music and UI sounds (the car's engine sets its own pitch from its revs each frame).
@@ -98,7 +98,7 @@ public class CheatsTests
 	[Fact]
 	public void ALabelShowsForThreeRealSecondsAndPostingItAgainRestartsIt()
 	{
-		StartRace(c => { });
+		StartRace();
 		CHEATS.AddGuiDisplay("drift", new CHEATS.CHEATSDisplay(1.5f));
 		CHEATS.AddGuiDisplay("skip", new CHEATS.CHEATSDisplay(true));
 		EngineHost.Frame();
