@@ -3,6 +3,7 @@
  * hold <KeyCode> <seconds>, wait <seconds>, look, quit.
  */
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Text;
@@ -56,6 +57,55 @@ public static class Commands
 				break;
 			case "look":
 				output.Write(Look());
+				break;
+			// The device's other inputs: a gamepad plugged in or pulled out by name, an axis, a finger
+			// down (or moved) at a screen point and its lift, the accelerometer, the focus.
+			case "plug":
+			case "unplug":
+				List<string> pads = new List<string>(Input.GetJoystickNames());
+				if (words[0] == "plug")
+				{
+					pads.Add(arg);
+				}
+				else
+				{
+					pads.Remove(arg);
+				}
+				EngineHost.SetJoystickNames(pads.ToArray());
+				EngineHost.Frame();
+				break;
+			case "axis":
+				string[] axis = arg.Split(' ');
+				EngineHost.SetAxis(axis[0], float.Parse(axis[1], CultureInfo.InvariantCulture));
+				EngineHost.Frame();
+				break;
+			case "touch":
+				float[] touch = Numbers(arg);
+				EngineHost.Touch((int)touch[0], touch[1], touch[2]);
+				EngineHost.Frame();
+				break;
+			case "lift":
+				EngineHost.Lift(int.Parse(arg));
+				EngineHost.Frame();
+				break;
+			case "tilt":
+				float[] tilt = Numbers(arg);
+				EngineHost.SetAcceleration(new Vector3(tilt[0], tilt[1], tilt[2]));
+				EngineHost.Frame();
+				break;
+			case "focus":
+				// Off: the app loses the focus and goes to the background; on: it comes back.
+				bool focus = arg == "on";
+				if (focus)
+				{
+					EngineHost.ApplicationPause(false);
+				}
+				EngineHost.SetFocus(focus);
+				if (!focus)
+				{
+					EngineHost.ApplicationPause(true);
+				}
+				EngineHost.Frame();
 				break;
 			case "quit":
 				return false;
@@ -128,5 +178,11 @@ public static class Commands
 	static float ParseSeconds(string s)
 	{
 		return float.Parse(s, CultureInfo.InvariantCulture);
+	}
+
+	// The numbers of an argument, separated by spaces.
+	static float[] Numbers(string arg)
+	{
+		return Array.ConvertAll(arg.Split(' '), s => float.Parse(s, CultureInfo.InvariantCulture));
 	}
 }
