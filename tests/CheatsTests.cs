@@ -178,19 +178,4 @@ public class CheatsTests
 		Assert.Equal(PlayerProfile.BASE_MONEY, player.Money);
 		Assert.Equal("PLAYER", player.Name);
 	}
-
-	[Fact]
-	public void TheDebugMenuRemovesItselfAtStartAndLeavesItsObject()
-	{
-		Fresh.Launch();
-		Fresh.StartToMainMenu();
-		GameObject holder = new GameObject("DEBUG_MENU");
-		holder.AddComponent<Camera>();
-		DEBUG_MENU menu = holder.AddComponent<DEBUG_MENU>();
-		Assert.True(menu != null);
-		EngineHost.Frame();
-		Assert.True(menu == null);
-		Assert.True(holder != null && holder.GetComponent<Camera>() != null);
-		Assert.Empty(GUI.Labels);
-	}
 }

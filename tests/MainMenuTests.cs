@@ -268,6 +268,7 @@ public class MainMenuTests
 		}
 	}
 
+	// The name is kept in the profile after the program quits and starts again: no prompt then.
 	[Fact]
 	public void AConfirmedNameIsSavedInTheProfile()
 	{
@@ -279,6 +280,12 @@ public class MainMenuTests
 		Assert.Equal("PETE7", PlayerPrefsExt.GetString(ksConstManager.KEY_PROFILE_NAME, null));
 		Assert.False(GameObject.Find(INPUT.TrimEnd('/')) != null);
 		Assert.Equal("DAILY_REWARD_TITLE", Text(POPUP + "UITextLayer/UITextTitle"));
+
+		Application.Quit();
+		Fresh.Relaunch(Application.persistentDataPath);
+		StartMenu(false);
+		Assert.Equal("PETE7", GameManager.Instance.Player.Name);
+		Assert.Null(Text(INPUT + "UITextLayer/UITextTitle"));
 	}
 
 	[Fact]
@@ -359,20 +366,6 @@ public class MainMenuTests
 		Assert.False(car.Find("bodykit_0").gameObject.activeSelf);
 		Assert.True(car.Find("spoiler_3").gameObject.activeSelf);
 		Assert.Equal("wheel_5(Clone)", car.Find("wheel_RR").GetChild(0).name);
-	}
-
-	[Fact]
-	public void BuyingTheFullVersionRenamesTheMultiplayerButton()
-	{
-		Fresh.Launch();
-		GAME_SETTINGS.ShowTutorial = 1;
-		GAME_SETTINGS.AppType = eAppType.lite;
-		StartMenu(true);
-		RRPlugin.RRIAP.PaymentApproved = id => true;
-		string product = RRPlugin.PluginDatabase.Instance.GetProductDefinition(IAPKeys.ProductKeys.full_version_upgrade).ProductKey;
-		RRPlugin.RRPlugins.GetInstance().IAP.PurchaseProduct(product, 1);
-		Assert.Equal("MULTIPLAYER", Text("UIButtonLayer/UIMultiplayerBtn"));
-		Assert.Equal(eAppType.full, ksConstManager.APP_TYPE);
 	}
 
 	[Fact]

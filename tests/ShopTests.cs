@@ -46,7 +46,7 @@ public class ShopTests
 		return asked;
 	}
 
-	// The language tables are absent (a text is its key); the confirm text gets its line here so
+	// The language table holds no display texts (a text is its key); the confirm text gets its line here so
 	// that the product and the price it is formatted with can be seen.
 	static void SetConfirmText()
 	{
