@@ -171,16 +171,23 @@ public class ComboController
 	}
 
 	/// <summary>
-	/// A drift long enough joins the combo, and the next may follow within the chain time.
+	/// A drift long enough joins the combo with its points, and the next may follow within the chain
+	/// time; a shorter one is dropped, and with no combo under way its points leave the HUD.
 	/// </summary>
 	private void EndDrift()
 	{
+		float points = m_driftPoints;
+		m_driftPoints = 0f;
 		if (m_driftTime < MIN_DRIFT_TIME)
 		{
+			if (m_comboCount == 0)
+			{
+				m_comboSlider.ForceClear();
+			}
 			return;
 		}
 		m_comboCount++;
-		m_comboPoints += m_driftPoints;
+		m_comboPoints += points;
 		m_chainTime = CHAIN_TIME;
 		m_longestDrift = Mathf.Max(m_longestDrift, m_driftTime * Timer.REAL_SECONDS_PER_GAME_SECOND);
 		m_totalDrift += m_driftLength;

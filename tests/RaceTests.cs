@@ -216,7 +216,12 @@ public partial class RaceTests
 		Assert.True(Hud("HUD_COMBO/TEXT_DRIFT").activeInHierarchy);
 		Assert.EndsWith(" x2", Text("HUD_COMBO/TEXT_COMBO_POINTS"));
 		Assert.Equal(0, Combo.TotalPoints);
+		// Out of the slide, the combo waits for the next drift showing the points it will bank.
+		Fresh.RunUntil(() => Mathf.Abs(Car.MyAngle) < 15f, 2);
+		EngineHost.Frame();
+		string waiting = Text("HUD_COMBO/TEXT_COMBO_POINTS");
 		EngineHost.Seconds(2.5f);
+		Assert.Equal(waiting, Text("HUD_COMBO/TEXT_COMBO_POINTS"));
 		long points = Combo.TotalPoints;
 		Assert.True(points > 0);
 		Assert.Equal(points, Combo.BestCombo);

@@ -207,7 +207,8 @@ public class GameServer
 			case "join_game":
 				bool joinPrivate = (bool)parameters["private"]["bool"];
 				string hostId = (string)parameters["host_id"]["utf"];
-				Room waiting = m_rooms.Find(r => r.Host != null && r.Host != user && (joinPrivate ? r.HostId == hostId : !r.Private));
+				// The newest waiting host: an older room may be one that a client gave up on.
+				Room waiting = m_rooms.FindLast(r => r.Host != null && r.Host != user && (joinPrivate ? r.HostId == hostId : !r.Private));
 				if (waiting != null)
 				{
 					m_log.WriteLine("server: " + user.Name + " joins " + waiting.Name);
