@@ -4,7 +4,7 @@
 // library names them). It keeps the zone's users, the lobby "The Lobby", the game rooms and the
 // users' variables. The extension: host_game opens a game room named after the host's user
 // ("game_" + user name) that waits for a guest; join_game puts the guest, with the waiting host,
-// into the room of the first waiting public host (or, private, of the host of that host_id), and
+// into the room of the newest waiting public host (or, private, of the host of that host_id), and
 // both get the room join; getTime answers "time" with the server's clock (milliseconds); any other
 // command from a user in a game room goes to every user of the room (its sender too) as the
 // command's reply, named without "send" in lower case (sendUserInfo -> userinfo, loadLevel ->
