@@ -61,15 +61,18 @@ public class MultiplayerTests
 		}
 	}
 
-	// Runs frames (the rival's events delivered too) until the condition holds: answers cross a
-	// socket, so the bound is a minute of real time.
-	static void Until(Func<bool> condition)
+	// Runs frames (the rival's events delivered too; without frames, only those) until the condition
+	// holds: answers cross a socket, so the bound is a minute of real time.
+	static void Until(Func<bool> condition, bool frames = true)
 	{
 		Stopwatch clock = Stopwatch.StartNew();
 		while (!condition())
 		{
 			Assert.True(clock.Elapsed.TotalSeconds < 60, "no answer within a minute");
-			EngineHost.Frame();
+			if (frames)
+			{
+				EngineHost.Frame();
+			}
 			if (s_rival != null)
 			{
 				s_rival.ProcessEvents();
@@ -461,12 +464,13 @@ public class MultiplayerTests
 	}
 
 	// The game's messages of that reply that the rival got, once all that the game sent so far has
-	// arrived (its pause message, sent now, comes after them).
+	// arrived (its pause message, sent now, comes after them). No frames run meanwhile, so the game
+	// sends nothing more however long the answer takes.
 	static List<SFSObject> Heard(string cmd)
 	{
 		int before = s_headers.Count;
 		Game.SendPauseRequest();
-		Until(() => s_headers.Count > before);
+		Until(() => s_headers.Count > before, false);
 		return s_heard.FindAll(r => r.Key == cmd).ConvertAll(r => r.Value);
 	}
 
