@@ -1,8 +1,9 @@
 /*
  * The race time, counted down in real seconds on the HUD's timer text (the race runs at timeScale
  * 2, so a game second is half a real one). It counts only while started, each running frame
- * (doUpdate), or takes the time a multiplayer opponent syncs; at zero it ends the race with
- * GAME_TIME_UP, once.
+ * (doUpdate), or takes the time a multiplayer opponent syncs; at zero it ends a race still under
+ * way with GAME_TIME_UP, once; a race the player has finished (waiting for the opponent) is not
+ * ended again.
  */
 using UnityEngine;
 
@@ -85,7 +86,8 @@ public class Timer : MonoBehaviour
 		if (m_timeLeft <= 0f)
 		{
 			cleanupTimer();
-			GameController.GetInstance().SendMessage("OnGameEnd", new GameEvent(GameEvent.GAME_TIME_UP));
+			if (GameController.GetInstance().GameCurrentState != GameState.GameFinished)
+				GameController.GetInstance().SendMessage("OnGameEnd", new GameEvent(GameEvent.GAME_TIME_UP));
 		}
 	}
 

@@ -613,6 +613,31 @@ public class MultiplayerTests
 		Assert.True(ksConstManager.Session.STAT.PLAYER_WON);
 	}
 
+	// A player who has finished waits with the time still shown; its running out ends nothing again,
+	// and the opponent's time-up end then decides.
+	[Fact]
+	public void AFinishedPlayerKeepsItsResultWhenTheWaitingTimeRunsOut()
+	{
+		Race(false);
+		// Short enough that the wait stays within the two minutes without word from the opponent.
+		ksConstManager.RACE_TIME = 50f;
+		OpponentCountsDown();
+		EngineHost.PressKey(KeyCode.UpArrow);
+		EngineHost.HoldKey(KeyCode.UpArrow, true);
+		Fresh.RunUntil(() => State == GameState.GameFinished, 90);
+		EngineHost.HoldKey(KeyCode.UpArrow, false);
+		int timeLeft = ksConstManager.Session.STAT.TIME_LEFT;
+		Assert.True(timeLeft > 0);
+		Fresh.RunUntil(() => HUDController.GetInstance().Timer.getTime() == 0, 40);
+		EngineHost.Seconds(1);
+		Assert.Equal(GameState.GameFinished, State);
+		Assert.Equal(timeLeft, ksConstManager.Session.STAT.TIME_LEFT);
+		Say("sendEndGame", "{\"final_score\":\"100\",\"time_left\":\"0\"}");
+		Until(() => State == GameState.GameReplay);
+		Assert.Equal(100, ksConstManager.Session.STAT.OPPONENT_SCORE);
+		Assert.Equal(timeLeft, ksConstManager.Session.STAT.TIME_LEFT);
+	}
+
 	// A message the rival sets as its user variables (header and payload), which its room gets.
 	static void Set(eMessageTag header, string payload)
 	{
