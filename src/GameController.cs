@@ -392,7 +392,7 @@ public class GameController : MonoBehaviour {
         {
             TutorialController.INSTANCE.InitializeCameraSystem();
 
-            string prevScene = PlayerPrefs.GetString(CONST.KEY_PREV_SCENE, CONST.MAIN_MENU);
+            string prevScene = CONST.TUTORIAL_LOADED_BY;
             if (prevScene == CONST.MAIN_MENU)
             {
                 PopUpController.INSTANCE.ShowInfoPopup(

@@ -905,7 +905,7 @@ public class HUDController : UIBase
         playerRef.carSounds.SetMute(true);
         Time.timeScale = 2;
 		
-		string prevScene = PlayerPrefs.GetString(CONST.KEY_PREV_SCENE, CONST.MAIN_MENU);
+		string prevScene = CONST.TUTORIAL_LOADED_BY;
         StartCoroutine(LevelLoading.INSTANCE.LoadLevelByName(prevScene));
     }
 

@@ -72,8 +72,9 @@ public class TutorialTests
 	}
 
 	// Continue on the last slide sets up the drive on the parking track with the player's car and its
-	// body kit; the drive starts without the intro or countdown, with the low camera, and its end
-	// returns to the main menu that the first launch named.
+	// body kit; the drive starts without the intro or countdown, with the low camera and the intro
+	// popup of a tutorial opened from the main menu, and its end returns to the main menu that the
+	// first launch named.
 	[Fact]
 	public void TheFirstLaunchsSlidesTurnBothWaysAndTheLastStartsTheDriveOnTheParkingTrackWhoseEndReturnsToTheMainMenu()
 	{
@@ -118,8 +119,8 @@ public class TutorialTests
 		Assert.Null(GameObject.Find("INGAMEHUD_1280(Clone)"));
 		EngineHost.Frame();
 		Assert.Equal(eCameraMode.Low, Camera.main.GetComponent<CameraFollow>().m_curCamMode);
-		// The intro popup is for a drive loaded from the main menu; this one comes from the slides.
-		Assert.False(PopUpController.INSTANCE.IsPopupActive());
+		Assert.Equal("TEXT_POPUP_TUTORIAL_INTRO", Fresh.PopupText("UITextBody"));
+		Fresh.Tap("UICloseBtn");
 		DriveToTheFinishAndBackTo(ksConstManager.MAIN_MENU);
 	}
 
@@ -146,13 +147,15 @@ public class TutorialTests
 		HowToPlay();
 		ContinueToTheDrive();
 		Assert.Equal("game_options", ksConstManager.TUTORIAL_LOADED_BY);
+		Assert.False(PopUpController.INSTANCE.IsPopupActive());
 	}
 
 	[Fact]
-	public void LeavingTheDriveAsksFirstNoResumesAndYesReturnsToTheSlides()
+	public void LeavingTheDriveAsksFirstNoResumesAndYesReturnsToTheScreenThatOpenedTheTutorial()
 	{
 		FirstLaunchToTheSlides();
 		ContinueToTheDrive();
+		Fresh.Tap("UICloseBtn");
 		EngineHost.PressKey(KeyCode.Escape);
 		EngineHost.Frames(3);
 		Assert.Equal(GameState.GamePaused, State);
@@ -164,7 +167,7 @@ public class TutorialTests
 		EngineHost.PressKey(KeyCode.Escape);
 		EngineHost.Frames(3);
 		Fresh.Tap("UIRightBtn");
-		Fresh.WaitForScreen<RRTutorialController>("tutorial");
+		Fresh.WaitForScreen<RRMainMenuController>(ksConstManager.MAIN_MENU);
 		Assert.Equal(2f, Time.timeScale);
 	}
 
