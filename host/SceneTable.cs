@@ -216,9 +216,13 @@ public static class SceneTable
 		{
 			LabelledButton(instance, "UIRoot/UIButtonLayer/UILeftBtn");
 			LabelledButton(instance, "UIRoot/UIButtonLayer/UIRightBtn");
+			// The background shown with a popup covers the screen: the popup takes every touch.
+			instance.transform.Find("UIRoot/UIBackground").gameObject.AddComponent<UIFrontLayer>().prefab = instance;
 		}
 		else if (name.StartsWith("PROFILE_INPUT_"))
 		{
+			// The prompt covers the screen while it is shown.
+			instance.AddComponent<UIFrontLayer>();
 			LabelledButton(instance, "UIButtonLayer/UICancelBtn");
 			LabelledButton(instance, "UIButtonLayer/UIConfirmBtn");
 			// The typed text shows its end when it is longer than the field.

@@ -230,6 +230,7 @@ public class GameSettingsTests
 
 		// The options built again show each value once: the camera still steps through its four.
 		Fresh.Tap("UIGameSettingsBtn");
+		Fresh.Tap("UICloseBtn"); // the settings tip, shown again after the reset
 		foreach (string mode in new[] { "LOW", "MEDIUM", "HIGH", "FIRST_PERSON" })
 		{
 			Fresh.Tap("UIOptionsLayer/UICameraMid");

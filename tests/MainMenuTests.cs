@@ -213,7 +213,7 @@ public class MainMenuTests
 		start.RedirectStandardOutput = true;
 		using (Process host = Process.Start(start))
 		{
-			host.StandardInput.Write("wait 4\ntap UICloseBtn\ntap UIExitBtn\nwait 0.5\ntap UIRightBtn\nwait 1\nlook\n");
+			host.StandardInput.Write("wait 4\ntap UICancelBtn\ntap UICloseBtn\ntap UIExitBtn\nwait 0.5\ntap UIRightBtn\nwait 1\nlook\n");
 			host.StandardInput.Flush();
 			string output = host.StandardOutput.ReadToEnd();
 			Assert.True(host.WaitForExit(30000));

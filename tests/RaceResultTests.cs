@@ -160,6 +160,7 @@ public class RaceResultTests
 		EngineHost.Seconds(5);
 		Assert.Equal(5000 + paid, Money);
 
+		Tap(POPUP_CLOSE);
 		Leave("UIButtonLayer/UICarSelectBtn", "select_vehicle");
 		Assert.Equal(5000 + paid, Money);
 	}
@@ -187,6 +188,7 @@ public class RaceResultTests
 			Assert.True(UNLOCKING.IsLocked(upgrade, eUpgradeStage.Stage3));
 		}
 		Assert.False(RRTracksManager.IsTrackLocked(1));
+		Tap("UIButtonLayer/UILeftBtn");
 		Leave("UICommonLayer/UIBotBar/UIRightArrowBtn", "select_course");
 		Assert.Equal(1, RRTracksManager.GetCurrentTrackIndex());
 	}
@@ -218,11 +220,13 @@ public class RaceResultTests
 		Paid();
 		Tap(MEDAL_CLOSE);
 		CloseAll();
+		Tap("UIButtonLayer/UILeftBtn");
 		Finish(110000, timeLeft: 0, offTrack: 1);
 		Paid();
 		Assert.True(Shown("UIPopupLayer/UIMedals/SILVER"));
 		Tap(MEDAL_CLOSE);
 		Assert.Equal("", CloseAll());
+		Tap("UIButtonLayer/UILeftBtn");
 		Assert.Equal(eMedal.gold, SCORE.GetMedalByTrack(eTrack.japan1));
 		Assert.Equal(1, SCORE.EventWon);
 		Assert.Equal(169000, SCORE.GetBestScoreByTrack(eTrack.japan1));
@@ -234,6 +238,7 @@ public class RaceResultTests
 		Assert.True(Shown("UIPopupLayer/UIMedals/BRONZE"));
 		Tap(MEDAL_CLOSE);
 		Assert.Equal(Shows("text_congrats_drivetrain") + ";", CloseAll());
+		Tap("UIButtonLayer/UILeftBtn");
 		Assert.True(RRTracksManager.IsTrackLocked(2));
 
 		// Gold everywhere else; the premium track after the eighth is not unlocked by achievements.
@@ -245,6 +250,7 @@ public class RaceResultTests
 		Paid();
 		Tap(MEDAL_CLOSE);
 		Assert.EndsWith(Shows("text_congrats_drivetrain") + ";", CloseAll());
+		Tap("UIButtonLayer/UILeftBtn");
 		Assert.True(RRTracksManager.IsTrackLocked(8));
 		Finish(500000, track: eTrack.alps3);
 		Paid();
@@ -351,7 +357,9 @@ public class RaceResultTests
 			("UICommonLayer/UIBotBar/UIRightArrowBtn", "select_course") })
 		{
 			Finish(10000, track: eTrack.japan3);
-			Fresh.RunUntil(() => !ksConstManager.Session.VALID, 10);
+			Paid();
+			CloseAll();
+			Tap("UIButtonLayer/UILeftBtn");
 			Leave(button, scene);
 		}
 		Assert.Equal(2, GAME_SETTINGS.LBDefaultIndex);
@@ -369,9 +377,11 @@ public class RaceResultTests
 		Assert.Equal(100, GameManager.Instance.Player.Progress);
 		Finish(10000);
 		Fresh.RunUntil(() => !ksConstManager.Session.VALID, 10);
+		Tap("UIButtonLayer/UILeftBtn");
 		Leave("UIButtonLayer/UICarSelectBtn", "congratulations");
 		Finish(10000);
 		Fresh.RunUntil(() => !ksConstManager.Session.VALID, 10);
+		Tap("UIButtonLayer/UILeftBtn");
 		Leave("UIButtonLayer/UICarSelectBtn", "select_vehicle");
 	}
 
@@ -388,8 +398,8 @@ public class RaceResultTests
 		Assert.Equal(Shows("text_cash_added"), Popup());
 		Assert.Equal(Language.Get("text_congrats_career").ToUpper(),
 			GameObject.Find("CONGRATULATIONS_1280(Clone)").transform.Find("UICommonLayer/UITextLayer/PROFILE_INFO/UIResultInfo").GetComponent<SpriteText>().Text);
-		// Continue closes the popup first, then goes to the main menu.
-		Tap("UIRightArrowBtn");
+		// The popup closes, then continue goes to the main menu.
+		Tap(POPUP_CLOSE);
 		Assert.Null(Popup());
 		Assert.Equal("congratulations", Application.loadedLevelName);
 		Leave("UIRightArrowBtn", "main_menu");

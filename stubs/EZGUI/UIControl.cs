@@ -95,6 +95,11 @@ public abstract class UIControl : SpriteRoot
 		{
 			return "disabled";
 		}
+		string behind = UIFrontLayer.Covering(transform);
+		if (behind != null)
+		{
+			return "behind " + behind;
+		}
 		UIManager ui = UIManager.instance;
 		if (ui.blockInput)
 		{

@@ -1,6 +1,7 @@
 // Stands in for the UI toolkit's UIManager: the input switches the game sets (input lock, block,
 // multitouch, drag threshold), the UI camera, and the one way to touch a control by its name or
-// path (Tap, SetSliderValue), used by the host and the tests.
+// path (Tap, SetSliderValue), used by the host and the tests; and UIFrontLayer, the full-screen
+// layers drawn in front that take every touch while they are shown.
 // The instance is made on first use, as an object of the current scene: the game's scenes each
 // had their own manager, so a lock or block set before a level load ends with that scene.
 using System.Collections.Generic;
@@ -82,8 +83,8 @@ public class UIManager : MonoBehaviour
 
 	// Taps the live, active button or toggle whose GameObject is named nameOrPath or whose path
 	// ends with it ("UIRoot/UIButtonLayer/UIRightBtn"), the whole path from the root as PathOf
-	// gives it included. Returns false, and logs why, when there
-	// is none or it refuses the touch (hidden, disabled, inactive, input locked or blocked).
+	// gives it included. Returns false, and logs why, when there is none or it refuses the touch
+	// (hidden, disabled, inactive, behind a front layer, input locked or blocked).
 	public static bool Tap(string nameOrPath)
 	{
 		UIControl control = FindForTouch(nameOrPath, true);
@@ -158,5 +159,28 @@ public class UIManager : MonoBehaviour
 			path = p.name + "/" + path;
 		}
 		return path;
+	}
+}
+
+// A layer drawn in front of the whole screen (a popup's background, an input prompt): while its
+// GameObject is active, a touch lands on it, so only the controls of its prefab (prefab, else its
+// own GameObject) take touches. The host marks these layers where it builds their prefabs.
+public class UIFrontLayer : MonoBehaviour
+{
+	public GameObject prefab;
+
+	// The path of a shown front layer that t is behind (in none of the shown layers' prefabs), or null.
+	internal static string Covering(Transform t)
+	{
+		string covering = null;
+		foreach (UIFrontLayer layer in FindObjectsOfType<UIFrontLayer>())
+		{
+			if (t.IsChildOf((layer.prefab != null ? layer.prefab : layer.gameObject).transform))
+			{
+				return null;
+			}
+			covering = UIManager.PathOf(layer.transform);
+		}
+		return covering;
 	}
 }
