@@ -231,6 +231,7 @@ public class CHEATS : MonoBehaviour
     }
 
     Vector2 ScrollPosition = Vector2.zero;
+    private static Texture2D s_background;
     void OnGUI()
     {
         if (m_arGuiDisplays.Count > 0)
@@ -245,8 +246,10 @@ public class CHEATS : MonoBehaviour
             rect.max = center + loggerArea;
 
             GUIStyle backgroundstyle = new GUIStyle();
-            // A 600x1 semi-transparent black texture stretched behind the list.
-            backgroundstyle.normal.background = MakeTex(600, 1, new Color(0f, 0f, 0f, 0.7f));
+            // A 600x1 semi-transparent black texture stretched behind the list, made once.
+            if (s_background == null)
+                s_background = MakeTex(600, 1, new Color(0f, 0f, 0f, 0.7f));
+            backgroundstyle.normal.background = s_background;
             GUILayout.BeginArea(new Rect(center.x, center.y - loggerArea.y / 2, loggerArea.x, loggerArea.y));
             GUILayout.BeginVertical(backgroundstyle);
 

@@ -192,9 +192,9 @@ public class DEBUG_MENU : MonoBehaviour
         foreach (Renderer r in m_arRenderers)
         {
             ++iCurIdx;
-            // Entries before the scroll position are skipped, as are renderers whose material is
-            // gone since the last refresh.
-            if (iCurIdx < skipIndex || !r.sharedMaterial)
+            // Entries before the scroll position are skipped, as are renderers destroyed or whose
+            // material is gone since the last refresh.
+            if (iCurIdx <= skipIndex || !r || !r.sharedMaterial)
                 continue;
 
             // Red marks a disabled renderer's group.
@@ -212,7 +212,7 @@ public class DEBUG_MENU : MonoBehaviour
                     bool bEnabled = r.enabled;
                     foreach (Renderer r2 in m_arRenderers)
                     {
-                        if (r2.sharedMaterial.name == r.sharedMaterial.name)
+                        if (r2 && r2.sharedMaterial && r2.sharedMaterial.name == r.sharedMaterial.name)
                         {
                             r2.enabled = !bEnabled;
                         }

@@ -80,12 +80,12 @@ public class RRControllerJoystick : RRControllerBase
     #region regular methods
     /// <summary>
     /// Static check usable without an instance; it is true whenever Unity lists at least one
-    /// joystick name.
+    /// joystick name that is not empty (Unity keeps an empty entry for a pad pulled out).
     /// </summary>
     public static bool IsJoystickConnected()
     {
         string[] names = Input.GetJoystickNames();
-        return (names.Length > 0);
+        return Array.Exists(names, name => name != string.Empty);
     }
 
     public override string Name()
@@ -127,10 +127,10 @@ public class RRControllerJoystick : RRControllerBase
 
             //connected flag
             string[] names = Input.GetJoystickNames();
-            // Only transitions act. The device connects when the list turns non-empty while
-            // disconnected and disconnects when it turns empty while connected; a null list
-            // changes nothing.
-            if ((!m_isConnected) && (names != null) && (names.Length > 0))
+            // Only transitions act. The device connects when the list gains a non-empty name while
+            // disconnected and disconnects when it holds none while connected (a pad pulled out
+            // leaves an empty entry); a null list changes nothing.
+            if ((!m_isConnected) && (names != null) && Array.Exists(names, name => name != string.Empty))
             {
                 m_isConnected = true;
                 //ping dev controller
@@ -138,7 +138,7 @@ public class RRControllerJoystick : RRControllerBase
                 //call activation handler
                 OnActive();
             }
-            else if (m_isConnected && (names != null) && (names.Length == 0))
+            else if (m_isConnected && (names != null) && !Array.Exists(names, name => name != string.Empty))
             {
                 m_isConnected = false;
 

@@ -375,7 +375,7 @@ public class RRExtraController : UIBase
 
 		string credits = Language.Get("credits_total");
 		string[] splittedCredits = credits.Split('|');
-		for(int i=0; i<splittedCredits.Length / 2; i++)
+		for(int i=0; i<(splittedCredits.Length + 1) / 2; i++)
 		{
 			GameObject creditObject = new GameObject("CREDIT_" + i);
 			creditObject.transform.parent = m_rootCredits.transform;
@@ -492,11 +492,11 @@ public class RRExtraController : UIBase
 			// check player move
 			if(m_lastCreditsCursorPos != Vector3.zero)
 			{
-				float offsetY = m_lastCreditsCursorPos.y - Input.mousePosition.y;
+				float offsetY = m_lastCreditsCursorPos.y - clickPos.y;
 				m_curCreditsOffset -= (offsetY / 20.0f);
 				m_curCreditsOffset = Mathf.Clamp(m_curCreditsOffset, 0.0f, m_creditMaxMoveDistance);
 			}
-			m_lastCreditsCursorPos = Input.mousePosition;
+			m_lastCreditsCursorPos = clickPos;
 		}
 		else
 		{

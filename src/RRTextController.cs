@@ -325,7 +325,7 @@ using RRPlugin;
 				{
 					m_wrappedText += ' ';
 				}
-				m_spaceCount = m_newLineSpaces;
+				m_spaceCount = 0;
 				m_lineWidthSum = GetSpaceWidth() * m_newLineSpaces;
 			}
 			
@@ -505,7 +505,7 @@ using RRPlugin;
 		case TextAnchor.LowerLeft:
 		case TextAnchor.LowerCenter:
 		case TextAnchor.LowerRight:
-			top = transform.position.y - TextHeight / 2;
+			top = transform.position.y + TextHeight;
 			break;
 		case TextAnchor.MiddleLeft:
 		case TextAnchor.MiddleCenter:

@@ -1756,6 +1756,7 @@ public class RRVehicleSelectController : UIBase
 	{
 		ShowBannerAd();
 		localPopupIsActive = false;
+		m_IsPopupActive = false;
 		Debug.Log("OnCameraBack");
         PlaySoundById(UISound.OVERLAY_CLOSE);
 		m_swipeZone = m_swipeZoneNormal;
@@ -2172,6 +2173,7 @@ public class RRVehicleSelectController : UIBase
 		m_addonText.Hide(false);
 		
 		m_addonText.Text = "+" + PlayerProfile.ApplyCashBonus(m_cashGainAmount).ToString("N0");
+		GameManager.Instance.Player.Money += PlayerProfile.ApplyCashBonus(m_cashGainAmount);
 		Invoke("HideCashGain",3);
 	}
 	
@@ -2179,7 +2181,6 @@ public class RRVehicleSelectController : UIBase
 	{
 		m_addonText.Hide(true);
 		
-		GameManager.Instance.Player.Money += PlayerProfile.ApplyCashBonus(m_cashGainAmount);
 		ConfigProfile();
 	}
 

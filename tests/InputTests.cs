@@ -153,6 +153,17 @@ public class InputTests
 	}
 
 	[Fact]
+	public void AGamepadPulledOutLeavesAnEmptyNameAndTheKeyboardTakesOver()
+	{
+		RRInput input = StartOn(RuntimePlatform.WindowsPlayer, "PC");
+		PlugIn(input, eControllerType.Joystick);
+		// The engine keeps the pulled-out pad's entry in the list, with an empty name.
+		EngineHost.SetJoystickNames(new[] { "" });
+		Fresh.RunUntil(() => input.CurrentController.Type() == eControllerType.Keyboard, 5);
+		Assert.False(input.GetController(eControllerType.Joystick).IsAvailable());
+	}
+
+	[Fact]
 	public void AndroidHasTheHIDPadWithItsDpadAndKeys()
 	{
 		RRInput input = StartOnAndroid();

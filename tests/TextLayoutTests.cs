@@ -64,6 +64,17 @@ public class TextLayoutTests
 	}
 
 	[Fact]
+	public void AWrappedLineStartsWithItsIndentationOnce()
+	{
+		Fresh.Launch();
+		RRTextController label = NewLabel(5f, 0f);
+		label.m_newLineSpaces = 2;
+		label.GetComponent<SpriteText>().Text = "DRIFT KING OF THE HILL";
+		// Two spaces begin each wrapped line, counted once in its width.
+		Assert.Equal("DRIFT KING\n  OF THE \n  HILL", Drawn(label));
+	}
+
+	[Fact]
 	public void TheGlowFollowsTheTextItsColourAndItsHiding()
 	{
 		Fresh.Launch();
