@@ -76,12 +76,12 @@ public class RRControllerHIDJoystick : RRControllerBase
     #region regular methods
     /// <summary>
     /// Static check usable without an instance; it is true as soon as Unity lists any joystick
-    /// name, whatever the device.
+    /// name that is not empty (a pad pulled out leaves an empty entry), whatever the device.
     /// </summary>
     public static bool IsJoystickConnected()
     {
         string[] names = Input.GetJoystickNames();
-        return (names.Length > 0);
+        return Array.Exists(names, name => name != string.Empty);
     }
 
     public override string Name()
@@ -129,10 +129,10 @@ public class RRControllerHIDJoystick : RRControllerBase
 
             //connected flag
             string[] names = Input.GetJoystickNames();
-            // Only transitions act. The device connects when the list turns non-empty while
-            // disconnected and disconnects when it turns empty while connected; a null list
-            // changes nothing.
-            if ((!m_isConnected) && (names != null) && (names.Length > 0))
+            // Only transitions act. The device connects when the list gains a non-empty name while
+            // disconnected and disconnects when it holds none while connected (a pad pulled out
+            // leaves an empty entry); a null list changes nothing.
+            if ((!m_isConnected) && (names != null) && Array.Exists(names, name => name != string.Empty))
             {
                 m_isConnected = true;
 
@@ -142,7 +142,7 @@ public class RRControllerHIDJoystick : RRControllerBase
                 //call activation handler
                 OnActive();
             }
-            else if (m_isConnected && (names != null) && (names.Length == 0))
+            else if (m_isConnected && (names != null) && !Array.Exists(names, name => name != string.Empty))
             {
                 m_isConnected = false;
 

@@ -152,15 +152,18 @@ public class InputTests
 		Fresh.RunUntil(() => input.CurrentController.Type() == eControllerType.Keyboard, 5);
 	}
 
-	[Fact]
-	public void AGamepadPulledOutLeavesAnEmptyNameAndTheKeyboardTakesOver()
+	[Theory]
+	[InlineData(RuntimePlatform.WindowsPlayer, "PC", eControllerType.Joystick)]
+	[InlineData(RuntimePlatform.Android, "Stand-in Android Device", eControllerType.HID)]
+	[InlineData(RuntimePlatform.Android, "AFTM", eControllerType.Joystick)]
+	public void AGamepadPulledOutLeavesAnEmptyNameAndAnotherDeviceTakesOver(RuntimePlatform platform, string model, eControllerType pad)
 	{
-		RRInput input = StartOn(RuntimePlatform.WindowsPlayer, "PC");
-		PlugIn(input, eControllerType.Joystick);
+		RRInput input = StartOn(platform, model);
+		PlugIn(input, pad);
 		// The engine keeps the pulled-out pad's entry in the list, with an empty name.
 		EngineHost.SetJoystickNames(new[] { "" });
-		Fresh.RunUntil(() => input.CurrentController.Type() == eControllerType.Keyboard, 5);
-		Assert.False(input.GetController(eControllerType.Joystick).IsAvailable());
+		Fresh.RunUntil(() => input.CurrentController.Type() != pad, 5);
+		Assert.False(input.GetController(pad).IsAvailable());
 	}
 
 	[Fact]
