@@ -686,6 +686,7 @@ public class PopUpController : UIBase
         popupBody.Text = bodyText.ToUpper();
 
         closeButton.gameObject.SetActive(true);
+        closeButton.Hide(false);
 
         rightButton.gameObject.SetActive(false);
         leftButton.gameObject.SetActive(false);
@@ -880,8 +881,6 @@ public class PopUpController : UIBase
                 m_timeLeft -= (Time.deltaTime * 2.0f);
             }
 
-            m_timeLeft -= (Time.deltaTime * 2.0f);
-
             if (m_timeLeft < 0.0f)
             {
                 isLocked = false;
@@ -920,6 +919,7 @@ public class PopUpController : UIBase
                     }
                     else
                     {
+                        CancelInvoke("OnDone");
                         Invoke("OnDone", 0.2f);
                     }
                 }
@@ -934,6 +934,7 @@ public class PopUpController : UIBase
                 }
                 else
                 {
+                    CancelInvoke(currentNav.callBack);
                     Invoke(currentNav.callBack, 0.2f);
                 }
             }

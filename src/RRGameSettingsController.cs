@@ -740,7 +740,7 @@ public class RRGameSettingsController : UIBase {
 
         GameObject m_languageEN = m_languageSettings.transform.FindChild("EN").gameObject;
         GameObject m_languageFR = m_languageSettings.transform.FindChild("FR").gameObject;
-        GameObject m_languageES = m_languageSettings.transform.FindChild("FR").gameObject;
+        GameObject m_languageES = m_languageSettings.transform.FindChild("ES").gameObject;
 
         GameObject m_restoreProfileNav = m_profileManager.transform.FindChild("UIGameProgressLayer/UIRestoreBtn").gameObject;
 
@@ -1648,6 +1648,7 @@ public class RRGameSettingsController : UIBase {
     /// </summary>
     void facebookEmailRetrieved(string aEmail) {
         if (!string.IsNullOrEmpty(aEmail)) {
+            fbUserId = aEmail;
             string content = FormatEmailData(string.Empty, aEmail);
             ServerManager.INSTANCE.UpdateEmail(content, UpdateFBCallback, KEYS.EMAIL_URL_LIVE, "YOUR_EMAIL_SERVICE_KEY", "YOUR_EMAIL_SERVICE_PASSWORD");
         }

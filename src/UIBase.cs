@@ -486,11 +486,11 @@ public abstract class UIBase : MonoBehaviour
 		{
 			if (navItem.deSelectionAction == NavigationAction.HighLightItem)
 			{
-				SetUIControlState(navItem.owner, true);
+				SetUIControlState(navItem.owner, false);
 			}
 			else if (navItem.deSelectionAction == NavigationAction.SelectItem)
 			{
-				SetUIControlState(navItem.owner, true);
+				SetUIControlState(navItem.owner, false);
 				SendMessage(navItem.callBack);
 			}
 		}
@@ -679,7 +679,7 @@ public abstract class UIBase : MonoBehaviour
 
 		CheckLocationPermission();
 
-		if (RRMediation.RRMediationController.INSTANCE.HasAnyAddedMediatorOfferSupport() == false)
+		if (RRMediation.RRMediationController.INSTANCE == null || RRMediation.RRMediationController.INSTANCE.HasAnyAddedMediatorOfferSupport() == false)
 		{
 			// no support for any mediators has offerwall 
 

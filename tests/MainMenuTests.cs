@@ -335,6 +335,25 @@ public class MainMenuTests
 		Assert.Equal(0, RRMediation.RRMediationController.PendingReward);
 	}
 
+	// Popups queued after a wait popup without a close button (the matchmaking's) close one by one.
+	[Fact]
+	public void QueuedPopupsAfterAWaitPopupCloseOneByOne()
+	{
+		OpenMenu();
+		PopUpController popup = PopUpController.INSTANCE;
+		popup.ShowInfoPopup("text_please_wait", "text_mm_waiting", null, null, true);
+		popup.HidePopup();
+
+		popup.AddQueuedInfoPopup("unlocked_title_text", "text_congrats_handling");
+		popup.AddQueuedInfoPopup("unlocked_title_text", "unlock_track_text");
+		popup.ShowQueuedPopup(null, null);
+		Assert.Equal("TEXT_CONGRATS_HANDLING", Text(POPUP + "UITextLayer/UITextBody"));
+		Fresh.Tap(POPUP + "UIButtonLayer/UICloseBtn");
+		Assert.Equal("UNLOCK_TRACK_TEXT", Text(POPUP + "UITextLayer/UITextBody"));
+		Fresh.Tap(POPUP + "UIButtonLayer/UICloseBtn");
+		Assert.False(PopupShown());
+	}
+
 	[Fact]
 	public void TheShowroomHasTheStockCarUntilThePlayerHasOne()
 	{

@@ -166,6 +166,23 @@ public class ShopTests
 	}
 
 	[Fact]
+	public void ReturnPressedTwiceOnAPurchaseQuestionAsksTheStoreOnce()
+	{
+		OpenShop();
+		List<string> asked = StorePays(false);
+		Fresh.Press(KeyCode.DownArrow);
+		Tap("4_UIInAppStockofcashBtn");
+
+		// The second press comes while the first answer waits its 0.2 seconds.
+		EngineHost.PressKey(KeyCode.Return);
+		EngineHost.Frame();
+		EngineHost.PressKey(KeyCode.Return);
+		EngineHost.Seconds(1);
+		Assert.Equal(new[] { "driftgame.stackofcash" }, asked);
+		Assert.Equal("POPUP_INAPP_ERROR_TEXT", Fresh.PopupText("UITextBody"));
+	}
+
+	[Fact]
 	public void FreeCashIsNotOfferedWithoutVideoAds()
 	{
 		OpenShop();
