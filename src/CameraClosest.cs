@@ -59,7 +59,7 @@ public class CameraClosest : CameraBase
 		Camera.main.transform.LookAt(m_car.transform.position + m_car.transform.up * m_upOffset);
 	}
 	
-	protected virtual void OnActivateImpl() {
+	protected override void OnActivateImpl() {
 		m_initNear = Camera.main.nearClipPlane;
 	}
 	

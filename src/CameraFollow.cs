@@ -342,6 +342,7 @@ public class CameraFollow : CameraBase
 		}
 		
 		gameObject.GetComponent<Camera>().fieldOfView = realFOV;
+		gameObject.GetComponent<Camera>().nearClipPlane = m_realClip;
 	}
 
 	/// <summary>

@@ -104,6 +104,10 @@ public class ComboSlider
     
     public void Update()
     {
+        if( Time.timeScale == 0f )
+        {
+            return;
+        }
         switch( m_state )
         {
         case eState.None:
@@ -187,7 +191,7 @@ public class ComboSlider
             {
                 m_text.transform.position = ( ( 1f - timeSinceInit ) * GetNonePosition() )
                                             + ( m_initPosition * timeSinceInit )
-                                            + m_forcedOffset;
+                                            + ( m_forcedOffset * timeSinceInit );
                                             
                 m_text.transform.position = new Vector3( m_text.transform.position.x * ( CONST.WIDTH_RATIO / m_initRatio ), m_text.transform.position.y, m_text.transform.position.z );
                 

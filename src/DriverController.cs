@@ -9,7 +9,8 @@ public class DriverController : MonoBehaviour
 	public void Start()
 	{
 		m_car = transform.parent.parent.GetComponent<carBase>();
-        m_steerTransform = GameUtil.FindChildByName( this.gameObject, "steeringwheel_rotation" ).transform;
+        GameObject steer = GameUtil.FindChildByName( this.gameObject, "steeringwheel_rotation" );
+        m_steerTransform = steer != null ? steer.transform : null;
         
 		if( m_car == null || m_steerTransform == null )
 		{

@@ -40,10 +40,6 @@ private bool eventRegistered;
 	}
 	set
 	{
-	    if (mInstance == null)
-	    {
-		mInstance = new GameObject("OnlineConnectionManager").AddComponent(typeof(OnlineConnectionManager)) as OnlineConnectionManager;
-	    }
 	    mInstance = value;
 	}
 	}//INSTANCE

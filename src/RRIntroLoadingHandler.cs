@@ -42,6 +42,7 @@ public class RRIntroLoadingHandler : UIBase
 	/// unscaled time has already passed in loadPlugins.
 	/// </summary>
 	float m_lastCheckTime = 0;
+	bool m_isLoginRequested = false;
 	
 	protected override void OnEnableImpl()
 	{
@@ -223,12 +224,13 @@ public class RRIntroLoadingHandler : UIBase
 			else
 			{
 				// didn't login 1x, do it once
-				if (RRPlugins.GetInstance().GameNetwork.LoginFailedCount == 0)
+				if (!m_isLoginRequested && RRPlugins.GetInstance().GameNetwork.LoginFailedCount == 0)
 				{
 					// A login is requested only while LoginFailedCount is zero; otherwise
 					// validation waits for the failure event or the timeout.
 					Debug.Log("CheckGameNetworkLoaded::GameNetwork.Login");
 					
+					m_isLoginRequested = true;
 					RRPlugins.GetInstance().GameNetwork.Login();
 				}
 			}

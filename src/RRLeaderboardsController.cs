@@ -899,7 +899,8 @@ public class RRLeaderboardsController : UIBase {
     private void Callback(sServerResponse serverResp)
     {
         UnlockUI();
-        CancelInvoke("TimeOut");
+        if (m_lastJobId == serverResp.m_jobId)
+            CancelInvoke("TimeOut");
 
         Debug.Log(serverResp.m_responseTime);
 

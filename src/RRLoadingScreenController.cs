@@ -87,6 +87,7 @@ public class RRLoadingScreenController : MonoBehaviour {
         loadingPrefab.transform.parent = this.transform;
         m_titleText = loadingPrefab.transform.FindChild("UIDecorationLayer/UITopBar/UITitle").gameObject.GetComponent<SpriteText>();
         m_tipsText = loadingPrefab.transform.FindChild("UIDecorationLayer/UIBotBar/UITipsVALUE").gameObject.GetComponent<SpriteText>();
+        m_logo = loadingPrefab.transform.FindChild("UILogo");
 
         PlayerPrefsExt.SetInt(CONST.KEY_LOADING_INDEX, index);
 
@@ -115,6 +116,7 @@ public class RRLoadingScreenController : MonoBehaviour {
 
         m_titleText = loadingPrefab.transform.FindChild("UIDecorationLayer/UITopBar/UITitle").gameObject.GetComponent<SpriteText>();
         m_tipsText = loadingPrefab.transform.FindChild("UIDecorationLayer/UIBotBar/UITipsVALUE").gameObject.GetComponent<SpriteText>();
+        m_logo = loadingPrefab.transform.FindChild("UILogo");
 
         PlayerPrefsExt.SetInt(CONST.KEY_LOADING_INDEX, index);
 
