@@ -330,7 +330,7 @@ public class EnvironmentOcclusionSystem : MonoBehaviour
                 // SetSectionVisible leaves its colliders on.
                 nCurSection = GetSectionUnder(m_refObjectCol) - ACTIVE_NEIGHBOURS_COLLISIONS;
 
-                if (nCurSection != -1)
+                if (nCurSection >= 0)
                 {
                     SetSectionCollisionActive(nCurSection);
                     m_lastColSection = nCurSection;

@@ -105,7 +105,7 @@ public class GameManager
 	{
 		get
 		{
-			return this.GameState >= eGameState.gamestate_track_1 && this.GameState <= eGameState.gamestate_track_12;
+			return this.GameState >= eGameState.gamestate_track_1 && this.GameState <= eGameState.gamestate_track_13;
 		}
 	}
 

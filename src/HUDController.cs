@@ -173,7 +173,7 @@ public class HUDController : UIBase
 
             Debug.LogWarning("Exception when creating resource:[" + pauseMenuPrefabName + "]\nException:" + e.Message + "\nTrying to load 960 asset...");
 
-            pauseMenuPrefabName = CONST.GetPrefabNameComplete(UIType.UIRetina, prefabName);
+            pauseMenuPrefabName = CONST.GetPrefabNameComplete(UIType.UIRetina, "HUD_PAUSE_MENU");
 
             Debug.Log(pauseMenuPrefabName);
 
@@ -1124,6 +1124,7 @@ public class HUDController : UIBase
 				if(ThrottleHandled != -1) //Don't continously call function
 				{
                 HandleThrottleDecelaration();
+				ThrottleHandled = -1;
 				}
             }
 

@@ -770,7 +770,7 @@ public class RRRaceResultController : UIBase {
             SpriteText timeText = ((Component) recordGO.transform.FindChild("2_TIME_BONUS/VALUE")).gameObject.GetComponent<SpriteText>();
             SpriteText dmgText = ((Component) recordGO.transform.FindChild("3_DMG_PENALTY/VALUE")).gameObject.GetComponent<SpriteText>();
             rollongFX = RRPlugin.RRPattern.RRSingleton<UISoundController>.Instance.PlayRollingSound();
-            while (timeBonus <= SESSION.RECORD.TIME_BONUS && dmgPenalty <= Mathf.Abs(SESSION.RECORD.DMG_PENALTY) && keepRolling) {
+            while ((timeBonus <= SESSION.RECORD.TIME_BONUS || dmgPenalty <= Mathf.Abs(SESSION.RECORD.DMG_PENALTY)) && keepRolling) {
                 timeBonus += (int) rollingSpeed;
                 dmgPenalty += (int) rollingSpeed;
                 if (timeBonus <= SESSION.RECORD.TIME_BONUS) {

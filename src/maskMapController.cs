@@ -195,6 +195,9 @@ public class maskMapController : MonoBehaviour
 			m_positionMarker.SetActive(true);
 		}
 
+		if( !m_carTransform )
+			return;
+
 		UpdateMap();
 		
 		//Monitor opponent status
@@ -206,10 +209,11 @@ public class maskMapController : MonoBehaviour
 				} else if(GameController.GetInstance().GetRemoteCar()) {
 					m_opponentTransform = GameController.GetInstance().GetRemoteCar().transform;
 				}
-				m_opponentMarker.SetActive(true);
+				m_opponentMarker.SetActive(m_opponentTransform != null);
 			}
 			
-			UpdateOpponent();
+			if(m_opponentTransform)
+				UpdateOpponent();
 		} else {
 			if(m_opponentMarker.activeInHierarchy) {
 				m_opponentMarker.SetActive(false);

@@ -174,6 +174,22 @@ public partial class RaceTests
 		Assert.True(opponent.localPosition.y < start);
 	}
 
+	// A tournament race driven in the RecordingAI mode has no opponent: the minimap shows no
+	// opponent's marker and follows the car without failing.
+	[Fact]
+	public void InATournamentRaceWithoutTheOpponentTheMinimapShowsNoOpponentsMarker()
+	{
+		string log = Fresh.Logged(() =>
+		{
+			StartRunning(ePlayMode.playmode_tournament, null, () => CHEATS.s_debugMode = eDebugMode.RecordingAI);
+			DriveOff();
+		});
+		Assert.Null(GameController.GetInstance().GetAI());
+		Assert.False(Minimap("MM_MASK_ROOT/MM_OPPONENT_ROOT/MM_OPPONENT").gameObject.activeSelf);
+		Assert.DoesNotContain("maskMapController", log);
+		Assert.Equal(Car.transform.eulerAngles.y, Minimap("MM_MASK_ROOT").localEulerAngles.z, 2);
+	}
+
 	// The track's three sections (700 m each) have their scenery, ground and wall colliders.
 	[Fact]
 	public void OnlyThePlayersSectionAndItsNeighboursStayShownAndWithoutSectionsTheOcclusionRemovesItself()
