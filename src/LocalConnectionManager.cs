@@ -26,6 +26,10 @@ static LocalConnectionManager mInstance = null;
 	}
 	set
 	{
+	    if (mInstance == null)
+	    {
+		mInstance = new GameObject("LocalConnectionManager").AddComponent(typeof(LocalConnectionManager)) as LocalConnectionManager;
+	    }
 	    mInstance = value;
 	}
 	}//INSTANCE

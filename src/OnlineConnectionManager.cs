@@ -40,6 +40,10 @@ private bool eventRegistered;
 	}
 	set
 	{
+	    if (mInstance == null)
+	    {
+		mInstance = new GameObject("OnlineConnectionManager").AddComponent(typeof(OnlineConnectionManager)) as OnlineConnectionManager;
+	    }
 	    mInstance = value;
 	}
 	}//INSTANCE
@@ -317,11 +321,12 @@ Debug.Log("Session: " + smartFox.SessionToken
 	    if(m_countDown < 0)
 	    {
 		Debug.Log("OnPopupTextUpdate");
-		// To abandon, both timers are cancelled, the lock is released and the client is dropped,
-		// so the next Connect builds a new one. Connect is then offered again by name.
+		// To abandon, both timers are cancelled, the lock is released and the client is disconnected
+		// and dropped, so the next Connect builds a new one. Connect is then offered again by name.
 		CancelInvoke("Disconnect");
 		CancelInvoke("OnPopupTextUpdate");
 		UIManager.instance.ClearInputLock();
+		    if(smartFox != null && smartFox.IsConnected) smartFox.Disconnect();
 		    UnRegisterSmartFoxEvent();
 		    smartFox = null;
 		PopUpController.INSTANCE.ShowYesNoPopup(Language.Get("text_warning"),Language.Get("text_unable_mm_connect"),this,"Connect",null,0,false,true);
@@ -362,6 +367,7 @@ Debug.Log("Session: " + smartFox.SessionToken
 	    {
 	        // Disable input block
             UIManager.instance.ClearInputLock();
+            if(smartFox != null && smartFox.IsConnected) smartFox.Disconnect();
             UnRegisterSmartFoxEvent();
 	        smartFox = null;
 		m_connection = eConnectionState.Dosconnected;

@@ -332,6 +332,30 @@ public class MultiplayerTests
 		Assert.Equal("ON", Toggle("UIConnectionPanel/UIHostBtn"));
 	}
 
+	// With the server up but no host to join, the wait ends in the failure message and the player
+	// leaves the server.
+	[Fact]
+	public void AWaitThatRunsOutWhileConnectedLeavesTheServer()
+	{
+		Open();
+		Rival();
+		Assert.Equal(2, s_rival.GetRoomByName(GameServer.LOBBY).UserCount);
+		Tap("UIRightArrowBtn");
+		Until(() => PopupShown("TEXT_UNABLE_MM_CONNECT"));
+		Until(() => s_rival.GetRoomByName(GameServer.LOBBY).UserCount == 1);
+	}
+
+	[Fact]
+	public void LeavingTheScreenLeavesTheServer()
+	{
+		Open();
+		Rival();
+		Assert.Equal(2, s_rival.GetRoomByName(GameServer.LOBBY).UserCount);
+		Tap("UILeftArrowBtn");
+		Until(() => s_rival.GetRoomByName(GameServer.LOBBY).UserCount == 1);
+		Assert.Equal("select_vehicle", Application.loadedLevelName);
+	}
+
 	[Fact]
 	public void AGuestKeepsTheHostsProfileAndLoadsTheLevelTheHostNames()
 	{

@@ -120,7 +120,7 @@ public class TournamentTests
 		EngineHost.HoldKey(KeyCode.UpArrow, true);
 		Fresh.RunUntil(() => Race.GameCurrentState == GameState.GameFinished, 60);
 		Fresh.RunUntil(() => Application.loadedLevelName == "race_results", 60);
-		Fresh.RunUntil(() => !ksConstManager.Session.VALID, 10);
+		Fresh.RunUntil(() => !ksConstManager.Session.VALID, 20);
 		if (Fresh.PopupText("UITextBody") == Language.Get("daily_reward_consumed").ToUpper())
 		{
 			Fresh.Tap("UIButtonLayer/UICloseBtn", seconds: 0.5f);

@@ -156,6 +156,14 @@ namespace Sfs2X
             return new Room((int)node["id"], (string)node["name"], (bool)node["isGame"], (int)node["userCount"]);
         }
 
+        // Closes the connection; the socket's thread then queues the lost connection.
+        public void Disconnect()
+        {
+            IsConnected = false;
+            m_socket.Client.Shutdown(SocketShutdown.Both);
+            m_socket.Close();
+        }
+
         public void InitUDP(string host, int port)
         {
             Write(new JsonObject { ["request"] = "udpInit" });
