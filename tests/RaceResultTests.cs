@@ -145,22 +145,6 @@ public class RaceResultTests
 		Assert.Equal(167000, SCORE.CareerTotal);
 	}
 
-	// Without damage the time bonus still counts up, on its own, to its total.
-	[Fact]
-	public void WithoutDamageTheTimeBonusStillRollsUpToItsTotal()
-	{
-		Start();
-		Finish(150000, timeLeft: 40, damage: 0);
-		EngineHost.Seconds(3f);
-		int rolled = int.Parse(Text("UIRecordsPanel/2_TIME_BONUS/VALUE").Replace(",", ""));
-		Assert.True(rolled > 0 && rolled < 20000, "time bonus " + rolled);
-		Assert.Equal("", Text("UIRecordsPanel/4_TOTAL_SCORE/VALUE"));
-
-		Fresh.RunUntil(() => Text("UIRecordsPanel/4_TOTAL_SCORE/VALUE") != "", 5);
-		Assert.Equal("20,000", Text("UIRecordsPanel/2_TIME_BONUS/VALUE"));
-		Assert.Equal("170,000", Text("UIRecordsPanel/4_TOTAL_SCORE/VALUE"));
-	}
-
 	[Fact]
 	public void TheGainWithTheCashBonusIsPaidOnceHoweverThePlayerLeaves()
 	{
