@@ -40,7 +40,7 @@ public class RRControllerAmazon : RRControllerBase
 
     public static bool IsJoystickConnected()
     {
-        return System.Array.Exists(Input.GetJoystickNames(), name => name != string.Empty);
+        return HasJoystickName(Input.GetJoystickNames());
     }
 
     /// <summary>
@@ -85,14 +85,14 @@ public class RRControllerAmazon : RRControllerBase
             string[] joyStickNames = Input.GetJoystickNames();
             // Acts only on a change of state, so SetController and OnActive run once per plug-in,
             // not on every poll.
-            if(!m_isConnected && joyStickNames != null && System.Array.Exists(joyStickNames, name => name != string.Empty))
+            if(!m_isConnected && joyStickNames != null && HasJoystickName(joyStickNames))
             {
                 m_isConnected   = true;
 
                 RRInput.Instance.SetController(Type());
                 OnActive();
             }
-            else if(m_isConnected && joyStickNames != null && !System.Array.Exists(joyStickNames, name => name != string.Empty)) 
+            else if(m_isConnected && joyStickNames != null && !HasJoystickName(joyStickNames)) 
             {
                 m_isConnected = false;
 

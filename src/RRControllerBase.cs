@@ -122,6 +122,14 @@ public abstract class RRControllerBase
     }
 
     /// <summary>
+    /// Whether Unity's joystick name list holds a pad: a pad pulled out leaves an empty entry.
+    /// </summary>
+    protected static bool HasJoystickName(string[] names)
+    {
+        return System.Array.Exists(names, name => name != string.Empty);
+    }
+
+    /// <summary>
     /// Looks up the Unity button name at the key's enum value. An empty name means the key is
     /// unmapped and yields false without asking Input.
     /// </summary>

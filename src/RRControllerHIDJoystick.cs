@@ -81,7 +81,7 @@ public class RRControllerHIDJoystick : RRControllerBase
     public static bool IsJoystickConnected()
     {
         string[] names = Input.GetJoystickNames();
-        return Array.Exists(names, name => name != string.Empty);
+        return HasJoystickName(names);
     }
 
     public override string Name()
@@ -132,7 +132,7 @@ public class RRControllerHIDJoystick : RRControllerBase
             // Only transitions act. The device connects when the list gains a non-empty name while
             // disconnected and disconnects when it holds none while connected (a pad pulled out
             // leaves an empty entry); a null list changes nothing.
-            if ((!m_isConnected) && (names != null) && Array.Exists(names, name => name != string.Empty))
+            if ((!m_isConnected) && (names != null) && HasJoystickName(names))
             {
                 m_isConnected = true;
 
@@ -142,7 +142,7 @@ public class RRControllerHIDJoystick : RRControllerBase
                 //call activation handler
                 OnActive();
             }
-            else if (m_isConnected && (names != null) && !Array.Exists(names, name => name != string.Empty))
+            else if (m_isConnected && (names != null) && !HasJoystickName(names))
             {
                 m_isConnected = false;
 

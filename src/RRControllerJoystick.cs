@@ -85,7 +85,7 @@ public class RRControllerJoystick : RRControllerBase
     public static bool IsJoystickConnected()
     {
         string[] names = Input.GetJoystickNames();
-        return Array.Exists(names, name => name != string.Empty);
+        return HasJoystickName(names);
     }
 
     public override string Name()
@@ -130,7 +130,7 @@ public class RRControllerJoystick : RRControllerBase
             // Only transitions act. The device connects when the list gains a non-empty name while
             // disconnected and disconnects when it holds none while connected (a pad pulled out
             // leaves an empty entry); a null list changes nothing.
-            if ((!m_isConnected) && (names != null) && Array.Exists(names, name => name != string.Empty))
+            if ((!m_isConnected) && (names != null) && HasJoystickName(names))
             {
                 m_isConnected = true;
                 //ping dev controller
@@ -138,7 +138,7 @@ public class RRControllerJoystick : RRControllerBase
                 //call activation handler
                 OnActive();
             }
-            else if (m_isConnected && (names != null) && !Array.Exists(names, name => name != string.Empty))
+            else if (m_isConnected && (names != null) && !HasJoystickName(names))
             {
                 m_isConnected = false;
 
