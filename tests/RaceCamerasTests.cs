@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// The race's cameras, minimap, section occlusion, effects and sound (issue 8), in the race as
+// The race's cameras, minimap, section occlusion, effects and sound, in the race as
 // RaceTests starts and drives it.
 public partial class RaceTests
 {
