@@ -322,7 +322,7 @@ public class RRControllerAmazon : RRControllerBase
     /// Indexed by the integer value of RRInput.eAxis. Only Axis0, Axis1, Axis4 and Axis5 are
     /// processed.
     /// </summary>
-    private eJoyStickAxisState[] m_AxisList = new eJoyStickAxisState[10];
+    private eJoyStickAxisState[] m_AxisList = new eJoyStickAxisState[(int)RRInput.eAxis.Max];
 
 
 }

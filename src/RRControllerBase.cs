@@ -216,9 +216,9 @@ public abstract class RRControllerBase
     {
         // Scans eKey values 0 through 13 with GetKeyDown, so only a press in the current frame
         // counts. A button that is merely held does not keep reporting activity.
-        for (int eKey = 0; eKey < 14; eKey++)
+        for (RRInput.eKey key = RRInput.eKey.Action0; key <= RRInput.eKey.Action13; key++)
         {
-            if (GetKeyDown((RRInput.eKey)eKey))
+            if (GetKeyDown(key))
             {
                 return true;
             }

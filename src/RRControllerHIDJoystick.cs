@@ -80,8 +80,7 @@ public class RRControllerHIDJoystick : RRControllerBase
     /// </summary>
     public static bool IsJoystickConnected()
     {
-        string[] names = Input.GetJoystickNames();
-        return HasJoystickName(names);
+        return HasJoystickName(Input.GetJoystickNames());
     }
 
     public override string Name()

@@ -84,8 +84,7 @@ public class RRControllerJoystick : RRControllerBase
     /// </summary>
     public static bool IsJoystickConnected()
     {
-        string[] names = Input.GetJoystickNames();
-        return HasJoystickName(names);
+        return HasJoystickName(Input.GetJoystickNames());
     }
 
     public override string Name()
@@ -332,11 +331,11 @@ public class RRControllerJoystick : RRControllerBase
     {
         // Example: starting at UNDEFINE, the values 0.9, 0.9, 0.9, 0 give DOWN, HOLD, HOLD, UP in
         // turn.
-        if (Mathf.Abs(value) > 0.5f && m_AxisList[(int)axis] == eJoyStickAxisState.AXIS_DOWN) //was pressed
+        if (Mathf.Abs(value) > deadZone && m_AxisList[(int)axis] == eJoyStickAxisState.AXIS_DOWN) //was pressed
         {
             m_AxisList[(int)axis] = eJoyStickAxisState.AXIS_HOLD; //now held
         }
-        else if (Mathf.Abs(value) > 0.5f && m_AxisList[(int)axis] == eJoyStickAxisState.AXIS_UNDEFINE) //outside deadzone, was inactive
+        else if (Mathf.Abs(value) > deadZone && m_AxisList[(int)axis] == eJoyStickAxisState.AXIS_UNDEFINE) //outside deadzone, was inactive
         {
             m_AxisList[(int)axis] = eJoyStickAxisState.AXIS_DOWN;
         }
@@ -346,7 +345,7 @@ public class RRControllerJoystick : RRControllerBase
             // instead, and pushing back past 0.5 gives a new DOWN and a second navigation event.
             m_AxisList[(int)axis] = eJoyStickAxisState.AXIS_UP;
         }
-        else if ((m_AxisList[(int)axis] == eJoyStickAxisState.AXIS_HOLD) && (Mathf.Abs(value) > 0.5f))
+        else if ((m_AxisList[(int)axis] == eJoyStickAxisState.AXIS_HOLD) && (Mathf.Abs(value) > deadZone))
         {
             m_AxisList[(int)axis] = eJoyStickAxisState.AXIS_HOLD;
         }

@@ -195,9 +195,9 @@ public class RRControllerKeyboard : RRControllerBase
     /// Overwrites one slot, and binding KeyCode.None turns the action off. HasKeyActivity and
     /// Update use fixed keys and ignore this table.
     /// </summary>
-    public void BindAction(RRInput.eKey rrKey, KeyCode nKey)
+    public void BindAction(RRInput.eKey rrKey, KeyCode keyCode)
     {
-        m_arKeyCodeMap[(int)rrKey] = nKey;
+        m_arKeyCodeMap[(int)rrKey] = keyCode;
     }
 
     #endregion

@@ -55,8 +55,7 @@ public class UIInputController : UIBase {
 
     private void InitPrefab() {
         if(prefabGO == null) {
-            var loaderType = CONST.UI_LOADER_TYPE;
-            switch(loaderType) {
+            switch(CONST.UI_LOADER_TYPE) {
                 case eUIResourceLoader.ResourcesDirectory:
                     CreateFromResources();
                     break;
@@ -203,9 +202,7 @@ public class UIInputController : UIBase {
    }
 
    private void UpdateKeyboard() {
-		bool hasKeyboard = true;
-		
-		if (hasKeyboard && openKeyBoard)
+		if (openKeyBoard)
         {     
 			openKeyBoard = false;
             if (m_inputText != null)
