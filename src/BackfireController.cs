@@ -35,7 +35,7 @@ public class BackfireController  {
 			{
 				// instance our backfire prefab:
 				GameObject emitter = (GameObject)Resources.Load("Prefabs/InGame/Particles/backfire01_shuriken");
-				emitter = (GameObject)UnityEngine.Object.Instantiate(emitter);
+				emitter = UnityEngine.Object.Instantiate(emitter);
 				emitter.name = c_arEmitterNames[i] + "_emitter";
 				
 				// parent it:

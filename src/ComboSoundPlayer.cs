@@ -29,7 +29,7 @@ public class ComboSoundPlayer : MonoBehaviour
 			return;
 		
 		m_audioSource.clip = m_arSounds[UnityEngine.Random.Range(0, nbSounds)];
-		m_audioSource.volume = GAME_SETTINGS.SoundFxVolume*0.4f;
+		m_audioSource.volume = GAME_SETTINGS.SoundFxVolume * GAME_SETTINGS.c_volumeComboSound;
 		this.m_audioSource.Play ();
 	}		
 }

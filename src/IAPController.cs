@@ -57,9 +57,9 @@ public class IAPController : MonoBehaviour
         RRAdNetworkMediationManager.houseAdIAPSuccess -= HandlehouseAdIAPSuccess;
     }
 
-    void HandlehouseAdIAPSuccess(string obj)
+    void HandlehouseAdIAPSuccess(string productIdentifier)
     {
-        purchaseSuccessful(obj, 1, ePurchaseSuccessReason.IAP);
+        purchaseSuccessful(productIdentifier, 1, ePurchaseSuccessReason.IAP);
     }
 
     private void ShowPurchasedPopup(int amount) 

@@ -34,8 +34,7 @@ public class LevelLoading : MonoBehaviour
 			PlayerPrefs.SetString(CONST.KEY_PREV_SCENE, Application.loadedLevelName);
 			
 			System.GC.Collect();
-		    AsyncOperation async = Resources.UnloadUnusedAssets();
-		    yield return async;
+		    yield return Resources.UnloadUnusedAssets();
 
 			// Save current level
 			PlayerPrefs.SetString(CONST.KEY_CURRENT_SCENE, m_levelName);

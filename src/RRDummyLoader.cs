@@ -34,8 +34,7 @@ public class RRDummyLoader : MonoBehaviour
     {
         System.GC.Collect();
 
-        AsyncOperation async = Resources.UnloadUnusedAssets();
-        yield return async;
+        yield return Resources.UnloadUnusedAssets();
         Application.LoadLevel(levelName);
     }
 }

@@ -86,12 +86,10 @@ public class RRIntroController : UIBase
 		// controller.
 		if(PopUpController.INSTANCE == null)
         {
-            GameObject popupcontroller = new GameObject();
-            popupcontroller.AddComponent<PopUpController>();
+            new GameObject().AddComponent<PopUpController>();
         }
 
-        // -1 is Unity's SleepTimeout.NeverSleep value, which keeps the screen on during startup.
-        Screen.sleepTimeout = -1;	// never sleep
+        Screen.sleepTimeout = SleepTimeout.NeverSleep;	// never sleep
     }
 
     /// <summary>

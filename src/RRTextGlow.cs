@@ -43,8 +43,7 @@ public class RRTextGlow : MonoBehaviour
 	private void InitTextGlow(Material glowMaterial)
 	{	
 		// Set up shader
-		MeshRenderer myMeshRenderer = gameObject.AddComponent<MeshRenderer>();
-		myMeshRenderer.material = glowMaterial;
+		gameObject.AddComponent<MeshRenderer>().material = glowMaterial;
 		
 		// Set up textmesh
 		m_textMesh = gameObject.AddComponent<TextMesh>();

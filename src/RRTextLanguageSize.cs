@@ -17,8 +17,7 @@ public class RRTextLanguageSize : MonoBehaviour {
 		{
 			if(m_arLanguages[i] == GAME_SETTINGS.Language)
 			{
-				TextMesh myTextMesh = GetComponent<TextMesh>();
-				myTextMesh.fontSize = m_sizes[i];
+				GetComponent<TextMesh>().fontSize = m_sizes[i];
 			}
 		}
 	}

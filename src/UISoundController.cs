@@ -68,7 +68,7 @@ public class UISoundController : RRPlugin.RRAudio.RRSoundController<UISound, UIS
 	protected override Dictionary<UISound, string> AudioPaths { get { return arAudioPaths; } }
 	protected override List<string> GameMusicTracks { get { return arInGameTracks; } }
 	protected override float SfxVolume { get { return GAME_SETTINGS.SoundFxVolume; } }
-	protected override float MusicVolume { get { return GAME_SETTINGS.MusicVolume * 0.6f; } }
+	protected override float MusicVolume { get { return GAME_SETTINGS.MusicVolume * GAME_SETTINGS.c_volumeMusic; } }
 	protected override bool IsGamePaused { get { return GameController.GetInstance() != null && GameController.GetInstance().GameCurrentState == GameState.GamePaused; } }
 		
 	public GameObject PlayRollingSound()
