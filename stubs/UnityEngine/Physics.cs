@@ -117,8 +117,8 @@ namespace UnityEngine
         /// </summary>
         internal bool Cast(Vector3 origin, Vector3 direction, float max, float radius, out float at, out Vector3 normal)
         {
-            Vector3 min = transform.position - size * 0.5f - Vector3.one * radius;
-            Vector3 top = transform.position + size * 0.5f + Vector3.one * radius;
+            Vector3 minCorner = transform.position - size * 0.5f - Vector3.one * radius;
+            Vector3 maxCorner = transform.position + size * 0.5f + Vector3.one * radius;
             float exit = max;
             at = 0f;
             normal = Vector3.zero;
@@ -126,12 +126,12 @@ namespace UnityEngine
             {
                 if (Mathf.Abs(direction[axis]) < 1e-6f)
                 {
-                    if (origin[axis] <= min[axis] || origin[axis] >= top[axis])
+                    if (origin[axis] <= minCorner[axis] || origin[axis] >= maxCorner[axis])
                         return false;
                     continue;
                 }
-                float near = ((direction[axis] > 0f ? min[axis] : top[axis]) - origin[axis]) / direction[axis];
-                float far = ((direction[axis] > 0f ? top[axis] : min[axis]) - origin[axis]) / direction[axis];
+                float near = ((direction[axis] > 0f ? minCorner[axis] : maxCorner[axis]) - origin[axis]) / direction[axis];
+                float far = ((direction[axis] > 0f ? maxCorner[axis] : minCorner[axis]) - origin[axis]) / direction[axis];
                 if (near > at)
                 {
                     at = near;
