@@ -186,7 +186,7 @@ public class CHEATS : MonoBehaviour
         for (int i = start; i < start + 4; i++)
         {
             eUpgrade type = (eUpgrade)i;
-            for (int j = 0; j < 5; j++)
+            for (int j = 0; j < (int)eUpgradeStage.qty; j++)
             {
                 eUpgradeStage stage = (eUpgradeStage)j;
                 UNLOCKING.UnlockUpgrade(type, stage);
@@ -257,8 +257,7 @@ public class CHEATS : MonoBehaviour
             foreach (var key in m_arGuiDisplays.Keys)
             {
                 // The key is right-aligned to 10 characters and the value to 15.
-                string text = string.Format("{0,10} {1,15}", key, m_arGuiDisplays[key].value);
-                GUILayout.Label(text);
+                GUILayout.Label(string.Format("{0,10} {1,15}", key, m_arGuiDisplays[key].value));
             }
             GUILayout.EndScrollView();
             GUILayout.EndVertical();

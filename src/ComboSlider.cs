@@ -181,17 +181,17 @@ public class ComboSlider
         if( QUALITY_SPECS.HasHUDBonusSlidingEffect() )
         {
             m_timeCnt += Time.deltaTime;
-            float timeSinceInit = m_timeCnt / ( c_slideInTime * Time.timeScale );
+            float progress = m_timeCnt / ( c_slideInTime * Time.timeScale );
             
-            if( timeSinceInit >= 1f )
+            if( progress >= 1f )
             {
                 State = eState.Active;
             }
             else if( m_canSlide )
             {
-                m_text.transform.position = ( ( 1f - timeSinceInit ) * GetNonePosition() )
-                                            + ( m_initPosition * timeSinceInit )
-                                            + ( m_forcedOffset * timeSinceInit );
+                m_text.transform.position = ( ( 1f - progress ) * GetNonePosition() )
+                                            + ( m_initPosition * progress )
+                                            + ( m_forcedOffset * progress );
                                             
                 m_text.transform.position = new Vector3( m_text.transform.position.x * ( CONST.WIDTH_RATIO / m_initRatio ), m_text.transform.position.y, m_text.transform.position.z );
                 
@@ -261,16 +261,16 @@ public class ComboSlider
         if( QUALITY_SPECS.HasHUDBonusSlidingEffect() )
         {
             m_timeCnt += Time.deltaTime;
-            float timeSinceInit = m_timeCnt / ( c_fadeTime * Time.timeScale );
+            float progress = m_timeCnt / ( c_fadeTime * Time.timeScale );
             
-            if( timeSinceInit >= 1f )
+            if( progress >= 1f )
             {
                 SetColor( new Color( 1f, 1f, 1f, 0f ) );
                 State = eState.None;
             }
             else
             {
-                SetColor( new Color( 1f, 1f, 1f, 1f - timeSinceInit ) );
+                SetColor( new Color( 1f, 1f, 1f, 1f - progress ) );
             }
         }
         else

@@ -235,7 +235,7 @@ public class DEBUG_MENU : MonoBehaviour
     /// <summary>
     /// Time scale used when resuming from pause, and the divisor for the record time while paused.
     /// </summary>
-    float debugDelta = 2;
+    float resumeTimeScale = Timer.RACE_TIME_SCALE;
 
     void ShowRecordingInfo(int winID)
     {
@@ -245,9 +245,9 @@ public class DEBUG_MENU : MonoBehaviour
         GUI.Label(new Rect(5, y, 150, 30), "Recording: " + GameController.GetInstance().GetPlayer().recRef.CurrentReplay.m_nbSnaps + "/" + Recorder.MAXSNAP);
         y += 15;
 
-        // Record time is divided by the current time scale, or by debugDelta while paused so it
+        // Record time is divided by the current time scale, or by resumeTimeScale while paused so it
         // never divides by zero; 10 seconds recorded at time scale 2 shows as 5.
-        GUI.Label(new Rect(5, y, 150, 30), "Record Time: " + GameUtil.getFormattedTime(GameController.GetInstance().GetPlayer().recRef.TotalRecordTime / (Time.timeScale == 0 ? debugDelta : Time.timeScale), false));
+        GUI.Label(new Rect(5, y, 150, 30), "Record Time: " + GameUtil.getFormattedTime(GameController.GetInstance().GetPlayer().recRef.TotalRecordTime / (Time.timeScale == 0 ? resumeTimeScale : Time.timeScale), false));
         // The score is read only when at least one snapshot exists.
         if (GameController.GetInstance().GetPlayer().recRef.CurrentReplay.m_nbSnaps > 0)
         {
@@ -284,9 +284,9 @@ public class DEBUG_MENU : MonoBehaviour
         {
             if (GUI.Button(new Rect(40, y, 30, 20), ">"))
             {
-                // Resuming sets the time scale to debugDelta rather than 1, then restarts
+                // Resuming sets the time scale to resumeTimeScale rather than 1, then restarts
                 // recording.
-                Time.timeScale = debugDelta;
+                Time.timeScale = resumeTimeScale;
                 GameController.GetInstance().GetPlayer().recRef.resumeRecording();
             }
         }

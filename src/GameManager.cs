@@ -190,14 +190,14 @@ public class GameManager
 
 	public void ForceUpdateGameState()
 	{
-		string text = Application.loadedLevelName;
-		text = text.Replace("_lowres", string.Empty);
-		text = text.Replace("_large", string.Empty);
-		for (eGameState eGameState = eGameState.gamestate_main_menu; eGameState <= eGameState.gamestate_track_13; eGameState++)
+		string sceneName = Application.loadedLevelName;
+		sceneName = sceneName.Replace("_lowres", string.Empty);
+		sceneName = sceneName.Replace("_large", string.Empty);
+		for (eGameState state = eGameState.gamestate_main_menu; state <= eGameState.gamestate_track_13; state++)
 		{
-			if (GameManager.GetLevelName(eGameState) == text)
+			if (GameManager.GetLevelName(state) == sceneName)
 			{
-				this.GameState = eGameState;
+				this.GameState = state;
 				return;
 			}
 		}

@@ -172,8 +172,7 @@ m_connection = eConnectionState.Dosconnected;
 		data.Add(eMessageKeys.header.ToString(), eMessageTag.level_info.ToString());
 		data.Add(eMessageKeys.payload.ToString(), m_levelToPlay);
 		
-		string strData = data.toJson();
-		SendMessageToRemote(gameObject.name, "SendReceiveMessage", strData);
+		SendMessageToRemote(gameObject.name, "SendReceiveMessage", data.toJson());
 	    }
 	    else if(header == eMessageTag.level_info.ToString())
 	    {

@@ -201,7 +201,7 @@ public class PluginsController : MonoBehaviour
 			{
 				if(focus)
 				{
-					AdjustTimeScale(2f);
+					AdjustTimeScale(Timer.RACE_TIME_SCALE);
 				}
 				else
 				{

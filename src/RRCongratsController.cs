@@ -148,9 +148,7 @@ public class RRCongratsController : UIBase
         // otherwise. Only when no popup is open does it go back to the main menu.
         if ( PopUpController.INSTANCE.IsPopupActive (false))
         {            
-            PopupType cur = PopUpController.INSTANCE.currentPopUp;
-
-            if (cur != default(PopupType))
+            if (PopUpController.INSTANCE.currentPopUp != PopupType.NoPopUp)
             {
                 PopUpController.INSTANCE.OnCancel();
             }

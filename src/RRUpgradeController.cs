@@ -20,9 +20,7 @@ public class RRUpgradeController : UIBase {
 		base.Start();
 
 		if(RRPlugin.RRPlugins.GetInstance().MediationController.IsImplemented ()){
-			eGameState gameState = eGameState.gamestate_race_results;
-			string t_levelName = GameManager.GetLevelName(gameState);
-			if(t_levelName == CONST.NEXT_LOADING){
+			if(GameManager.GetLevelName(eGameState.gamestate_race_results) == CONST.NEXT_LOADING){
 				RRPlugin.RRPlugins.GetInstance().MediationController.RequestRichMedia(false);
 			}
 		}
@@ -125,7 +123,7 @@ public class RRUpgradeController : UIBase {
 		CancelInvoke("EndPurchase");
 		Invoke("EndPurchase", CONST.IAP_TIME_OUT);
 		
-		RRPlugin.RRPlugins.GetInstance().ActivityView.SetActivityViewEnabled(true, 10);
+		RRPlugin.RRPlugins.GetInstance().ActivityView.SetActivityViewEnabled(true, CONST.IAP_TIME_OUT);
 	}
 	
 	void EndPurchase(){
@@ -200,9 +198,6 @@ public class RRUpgradeController : UIBase {
 	// ---------------------
 	void InitialSimulation(){
 
-		GameObject tmpGO = null;
-		UIButton uiButton = null;
-		
 		if(RRInput.AnyActiveController())
 		{
 			OnGamePadOpen();

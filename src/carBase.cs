@@ -150,7 +150,7 @@ public class carBase : MonoBehaviour
 	/// </summary>
 	public void UpdateFlareFade()
 	{
-		Vector3 camera = Camera.main.transform.position;
+		Vector3 cameraPosition = Camera.main.transform.position;
 		foreach (Transform t in transform)
 		{
 			bool isHead = t.name.StartsWith(CAR_SPECS.HEAD_FLARE_NAME);
@@ -160,7 +160,7 @@ public class carBase : MonoBehaviour
 				{
 					m_flareSizes[t] = t.localScale;
 				}
-				float facing = Vector3.Dot(isHead ? transform.forward : -transform.forward, (camera - t.position).normalized);
+				float facing = Vector3.Dot(isHead ? transform.forward : -transform.forward, (cameraPosition - t.position).normalized);
 				t.localScale = m_flareSizes[t] * Mathf.Clamp01(facing);
 			}
 		}
