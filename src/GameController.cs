@@ -106,7 +106,7 @@ public class GameController : MonoBehaviour {
         if (!CONST.isGlobalInit)
         {
             CONST.InitGlobal ();
-            if ((int)CONST.TRACK_TYPE != (int)TRACKS.GetTrackFromSceneName (Application.loadedLevelName))
+            if (CONST.TRACK_TYPE != TRACKS.GetTrackFromSceneName (Application.loadedLevelName))
             {
                 int trackIndex = (int)TRACKS.GetTrackFromSceneName (Application.loadedLevelName);
                 Debug.Log ("Loaded scene name and saved track index are not in sync ... Overwritting PlayerPrefsExt index to " + trackIndex);
@@ -129,7 +129,7 @@ public class GameController : MonoBehaviour {
         GameObject camera = GameObject.Find ("Main Camera");
         camera.GetComponent<Camera>().cullingMask = 1024460801;
 
-        CONST.InitCameraProperty ((eCameraMode)PlayerPrefsExt.GetInt (CONST.KEY_CAMERA_LEVEL, 1));
+        CONST.InitCameraProperty ((eCameraMode)PlayerPrefsExt.GetInt (CONST.KEY_CAMERA_LEVEL, (int)eCameraMode.Medium));
 
         if (cheatObj) {
             cheatObj.GetComponent<CHEATS> ().ApplyCheats ();
@@ -162,7 +162,7 @@ public class GameController : MonoBehaviour {
     {
         //start AI controller
         gameObject.AddComponent(typeof(AIPathController));
-        LevelParser parserRef = gameObject.AddComponent<LevelParser>() as LevelParser;
+        LevelParser parserRef = gameObject.AddComponent<LevelParser>();
         parserRef.setupLevel();
         parserRef.setupCheckpoints();
         
@@ -328,8 +328,7 @@ public class GameController : MonoBehaviour {
         gameCurrentState = GameState.GameIntroFade;
         hudController.CinematicGO.SendMessage ("DoWideOut");
 
-        GameObject newTransition = Instantiate(Resources.Load("Prefabs/UI/Effects/FADE_IN_960")) as GameObject;
-        fadeIn = newTransition;
+        fadeIn = Instantiate(Resources.Load("Prefabs/UI/Effects/FADE_IN_960")) as GameObject;
 
         if (CHEATS.s_skipCountDown) {
             Invoke ("StartSequence2", 0);
@@ -371,8 +370,7 @@ public class GameController : MonoBehaviour {
         else
             hudController.HideHUD ();
 
-		GameObject newTransition = Instantiate (Resources.Load ("Prefabs/UI/Effects/FADE_OUT_960")) as GameObject;
-		fadeOut = newTransition;
+		fadeOut = Instantiate (Resources.Load ("Prefabs/UI/Effects/FADE_OUT_960")) as GameObject;
 		Destroy (fadeIn);
 		
 		if (CHEATS.s_skipCountDown) {
@@ -634,8 +632,7 @@ public class GameController : MonoBehaviour {
     {
         if (CHEATS.s_debugMode == eDebugMode.RecordingAI) return;
         
-        GameObject AIcar = null;
-        AIcar = CAR_SPECS.CreateAICarPrefab();
+        GameObject AIcar = CAR_SPECS.CreateAICarPrefab();
         this.aAICarRef = (AICar)AIcar.GetComponent(typeof(AICar));
         aAICarRef.m_replayer.ReadReplay();
         aAICarRef.m_replayer.SkipIdleFrames();
@@ -676,8 +673,7 @@ public class GameController : MonoBehaviour {
 
     Texture LoadTexture(string fileName) {
         MonoBehaviour.print ("IN GAME: Loading Texture from -> " + fileName);
-        Texture tex = (Texture)Resources.Load (fileName, typeof(Texture));
-        return tex;
+        return (Texture)Resources.Load (fileName, typeof(Texture));
     }    
 
     public GameState GameCurrentState
@@ -922,8 +918,7 @@ public class GameController : MonoBehaviour {
 
     void EndFade ()
     {
-        GameObject newTransition = Instantiate (Resources.Load ("Prefabs/UI/Effects/FADE_IN_960")) as GameObject;
-        fadeIn = newTransition;
+        fadeIn = Instantiate (Resources.Load ("Prefabs/UI/Effects/FADE_IN_960")) as GameObject;
         Invoke ("EndReset", 3);
     }
 
@@ -975,7 +970,7 @@ public class GameController : MonoBehaviour {
 
         aPlayerRef.ActivateHeadLightLensFlares(true);
         aPlayerRef.SetLightSystemShader(headlightShader);  
-        CAR_SPECS.AddLensFlares((aPlayerRef as carController).gameObject, 0.7f, true, true);
+        CAR_SPECS.AddLensFlares(aPlayerRef.gameObject, 0.7f, true, true);
 
         aPlayerRef.GetComponent<Rigidbody>().isKinematic = true;
         if (aAICarRef)
@@ -1012,8 +1007,7 @@ public class GameController : MonoBehaviour {
 
         PlayReplayMusic();
         Destroy (fadeIn);
-        GameObject newTransition = Instantiate (Resources.Load ("Prefabs/UI/Effects/FADE_OUT_960")) as GameObject;
-        fadeOut = newTransition;
+        fadeOut = Instantiate (Resources.Load ("Prefabs/UI/Effects/FADE_OUT_960")) as GameObject;
         m_replayCameraController = gameObject.AddComponent (typeof(ReplayCameraController)) as ReplayCameraController;
         StartReplays ();
         EndOfReplay endListenerRef = gameObject.AddComponent<EndOfReplay> ();
@@ -1102,8 +1096,7 @@ public class GameController : MonoBehaviour {
             aRemoteCarRef.carSounds.SetFadeState(eFadeState.Out);
         }
         gameCurrentState = GameState.GameEnding;
-        GameObject newTransition = Instantiate (Resources.Load ("Prefabs/UI/Effects/FADE_IN_960")) as GameObject;
-        fadeIn = newTransition;
+        fadeIn = Instantiate (Resources.Load ("Prefabs/UI/Effects/FADE_IN_960")) as GameObject;
         Invoke ("EndSequence4", 3);
     }
 
@@ -1771,26 +1764,26 @@ public class GameController : MonoBehaviour {
 
     private void HandleSkipIntro(ISFSObject dt)
     {
-        ISFSObject serverTimeRaw = dt.GetSFSObject("data");
-        SyncMMData(eMessageTag.skip_intro.ToString(), serverTimeRaw.GetUtfString(eMessageKeys.payload.ToString()));
+        ISFSObject messageData = dt.GetSFSObject("data");
+        SyncMMData(eMessageTag.skip_intro.ToString(), messageData.GetUtfString(eMessageKeys.payload.ToString()));
     }
 
     private void HandleCountDown(ISFSObject dt)
     {
-        ISFSObject serverTimeRaw = dt.GetSFSObject("data");
-        SyncMMData(eMessageTag.count_down.ToString(), serverTimeRaw.GetUtfString(eMessageKeys.payload.ToString()));
+        ISFSObject messageData = dt.GetSFSObject("data");
+        SyncMMData(eMessageTag.count_down.ToString(), messageData.GetUtfString(eMessageKeys.payload.ToString()));
     }
 
     private void HandleEndGame(ISFSObject dt)
     {
-        ISFSObject serverTimeRaw = dt.GetSFSObject("data");
-        SyncMMData(eMessageTag.end_game.ToString(), serverTimeRaw.GetUtfString(eMessageKeys.payload.ToString()));
+        ISFSObject messageData = dt.GetSFSObject("data");
+        SyncMMData(eMessageTag.end_game.ToString(), messageData.GetUtfString(eMessageKeys.payload.ToString()));
     }
 
     private void HandleReplayDone(ISFSObject dt)
     {
-        ISFSObject serverTimeRaw = dt.GetSFSObject("data");
-        SyncMMData(eMessageTag.replay_done.ToString(), serverTimeRaw.GetUtfString(eMessageKeys.payload.ToString()));
+        ISFSObject messageData = dt.GetSFSObject("data");
+        SyncMMData(eMessageTag.replay_done.ToString(), messageData.GetUtfString(eMessageKeys.payload.ToString()));
     }
 
     #endregion	
