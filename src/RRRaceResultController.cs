@@ -55,7 +55,7 @@ public class RRRaceResultController : UIBase {
             m_trackIndex = TRACKS.GetCurrentTrackIndex();
             m_currentTrack = TRACKS.GetCurrentTrack();
         }
-        m_popupLayer = ((Component) prefabGO.transform.FindChild("UIPopupLayer")).gameObject;
+        m_popupLayer = prefabGO.transform.FindChild("UIPopupLayer").gameObject;
         m_popupLayer.BroadcastMessage("Hide", true, SendMessageOptions.DontRequireReceiver);
         ConfigProfile();
         ConfigButtons();
@@ -64,15 +64,15 @@ public class RRRaceResultController : UIBase {
             OnlineConnectionManager.Cleanup();
         }
         if (RRPlugin.RRPlugins.GetInstance().MediationController.IsImplemented() && !isTV) {
-            ((Component) prefabGO.transform.FindChild("UICommonLayer/UITextLayer/UITitleText")).gameObject.SetActive(false);
+            prefabGO.transform.FindChild("UICommonLayer/UITextLayer/UITitleText").gameObject.SetActive(false);
         }
         switch (GameManager.Instance.PlayMode) {
             case ePlayMode.playmode_career:
             case ePlayMode.playmode_multiplayer:
             case ePlayMode.playmode_practice:
             case ePlayMode.playmode_tournament:
-                m_popupQueue.Enqueue(new Action(CheckDailyReward));
-                m_popupQueue.Enqueue(new Action(CheckPendingReward));
+                m_popupQueue.Enqueue(CheckDailyReward);
+                m_popupQueue.Enqueue(CheckPendingReward);
                 break;
         }
         localPopupIsActive = true;
@@ -80,7 +80,7 @@ public class RRRaceResultController : UIBase {
     }
 
     protected void CheckDailyReward() {
-        m_dailyRewardExp = (int) DailyRewardController.TryConsumeReward();
+        m_dailyRewardExp = DailyRewardController.TryConsumeReward();
         ConfigProfile();
         NextPopup();
     }
@@ -208,27 +208,27 @@ public class RRRaceResultController : UIBase {
     protected override void ConfigProfile() {
         GameObject go = null;
         SpriteText text = null;
-        go = ((Component) prefabGO.transform.FindChild("UICommonLayer/UITextLayer/PROFILE_INFO/UITextCashValue")).gameObject;
+        go = prefabGO.transform.FindChild("UICommonLayer/UITextLayer/PROFILE_INFO/UITextCashValue").gameObject;
         text = go.GetComponent<SpriteText>();
         text.Text = GameManager.Instance.Player.Money.ToString("N0");
-        go = ((Component) prefabGO.transform.FindChild("UICommonLayer/UITextLayer/PROFILE_INFO/UITextNameValue")).gameObject;
+        go = prefabGO.transform.FindChild("UICommonLayer/UITextLayer/PROFILE_INFO/UITextNameValue").gameObject;
         text = go.GetComponent<SpriteText>();
         text.Text = GameManager.Instance.Player.Name;
-        m_titleText = ((Component) prefabGO.transform.FindChild("UICommonLayer/UITextLayer/UITitleText")).gameObject.GetComponent<SpriteText>();
+        m_titleText = prefabGO.transform.FindChild("UICommonLayer/UITextLayer/UITitleText").gameObject.GetComponent<SpriteText>();
         if (GameManager.Instance.PlayMode == ePlayMode.playmode_practice) {
             m_titleText.Text = Language.Get("text_summary");
         }
         else {
             m_titleText.Text = Language.Get("raceresult");
         }
-        go = ((Component) prefabGO.transform.FindChild("UIRecordsPanel/UITextShareInfo")).gameObject;
+        go = prefabGO.transform.FindChild("UIRecordsPanel/UITextShareInfo").gameObject;
         go.SetActive(false);
-        m_addonText = ((Component) prefabGO.transform.FindChild("UICommonLayer/UITextLayer/UITextAddup")).gameObject.GetComponent<SpriteText>();
+        m_addonText = prefabGO.transform.FindChild("UICommonLayer/UITextLayer/UITextAddup").gameObject.GetComponent<SpriteText>();
         m_addonText.Hide(true);
     }
 
     void ConfigButtons() {
-        GameObject go = ((Component) prefabGO.transform.FindChild("UIButtonLayer/UICarSelectBtn")).gameObject;
+        GameObject go = prefabGO.transform.FindChild("UIButtonLayer/UICarSelectBtn").gameObject;
         UIButton button = go.GetComponent<UIButton>();
         button.scriptWithMethodToInvoke = this;
         button.methodToInvoke = "OnCarSelection";
@@ -237,7 +237,7 @@ public class RRRaceResultController : UIBase {
         }
         GameObject carSelectGO = go;
 
-        go = ((Component) prefabGO.transform.FindChild("UIRecordsPanel/UIEmailBtn")).gameObject;
+        go = prefabGO.transform.FindChild("UIRecordsPanel/UIEmailBtn").gameObject;
         button = go.GetComponent<UIButton>();
         button.scriptWithMethodToInvoke = this;
         button.methodToInvoke = "OnEmail";
@@ -254,7 +254,7 @@ public class RRRaceResultController : UIBase {
             emailGO.SetActive(false);
         }
 
-        go = ((Component) prefabGO.transform.FindChild("UIRecordsPanel/UIFacebookBtn")).gameObject;
+        go = prefabGO.transform.FindChild("UIRecordsPanel/UIFacebookBtn").gameObject;
         button = go.GetComponent<UIButton>();
         button.scriptWithMethodToInvoke = this;
         button.methodToInvoke = "OnFacebook";
@@ -264,7 +264,7 @@ public class RRRaceResultController : UIBase {
         m_fbButton = button;
         go.SetActive(false);
 
-        go = ((Component) prefabGO.transform.FindChild("UIButtonLayer/UIMainMenuBtn")).gameObject;
+        go = prefabGO.transform.FindChild("UIButtonLayer/UIMainMenuBtn").gameObject;
         button = go.GetComponent<UIButton>();
         button.scriptWithMethodToInvoke = this;
         button.methodToInvoke = "OnMainMenu";
@@ -273,7 +273,7 @@ public class RRRaceResultController : UIBase {
         }
         GameObject mainMenuGO = go;
 
-        go = ((Component) prefabGO.transform.FindChild("UIButtonLayer/UILBBtn")).gameObject;
+        go = prefabGO.transform.FindChild("UIButtonLayer/UILBBtn").gameObject;
         button = go.GetComponent<UIButton>();
         button.scriptWithMethodToInvoke = this;
         button.methodToInvoke = "OnLBSelection";
@@ -282,7 +282,7 @@ public class RRRaceResultController : UIBase {
         }
         GameObject leaderBoardGO = go;
 
-        go = ((Component) prefabGO.transform.FindChild("UIRecordsPanel/UITwitterBtn")).gameObject;
+        go = prefabGO.transform.FindChild("UIRecordsPanel/UITwitterBtn").gameObject;
         button = go.GetComponent<UIButton>();
         button.scriptWithMethodToInvoke = this;
         button.methodToInvoke = "OnTwitter";
@@ -296,27 +296,26 @@ public class RRRaceResultController : UIBase {
         GameObject twitterGO = go;
         m_twButton.SetOffset(new Vector3(2.5f, 0f, 0f));
         if (RREtcetera.IsAmazonFireTV() || RREtcetera.IsGoogleTV()) {
-            ((Component) m_twButton).gameObject.SetActive(false);
+            m_twButton.gameObject.SetActive(false);
         }
 
         if (prefabGO.transform.FindChild("UIStatsPanel/UIShareReplayBtn") != null) {
-            ((Component) prefabGO.transform.FindChild("UIStatsPanel/UIShareReplayBtn")).gameObject.SetActive(false);
+            prefabGO.transform.FindChild("UIStatsPanel/UIShareReplayBtn").gameObject.SetActive(false);
         }
 
-        go = ((Component) prefabGO.transform.FindChild("UICommonLayer/UIBotBar/UILeftArrowBtn")).gameObject;
+        go = prefabGO.transform.FindChild("UICommonLayer/UIBotBar/UILeftArrowBtn").gameObject;
         button = go.GetComponent<UIButton>();
         button.scriptWithMethodToInvoke = this;
         button.methodToInvoke = "OnBack";
         button.Hide(true);
 
-        go = ((Component) prefabGO.transform.FindChild("UICommonLayer/UIBotBar/UIRightArrowBtn")).gameObject;
+        go = prefabGO.transform.FindChild("UICommonLayer/UIBotBar/UIRightArrowBtn").gameObject;
         button = go.GetComponent<UIButton>();
         button.scriptWithMethodToInvoke = this;
         button.methodToInvoke = "OnContinue";
         GameObject continueGO = go;
 
-        GameObject popupCloseGO = ((Component) m_popupLayer.transform.FindChild("UICloseBtn")).gameObject;
-        _popupCloseSerachGO = popupCloseGO;
+        _popupCloseSerachGO = m_popupLayer.transform.FindChild("UICloseBtn").gameObject;
 
         AddNavButton(_popupCloseSerachGO, null, null, null, null, "OnPopupClose", NavigationAction.HighLightItem,
             NavigationAction.HighLightItem);
@@ -336,8 +335,8 @@ public class RRRaceResultController : UIBase {
 
     void ConfigPanels() {
         SpriteText titleText = null;
-        GameObject recordsGO = ((Component) prefabGO.transform.FindChild("UIRecordsPanel")).gameObject;
-        GameObject statsGO = ((Component) prefabGO.transform.FindChild("UIStatsPanel")).gameObject;
+        GameObject recordsGO = prefabGO.transform.FindChild("UIRecordsPanel").gameObject;
+        GameObject statsGO = prefabGO.transform.FindChild("UIStatsPanel").gameObject;
 
         string raceResult = SESSION.RECORD.RACE_RESULT.ToString("N0");
         string timeBonus = string.Empty;
@@ -403,41 +402,41 @@ public class RRRaceResultController : UIBase {
             totalScoreUnit = string.Empty;
             careerUnit = Language.Get("text_pts");
             careerTotal = SCORE.CareerTotal.ToString();
-            UpdateTextValue(((Component) recordsGO.transform.FindChild("1_RACE_RESULT")).gameObject, Language.Get("record_raceresult"), raceResult, " " + raceResultUnit);
-            UpdateTextValue(((Component) recordsGO.transform.FindChild("2_TIME_BONUS")).gameObject, Language.Get("record_time_bonus"), timeBonus, timeBonusUnit);
-            UpdateTextValue(((Component) recordsGO.transform.FindChild("3_DMG_PENALTY")).gameObject, Language.Get("record_dmg_penalty"), dmgPenalty, dmgPenaltyUnit);
-            UpdateTextValue(((Component) recordsGO.transform.FindChild("4_TOTAL_SCORE")).gameObject, Language.Get("record_total_score"), totalScore, totalScoreUnit);
-            UpdateTextValue(((Component) recordsGO.transform.FindChild("5_GAIN")).gameObject, Language.Get("record_gain"), gain, string.Empty);
-            UpdateTextValue(((Component) recordsGO.transform.FindChild("6_CAREER")).gameObject, Language.Get("record_career_total"), careerTotal, " " + careerUnit);
+            UpdateTextValue(recordsGO.transform.FindChild("1_RACE_RESULT").gameObject, Language.Get("record_raceresult"), raceResult, " " + raceResultUnit);
+            UpdateTextValue(recordsGO.transform.FindChild("2_TIME_BONUS").gameObject, Language.Get("record_time_bonus"), timeBonus, timeBonusUnit);
+            UpdateTextValue(recordsGO.transform.FindChild("3_DMG_PENALTY").gameObject, Language.Get("record_dmg_penalty"), dmgPenalty, dmgPenaltyUnit);
+            UpdateTextValue(recordsGO.transform.FindChild("4_TOTAL_SCORE").gameObject, Language.Get("record_total_score"), totalScore, totalScoreUnit);
+            UpdateTextValue(recordsGO.transform.FindChild("5_GAIN").gameObject, Language.Get("record_gain"), gain, string.Empty);
+            UpdateTextValue(recordsGO.transform.FindChild("6_CAREER").gameObject, Language.Get("record_career_total"), careerTotal, " " + careerUnit);
         }
         else {
-            UpdateTextValue(((Component) recordsGO.transform.FindChild("1_RACE_RESULT")).gameObject, Language.Get("record_raceresult"), raceResult, " " + raceResultUnit);
-            UpdateTextValue(((Component) recordsGO.transform.FindChild("2_TIME_BONUS")).gameObject, Language.Get("record_time_bonus"), timeBonus, " " + timeBonusUnit);
-            UpdateTextValue(((Component) recordsGO.transform.FindChild("3_DMG_PENALTY")).gameObject, Language.Get("record_dmg_penalty"), dmgPenalty, " " + dmgPenaltyUnit);
-            UpdateTextValue(((Component) recordsGO.transform.FindChild("4_TOTAL_SCORE")).gameObject, Language.Get("record_total_score"), totalScore, " " + totalScoreUnit);
-            UpdateTextValue(((Component) recordsGO.transform.FindChild("5_GAIN")).gameObject, Language.Get("record_gain"), gain, string.Empty);
-            UpdateTextValue(((Component) recordsGO.transform.FindChild("6_CAREER")).gameObject, Language.Get("record_career_total"), careerTotal, " " + careerUnit);
+            UpdateTextValue(recordsGO.transform.FindChild("1_RACE_RESULT").gameObject, Language.Get("record_raceresult"), raceResult, " " + raceResultUnit);
+            UpdateTextValue(recordsGO.transform.FindChild("2_TIME_BONUS").gameObject, Language.Get("record_time_bonus"), timeBonus, " " + timeBonusUnit);
+            UpdateTextValue(recordsGO.transform.FindChild("3_DMG_PENALTY").gameObject, Language.Get("record_dmg_penalty"), dmgPenalty, " " + dmgPenaltyUnit);
+            UpdateTextValue(recordsGO.transform.FindChild("4_TOTAL_SCORE").gameObject, Language.Get("record_total_score"), totalScore, " " + totalScoreUnit);
+            UpdateTextValue(recordsGO.transform.FindChild("5_GAIN").gameObject, Language.Get("record_gain"), gain, string.Empty);
+            UpdateTextValue(recordsGO.transform.FindChild("6_CAREER").gameObject, Language.Get("record_career_total"), careerTotal, " " + careerUnit);
         }
 
         if (GameManager.Instance.PlayMode == ePlayMode.playmode_practice) {
-            UpdateTextValue(((Component) statsGO.transform.FindChild("NORMAL_ROOT/1_TIME_LEFT")).gameObject, Language.Get("stats_practice_time"), timeValue, string.Empty);
+            UpdateTextValue(statsGO.transform.FindChild("NORMAL_ROOT/1_TIME_LEFT").gameObject, Language.Get("stats_practice_time"), timeValue, string.Empty);
         }
         else {
-            UpdateTextValue(((Component) statsGO.transform.FindChild("NORMAL_ROOT/1_TIME_LEFT")).gameObject, Language.Get("stats_time_left"), timeValue, string.Empty);
+            UpdateTextValue(statsGO.transform.FindChild("NORMAL_ROOT/1_TIME_LEFT").gameObject, Language.Get("stats_time_left"), timeValue, string.Empty);
         }
-        UpdateTextValue(((Component) statsGO.transform.FindChild("NORMAL_ROOT/2_VECH_DMG")).gameObject, Language.Get("stats_vehicle_dmg"), vehicleDmg, string.Empty);
-        UpdateTextValue(((Component) statsGO.transform.FindChild("NORMAL_ROOT/3_BEST_COMBO")).gameObject, Language.Get("stats_best_combo"), bestCombo, " " + comboUnit);
-        UpdateTextValue(((Component) statsGO.transform.FindChild("NORMAL_ROOT/4_TOP_SPEED")).gameObject, Language.Get("stats_top_speed"), topSpeed, " " + speedUnit);
-        UpdateTextValue(((Component) statsGO.transform.FindChild("NORMAL_ROOT/5_LONGEST_DRIFT")).gameObject, Language.Get("stats_long_drift"), longestDrift, " " + driftUnit);
+        UpdateTextValue(statsGO.transform.FindChild("NORMAL_ROOT/2_VECH_DMG").gameObject, Language.Get("stats_vehicle_dmg"), vehicleDmg, string.Empty);
+        UpdateTextValue(statsGO.transform.FindChild("NORMAL_ROOT/3_BEST_COMBO").gameObject, Language.Get("stats_best_combo"), bestCombo, " " + comboUnit);
+        UpdateTextValue(statsGO.transform.FindChild("NORMAL_ROOT/4_TOP_SPEED").gameObject, Language.Get("stats_top_speed"), topSpeed, " " + speedUnit);
+        UpdateTextValue(statsGO.transform.FindChild("NORMAL_ROOT/5_LONGEST_DRIFT").gameObject, Language.Get("stats_long_drift"), longestDrift, " " + driftUnit);
         if (SESSION.STAT.OFF_TRACK == 0) {
-            UpdateTextValue(((Component) statsGO.transform.FindChild("NORMAL_ROOT/6_OFF_TRACK")).gameObject, Language.Get("stats_off_track"), string.Empty, offTrackUnit);
+            UpdateTextValue(statsGO.transform.FindChild("NORMAL_ROOT/6_OFF_TRACK").gameObject, Language.Get("stats_off_track"), string.Empty, offTrackUnit);
         }
         else {
-            UpdateTextValue(((Component) statsGO.transform.FindChild("NORMAL_ROOT/6_OFF_TRACK")).gameObject, Language.Get("stats_off_track"), offTrack, " " + offTrackUnit);
+            UpdateTextValue(statsGO.transform.FindChild("NORMAL_ROOT/6_OFF_TRACK").gameObject, Language.Get("stats_off_track"), offTrack, " " + offTrackUnit);
         }
 
         if (GameManager.Instance.PlayMode == ePlayMode.playmode_multiplayer || GameManager.Instance.PlayMode == ePlayMode.playmode_tournament) {
-            UpdateTextValue(((Component) statsGO.transform.FindChild("OPPT_ROOT/1_OPT_RESULT")).gameObject, Language.Get("stats_opponent"), opponentScore, " " + opponentUnit);
+            UpdateTextValue(statsGO.transform.FindChild("OPPT_ROOT/1_OPT_RESULT").gameObject, Language.Get("stats_opponent"), opponentScore, " " + opponentUnit);
             Transform moved = statsGO.transform.FindChild("NORMAL_ROOT/1_TIME_LEFT/ATTRIB");
             Transform target = statsGO.transform.FindChild("NORMAL_ROOT/2_VECH_DMG/ATTRIB");
             moved.position = new Vector3(moved.position.x, target.position.y, moved.position.z);
@@ -450,15 +449,15 @@ public class RRRaceResultController : UIBase {
             moved = statsGO.transform.FindChild("NORMAL_ROOT/2_VECH_DMG/VALUE");
             target = statsGO.transform.FindChild("NORMAL_ROOT/3_BEST_COMBO/VALUE");
             moved.position = new Vector3(moved.position.x, target.position.y, moved.position.z);
-            ((Component) statsGO.transform.FindChild("NORMAL_ROOT/3_BEST_COMBO")).gameObject.SetActive(false);
+            statsGO.transform.FindChild("NORMAL_ROOT/3_BEST_COMBO").gameObject.SetActive(false);
         }
         else {
-            ((Component) statsGO.transform.FindChild("OPPT_ROOT")).gameObject.BroadcastMessage("Hide", true, SendMessageOptions.DontRequireReceiver);
+            statsGO.transform.FindChild("OPPT_ROOT").gameObject.BroadcastMessage("Hide", true, SendMessageOptions.DontRequireReceiver);
         }
 
-        titleText = ((Component) recordsGO.transform.FindChild("UITextRecordTitle")).gameObject.GetComponent<SpriteText>();
+        titleText = recordsGO.transform.FindChild("UITextRecordTitle").gameObject.GetComponent<SpriteText>();
         titleText.Text = Language.Get("raceresult_record");
-        titleText = ((Component) statsGO.transform.FindChild("UITextStateTitle")).gameObject.GetComponent<SpriteText>();
+        titleText = statsGO.transform.FindChild("UITextStateTitle").gameObject.GetComponent<SpriteText>();
         titleText.Text = Language.Get("raceresult_stats");
     }
 
@@ -472,8 +471,7 @@ public class RRRaceResultController : UIBase {
             OnPopupClose();
         }
         else if (PopUpController.INSTANCE.IsPopupActive(false)) {
-            PopupType popupType = PopUpController.INSTANCE.currentPopUp;
-            switch (popupType) {
+            switch (PopUpController.INSTANCE.currentPopUp) {
                 case PopupType.InfoPopup : {
                     if (PopUpController.INSTANCE.HasQueue()) {
                         PopUpController.INSTANCE.OnQueuedDone();
@@ -716,7 +714,7 @@ public class RRRaceResultController : UIBase {
         Dictionary<string, string> countParam = new Dictionary<string, string>();
         countParam.Add(eLocalyticsKey.TwitterShare.ToString(), "TwitterShare_Count");
         RRPlugin.RRPlugins.GetInstance().Analytics.LogEventWithParameters(eLocalyticsEventTag.Race_Results.ToString(), countParam);
-        int reward = PlayerProfile.ApplyCashBonus(500);
+        int reward = PlayerProfile.ApplyCashBonus(GAME_SETTINGS.SHARE_RESULT_REWARD);
         if (!GAME_SETTINGS.GotSharePostReward) {
             GAME_SETTINGS.GotSharePostReward = true;
             Debug.Log("reward: " + reward);
@@ -748,9 +746,9 @@ public class RRRaceResultController : UIBase {
         }
         else {
             UpdateRecord();
-            GameObject recordGO = ((Component) prefabGO.transform.FindChild("UIRecordsPanel")).gameObject;
-            SpriteText timeText = ((Component) recordGO.transform.FindChild("2_TIME_BONUS/VALUE")).gameObject.GetComponent<SpriteText>();
-            SpriteText dmgText = ((Component) recordGO.transform.FindChild("3_DMG_PENALTY/VALUE")).gameObject.GetComponent<SpriteText>();
+            GameObject recordGO = prefabGO.transform.FindChild("UIRecordsPanel").gameObject;
+            SpriteText timeText = recordGO.transform.FindChild("2_TIME_BONUS/VALUE").gameObject.GetComponent<SpriteText>();
+            SpriteText dmgText = recordGO.transform.FindChild("3_DMG_PENALTY/VALUE").gameObject.GetComponent<SpriteText>();
             timeText.Text = SESSION.RECORD.TIME_BONUS.ToString("N0");
             dmgText.Text = Mathf.Abs(SESSION.RECORD.DMG_PENALTY).ToString("N0");
             if (Mathf.Abs(SESSION.RECORD.DMG_PENALTY) != 0) {
@@ -766,9 +764,9 @@ public class RRRaceResultController : UIBase {
         if (GameManager.Instance.PlayMode != ePlayMode.playmode_practice) {
             int timeBonus = 0;
             int dmgPenalty = 0;
-            GameObject recordGO = ((Component) prefabGO.transform.FindChild("UIRecordsPanel")).gameObject;
-            SpriteText timeText = ((Component) recordGO.transform.FindChild("2_TIME_BONUS/VALUE")).gameObject.GetComponent<SpriteText>();
-            SpriteText dmgText = ((Component) recordGO.transform.FindChild("3_DMG_PENALTY/VALUE")).gameObject.GetComponent<SpriteText>();
+            GameObject recordGO = prefabGO.transform.FindChild("UIRecordsPanel").gameObject;
+            SpriteText timeText = recordGO.transform.FindChild("2_TIME_BONUS/VALUE").gameObject.GetComponent<SpriteText>();
+            SpriteText dmgText = recordGO.transform.FindChild("3_DMG_PENALTY/VALUE").gameObject.GetComponent<SpriteText>();
             rollongFX = RRPlugin.RRPattern.RRSingleton<UISoundController>.Instance.PlayRollingSound();
             while ((timeBonus <= SESSION.RECORD.TIME_BONUS || dmgPenalty <= Mathf.Abs(SESSION.RECORD.DMG_PENALTY)) && keepRolling) {
                 timeBonus += (int) rollingSpeed;
@@ -802,7 +800,7 @@ public class RRRaceResultController : UIBase {
 
     IEnumerator ShowCashGain(int aGain, int aCurrentMoney) {
         if (m_addonText == null) {
-            m_addonText = ((Component) prefabGO.transform.FindChild("UICommonLayer/UITextLayer/UITextAddup")).gameObject.GetComponent<SpriteText>();
+            m_addonText = prefabGO.transform.FindChild("UICommonLayer/UITextLayer/UITextAddup").gameObject.GetComponent<SpriteText>();
         }
         m_addonText.Hide(false);
         m_addonText.Text = "+" + aGain.ToString("N0");
@@ -830,21 +828,21 @@ public class RRRaceResultController : UIBase {
     }
 
     void UpdateRecord() {
-        GameObject recordGO = ((Component) prefabGO.transform.FindChild("UIRecordsPanel")).gameObject;
-        UpdateTextValue(((Component) recordGO.transform.FindChild("4_TOTAL_SCORE")).gameObject, Language.Get("record_total_score"), SESSION.RECORD.TOTAL_SCORE.ToString("N0"), " " + Language.Get("text_pts"));
+        GameObject recordGO = prefabGO.transform.FindChild("UIRecordsPanel").gameObject;
+        UpdateTextValue(recordGO.transform.FindChild("4_TOTAL_SCORE").gameObject, Language.Get("record_total_score"), SESSION.RECORD.TOTAL_SCORE.ToString("N0"), " " + Language.Get("text_pts"));
         if (GameManager.Instance.PlayMode == ePlayMode.playmode_multiplayer) {
-            UpdateTextValue(((Component) recordGO.transform.FindChild("5_GAIN")).gameObject, Language.Get("record_gain"), "N/A", string.Empty);
+            UpdateTextValue(recordGO.transform.FindChild("5_GAIN").gameObject, Language.Get("record_gain"), "N/A", string.Empty);
         }
         else {
-            UpdateTextValue(((Component) recordGO.transform.FindChild("5_GAIN")).gameObject, Language.Get("record_gain"), "$" + PlayerProfile.ApplyCashBonus(SESSION.RECORD.GAIN).ToString("N0"), Language.Get("raceresultd_id_cash"));
+            UpdateTextValue(recordGO.transform.FindChild("5_GAIN").gameObject, Language.Get("record_gain"), "$" + PlayerProfile.ApplyCashBonus(SESSION.RECORD.GAIN).ToString("N0"), Language.Get("raceresultd_id_cash"));
         }
-        UpdateTextValue(((Component) recordGO.transform.FindChild("6_CAREER")).gameObject, Language.Get("record_career_total"), SCORE.CareerTotal.ToString("N0"), " " + Language.Get("text_pts"));
+        UpdateTextValue(recordGO.transform.FindChild("6_CAREER").gameObject, Language.Get("record_career_total"), SCORE.CareerTotal.ToString("N0"), " " + Language.Get("text_pts"));
     }
 
     void UpdateTextValue(GameObject go, string attibText, string valueText, string text) {
-        SpriteText spriteText = ((Component) go.transform.FindChild("ATTRIB")).gameObject.GetComponent<SpriteText>();
+        SpriteText spriteText = go.transform.FindChild("ATTRIB").gameObject.GetComponent<SpriteText>();
         spriteText.Text = attibText;
-        spriteText = ((Component) go.transform.FindChild("VALUE")).gameObject.GetComponent<SpriteText>();
+        spriteText = go.transform.FindChild("VALUE").gameObject.GetComponent<SpriteText>();
         spriteText.Text = valueText;
         Transform valueTextTransform = go.transform.FindChild("VALUE_TEXT");
         if (valueTextTransform != null) {
@@ -855,12 +853,12 @@ public class RRRaceResultController : UIBase {
 
     void UpdateUserRecord() {
         UIButton buttonControl = null;
-        GameObject medals = ((Component) m_popupLayer.transform.FindChild("UIMedals")).gameObject;
-        UIButton popupPanelControl = ((Component) m_popupLayer.transform.FindChild("UIPopupPanel")).gameObject.GetComponent<UIButton>();
-        SpriteText titleText = ((Component) m_popupLayer.transform.FindChild("UITextTitle")).gameObject.GetComponent<SpriteText>();
-        SpriteText bodyWinGoldText = ((Component) m_popupLayer.transform.FindChild("UITextBodyWinGold")).gameObject.GetComponent<SpriteText>();
-        SpriteText bodyWinLostText = ((Component) m_popupLayer.transform.FindChild("UITextBodyWinLost")).gameObject.GetComponent<SpriteText>();
-        UIButton closeControl = ((Component) m_popupLayer.transform.FindChild("UICloseBtn")).gameObject.GetComponent<UIButton>();
+        GameObject medals = m_popupLayer.transform.FindChild("UIMedals").gameObject;
+        UIButton popupPanelControl = m_popupLayer.transform.FindChild("UIPopupPanel").gameObject.GetComponent<UIButton>();
+        SpriteText titleText = m_popupLayer.transform.FindChild("UITextTitle").gameObject.GetComponent<SpriteText>();
+        SpriteText bodyWinGoldText = m_popupLayer.transform.FindChild("UITextBodyWinGold").gameObject.GetComponent<SpriteText>();
+        SpriteText bodyWinLostText = m_popupLayer.transform.FindChild("UITextBodyWinLost").gameObject.GetComponent<SpriteText>();
+        UIButton closeControl = m_popupLayer.transform.FindChild("UICloseBtn").gameObject.GetComponent<UIButton>();
         closeControl.scriptWithMethodToInvoke = this;
         closeControl.touchScaleFactor = new Vector3(2f, 2f, 1f);
         popupPanelControl.scriptWithMethodToInvoke = this;
@@ -887,12 +885,12 @@ public class RRRaceResultController : UIBase {
         else if (GameManager.Instance.PlayMode == ePlayMode.playmode_multiplayer) {
             PlaySoundById(UISound.POPUP_APPEAR);
             m_popupLayer.BroadcastMessage("Hide", false, SendMessageOptions.DontRequireReceiver);
-            ((Component) bodyWinGoldText).SendMessage("Hide", true, SendMessageOptions.DontRequireReceiver);
+            bodyWinGoldText.SendMessage("Hide", true, SendMessageOptions.DontRequireReceiver);
             medals.BroadcastMessage("Hide", true, SendMessageOptions.DontRequireReceiver);
             if (SESSION.STAT.PLAYER_WON) {
                 bodyWinLostText.Text = Language.Get("text_you_won");
                 titleText.Text = Language.Get("popup_congratulation_title");
-                buttonControl = ((Component) medals.transform.FindChild("WON")).gameObject.GetComponent<UIButton>();
+                buttonControl = medals.transform.FindChild("WON").gameObject.GetComponent<UIButton>();
                 Dictionary<string, string> resultParam = new Dictionary<string, string>();
                 resultParam.Add(eLocalyticsKey.MultiplayerResult.ToString(), "Won");
                 RRPlugin.RRPlugins.GetInstance().Analytics.LogEventWithParameters(eLocalyticsEventTag.Mode_Multiplayer.ToString(), resultParam);
@@ -900,7 +898,7 @@ public class RRRaceResultController : UIBase {
             else {
                 bodyWinLostText.Text = Language.Get("text_you_lost");
                 titleText.Text = Language.Get("popup_try_title");
-                buttonControl = ((Component) medals.transform.FindChild("LOST")).gameObject.GetComponent<UIButton>();
+                buttonControl = medals.transform.FindChild("LOST").gameObject.GetComponent<UIButton>();
                 Dictionary<string, string> resultParam = new Dictionary<string, string>();
                 resultParam.Add(eLocalyticsKey.MultiplayerResult.ToString(), "Lost");
                 RRPlugin.RRPlugins.GetInstance().Analytics.LogEventWithParameters(eLocalyticsEventTag.Mode_Multiplayer.ToString(), resultParam);
@@ -925,11 +923,11 @@ public class RRRaceResultController : UIBase {
                 }
                 else {
                     m_popupLayer.BroadcastMessage("Hide", false, SendMessageOptions.DontRequireReceiver);
-                    ((Component) bodyWinGoldText).BroadcastMessage("Hide", true, SendMessageOptions.DontRequireReceiver);
+                    bodyWinGoldText.BroadcastMessage("Hide", true, SendMessageOptions.DontRequireReceiver);
                     medals.BroadcastMessage("Hide", true, SendMessageOptions.DontRequireReceiver);
                     titleText.Text = Language.Get("popup_congratulation_title");
                     bodyWinLostText.Text = Language.Get("text_you_won");
-                    buttonControl = ((Component) medals.transform.FindChild("WON")).gameObject.GetComponent<UIButton>();
+                    buttonControl = medals.transform.FindChild("WON").gameObject.GetComponent<UIButton>();
                     buttonControl.Hide(false);
                     buttonControl.scriptWithMethodToInvoke = this;
                     closeControl.methodToInvoke = "OnQueuedPopupDone";
@@ -988,36 +986,36 @@ public class RRRaceResultController : UIBase {
             UnlockCareerItem();
         }
         else {
-            GameObject go = ((Component) m_popupLayer.transform.FindChild("UIPopupPanel")).gameObject;
+            GameObject go = m_popupLayer.transform.FindChild("UIPopupPanel").gameObject;
             
             m_popupLayer.BroadcastMessage("Hide", false, SendMessageOptions.DontRequireReceiver);
             
             UIButton buttonControl = null;
-            SpriteText titleText = ((Component) m_popupLayer.transform.FindChild("UITextTitle")).gameObject.GetComponent<SpriteText>();
-            SpriteText bodyWinGoldText = ((Component) m_popupLayer.transform.FindChild("UITextBodyWinGold")).gameObject.GetComponent<SpriteText>();
-            SpriteText bodyWinLostText = ((Component) m_popupLayer.transform.FindChild("UITextBodyWinLost")).gameObject.GetComponent<SpriteText>();
-            UIButton closeControl = ((Component) m_popupLayer.transform.FindChild("UICloseBtn")).gameObject.GetComponent<UIButton>();
+            SpriteText titleText = m_popupLayer.transform.FindChild("UITextTitle").gameObject.GetComponent<SpriteText>();
+            SpriteText bodyWinGoldText = m_popupLayer.transform.FindChild("UITextBodyWinGold").gameObject.GetComponent<SpriteText>();
+            SpriteText bodyWinLostText = m_popupLayer.transform.FindChild("UITextBodyWinLost").gameObject.GetComponent<SpriteText>();
+            UIButton closeControl = m_popupLayer.transform.FindChild("UICloseBtn").gameObject.GetComponent<UIButton>();
             closeControl.touchScaleFactor = new Vector3(2, 2, 1);
             closeControl.scriptWithMethodToInvoke = this;
             UIButton popupPanelControl = go.GetComponent<UIButton>();
             popupPanelControl.scriptWithMethodToInvoke = this;
-            ((Component) bodyWinLostText).SendMessage("Hide", true, SendMessageOptions.DontRequireReceiver);
+            bodyWinLostText.SendMessage("Hide", true, SendMessageOptions.DontRequireReceiver);
             titleText.Text = Language.Get("text_congrats");
-            GameObject medals = ((Component) m_popupLayer.transform.FindChild("UIMedals")).gameObject;
+            GameObject medals = m_popupLayer.transform.FindChild("UIMedals").gameObject;
             
             medals.BroadcastMessage("Hide", true, SendMessageOptions.DontRequireReceiver);
             switch (m_currentMedal) {
                 case eMedal.gold:
                     bodyWinGoldText.Text = Language.Get("text_you_won_gold");
-                    buttonControl = ((Component) medals.transform.FindChild(m_currentMedal.ToString().ToUpper())).gameObject.GetComponent<UIButton>();
+                    buttonControl = medals.transform.FindChild(m_currentMedal.ToString().ToUpper()).gameObject.GetComponent<UIButton>();
                     break;
                 case eMedal.silver:
                     bodyWinGoldText.Text = Language.Get("text_you_won_silver");
-                    buttonControl = ((Component) medals.transform.FindChild(m_currentMedal.ToString().ToUpper())).gameObject.GetComponent<UIButton>();
+                    buttonControl = medals.transform.FindChild(m_currentMedal.ToString().ToUpper()).gameObject.GetComponent<UIButton>();
                     break;
                 case eMedal.bronze:
                     bodyWinGoldText.Text = Language.Get("text_you_won_bronze");
-                    buttonControl = ((Component) medals.transform.FindChild(m_currentMedal.ToString().ToUpper())).gameObject.GetComponent<UIButton>();
+                    buttonControl = medals.transform.FindChild(m_currentMedal.ToString().ToUpper()).gameObject.GetComponent<UIButton>();
                     break;
             }
             buttonControl.Hide(false);
@@ -1257,8 +1255,8 @@ public class RRRaceResultController : UIBase {
             SCORE.SaveLocalScore(GameManager.Instance.Player.Name, m_trackIndex, true);
             if (SCORE.IsValidScore) {
                 if (Application.internetReachability != NetworkReachability.NotReachable && !RRPlugin.RRPlugins.GetInstance().GameNetwork.IsImplemented()) {
-                    string scoreData1 = SCORE.FormattedPostDataForTrack(GameManager.Instance.Player.Name, m_trackIndex + 1);
-                    ServerManager.INSTANCE.UpdateLeaderBoard(scoreData1, null, KEYS.SCORE_URL_LIVE, "YOUR_SCORE_SERVER_KEY", "YOUR_SCORE_SERVER_PASSWORD");
+                    string scoreData = SCORE.FormattedPostDataForTrack(GameManager.Instance.Player.Name, m_trackIndex + 1);
+                    ServerManager.INSTANCE.UpdateLeaderBoard(scoreData, null, KEYS.SCORE_URL_LIVE, "YOUR_SCORE_SERVER_KEY", "YOUR_SCORE_SERVER_PASSWORD");
                 }
             }
             else {
@@ -1278,8 +1276,8 @@ public class RRRaceResultController : UIBase {
             SCORE.SaveLocalScore(GameManager.Instance.Player.Name, m_trackIndex, true);
             if (SCORE.IsValidScore) {
                 if (Application.internetReachability != NetworkReachability.NotReachable && !RRPlugin.RRPlugins.GetInstance().GameNetwork.IsImplemented()) {
-                    string scoreData2 = SCORE.FormattedPostDataForTrack(GameManager.Instance.Player.Name, m_trackIndex + 1);
-                    ServerManager.INSTANCE.UpdateLeaderBoard(scoreData2, null, KEYS.SCORE_URL_LIVE, "YOUR_SCORE_SERVER_KEY", "YOUR_SCORE_SERVER_PASSWORD");
+                    string scoreData = SCORE.FormattedPostDataForTrack(GameManager.Instance.Player.Name, m_trackIndex + 1);
+                    ServerManager.INSTANCE.UpdateLeaderBoard(scoreData, null, KEYS.SCORE_URL_LIVE, "YOUR_SCORE_SERVER_KEY", "YOUR_SCORE_SERVER_PASSWORD");
                 }
             }
             else
