@@ -357,7 +357,7 @@ public class HUDController : UIBase
         damageController = prefabGO.AddComponent(typeof(DamageController)) as DamageController;
 
         // UI Edit Mode Handler
-        editModeHandler = (UIEditModeHandler)prefabGO.AddComponent(typeof(UIEditModeHandler)) as UIEditModeHandler;
+        editModeHandler = (UIEditModeHandler)prefabGO.AddComponent(typeof(UIEditModeHandler));
         editModeHandler.InitializeEditMode();
 
         if(GAME_SETTINGS.ResetUILayout == 1)
@@ -374,7 +374,7 @@ public class HUDController : UIBase
 
         //CarAngleIndicator
         GameObject obj = GameUtil.FindChildByName(prefabGO, "HUD_CARANGLE_INDICATOR");
-        carAngleButton = obj.GetComponentInChildren<UIButton>() as UIButton;
+        carAngleButton = obj.GetComponentInChildren<UIButton>();
         carAngleIndicator = obj.transform.Find("INDICATOR");
 
         if(CHEATS.s_skipCountDown)
@@ -554,13 +554,13 @@ public class HUDController : UIBase
                     desc.Text = Language.Get("achievement2_text");
                     break;
                 case 2:
-                    desc.Text = string.Format(Language.Get("achievement3_text"), GameUtil.GetFormatedTimeForAchievement(data.m_dataList[0]));
+                    desc.Text = string.Format(Language.Get("achievement3_text"), GameUtil.GetFormatedTimeForAchievement(data.m_dataList[(int)eAchievementType.underXmin]));
                     break;
                 case 3:
-                    desc.Text = string.Format(Language.Get("achievement4_text"), data.m_dataList[1]);
+                    desc.Text = string.Format(Language.Get("achievement4_text"), data.m_dataList[(int)eAchievementType.driftLen]);
                     break;
                 case 4:
-                    desc.Text = string.Format(Language.Get("achievement5_text"), data.m_dataList[2]);
+                    desc.Text = string.Format(Language.Get("achievement5_text"), data.m_dataList[(int)eAchievementType.minCombo]);
                     break;
             }
 
@@ -1174,8 +1174,7 @@ public class HUDController : UIBase
 
     void HandleSteerInput(float value)
     {
-        GameController gc = GameController.GetInstance();
-        gc.GetPlayer().SetHorizontal(value);        
+        GameController.GetInstance().GetPlayer().SetHorizontal(value);        
     }
 
     void ClearTouch(Touch touch)
