@@ -374,7 +374,7 @@ public class RRTrackSelectionController : UIBase
         {
             CONST.TRACK_TYPE = m_currentTrack;
 
-            CONST.CAR_TYPE = (eCarType)GameManager.Instance.Player.GetCurrentCar();
+            CONST.CAR_TYPE = GameManager.Instance.Player.GetCurrentCar();
             CONST.CAR_STAGE = (eCarStage)CAR_CUSTOMIZATION.GetCarCostume(CONST.CAR_TYPE).bodyKit;
 
             SESSION.Reset();
@@ -411,15 +411,15 @@ public class RRTrackSelectionController : UIBase
 					break;
 					
 				case 2:
-					desc.Text = string.Format(Language.Get("achievement3_text"), GameUtil.GetFormatedTimeForAchievement(m_trackAchievement.m_dataList[0]));
+					desc.Text = string.Format(Language.Get("achievement3_text"), GameUtil.GetFormatedTimeForAchievement(m_trackAchievement.m_dataList[(int)eAchievementType.underXmin]));
 					break;
 					
 				case 3:
-					desc.Text = string.Format(Language.Get("achievement4_text"), m_trackAchievement.m_dataList[1]);
+					desc.Text = string.Format(Language.Get("achievement4_text"), m_trackAchievement.m_dataList[(int)eAchievementType.driftLen]);
 					break;
 					
 				case 4:
-					desc.Text = string.Format(Language.Get("achievement5_text"), m_trackAchievement.m_dataList[2]);
+					desc.Text = string.Format(Language.Get("achievement5_text"), m_trackAchievement.m_dataList[(int)eAchievementType.minCombo]);
 					break;
 			}
 			
@@ -672,7 +672,7 @@ public class RRTrackSelectionController : UIBase
             go = m_lockedGO.transform.FindChild("UIGetCashBtn").gameObject;
             st = m_lockedGO.transform.FindChild("UIInfoText").gameObject.GetComponent<SpriteText>();
 
-            GameObject go1 = m_lockedGO.transform.FindChild("UITextCost").gameObject;
+            GameObject costTextGO = m_lockedGO.transform.FindChild("UITextCost").gameObject;
 
             int separatorIndex = (TRACKS.GetNbTracks() - 4);
 
@@ -681,13 +681,13 @@ public class RRTrackSelectionController : UIBase
                 if(GameManager.Instance.Player.Money - UNLOCKING.TRACK_PRICE[m_currentTrack] < 0)
                 {
                     go.SetActive(false);
-                    go1.SetActive(true);
-                    go1.GetComponent<SpriteText>().Text = String.Format(Language.Get("underground_premium_track_cost"), "$" + UNLOCKING.TRACK_PRICE[m_currentTrack].ToString("N0"));
+                    costTextGO.SetActive(true);
+                    costTextGO.GetComponent<SpriteText>().Text = String.Format(Language.Get("underground_premium_track_cost"), "$" + UNLOCKING.TRACK_PRICE[m_currentTrack].ToString("N0"));
                 }
                 else
                 {
                     go.SetActive(false);
-                    go1.SetActive(false);
+                    costTextGO.SetActive(false);
                 }
 
                 st.Text = Language.Get("text_track_unlock_info2").ToUpper();
@@ -695,7 +695,7 @@ public class RRTrackSelectionController : UIBase
             else
             {
                 go.SetActive(false);
-                go1.SetActive(false);
+                costTextGO.SetActive(false);
                 st.Text = Language.Get("text_track_unlock_info1").ToUpper();
             }
 
