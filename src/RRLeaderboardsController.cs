@@ -144,7 +144,7 @@ public class RRLeaderboardsController : UIBase {
 	ServerJob m_lastJob;
     
     private int currentIndex;
-    private const int TRACK_INDEX = 12;
+    private const int BEST_COMBO_LB_INDEX = 12;
     private int MAX_STAGE = 14;
 
     private eLeaderboardState m_CurrentState = eLeaderboardState.None;
@@ -800,11 +800,11 @@ public class RRLeaderboardsController : UIBase {
         SyncWithIndex();
 
         ArrayList lbList = new ArrayList();
-        if (currentIndex < TRACK_INDEX)
+        if (currentIndex < BEST_COMBO_LB_INDEX)
         {
             lbList = SCORE.GetLocalTrackScore(currentIndex);
         }
-        else if (currentIndex == TRACK_INDEX)
+        else if (currentIndex == BEST_COMBO_LB_INDEX)
         {
             lbList = SCORE.GetLocalTrackCombo();
         }
@@ -827,14 +827,14 @@ public class RRLeaderboardsController : UIBase {
 
     private void UpdateTitle()
     {
-        if (currentIndex < TRACK_INDEX)
+        if (currentIndex < BEST_COMBO_LB_INDEX)
         {
             lbInfoText_MM.Text = TRACKS.GetTrackName(TRACKS.GetTrackUnlockOrder(currentIndex), true).ToUpper();
             lbInfoText_MM.Hide(false);
             lbInfoText_T.Hide(true);
             lbHighScoreClm.Text = Language.Get("lb_clm_high_score").ToUpper();
         }
-        else if (currentIndex == TRACK_INDEX)
+        else if (currentIndex == BEST_COMBO_LB_INDEX)
         {
             lbInfoText_T.Text = Language.Get("best_combo").ToUpper();
             lbInfoText_MM.Hide(true);
@@ -876,11 +876,11 @@ public class RRLeaderboardsController : UIBase {
     private void PullServerData()
     {
         string getData = string.Empty;
-        if (currentIndex < TRACK_INDEX)		// Track
+        if (currentIndex < BEST_COMBO_LB_INDEX)		// Track
         {
             getData = SCORE.FormattedGetDataForTrack(m_player.Name, currentIndex + 1);
         }
-        else if (currentIndex == TRACK_INDEX)	// Combo
+        else if (currentIndex == BEST_COMBO_LB_INDEX)	// Combo
         {
             getData = SCORE.FormattedGetDataForCombo(m_player.Name);
         }
