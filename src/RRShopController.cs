@@ -255,7 +255,7 @@ public class RRShopController : UIBase
     /// </summary>
     protected override void OnEnableImpl()
     {
-        IAPController.purchaseItemDoneEvent +=new Action<string>(purchaseDone);
+        IAPController.purchaseItemDoneEvent += purchaseDone;
         RRIAP.OnProductPurchasedFailEvent += purchaseFailed;
         RRIAP.OnProductPurchasedCancelEvent += purchaseCancelled;
         RRInput.Instance.BindNavigateEvent(OnChangeNavigation);
@@ -442,8 +442,8 @@ public class RRShopController : UIBase
     /// </summary>
     private void UpdateExp()
     {
-        m_itemsTab.SetState(0);
-        m_expTab.SetState(1);
+        m_itemsTab.SetState((int)UIButton.CONTROL_STATE.NORMAL);
+        m_expTab.SetState((int)UIButton.CONTROL_STATE.OVER);
     }
 
     /// <summary>
@@ -472,8 +472,8 @@ public class RRShopController : UIBase
     /// </summary>
     private void UpdateItems()
     {
-        m_itemsTab.SetState(1);
-        m_expTab.SetState(0);
+        m_itemsTab.SetState((int)UIButton.CONTROL_STATE.OVER);
+        m_expTab.SetState((int)UIButton.CONTROL_STATE.NORMAL);
     }
 
     /// <summary>
@@ -652,8 +652,7 @@ public class RRShopController : UIBase
     {
         if (PopUpController.INSTANCE.IsPopupActive())
         {
-            PopupType currentPopUp = PopUpController.INSTANCE.currentPopUp;
-            if (currentPopUp != PopupType.InfoPopup)
+            if (PopUpController.INSTANCE.currentPopUp != PopupType.InfoPopup)
             {
                 PopUpController.INSTANCE.OnCancel();
             }
@@ -887,8 +886,7 @@ public class RRShopController : UIBase
     {
         Dictionary<string, string> eventInfo = new Dictionary<string, string>();
         eventInfo.Add(eLocalyticsKey.IAPPurchased.ToString(), productIdentifier);
-        RRAnalytics aRRAnalytics = RRPlugins.GetInstance().Analytics;
-        aRRAnalytics.LogEventWithParameters(eLocalyticsEventTag.SpeedShop.ToString(), eventInfo);
+        RRPlugins.GetInstance().Analytics.LogEventWithParameters(eLocalyticsEventTag.SpeedShop.ToString(), eventInfo);
 
         m_playSound = true;
         Invoke("ConfigProfile", 1.0f); // wait one second to refresh profile
@@ -902,8 +900,7 @@ public class RRShopController : UIBase
     {
         Dictionary<string, string> eventInfo = new Dictionary<string, string>();
         eventInfo.Add(eLocalyticsKey.IAPFailed.ToString(), PluginDatabase.Instance.GetProductDefinition(m_lastSelected).ProductKey);
-        RRAnalytics aRRAnalytics = RRPlugins.GetInstance().Analytics;
-        aRRAnalytics.LogEventWithParameters(eLocalyticsEventTag.SpeedShop.ToString(), eventInfo);
+        RRPlugins.GetInstance().Analytics.LogEventWithParameters(eLocalyticsEventTag.SpeedShop.ToString(), eventInfo);
 
         EndPurchase();
 
@@ -937,8 +934,7 @@ public class RRShopController : UIBase
 
         Dictionary<string, string> eventInfo = new Dictionary<string, string>();
         eventInfo.Add(eLocalyticsKey.IAPSelected.ToString(), PluginDatabase.Instance.GetProductDefinition(m_lastSelected).ProductKey);
-        RRAnalytics aRRAnalytics = RRPlugins.GetInstance().Analytics;
-        aRRAnalytics.LogEventWithParameters(eLocalyticsEventTag.SpeedShop.ToString(), eventInfo);
+        RRPlugins.GetInstance().Analytics.LogEventWithParameters(eLocalyticsEventTag.SpeedShop.ToString(), eventInfo);
     }
 
     /// <summary>
@@ -951,7 +947,7 @@ public class RRShopController : UIBase
         CancelInvoke("EndPurchase");
         Invoke("EndPurchase", CONST.IAP_TIME_OUT);
 
-        RRPlugins.GetInstance().ActivityView.SetActivityViewEnabled(true, 10);
+        RRPlugins.GetInstance().ActivityView.SetActivityViewEnabled(true, CONST.IAP_TIME_OUT);
     }
 
     /// <summary>
