@@ -136,7 +136,7 @@ public class RRGameSettingsController : UIBase {
     /// <summary>
     /// Copied into Player.FBemail when UpdateFBCallback sees a server response without an error.
     /// </summary>
-    private string fbUserId = string.Empty;
+    private string fbEmail = string.Empty;
     /// <summary>
     /// Set by OnTermsSite or OnOurGames just before their popup. OpenURL reads it when the popup is
     /// confirmed, so the address opened is always the one from the most recently pressed button.
@@ -199,8 +199,8 @@ public class RRGameSettingsController : UIBase {
             m_forceLanguageSelectTab = false;
             // Each language button is named after its LanguageCode in capitals, so the current
             // language's ToString().ToUpper() locates it.
-            GameObject enObj = m_languageSettings.transform.FindChild(Language.CurrentLanguage().ToString().ToUpper()).gameObject;
-            SetNavBy(enObj);
+            GameObject currentLanguageBtn = m_languageSettings.transform.FindChild(Language.CurrentLanguage().ToString().ToUpper()).gameObject;
+            SetNavBy(currentLanguageBtn);
         } else
         if (GAME_SETTINGS.ShowSettingsTip == 0) {
             ShowTutorialPopup();
@@ -434,7 +434,7 @@ public class RRGameSettingsController : UIBase {
         }
 
         if (CanUseCaurrentNav && CanBeActiveNav() && navButtonList.Count > 0) {
-            var index = GetNavigationObject	(currentNav.owner, direction);
+            var nextNav = GetNavigationObject	(currentNav.owner, direction);
             var _slider = currentNav.owner.GetComponent<UISlider>();
             if (_slider) {
                 if (direction == RRInput.eInputNavigation.Left ||
@@ -450,7 +450,7 @@ public class RRGameSettingsController : UIBase {
                     return;
                 }               
             }
-            if (index != null) {
+            if (nextNav != null) {
                 var currToggle = currentNav.owner.GetComponent<UIStateToggleBtn>();
                 var currentSlider = currentNav.owner.GetComponent<UISlider>();
                 if (currToggle) {
@@ -473,7 +473,7 @@ public class RRGameSettingsController : UIBase {
                 else {
                     SetUIControlState(currentNav.owner, false);
                 }
-                currentNav = index;
+                currentNav = nextNav;
 
                 var newToggle = currentNav.owner.GetComponent<UIStateToggleBtn>();
                 var newSlider = currentNav.owner.GetComponent<UISlider>();
@@ -991,7 +991,7 @@ public class RRGameSettingsController : UIBase {
         buttonGO = m_languageSettings.transform.FindChild("DE").gameObject;
         buttonComponent = buttonGO.GetComponent<UIStateToggleBtn>();
         buttonComponent.scriptWithMethodToInvoke = this;
-        buttonComponent.methodToInvoke = "SwitchToDutch";
+        buttonComponent.methodToInvoke = "SwitchToGerman";
 
         GameObject m_languageDE = buttonGO;
 
@@ -1048,7 +1048,7 @@ public class RRGameSettingsController : UIBase {
         AddNavButton(m_languageEN, new GameObject[]{ m_backGO }, new GameObject[]{ m_languageFR }, new GameObject[]{ m_languageBtn.gameObject }, new GameObject[]{ m_languageDE }, "SwitchToEnglish", NavigationAction.HighLightItem, NavigationAction.HighLightItem);
         AddNavButton(m_languageFR, new GameObject[]{ m_languageEN }, null, new GameObject[]{ m_languageBtn.gameObject }, new GameObject[]{ m_languageES }, "SwitchToFrench", NavigationAction.HighLightItem, NavigationAction.HighLightItem);
         AddNavButton(m_languageES, new GameObject[]{ m_languageDE }, null, new GameObject[]{ m_languageFR }, new GameObject[]{ m_languageRU }, "SwitchToEspano", NavigationAction.HighLightItem, NavigationAction.HighLightItem);
-        AddNavButton(m_languageDE, new GameObject[]{ m_backGO }, new GameObject[]{ m_languageES }, new GameObject[]{ m_languageEN }, new GameObject[]{ m_languageIT }, "SwitchToDutch", NavigationAction.HighLightItem, NavigationAction.HighLightItem);
+        AddNavButton(m_languageDE, new GameObject[]{ m_backGO }, new GameObject[]{ m_languageES }, new GameObject[]{ m_languageEN }, new GameObject[]{ m_languageIT }, "SwitchToGerman", NavigationAction.HighLightItem, NavigationAction.HighLightItem);
         AddNavButton(m_languageRU, new GameObject[]{ m_languageIT }, null, new GameObject[]{ m_languageES }, new GameObject[]{ m_languageKO }, "SwitchToRussian", NavigationAction.HighLightItem, NavigationAction.HighLightItem);
         AddNavButton(m_languageIT, new GameObject[]{ m_backGO }, new GameObject[]{ m_languageRU }, new GameObject[]{ m_languageDE }, new GameObject[]{ m_languagePT }, "SwitchToItalian", NavigationAction.HighLightItem, NavigationAction.HighLightItem);
         AddNavButton(m_languageKO, new GameObject[]{ m_languagePT }, null, new GameObject[]{ m_languageRU }, new GameObject[]{ m_languageJA }, "SwitchToKorean", NavigationAction.HighLightItem, NavigationAction.HighLightItem);
@@ -1056,10 +1056,10 @@ public class RRGameSettingsController : UIBase {
         AddNavButton(m_languageZH, new GameObject[]{ m_backGO }, new GameObject[]{ m_languageJA }, new GameObject[]{ m_languagePT }, new GameObject[]{ m_backGO }, "SwitchToChinese", NavigationAction.HighLightItem, NavigationAction.HighLightItem);
         AddNavButton(m_languageJA, new GameObject[]{ m_languageZH }, null, new GameObject[]{ m_languageKO }, new GameObject[]{ m_backGO }, "SwitchToJap", NavigationAction.HighLightItem, NavigationAction.HighLightItem);
 
-        GameObject enObj = m_languageSettings.transform.FindChild(Language.CurrentLanguage().ToString().ToUpper()).gameObject;
-        buttonComponent = enObj.GetComponent<UIStateToggleBtn>();
+        GameObject currentLanguageBtn = m_languageSettings.transform.FindChild(Language.CurrentLanguage().ToString().ToUpper()).gameObject;
+        buttonComponent = currentLanguageBtn.GetComponent<UIStateToggleBtn>();
         buttonComponent.SetToggleState("ON");
-        UIToggleExtension toggleExtension = enObj.GetComponent<UIToggleExtension>();
+        UIToggleExtension toggleExtension = currentLanguageBtn.GetComponent<UIToggleExtension>();
         toggleExtension.SetHover();
     }
     
@@ -1157,9 +1157,7 @@ public class RRGameSettingsController : UIBase {
     /// the index overload.
     /// </summary>
     void OnCameraModeChange() {
-        int _index = (int)GAME_SETTINGS.CameraMode;
-        int _nIndex = (_index + 1) % 4;
-        OnCameraModeChange(_nIndex);
+        OnCameraModeChange(((int)GAME_SETTINGS.CameraMode + 1) % 4);
     }
 
     /// <summary>
@@ -1179,9 +1177,7 @@ public class RRGameSettingsController : UIBase {
     /// Three difficulties, so 2 wraps to (2 + 1) % 3 = 0.
     /// </summary>
     void OnDifficultyChange() {
-        int _index = (int)GAME_SETTINGS.GameDifficulty;
-        int _nIndex = (_index + 1) % 3;
-        OnDifficultyChange(_nIndex);
+        OnDifficultyChange(((int)GAME_SETTINGS.GameDifficulty + 1) % 3);
     }
 
     void OnDifficultyChange(int index) {
@@ -1197,9 +1193,7 @@ public class RRGameSettingsController : UIBase {
     /// Five sensitivity levels: 4 wraps to 0 and every other value moves up by one.
     /// </summary>
     void OnSensitivityChange() {
-        int _index = (int)GAME_SETTINGS.SensitivitySettings;
-        int _nIndex = (_index + 1) % 5;
-        OnSensitivityChange(_nIndex);
+        OnSensitivityChange(((int)GAME_SETTINGS.SensitivitySettings + 1) % 5);
     }
 
     void OnSensitivityChange(int index) {
@@ -1216,9 +1210,7 @@ public class RRGameSettingsController : UIBase {
     /// options below cycle the same way.
     /// </summary>
     void OnStabilizationChange() {
-        int _index = (int)GAME_SETTINGS.StabilityState;
-        int _nIndex = (_index + 1) % 2;
-        OnStabilizationChange(_nIndex);
+        OnStabilizationChange(((int)GAME_SETTINGS.StabilityState + 1) % 2);
     }
 
     void OnStabilizationChange(int index) {
@@ -1231,9 +1223,7 @@ public class RRGameSettingsController : UIBase {
     }
 
     void OnSteeringChange() {
-        int _index = (int)GAME_SETTINGS.SteeringType;
-        int _nIndex = (_index + 1) % 2;
-        OnSteeringChange(_nIndex);
+        OnSteeringChange(((int)GAME_SETTINGS.SteeringType + 1) % 2);
     }
 
     /// <summary>
@@ -1250,9 +1240,7 @@ public class RRGameSettingsController : UIBase {
     }
 
     void OnUnitChange() {
-        int _index = (int)GAME_SETTINGS.UnitType;
-        int _nIndex = (_index + 1) % 2;
-        OnUnitChange(_nIndex);
+        OnUnitChange(((int)GAME_SETTINGS.UnitType + 1) % 2);
     }
 
     void OnUnitChange(int index) {
@@ -1265,9 +1253,7 @@ public class RRGameSettingsController : UIBase {
     }
 
     void OnLBAutoModeChange() {
-        int _index = (int)GAME_SETTINGS.LBAutoMode;
-        int _nIndex = (_index + 1) % 2;
-        OnLBAutoModeChange(_nIndex);
+        OnLBAutoModeChange(((int)GAME_SETTINGS.LBAutoMode + 1) % 2);
     }
 
     void OnLBAutoModeChange(int index) {
@@ -1280,9 +1266,7 @@ public class RRGameSettingsController : UIBase {
     }
 
     void OnLBTypeChange() {
-        int _index = (int)GAME_SETTINGS.LBDefaultMode;
-        int _nIndex = (_index + 1) % 2;
-        OnLBTypeChange(_nIndex);
+        OnLBTypeChange(((int)GAME_SETTINGS.LBDefaultMode + 1) % 2);
     }
 
     void OnLBTypeChange(int index) {
@@ -1446,7 +1430,7 @@ public class RRGameSettingsController : UIBase {
         SwitchLanguage(LanguageCode.zh );
     }
 
-    void SwitchToDutch(){
+    void SwitchToGerman(){
         SwitchLanguage(LanguageCode.de );
     }
 
@@ -1586,7 +1570,7 @@ public class RRGameSettingsController : UIBase {
     }
 
     /// <summary>
-    /// A null or empty error counts as success; only then is fbUserId copied to the player. Errors
+    /// A null or empty error counts as success; only then is fbEmail copied to the player. Errors
     /// are only logged.
     /// </summary>
     private void UpdateFBCallback(sServerResponse serverResp) {
@@ -1594,7 +1578,7 @@ public class RRGameSettingsController : UIBase {
         
         WWW www = serverResp.m_requestedWWW;
         if (www.error == null || www.error == String.Empty) {
-            GameManager.Instance.Player.FBemail = fbUserId;
+            GameManager.Instance.Player.FBemail = fbEmail;
         } else {
             Debug.Log("ERROR:\n-------------------------\n" + www.error);
         }
@@ -1648,7 +1632,7 @@ public class RRGameSettingsController : UIBase {
     /// </summary>
     void facebookEmailRetrieved(string aEmail) {
         if (!string.IsNullOrEmpty(aEmail)) {
-            fbUserId = aEmail;
+            fbEmail = aEmail;
             string content = FormatEmailData(string.Empty, aEmail);
             ServerManager.INSTANCE.UpdateEmail(content, UpdateFBCallback, KEYS.EMAIL_URL_LIVE, "YOUR_EMAIL_SERVICE_KEY", "YOUR_EMAIL_SERVICE_PASSWORD");
         }
@@ -1732,7 +1716,7 @@ public class RRGameSettingsController : UIBase {
         UIManager.instance.LockInput();
         CancelInvoke("EndPurchase");
         Invoke("EndPurchase", CONST.IAP_TIME_OUT);
-        RRPlugins.GetInstance().ActivityView.SetActivityViewEnabled(true, 10);
+        RRPlugins.GetInstance().ActivityView.SetActivityViewEnabled(true, CONST.IAP_TIME_OUT);
     }
 
     /// <summary>
@@ -1972,13 +1956,9 @@ public class RRGameSettingsController : UIBase {
             PushNavBy(m_gameBtn.gameObject);
         }
         if (RREtcetera.IsAmazonFireTV() || RREtcetera.IsGoogleTV()) {
-            GameObject m_ourGamesNav;
-            GameObject m_termsNav;
-            m_ourGamesNav = m_gameSettings.transform.FindChild("UIOurGamesBtn").gameObject;
-            m_ourGamesNav.SetActive(false);
+            m_gameSettings.transform.FindChild("UIOurGamesBtn").gameObject.SetActive(false);
             
-            m_termsNav = m_gameSettings.transform.FindChild("UITermsBtn").gameObject;
-            m_termsNav.SetActive(false);
+            m_gameSettings.transform.FindChild("UITermsBtn").gameObject.SetActive(false);
         }
     }
 
@@ -1990,8 +1970,7 @@ public class RRGameSettingsController : UIBase {
         m_audioSettings.SetActive(true);
         m_profileManager.SetActive(false);
         m_languageSettings.SetActive(false);
-        GameObject m_ownMudsicNav = m_audioSettings.transform.FindChild("UIAudioLayer/UIUseOwnMusicBtn").gameObject;
-        m_ownMudsicNav.SetActive(false);
+        m_audioSettings.transform.FindChild("UIAudioLayer/UIUseOwnMusicBtn").gameObject.SetActive(false);
         if (RRInput.AnyActiveController()) {
             PushNavBy(m_audioBtn.gameObject);
         }
@@ -2030,9 +2009,9 @@ public class RRGameSettingsController : UIBase {
             PushNavBy(m_languageBtn.gameObject);
         }
         
-        GameObject enObj = m_languageSettings.transform.FindChild(Language.CurrentLanguage().ToString().ToUpper()).gameObject;
-        UIStateToggleBtn buttonComponent = enObj.GetComponent<UIStateToggleBtn>();
-        UIToggleExtension toggleExtension = enObj.GetComponent<UIToggleExtension>();
+        GameObject currentLanguageBtn = m_languageSettings.transform.FindChild(Language.CurrentLanguage().ToString().ToUpper()).gameObject;
+        UIStateToggleBtn buttonComponent = currentLanguageBtn.GetComponent<UIStateToggleBtn>();
+        UIToggleExtension toggleExtension = currentLanguageBtn.GetComponent<UIToggleExtension>();
         
         buttonComponent.SetToggleState("ON");
         toggleExtension.SetHover();
@@ -2083,8 +2062,7 @@ public class RRGameSettingsController : UIBase {
         string hashCode = Encription.Md5Sum(uuid + KEYS.SERVER_HASH_KEY);
         DateTime currentDate = DateTime.Now;
         string dateString = currentDate.ToShortDateString();
-        string content = uuid + "#" + pureEmail + "#" + pureFBEmail + "#" + hashCode + "#" + dateString;
-        return content;
+        return uuid + "#" + pureEmail + "#" + pureFBEmail + "#" + hashCode + "#" + dateString;
     }
 
     /// <summary>
@@ -2096,8 +2074,7 @@ public class RRGameSettingsController : UIBase {
         
         WWW www = serverResp.m_requestedWWW;
         if (www.error == null || www.error == String.Empty) {
-            string text = www.text;
-            Debug.Log(text);
+            Debug.Log(www.text);
         } else {
             Debug.Log("ERROR:\n---------------\n" + www.error);
         }
