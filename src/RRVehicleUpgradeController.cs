@@ -68,7 +68,7 @@ public partial class RRVehicleUpgradeController : UIBase
     GameObject m_speedTextRoot;
     UIButton[] m_speedBars = new UIButton[4];
 
-    SpriteText m_spriteText;
+    SpriteText m_carNameText;
 
     SpriteText m_titleText;
     SpriteText m_popupCost;
@@ -512,7 +512,7 @@ public partial class RRVehicleUpgradeController : UIBase
         UIButton button = null;
 
         // Tuning Panel
-        GameObject dyno0_reset = m_tuningPanel.transform.FindChild("UITuningButtonsLayer/UIReset0Btn").gameObject;
+        GameObject steer_reset = m_tuningPanel.transform.FindChild("UITuningButtonsLayer/UIReset0Btn").gameObject;
         GameObject accel_reset = m_tuningPanel.transform.FindChild("UITuningButtonsLayer/UIReset1Btn").gameObject;
         GameObject suspe_reset = m_tuningPanel.transform.FindChild("UITuningButtonsLayer/UIReset2Btn").gameObject;
         
@@ -532,7 +532,7 @@ public partial class RRVehicleUpgradeController : UIBase
         GameObject drive_eST3 = m_drivePanel.transform.FindChild("4_DRIVESHAFT/STAGE_1/STAGE").gameObject;
         GameObject hand_eST3 = m_handlingPanel.transform.FindChild("4_WEIGTH/STAGE_1/STAGE").gameObject;
 
-        AddNavButton(m_tuningBTN.gameObject, null, new GameObject[]{m_engineBTN.gameObject}, null, new GameObject[]{dyno0_reset}, "OnTuningUpgrade", NavigationAction.HighLightItem, NavigationAction.HighLightItem);
+        AddNavButton(m_tuningBTN.gameObject, null, new GameObject[]{m_engineBTN.gameObject}, null, new GameObject[]{steer_reset}, "OnTuningUpgrade", NavigationAction.HighLightItem, NavigationAction.HighLightItem);
         AddNavButton(m_engineBTN.gameObject, new GameObject[]{m_tuningBTN.gameObject}, new GameObject[]{m_driveBTN.gameObject}, null, new GameObject[] { engine_eST1, m_unlockAll.gameObject}, "OnEngineUpgrade", NavigationAction.HighLightItem, NavigationAction.HighLightItem);
         AddNavButton(m_driveBTN.gameObject, new GameObject[]{m_engineBTN.gameObject}, new GameObject[] { m_handlingBTN.gameObject }, null, new GameObject[] { drive_eST1, m_unlockAll.gameObject }, "OnDrivetrainUpgrade", NavigationAction.HighLightItem, NavigationAction.HighLightItem);
         AddNavButton(m_handlingBTN.gameObject, new GameObject[]{m_driveBTN.gameObject}, null, null, new GameObject[] { hand_eST1, m_unlockAll.gameObject }, "OnHandlingUpgrade", NavigationAction.HighLightItem, NavigationAction.HighLightItem);
@@ -625,75 +625,75 @@ public partial class RRVehicleUpgradeController : UIBase
         button.scriptWithMethodToInvoke = this;
         button.methodToInvoke = "OnWeightReset";
 
-        GameObject resetBtnLastChild = go;
+        GameObject weight_reset = go;
         //Rears The Navigation with the correct objects created
-        AddNavButton(m_BackBtn, null, new GameObject[] { resetBtnLastChild.gameObject, m_freeEXP, m_dynoBtn.gameObject }, new GameObject[] { steerSliderGO, engine_eST3, drive_eST3, hand_eST3 }, null, "OnBack", NavigationAction.HighLightItem, NavigationAction.HighLightItem);
+        AddNavButton(m_BackBtn, null, new GameObject[] { weight_reset.gameObject, m_freeEXP, m_dynoBtn.gameObject }, new GameObject[] { steerSliderGO, engine_eST3, drive_eST3, hand_eST3 }, null, "OnBack", NavigationAction.HighLightItem, NavigationAction.HighLightItem);
         AddNavButton(m_unlockAll.gameObject, new GameObject[] { engine_eST2, drive_eST2, hand_eST2 }, null, new GameObject[] { m_engineBTN.gameObject, m_driveBTN.gameObject, m_handlingBTN.gameObject }, new GameObject[] { m_freeEXP, m_BackBtn }, "OnUnlockAll", NavigationAction.HighLightItem, NavigationAction.HighLightItem);
-        AddNavButton(m_dynoBtn.gameObject, new GameObject[] {resetBtnLastChild.gameObject }, null, new GameObject[] { m_tuningBTN.gameObject }, new GameObject[] { m_freeEXP, m_BackBtn }, "OnDynoPopup", NavigationAction.HighLightItem, NavigationAction.HighLightItem);
+        AddNavButton(m_dynoBtn.gameObject, new GameObject[] {weight_reset.gameObject }, null, new GameObject[] { m_tuningBTN.gameObject }, new GameObject[] { m_freeEXP, m_BackBtn }, "OnDynoPopup", NavigationAction.HighLightItem, NavigationAction.HighLightItem);
         AddNavButton(m_DynoPopCloseBtn, null, null, null, null, "OnDynoClose", NavigationAction.HighLightItem, NavigationAction.HighLightItem);
 
-        AddNavButton(m_weightSlider.gameObject, null, new GameObject[] { resetBtnLastChild.gameObject }, new GameObject[] { m_suspeSlider.gameObject }, new GameObject[] { m_BackBtn }, "OnWeightValueChange", NavigationAction.HighLightItem, NavigationAction.HighLightItem);
+        AddNavButton(m_weightSlider.gameObject, null, new GameObject[] { weight_reset.gameObject }, new GameObject[] { m_suspeSlider.gameObject }, new GameObject[] { m_BackBtn }, "OnWeightValueChange", NavigationAction.HighLightItem, NavigationAction.HighLightItem);
         AddNavButton(m_suspeSlider.gameObject, null, new GameObject[] { suspe_reset }, new GameObject[] { m_accelSlider.gameObject }, new GameObject[] { m_weightSlider.gameObject }, "OnSuspensionValueChange", NavigationAction.HighLightItem, NavigationAction.HighLightItem);
         AddNavButton(m_accelSlider.gameObject, null, new GameObject[] { accel_reset }, new GameObject[] { m_steerSlider.gameObject }, new GameObject[] { m_suspeSlider.gameObject }, "OnAccelValueChange", NavigationAction.HighLightItem, NavigationAction.HighLightItem);
-        AddNavButton(m_steerSlider.gameObject, null, new GameObject[] { dyno0_reset }, new GameObject[] { m_tuningBTN.gameObject }, new GameObject[] { m_accelSlider.gameObject }, "OnSteeringValueChange", NavigationAction.HighLightItem, NavigationAction.HighLightItem);
+        AddNavButton(m_steerSlider.gameObject, null, new GameObject[] { steer_reset }, new GameObject[] { m_tuningBTN.gameObject }, new GameObject[] { m_accelSlider.gameObject }, "OnSteeringValueChange", NavigationAction.HighLightItem, NavigationAction.HighLightItem);
 
-        AddNavButton(dyno0_reset, new GameObject[] { m_steerSlider.gameObject }, new GameObject[] { m_dynoBtn.gameObject, m_freeEXP }, new GameObject[] { m_tuningBTN.gameObject }, new GameObject[] { accel_reset }, "OnSteeringReset", NavigationAction.HighLightItem, NavigationAction.HighLightItem);
-        AddNavButton(accel_reset, new GameObject[] { m_accelSlider.gameObject }, new GameObject[] { m_dynoBtn.gameObject, m_freeEXP }, new GameObject[] { dyno0_reset }, new GameObject[] { suspe_reset }, "OnAccelReset", NavigationAction.HighLightItem, NavigationAction.HighLightItem);
-        AddNavButton(suspe_reset, new GameObject[] { m_suspeSlider.gameObject }, new GameObject[] { m_dynoBtn.gameObject, m_freeEXP }, new GameObject[] { accel_reset }, new GameObject[] { resetBtnLastChild.gameObject }, "OnSuspensionReset", NavigationAction.HighLightItem, NavigationAction.HighLightItem);
-        AddNavButton(resetBtnLastChild, new GameObject[] { m_weightSlider.gameObject }, new GameObject[] { m_dynoBtn.gameObject, m_freeEXP }, new GameObject[] { suspe_reset }, new GameObject[] { m_BackBtn }, "OnWeightReset", NavigationAction.HighLightItem, NavigationAction.HighLightItem);
+        AddNavButton(steer_reset, new GameObject[] { m_steerSlider.gameObject }, new GameObject[] { m_dynoBtn.gameObject, m_freeEXP }, new GameObject[] { m_tuningBTN.gameObject }, new GameObject[] { accel_reset }, "OnSteeringReset", NavigationAction.HighLightItem, NavigationAction.HighLightItem);
+        AddNavButton(accel_reset, new GameObject[] { m_accelSlider.gameObject }, new GameObject[] { m_dynoBtn.gameObject, m_freeEXP }, new GameObject[] { steer_reset }, new GameObject[] { suspe_reset }, "OnAccelReset", NavigationAction.HighLightItem, NavigationAction.HighLightItem);
+        AddNavButton(suspe_reset, new GameObject[] { m_suspeSlider.gameObject }, new GameObject[] { m_dynoBtn.gameObject, m_freeEXP }, new GameObject[] { accel_reset }, new GameObject[] { weight_reset.gameObject }, "OnSuspensionReset", NavigationAction.HighLightItem, NavigationAction.HighLightItem);
+        AddNavButton(weight_reset, new GameObject[] { m_weightSlider.gameObject }, new GameObject[] { m_dynoBtn.gameObject, m_freeEXP }, new GameObject[] { suspe_reset }, new GameObject[] { m_BackBtn }, "OnWeightReset", NavigationAction.HighLightItem, NavigationAction.HighLightItem);
 
-        AddNavButton(m_freeEXP, new GameObject[] { resetBtnLastChild, engineStagesGO[3][3], drivetrainStagesGO[3][3], handlingStagesGO[3][3] }, null, new GameObject[] { m_unlockAll.gameObject, m_dynoBtn.gameObject }, new GameObject[] { m_BackBtn }, "OnFreeEXP", NavigationAction.HighLightItem, NavigationAction.HighLightItem);
+        AddNavButton(m_freeEXP, new GameObject[] { weight_reset, engineStagesGO[3][3], drivetrainStagesGO[3][3], handlingStagesGO[3][3] }, null, new GameObject[] { m_unlockAll.gameObject, m_dynoBtn.gameObject }, new GameObject[] { m_BackBtn }, "OnFreeEXP", NavigationAction.HighLightItem, NavigationAction.HighLightItem);
     }
 
-    private void ConfigStageButton(GameObject stage1GO, GameObject stage2GO, GameObject stage3GO, GameObject stage4GO, EZInputDelegate delgate, GameObject[][] StagesGO = null, string callback = null)
+    private void ConfigStageButton(GameObject upgrade1GO, GameObject upgrade2GO, GameObject upgrade3GO, GameObject upgrade4GO, EZInputDelegate delgate, GameObject[][] StagesGO = null, string callback = null)
     {
         //Engine Button
-        UIButton btnST = ((GameObject) stage1GO.transform.FindChild("STAGE_1/STAGE").gameObject).GetComponent<UIButton>();
+        UIButton btnST = upgrade1GO.transform.FindChild("STAGE_1/STAGE").gameObject.GetComponent<UIButton>();
         btnST.AddInputDelegate(delgate);
         StagesGO[0][0] = btnST.gameObject;
-        btnST = ((GameObject)stage1GO.transform.FindChild("STAGE_2/STAGE").gameObject).GetComponent<UIButton>();
+        btnST = upgrade1GO.transform.FindChild("STAGE_2/STAGE").gameObject.GetComponent<UIButton>();
         btnST.AddInputDelegate(delgate);
         StagesGO[0][1] = btnST.gameObject;
-        btnST = ((GameObject)stage1GO.transform.FindChild("STAGE_3/STAGE").gameObject).GetComponent<UIButton>();
+        btnST = upgrade1GO.transform.FindChild("STAGE_3/STAGE").gameObject.GetComponent<UIButton>();
         btnST.AddInputDelegate(delgate);
         StagesGO[0][2] = btnST.gameObject;
-        btnST = ((GameObject)stage1GO.transform.FindChild("STAGE_4/STAGE").gameObject).GetComponent<UIButton>();
+        btnST = upgrade1GO.transform.FindChild("STAGE_4/STAGE").gameObject.GetComponent<UIButton>();
         btnST.AddInputDelegate(delgate);
         StagesGO[0][3] = btnST.gameObject;
-        btnST = ((GameObject)stage2GO.transform.FindChild("STAGE_1/STAGE").gameObject).GetComponent<UIButton>();
+        btnST = upgrade2GO.transform.FindChild("STAGE_1/STAGE").gameObject.GetComponent<UIButton>();
         btnST.AddInputDelegate(delgate);
         StagesGO[1][0] = btnST.gameObject;
-        btnST = ((GameObject)stage2GO.transform.FindChild("STAGE_2/STAGE").gameObject).GetComponent<UIButton>();
+        btnST = upgrade2GO.transform.FindChild("STAGE_2/STAGE").gameObject.GetComponent<UIButton>();
         btnST.AddInputDelegate(delgate);
         StagesGO[1][1] = btnST.gameObject;
-        btnST = ((GameObject)stage2GO.transform.FindChild("STAGE_3/STAGE").gameObject).GetComponent<UIButton>();
+        btnST = upgrade2GO.transform.FindChild("STAGE_3/STAGE").gameObject.GetComponent<UIButton>();
         btnST.AddInputDelegate(delgate);
         StagesGO[1][2] = btnST.gameObject;
-        btnST = ((GameObject)stage2GO.transform.FindChild("STAGE_4/STAGE").gameObject).GetComponent<UIButton>();
+        btnST = upgrade2GO.transform.FindChild("STAGE_4/STAGE").gameObject.GetComponent<UIButton>();
         btnST.AddInputDelegate(delgate);
         StagesGO[1][3] = btnST.gameObject;
-        btnST = ((GameObject)stage3GO.transform.FindChild("STAGE_1/STAGE").gameObject).GetComponent<UIButton>();
+        btnST = upgrade3GO.transform.FindChild("STAGE_1/STAGE").gameObject.GetComponent<UIButton>();
         btnST.AddInputDelegate(delgate);
         StagesGO[2][0] = btnST.gameObject;
-        btnST = ((GameObject)stage3GO.transform.FindChild("STAGE_2/STAGE").gameObject).GetComponent<UIButton>();
+        btnST = upgrade3GO.transform.FindChild("STAGE_2/STAGE").gameObject.GetComponent<UIButton>();
         btnST.AddInputDelegate(delgate);
         StagesGO[2][1] = btnST.gameObject;
-        btnST = ((GameObject)stage3GO.transform.FindChild("STAGE_3/STAGE").gameObject).GetComponent<UIButton>();
+        btnST = upgrade3GO.transform.FindChild("STAGE_3/STAGE").gameObject.GetComponent<UIButton>();
         btnST.AddInputDelegate(delgate);
         StagesGO[2][2] = btnST.gameObject;
-        btnST = ((GameObject)stage3GO.transform.FindChild("STAGE_4/STAGE").gameObject).GetComponent<UIButton>();
+        btnST = upgrade3GO.transform.FindChild("STAGE_4/STAGE").gameObject.GetComponent<UIButton>();
         btnST.AddInputDelegate(delgate);
         StagesGO[2][3] = btnST.gameObject;
-        btnST = ((GameObject)stage4GO.transform.FindChild("STAGE_1/STAGE").gameObject).GetComponent<UIButton>();
+        btnST = upgrade4GO.transform.FindChild("STAGE_1/STAGE").gameObject.GetComponent<UIButton>();
         btnST.AddInputDelegate(delgate);
         StagesGO[3][0] = btnST.gameObject;
-        btnST = ((GameObject)stage4GO.transform.FindChild("STAGE_2/STAGE").gameObject).GetComponent<UIButton>();
+        btnST = upgrade4GO.transform.FindChild("STAGE_2/STAGE").gameObject.GetComponent<UIButton>();
         btnST.AddInputDelegate(delgate);
         StagesGO[3][1] = btnST.gameObject;
-        btnST = ((GameObject)stage4GO.transform.FindChild("STAGE_3/STAGE").gameObject).GetComponent<UIButton>();
+        btnST = upgrade4GO.transform.FindChild("STAGE_3/STAGE").gameObject.GetComponent<UIButton>();
         btnST.AddInputDelegate(delgate);
         StagesGO[3][2] = btnST.gameObject;
-        btnST = ((GameObject)stage4GO.transform.FindChild("STAGE_4/STAGE").gameObject).GetComponent<UIButton>();
+        btnST = upgrade4GO.transform.FindChild("STAGE_4/STAGE").gameObject.GetComponent<UIButton>();
         btnST.AddInputDelegate(delgate);
         StagesGO[3][3] = btnST.gameObject;
 
@@ -751,7 +751,7 @@ public partial class RRVehicleUpgradeController : UIBase
         m_handleTextRoot = m_panelsGO.transform.FindChild("HANDLING/TEXT").gameObject;
         m_speedTextRoot = m_panelsGO.transform.FindChild("SPEED/TEXT").gameObject;
 
-        m_spriteText = m_panelsGO.transform.FindChild("UICarName").gameObject.GetComponent<SpriteText>();
+        m_carNameText = m_panelsGO.transform.FindChild("UICarName").gameObject.GetComponent<SpriteText>();
     }
 
 	// Popup
@@ -924,12 +924,7 @@ public partial class RRVehicleUpgradeController : UIBase
         CAR_SPECS.SetAcceleration(m_currentCar, 0.5f);
         SyncStatsBar();
 
-        GameObject go = null;
-        UISliderExtention s = null;
-
-        go = m_tuningPanel.transform.FindChild("UIAccelerationSlider").gameObject;
-        s = go.GetComponent<UISliderExtention>();
-        s.Slider.Value = 0.5f;
+        m_tuningPanel.transform.FindChild("UIAccelerationSlider").gameObject.GetComponent<UISliderExtention>().Slider.Value = 0.5f;
     }
 
     void OnSteeringReset()
@@ -938,12 +933,7 @@ public partial class RRVehicleUpgradeController : UIBase
 
         CAR_SPECS.SetSteeringSensitivity(m_currentCar, 0.5f);
 
-        GameObject go = null;
-        UISliderExtention s = null;
-
-        go = m_tuningPanel.transform.FindChild("UISteeringSensitivitySlider").gameObject;
-        s = go.GetComponent<UISliderExtention>();
-        s.Slider.Value = 0.5f;
+        m_tuningPanel.transform.FindChild("UISteeringSensitivitySlider").gameObject.GetComponent<UISliderExtention>().Slider.Value = 0.5f;
     }
 
     void OnSuspensionReset()
@@ -952,12 +942,7 @@ public partial class RRVehicleUpgradeController : UIBase
 
         CAR_SPECS.SetSuspensionAdjustment(m_currentCar, 0.5f);
 
-        GameObject go = null;
-        UISliderExtention s = null;
-
-        go = m_tuningPanel.transform.FindChild("UISuspensionAdjustmentSlider").gameObject;
-        s = go.GetComponent<UISliderExtention>();
-        s.Slider.Value = 0.5f;
+        m_tuningPanel.transform.FindChild("UISuspensionAdjustmentSlider").gameObject.GetComponent<UISliderExtention>().Slider.Value = 0.5f;
     }
 
     void OnWeightReset()
@@ -966,12 +951,7 @@ public partial class RRVehicleUpgradeController : UIBase
 
         CAR_SPECS.SetWeigthDistribution(m_currentCar, 0.5f);
 
-        GameObject go = null;
-        UISliderExtention s = null;
-
-        go = m_tuningPanel.transform.FindChild("UIWeightDistributionSlider").gameObject;
-        s = go.GetComponent<UISliderExtention>();
-        s.Slider.Value = 0.5f;
+        m_tuningPanel.transform.FindChild("UIWeightDistributionSlider").gameObject.GetComponent<UISliderExtention>().Slider.Value = 0.5f;
     }
 
     bool CanChangeSliderValue()
@@ -1131,8 +1111,7 @@ public partial class RRVehicleUpgradeController : UIBase
                             isUpgrading = true;
                             eUpgradeType type = UPGRADES.GetUpgradeType(CurrentUpgrade);
 
-                            float val = m_player.GetPreviewUpgradeStage(m_currentCar, CurrentUpgrade, CurrentStage);
-                            UPGRADES.TEMP_UPGRADE[(int)type] = val;
+                            UPGRADES.TEMP_UPGRADE[(int)type] = m_player.GetPreviewUpgradeStage(m_currentCar, CurrentUpgrade, CurrentStage);
 
                             SyncStatsBar();
                             PlaySoundById(UISound.POPUP_APPEAR);
@@ -1246,8 +1225,7 @@ public partial class RRVehicleUpgradeController : UIBase
                             isUpgrading = true;
                             eUpgradeType type = UPGRADES.GetUpgradeType(CurrentUpgrade);
 
-                            float val = m_player.GetPreviewUpgradeStage(m_currentCar, CurrentUpgrade, CurrentStage);
-                            UPGRADES.TEMP_UPGRADE[(int)type] = val;
+                            UPGRADES.TEMP_UPGRADE[(int)type] = m_player.GetPreviewUpgradeStage(m_currentCar, CurrentUpgrade, CurrentStage);
 
                             SyncStatsBar();
                             PlaySoundById(UISound.POPUP_APPEAR);
@@ -1361,8 +1339,7 @@ public partial class RRVehicleUpgradeController : UIBase
                             isUpgrading = true;
                             eUpgradeType type = UPGRADES.GetUpgradeType(CurrentUpgrade);
 
-                            float val = m_player.GetPreviewUpgradeStage(m_currentCar, CurrentUpgrade, CurrentStage);
-                            UPGRADES.TEMP_UPGRADE[(int)type] = val;
+                            UPGRADES.TEMP_UPGRADE[(int)type] = m_player.GetPreviewUpgradeStage(m_currentCar, CurrentUpgrade, CurrentStage);
 
                             SyncStatsBar();
                             PlaySoundById(UISound.POPUP_APPEAR);
@@ -1535,15 +1512,15 @@ public partial class RRVehicleUpgradeController : UIBase
 
         if (m_currentState == eVehicleUpgradeState.EngineUpgrade)
         {
-            min = 0;
+            min = (int)eUpgrade.AirFilter;
         }
         else if (m_currentState == eVehicleUpgradeState.DriveTrainUpgrade)
         {
-            min = 4;
+            min = (int)eUpgrade.Clutch;
         }
         else
         {
-            min = 8;
+            min = (int)eUpgrade.Tires;
         }
 
         eUpgrade upgrade = (eUpgrade)min;
@@ -1577,7 +1554,7 @@ public partial class RRVehicleUpgradeController : UIBase
 
             if (unlock5)
             {
-                for (int j = 0;j<5;j++) // unlock 5 stage 1-5
+                for (int j = 0;j < (int)eUpgradeStage.qty;j++) // unlock 5 stage 1-5
                 {
                     eUpgradeStage st = (eUpgradeStage)j;
                     UNLOCKING.UnlockUpgrade(up, st);
@@ -1634,9 +1611,7 @@ public partial class RRVehicleUpgradeController : UIBase
     {
         if (PopUpController.INSTANCE.IsPopupActive(false))
         {
-            PopupType popuptype = PopUpController.INSTANCE.currentPopUp;
-
-            if (popuptype != default(PopupType))
+            if (PopUpController.INSTANCE.currentPopUp != PopupType.NoPopUp)
             {
                 PopUpController.INSTANCE.OnCancel();
             }
@@ -1792,7 +1767,7 @@ public partial class RRVehicleUpgradeController : UIBase
         }
         
         SyncStatsBar();
-        m_spriteText.Text = CAR_SPECS.GetCarNameByIndex(m_currentCar);
+        m_carNameText.Text = CAR_SPECS.GetCarNameByIndex(m_currentCar);
         if (RRInput.AnyActiveController())
         {
             OnGamePadOpen();
@@ -1929,21 +1904,21 @@ public partial class RRVehicleUpgradeController : UIBase
 
     private void UpdateEnginePanel()
     {
-        int CountUpgradesInstalled = 0;
+        int unlockedStageCount = 0;
         GameObject stageGO;
         stageGO = m_enginePanel.transform.FindChild("1_AIR_INTAKE").gameObject;
-        CountUpgradesInstalled += UpgradeStageSync(stageGO, eUpgrade.AirFilter);
+        unlockedStageCount += UpgradeStageSync(stageGO, eUpgrade.AirFilter);
 
         stageGO = m_enginePanel.transform.FindChild("2_EXHAUST").gameObject;
-        CountUpgradesInstalled += UpgradeStageSync(stageGO, eUpgrade.Exhaust);
+        unlockedStageCount += UpgradeStageSync(stageGO, eUpgrade.Exhaust);
 
         stageGO = m_enginePanel.transform.FindChild("3_ECU_MODULE").gameObject;
-        CountUpgradesInstalled += UpgradeStageSync(stageGO, eUpgrade.ECU);
+        unlockedStageCount += UpgradeStageSync(stageGO, eUpgrade.ECU);
 
         stageGO = m_enginePanel.transform.FindChild("4_ENGINE_OIL").gameObject;
-        CountUpgradesInstalled += UpgradeStageSync(stageGO, eUpgrade.EngineOil);
+        unlockedStageCount += UpgradeStageSync(stageGO, eUpgrade.EngineOil);
 
-        m_unlockAll.gameObject.SetActive(CountUpgradesInstalled!=16);
+        m_unlockAll.gameObject.SetActive(unlockedStageCount!=16);
     }
 
     private void SwitchToDriveTrainUpgrade()
@@ -1958,21 +1933,21 @@ public partial class RRVehicleUpgradeController : UIBase
 
     private void UpdateDriveTrainPanel()
     {
-        int CountUpgradesInstalled = 0;
+        int unlockedStageCount = 0;
         GameObject stageGO;
         stageGO = m_drivePanel.transform.FindChild("1_CLUTCH").gameObject;
-        CountUpgradesInstalled += UpgradeStageSync(stageGO, eUpgrade.Clutch);
+        unlockedStageCount += UpgradeStageSync(stageGO, eUpgrade.Clutch);
 
         stageGO = m_drivePanel.transform.FindChild("2_LUBRICANTS").gameObject;
-        CountUpgradesInstalled += UpgradeStageSync(stageGO, eUpgrade.Lubricants);
+        unlockedStageCount += UpgradeStageSync(stageGO, eUpgrade.Lubricants);
 
         stageGO = m_drivePanel.transform.FindChild("3_TRANSMISSION").gameObject;
-        CountUpgradesInstalled += UpgradeStageSync(stageGO, eUpgrade.Transmission);
+        unlockedStageCount += UpgradeStageSync(stageGO, eUpgrade.Transmission);
 
         stageGO = m_drivePanel.transform.FindChild("4_DRIVESHAFT").gameObject;
-        CountUpgradesInstalled += UpgradeStageSync(stageGO, eUpgrade.Flywheel);
+        unlockedStageCount += UpgradeStageSync(stageGO, eUpgrade.Flywheel);
 
-        m_unlockAll.gameObject.SetActive(CountUpgradesInstalled!=16);
+        m_unlockAll.gameObject.SetActive(unlockedStageCount!=16);
     }
 
     private void SwitchToHandlingUpgrade()
@@ -1987,21 +1962,21 @@ public partial class RRVehicleUpgradeController : UIBase
 
     private void UpdateHandlingPanel()
     {
-        int CountUpgradesInstalled = 0;
+        int unlockedStageCount = 0;
         GameObject stageGO;
         stageGO = m_handlingPanel.transform.FindChild("1_TIRES").gameObject;
-        CountUpgradesInstalled += UpgradeStageSync(stageGO, eUpgrade.Tires);
+        unlockedStageCount += UpgradeStageSync(stageGO, eUpgrade.Tires);
 
         stageGO = m_handlingPanel.transform.FindChild("2_SUSPENSIONS").gameObject;
-        CountUpgradesInstalled += UpgradeStageSync(stageGO, eUpgrade.Suspension);
+        unlockedStageCount += UpgradeStageSync(stageGO, eUpgrade.Suspension);
 
         stageGO = m_handlingPanel.transform.FindChild("3_BRAKE").gameObject;
-        CountUpgradesInstalled += UpgradeStageSync(stageGO, eUpgrade.Handbrake);
+        unlockedStageCount += UpgradeStageSync(stageGO, eUpgrade.Handbrake);
 
         stageGO = m_handlingPanel.transform.FindChild("4_WEIGTH").gameObject;
-        CountUpgradesInstalled += UpgradeStageSync(stageGO, eUpgrade.WeightReduction);
+        unlockedStageCount += UpgradeStageSync(stageGO, eUpgrade.WeightReduction);
 
-        m_unlockAll.gameObject.SetActive(CountUpgradesInstalled!=16);
+        m_unlockAll.gameObject.SetActive(unlockedStageCount!=16);
     }
 
     private void AnimateUI()
@@ -2026,11 +2001,11 @@ public partial class RRVehicleUpgradeController : UIBase
     {
         SpriteText txt;
         GameObject go; 
-        int CountUpgradesInstalled = 0;
-        for (int i = 1; i < 5; i++)
+        int unlockedStageCount = 0;
+        for (int i = (int)eUpgradeStage.Stage1; i < (int)eUpgradeStage.qty; i++)
         {
             go = panelGO.transform.FindChild("STAGE_" + i).gameObject;
-            bool locations = false;
+            bool hideLockedText = false;
             bool install = false;
             bool purchase = false;
             Color c = Color.white;
@@ -2044,7 +2019,7 @@ public partial class RRVehicleUpgradeController : UIBase
             if (isLocked && !upgradePurchased && !allUnlocked)
             {
                 c = Color.gray;
-                locations = false;
+                hideLockedText = false;
                 install = true;
                 purchase = true;
             }
@@ -2052,26 +2027,26 @@ public partial class RRVehicleUpgradeController : UIBase
             {
                 if (upgradePurchased)
                 {
-                    locations = true;
+                    hideLockedText = true;
                     install = false;
                     purchase = true;
                 }
                 else if (!stagePurchasable)
                 {
-                    locations = true;
+                    hideLockedText = true;
                     install = true;
                     purchase = false;
                     textAlpha = 0.3f;
                 }
                 else
                 {
-                    locations = true;
+                    hideLockedText = true;
                     install = true;
                     purchase = false;
                     textAlpha = 1f;
                 }
 
-                CountUpgradesInstalled++;
+                unlockedStageCount++;
             }
 
             txt = go.transform.FindChild("STAGE_ID").gameObject.GetComponent<SpriteText>();
@@ -2096,7 +2071,7 @@ public partial class RRVehicleUpgradeController : UIBase
 
             txt = go.transform.FindChild("UITextLayer/LOCKED").gameObject.GetComponent<SpriteText>();
             txt.Text = Language.Get("text_locked").ToUpper();
-            txt.Hide(locations);
+            txt.Hide(hideLockedText);
 
             txt = go.transform.FindChild("UITextLayer/PURCHASE").gameObject.GetComponent<SpriteText>();
             txt.Text = Language.Get("text_purchase").ToUpper();
@@ -2104,40 +2079,40 @@ public partial class RRVehicleUpgradeController : UIBase
             txt.transform.GetComponent<RRTextController>().SetColor(new Color(1f, 1f, 1f, textAlpha));
         }
 
-        return CountUpgradesInstalled;
+        return unlockedStageCount;
     }
 
     private void SyncStatsBar()
     {
         PlayerProfile player = GameManager.Instance.Player;
-        CarStats defCS = CAR_SPECS.GetCarMaxStats(m_currentCar);
+        CarStats maxStats = CAR_SPECS.GetCarMaxStats(m_currentCar);
         
         float currentAccel = player.GetCarCurrentValue(m_currentCar, eUpgradeType.Acceleration);
         float currentBrake = player.GetCarCurrentValue(m_currentCar, eUpgradeType.Braking);
         float currentHandle = player.GetCarCurrentValue(m_currentCar, eUpgradeType.Handling);
         float currentSpeed = player.GetCarCurrentValue(m_currentCar, eUpgradeType.TopSpeed);
 
-        float previewAccel = UPGRADES.TEMP_UPGRADE[0];
-        float previewBrake = UPGRADES.TEMP_UPGRADE[3];
-        float previewHandle = UPGRADES.TEMP_UPGRADE[2];
-        float previewSpeed = UPGRADES.TEMP_UPGRADE[1];
+        float previewAccel = UPGRADES.TEMP_UPGRADE[(int)eUpgradeType.Acceleration];
+        float previewBrake = UPGRADES.TEMP_UPGRADE[(int)eUpgradeType.Braking];
+        float previewHandle = UPGRADES.TEMP_UPGRADE[(int)eUpgradeType.Handling];
+        float previewSpeed = UPGRADES.TEMP_UPGRADE[(int)eUpgradeType.TopSpeed];
 
-        UpdateBar(m_accelBars, m_accelTextRoot, currentAccel, previewAccel, defCS.MaxAcceleration + player.GetUpgradeTypeSettingOffset(m_currentCar, eUpgradeType.Acceleration));
-        UpdateBar(m_brakeBars, m_brakeTextRoot, currentBrake, previewBrake, defCS.MaxBrake);
-        UpdateBar(m_handleBars, m_handleTextRoot, currentHandle, previewHandle, defCS.MaxHandling);
-        UpdateBar(m_speedBars, m_speedTextRoot, currentSpeed, previewSpeed, defCS.MaxTopSpeed + player.GetUpgradeTypeSettingOffset(m_currentCar, eUpgradeType.TopSpeed));
+        UpdateBar(m_accelBars, m_accelTextRoot, currentAccel, previewAccel, maxStats.MaxAcceleration + player.GetUpgradeTypeSettingOffset(m_currentCar, eUpgradeType.Acceleration));
+        UpdateBar(m_brakeBars, m_brakeTextRoot, currentBrake, previewBrake, maxStats.MaxBrake);
+        UpdateBar(m_handleBars, m_handleTextRoot, currentHandle, previewHandle, maxStats.MaxHandling);
+        UpdateBar(m_speedBars, m_speedTextRoot, currentSpeed, previewSpeed, maxStats.MaxTopSpeed + player.GetUpgradeTypeSettingOffset(m_currentCar, eUpgradeType.TopSpeed));
 
-        UpdateTextValue(m_panelsGO.transform.FindChild("ACCEL/TEXT").gameObject, Language.Get("stat_accel"), Mathf.RoundToInt(100 * (currentAccel / (defCS.MaxAcceleration + player.GetUpgradeTypeSettingOffset(m_currentCar, eUpgradeType.Acceleration)))).ToString() + "%");
-        UpdateTextValue(m_panelsGO.transform.FindChild("BRAKE/TEXT").gameObject, Language.Get("stat_brake"), Mathf.RoundToInt(100 * (currentBrake / defCS.MaxBrake)).ToString() + "%");
-        UpdateTextValue(m_panelsGO.transform.FindChild("HANDLING/TEXT").gameObject, Language.Get("stat_handle"), Mathf.RoundToInt(100 * (currentHandle / defCS.MaxHandling)).ToString() + "%");
-        UpdateTextValue(m_panelsGO.transform.FindChild("SPEED/TEXT").gameObject, Language.Get("stat_top_speed"), Mathf.RoundToInt(100 * (currentSpeed / (defCS.MaxTopSpeed + player.GetUpgradeTypeSettingOffset(m_currentCar, eUpgradeType.TopSpeed)))).ToString() + "%");
+        UpdateTextValue(m_panelsGO.transform.FindChild("ACCEL/TEXT").gameObject, Language.Get("stat_accel"), Mathf.RoundToInt(100 * (currentAccel / (maxStats.MaxAcceleration + player.GetUpgradeTypeSettingOffset(m_currentCar, eUpgradeType.Acceleration)))).ToString() + "%");
+        UpdateTextValue(m_panelsGO.transform.FindChild("BRAKE/TEXT").gameObject, Language.Get("stat_brake"), Mathf.RoundToInt(100 * (currentBrake / maxStats.MaxBrake)).ToString() + "%");
+        UpdateTextValue(m_panelsGO.transform.FindChild("HANDLING/TEXT").gameObject, Language.Get("stat_handle"), Mathf.RoundToInt(100 * (currentHandle / maxStats.MaxHandling)).ToString() + "%");
+        UpdateTextValue(m_panelsGO.transform.FindChild("SPEED/TEXT").gameObject, Language.Get("stat_top_speed"), Mathf.RoundToInt(100 * (currentSpeed / (maxStats.MaxTopSpeed + player.GetUpgradeTypeSettingOffset(m_currentCar, eUpgradeType.TopSpeed)))).ToString() + "%");
     }
 
     private void UpdateBar(UIButton[] bars, GameObject textRoot, float currentValue, float addOnValue, float maxValue)
     {
-        bars[1].TruncateRight(maxValue);
-        bars[2].TruncateRight(currentValue + addOnValue);
-        bars[3].TruncateRight(currentValue);
+        bars[(int)eUIBarType.UI_BAR_CARMAX].TruncateRight(maxValue);
+        bars[(int)eUIBarType.UI_BAR_PREVIEW].TruncateRight(currentValue + addOnValue);
+        bars[(int)eUIBarType.UI_BAR_MAIN].TruncateRight(currentValue);
     }
 
     private void UpdateTextValue(GameObject go, string attibText, string valueText)
