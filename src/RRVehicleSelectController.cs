@@ -52,11 +52,11 @@ public class RRVehicleSelectController : UIBase
 	private int m_SpoilerIndex 		= 0;	
 	private int m_WindowIndex		= 0;	
 	
-	private int m_PrevCarIndex 		= NaN;	
-	private int m_PrevStageIndex 	= NaN;	
-	private int m_PrevWheelIndex 	= NaN;	
-	private int m_PrevSpoilerIndex 	= NaN;	
-	private int m_PrevWindowIndex 	= NaN;	
+	private int m_PrevCarIndex 		= NO_INDEX;	
+	private int m_PrevStageIndex 	= NO_INDEX;	
+	private int m_PrevWheelIndex 	= NO_INDEX;	
+	private int m_PrevSpoilerIndex 	= NO_INDEX;	
+	private int m_PrevWindowIndex 	= NO_INDEX;	
 	
 	private eItemKeys[] m_StageItemList 	= new eItemKeys[4];
 	private eItemKeys[] m_SpoilerItemList 	= new eItemKeys[4];
@@ -75,7 +75,7 @@ public class RRVehicleSelectController : UIBase
 	private eCarType m_carType = eCarType.car_tomahawk_600gt;
 	private CarCostume m_carCostume;
 	
-	private eItemKeys m_selectedItem = 0;
+	private eItemKeys m_selectedItem = eItemKeys.none;
 	private int m_selectedWindow     = 0;
 	
 	private SpriteText m_titleText		 = null;
@@ -169,7 +169,7 @@ public class RRVehicleSelectController : UIBase
 	// Lite Version Text
 	private SpriteText 			m_addonText			= null;
 	
-	private static int NaN  = -1 ;
+	private static int NO_INDEX  = -1 ;
 	private static int FLASH_MEM_COUNT = 3;
 	
 	/***************************************************************************/
@@ -333,8 +333,8 @@ public class RRVehicleSelectController : UIBase
 		}
 		
 		
-		m_lensflareL	= (GameObject) GameObject.Instantiate(Resources.Load("Prefabs/InGame/carLensflare")) as GameObject;
-		m_lensflareR	= (GameObject) GameObject.Instantiate(Resources.Load("Prefabs/InGame/carLensflare")) as GameObject;
+		m_lensflareL	= (GameObject) GameObject.Instantiate(Resources.Load("Prefabs/InGame/carLensflare"));
+		m_lensflareR	= (GameObject) GameObject.Instantiate(Resources.Load("Prefabs/InGame/carLensflare"));
 		
 		
 		SyncAdVisibility();
@@ -1105,8 +1105,7 @@ public class RRVehicleSelectController : UIBase
         
         if( PopUpController.INSTANCE.IsPopupActive(false) )
 		{
-            PopupType popupType = PopUpController.INSTANCE.currentPopUp;
-            switch(popupType)
+            switch(PopUpController.INSTANCE.currentPopUp)
             {
                 case PopupType.InfoPopup:
                         PopUpController.INSTANCE.OnDone();
@@ -1290,7 +1289,7 @@ public class RRVehicleSelectController : UIBase
 	#region Locks Getters
 	private bool IsCarLocked()
 	{
-		return UNLOCKING.IsLocked((eItemKeys)(1+m_CarIndex)); 
+		return UNLOCKING.IsLocked(eItemKeys.car_first + m_CarIndex); 
 	}
 	private bool IsSpoilerLocked()
 	{
@@ -1299,7 +1298,7 @@ public class RRVehicleSelectController : UIBase
 	
 	private bool IsWheelLocked()
 	{
-		return UNLOCKING.IsLocked((eItemKeys)(85 + m_WheelIndex)); 
+		return UNLOCKING.IsLocked(eItemKeys.wheel_first + m_WheelIndex); 
 	}
 	
 	private bool IsWindowLocked()
@@ -1485,12 +1484,12 @@ public class RRVehicleSelectController : UIBase
 						 										else
 																	m_selectedItemCost = UNLOCKING.STAGE_PRICE[m_carType][(int)eCarStage.CARSTAGE_BASIC];
                                                                 break;
-					case eVehicleSelectionState.SpoilerSelection:	m_selectedItemCost = UNLOCKING.SPOILER_PRICE[m_carType][(int)m_SpoilerIndex];	
+					case eVehicleSelectionState.SpoilerSelection:	m_selectedItemCost = UNLOCKING.SPOILER_PRICE[m_carType][m_SpoilerIndex];	
                                                                     break;
 					case eVehicleSelectionState.StageSelection: 	if(!IsCarLocked() && !IsStageLocked() && IsColorLocked())
 						 											m_selectedItemCost = UNLOCKING.BODYCOLOR_PRICE;
 																	else
-						 											m_selectedItemCost = UNLOCKING.STAGE_PRICE[m_carType][(int)m_StageIndex];
+						 											m_selectedItemCost = UNLOCKING.STAGE_PRICE[m_carType][m_StageIndex];
                                                                 break;
 					case eVehicleSelectionState.WheelSelection:     if(!IsWheelLocked() && IsWheelColorLocked())
 						 											m_selectedItemCost = UNLOCKING.WHEELCOLOR_PRICE;
@@ -1645,7 +1644,7 @@ public class RRVehicleSelectController : UIBase
 															CAR_SPECS.UnlockCar(m_CarIndex);
 															break;
 					case eVehicleSelectionState.WindowTintSelection:
-															UNLOCKING.UnlockWindow(m_carType, (int)m_carCostume.windowColor);
+															UNLOCKING.UnlockWindow(m_carType, m_carCostume.windowColor);
 															break;
 					default:
 															UNLOCKING.UnlockItem(m_selectedItem);
@@ -1787,8 +1786,7 @@ public class RRVehicleSelectController : UIBase
 		PlaySoundById(UISound.EXTRA_SOUND);
 		m_IsPopupActive = true;
 		m_sharePopup.BroadcastMessage("Hide",false, SendMessageOptions.DontRequireReceiver);
-		GameObject misc				= m_sharePopup.transform.FindChild("UIPanel/UITextLayer/UITextBodyBottom").gameObject;
-		misc.SetActive(false);
+		m_sharePopup.transform.FindChild("UIPanel/UITextLayer/UITextBodyBottom").gameObject.SetActive(false);
 		
 		localPopupIsActive = true;
 
@@ -2042,14 +2040,14 @@ public class RRVehicleSelectController : UIBase
 					
 					m_arFacebookShares[(int)m_carType] = true;
     				GAME_SETTINGS.GotShareImageReward = true;
-					UpdateCashGain( 500 ) ;
+					UpdateCashGain( GAME_SETTINGS.SHARE_IMAGE_REWARD ) ;
 					ConfigProfile();
     				PopUpController.INSTANCE.ShowInfoPopup( Language.Get("text_reward"),
-                        											string.Format( Language.Get("record_share_image_reward"), 500) ,
+                        											string.Format( Language.Get("record_share_image_reward"), GAME_SETTINGS.SHARE_IMAGE_REWARD) ,
                         											null);					
     				
     				Dictionary<string, string> providerR = new Dictionary<string, string>();
-    				providerR.Add( eLocalyticsKey.Rewards.ToString(), 500.ToString());	
+    				providerR.Add( eLocalyticsKey.Rewards.ToString(), GAME_SETTINGS.SHARE_IMAGE_REWARD.ToString());	
     				RRPlugins.GetInstance().Analytics.LogEventWithParameters(eLocalyticsEventTag.Vehicle_Snapshot.ToString(), providerR);
     			}
     			else
@@ -2125,9 +2123,9 @@ public class RRVehicleSelectController : UIBase
 		if( !GAME_SETTINGS.GotShareImageReward )
 		{
 			GAME_SETTINGS.GotShareImageReward = true;
-			UpdateCashGain( 500 ) ;
+			UpdateCashGain( GAME_SETTINGS.SHARE_IMAGE_REWARD ) ;
 			ConfigProfile();
-			int reward = PlayerProfile.ApplyCashBonus(500);
+			int reward = PlayerProfile.ApplyCashBonus(GAME_SETTINGS.SHARE_IMAGE_REWARD);
 			PopUpController.INSTANCE.ShowInfoPopup( Language.Get("text_reward"),
 															string.Format( Language.Get("record_share_image_reward"), reward) , 
 															null);					
@@ -2246,7 +2244,7 @@ public class RRVehicleSelectController : UIBase
 		m_PurchaseGO.BroadcastMessage("Hide",!IsLocked() && !IsColorLocked(), SendMessageOptions.DontRequireReceiver);
 		m_ContinueGO.BroadcastMessage("Hide",IsLocked() || IsColorLocked()	, SendMessageOptions.DontRequireReceiver);
 		m_LockObject.BroadcastMessage("Hide",!IsLocked() && !IsColorLocked()		, SendMessageOptions.DontRequireReceiver);
-		m_upgrade.gameObject.SetActive(!UNLOCKING.IsLocked((eItemKeys)(1+m_CarIndex)));
+		m_upgrade.gameObject.SetActive(!UNLOCKING.IsLocked(eItemKeys.car_first + m_CarIndex));
 	}
 	
 	private void SyncTabState(eVehicleSelectionState state)
@@ -2569,16 +2567,16 @@ public class RRVehicleSelectController : UIBase
 		m_SpoilerIndex 		= m_carCostume.spoiler;		 
 		m_StageIndex 		= m_carCostume.bodyKit;		
 		
-		m_SpoilerItemList[0] = (eItemKeys)(127 + 4*m_CarIndex);
-		m_SpoilerItemList[1] = (eItemKeys)((int)m_SpoilerItemList[0]+1);
-		m_SpoilerItemList[2] = (eItemKeys)((int)m_SpoilerItemList[0]+2);
-		m_SpoilerItemList[3] = (eItemKeys)((int)m_SpoilerItemList[0]+3);
+		m_SpoilerItemList[0] = eItemKeys.spoiler_first + 4*m_CarIndex;
+		m_SpoilerItemList[1] = m_SpoilerItemList[0] + 1;
+		m_SpoilerItemList[2] = m_SpoilerItemList[0] + 2;
+		m_SpoilerItemList[3] = m_SpoilerItemList[0] + 3;
 		
-		eItemKeys tempKey	 = (eItemKeys)(22 + 3*m_CarIndex);
-		m_StageItemList[0] 	 = (eItemKeys)( 1 + m_CarIndex);
+		eItemKeys tempKey	 = eItemKeys.bodykit_first + 3*m_CarIndex;
+		m_StageItemList[0] 	 = eItemKeys.car_first + m_CarIndex;
 		m_StageItemList[1] 	 = tempKey;
-		m_StageItemList[2] 	 = (eItemKeys)((int)tempKey+1);
-		m_StageItemList[3] 	 = (eItemKeys)((int)tempKey+2);
+		m_StageItemList[2] 	 = tempKey + 1;
+		m_StageItemList[3] 	 = tempKey + 2;
 	}
 	
 	private void SwitchToStageSelection()
@@ -2634,7 +2632,7 @@ public class RRVehicleSelectController : UIBase
 	
 	private void SwitchToSpoilerSelection()
 	{
-		m_SpoilerIndex = (int)m_carCostume.spoiler;
+		m_SpoilerIndex = m_carCostume.spoiler;
 		m_totalItem = (int)eCarSpoiler.qty;
 		
 		AnimateUI(IsLocked());
@@ -2772,7 +2770,7 @@ public class RRVehicleSelectController : UIBase
 		UpdateLensflares();
 		CAR_SPECS.AddLensFlareCollider(m_CurrentCarGO);
 		
-		m_CurrentCarGOFlip	= Instantiate(m_CurrentCarGO) as GameObject;
+		m_CurrentCarGOFlip	= Instantiate(m_CurrentCarGO);
 		
 		temp				= m_CurrentCarGOFlip.transform.FindChild("headbeams").gameObject;
 		temp.SetActive(false);
@@ -2794,7 +2792,7 @@ public class RRVehicleSelectController : UIBase
 			
 
 		
-		Vector3 z			= m_carHolder.transform.eulerAngles;
+		Vector3 holderAngles			= m_carHolder.transform.eulerAngles;
 		m_carHolder.transform.rotation = Quaternion.identity;
 		
 		
@@ -2803,7 +2801,7 @@ public class RRVehicleSelectController : UIBase
 		m_CurrentCarGOFlip.transform.parent = m_carHolder.transform;
 		m_CurrentCarGOFlip.transform.localScale = new Vector3(1, -1, 1);
 		
-		m_carHolder.transform.rotation = Quaternion.Euler(0,z.y,0);
+		m_carHolder.transform.rotation = Quaternion.Euler(0,holderAngles.y,0);
 		
 		Resources.UnloadUnusedAssets();
 		
@@ -2841,7 +2839,7 @@ public class RRVehicleSelectController : UIBase
 			UpdateItems();
 		}
 		
-		m_selectedItem = (eItemKeys)(1 + m_CarIndex);
+		m_selectedItem = eItemKeys.car_first + m_CarIndex;
 		
 		if( !IsLocked() )
 		{
@@ -3011,7 +3009,7 @@ public class RRVehicleSelectController : UIBase
 			Debug.Log("Changed Wheel Index -> "+m_WheelIndex);
 		}
 		
-		m_selectedItem = (eItemKeys)(85 + m_WheelIndex);
+		m_selectedItem = eItemKeys.wheel_first + m_WheelIndex;
 		
 		 
 		m_colorbtn.Hide(IsLocked() || !CAR_SPECS.IsWheelColorChangeable(m_selectedItem));
