@@ -136,15 +136,15 @@ public class RRExtraController : UIBase
 			}
 			
 			if(nextNav != null){
-				UIStateToggleBtn newToggle = currentNav.owner.GetComponent<UIStateToggleBtn>();
+				UIStateToggleBtn currToggle = currentNav.owner.GetComponent<UIStateToggleBtn>();
 				
 				UISlider slider = currentNav.owner.GetComponent<UISlider>();
 				
-				if(newToggle){
+				if(currToggle){
 					Debug.Log(currentNav.callBack);
 					if(currentNav.callBack.ToLower().Contains("switchto")){
-						if(newToggle.name != Language.CurrentLanguage().ToString())
-							newToggle.SetToggleState("OFF");
+						if(currToggle.name != Language.CurrentLanguage().ToString())
+							currToggle.SetToggleState("OFF");
 					}
 				}
 				else if(slider){
@@ -164,11 +164,11 @@ public class RRExtraController : UIBase
 					if(currentNav.callBack.ToLower().Contains("switchto")){
 						nextToggle.SetToggleState("ON");
 
-						if(newToggle != null && newToggle.name == Language.CurrentLanguage().ToString()){
-							newToggle.SetToggleState("ON");
+						if(currToggle != null && currToggle.name == Language.CurrentLanguage().ToString()){
+							currToggle.SetToggleState("ON");
 						}
 					}
-					else if(newToggle){
+					else if(currToggle){
 						OnItemSelect();
 
 					}
@@ -205,17 +205,17 @@ public class RRExtraController : UIBase
 	void ConfigButtons(){		
 
 		GameObject buttonObject = null;
-		UIButton buttonNgui = null;
+		UIButton button = null;
 		buttonObject = prefabGO.transform.FindChild ("UICommonLayer/UIBotBar/UILeftArrowBtn").gameObject;
-		buttonNgui = buttonObject.GetComponent<UIButton>();
-		buttonNgui.scriptWithMethodToInvoke = this;
-		buttonNgui.methodToInvoke = "OnBack";
+		button = buttonObject.GetComponent<UIButton>();
+		button.scriptWithMethodToInvoke = this;
+		button.methodToInvoke = "OnBack";
 		
 		m_backGO = buttonObject;
 		
 		buttonObject = prefabGO.transform.FindChild ("UICommonLayer/UIBotBar/UIRightArrowBtn").gameObject;
-		buttonNgui = buttonObject.GetComponent<UIButton>();
-		buttonNgui.Hide(true);
+		button = buttonObject.GetComponent<UIButton>();
+		button.Hide(true);
 		
 		buttonObject = prefabGO.transform.FindChild("UIButtonLayer/UICreditsBtn").gameObject;
 		m_creditBtn = buttonObject.GetComponent<UIStateToggleBtn>();
@@ -238,8 +238,7 @@ public class RRExtraController : UIBase
 		GameObject LOGO4 = m_partnerGO.transform.FindChild("LOGOS/LOGO4").gameObject;
 		GameObject LOGO6 = m_partnerGO.transform.FindChild("LOGOS/LOGO6").gameObject;
 		
-		GameObject bandGo3 = m_soundFXGO.transform.FindChild("BANDS/BAND3").gameObject;
-		m_bandGo3 = bandGo3;
+		m_bandGo3 = m_soundFXGO.transform.FindChild("BANDS/BAND3").gameObject;
 		GameObject bandGo4 = m_soundFXGO.transform.FindChild("BANDS/BAND4").gameObject;
 
 
@@ -262,59 +261,59 @@ public class RRExtraController : UIBase
 	void ConfigPartners()
 	{
 		GameObject buttonObject;
-		UIButton buttonNgui;
+		UIButton button;
 		
 		buttonObject = m_partnerGO.transform.FindChild("LOGOS/LOGO1").gameObject;
-		buttonNgui = buttonObject.GetComponent<UIButton>();
-		buttonNgui.scriptWithMethodToInvoke = this;
-		buttonNgui.methodToInvoke = "OnLogo1";
+		button = buttonObject.GetComponent<UIButton>();
+		button.scriptWithMethodToInvoke = this;
+		button.methodToInvoke = "OnLogo1";
 
 		buttonObject = m_partnerGO.transform.FindChild("LOGOS/LOGO2").gameObject;
-		buttonNgui = buttonObject.GetComponent<UIButton>();
-		buttonNgui.scriptWithMethodToInvoke = this;
-		buttonNgui.methodToInvoke = "OnLogo2";
+		button = buttonObject.GetComponent<UIButton>();
+		button.scriptWithMethodToInvoke = this;
+		button.methodToInvoke = "OnLogo2";
 		
 		buttonObject = m_partnerGO.transform.FindChild("LOGOS/LOGO4").gameObject;
-		buttonNgui = buttonObject.GetComponent<UIButton>();
-		buttonNgui.scriptWithMethodToInvoke = this;
-		buttonNgui.methodToInvoke = "OnLogo4";
+		button = buttonObject.GetComponent<UIButton>();
+		button.scriptWithMethodToInvoke = this;
+		button.methodToInvoke = "OnLogo4";
 		
 		buttonObject = m_partnerGO.transform.FindChild("LOGOS/LOGO6").gameObject;
-		buttonNgui = buttonObject.GetComponent<UIButton>();
-		buttonNgui.scriptWithMethodToInvoke = this;
-		buttonNgui.methodToInvoke = "OnLogo6";
+		button = buttonObject.GetComponent<UIButton>();
+		button.scriptWithMethodToInvoke = this;
+		button.methodToInvoke = "OnLogo6";
 	}
 	
 	void ConfigSound()
 	{
 		GameObject buttonObject;
-		UIButton buttonNgui;
+		UIButton button;
 		
 		buttonObject = m_soundFXGO.transform.FindChild("BANDS/BAND1").gameObject;
-		buttonNgui = buttonObject.GetComponent<UIButton>();
-		buttonNgui.scriptWithMethodToInvoke = this;
-		buttonNgui.methodToInvoke = "OnBand1Click";
+		button = buttonObject.GetComponent<UIButton>();
+		button.scriptWithMethodToInvoke = this;
+		button.methodToInvoke = "OnBand1Click";
 		
 		GameObject band1 = buttonObject;
 		
 		buttonObject = m_soundFXGO.transform.FindChild("BANDS/BAND2").gameObject;
-		buttonNgui = buttonObject.GetComponent<UIButton>();
-		buttonNgui.scriptWithMethodToInvoke = this;
-		buttonNgui.methodToInvoke = "OnBand2Click";
+		button = buttonObject.GetComponent<UIButton>();
+		button.scriptWithMethodToInvoke = this;
+		button.methodToInvoke = "OnBand2Click";
 		
 		GameObject band2 = buttonObject;
 		
 		buttonObject = m_soundFXGO.transform.FindChild("BANDS/BAND3").gameObject;
-		buttonNgui = buttonObject.GetComponent<UIButton>();
-		buttonNgui.scriptWithMethodToInvoke = this;
-		buttonNgui.methodToInvoke = "OnBand3Click";
+		button = buttonObject.GetComponent<UIButton>();
+		button.scriptWithMethodToInvoke = this;
+		button.methodToInvoke = "OnBand3Click";
 		
 		GameObject band3 = buttonObject;
 		
 		buttonObject = m_soundFXGO.transform.FindChild("BANDS/BAND4").gameObject;
-		buttonNgui = buttonObject.GetComponent<UIButton>();
-		buttonNgui.scriptWithMethodToInvoke = this;
-		buttonNgui.methodToInvoke = "OnBand4Click";
+		button = buttonObject.GetComponent<UIButton>();
+		button.scriptWithMethodToInvoke = this;
+		button.methodToInvoke = "OnBand4Click";
 		GameObject band4 = buttonObject;
 		
 		if(!isTV)
