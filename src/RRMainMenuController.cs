@@ -112,9 +112,9 @@ public class RRMainMenuController : UIBase
         
 
         btn = null;
-        Transform TrashTransform = GameUtil.TrySetButtonCallback(prefabGO.transform,"UIButtonLayer/UIExitBtn", this, "OnExitGame");
-        if (TrashTransform)
-        btn = TrashTransform.gameObject;
+        Transform exitTransform = GameUtil.TrySetButtonCallback(prefabGO.transform,"UIButtonLayer/UIExitBtn", this, "OnExitGame");
+        if (exitTransform)
+        btn = exitTransform.gameObject;
 
         btnExit = btn;
 
@@ -134,11 +134,11 @@ public class RRMainMenuController : UIBase
         button = btn.GetComponent<UIButton>();
         button.scriptWithMethodToInvoke = this;
         button.methodToInvoke = "OnMore";
-        GameObject btnOne = btn;
+        GameObject btnMore = btn;
         
         if (RREtcetera.IsAmazonFireTV() || RREtcetera.IsGoogleTV())
         {
-            btnOne.SetActive(false);
+            btnMore.SetActive(false);
         }
 
         btn = prefabGO.transform.FindChild("UIButtonLayer/UIMultiplayerBtn").gameObject;
@@ -184,11 +184,11 @@ public class RRMainMenuController : UIBase
 		AddNavButton(btnTournament, new GameObject[] { btnGetCash }, null, new GameObject[] { _careerBtn }, new GameObject[]{btnMultiplayer}, "OnTournament");
 		AddNavButton(btnMultiplayer, new GameObject[] { btnGetCash },null,new GameObject[]{btnTournament},new GameObject[]{btnPractice},"OnMultiplayer");
 		AddNavButton(btnPractice, new GameObject[] { btnGetCash }, null, new GameObject[] { btnMultiplayer }, new GameObject[] { btnExit, btnGameCenter, btnLeaderboard }, "OnPractice");
-        AddNavButton(btnGameCenter, new GameObject[] { btnExit,btnOne }, new GameObject[] { btnLeaderboard }, new GameObject[] { btnPractice }, null, "OnGameCenter");
-        AddNavButton(btnExit, new GameObject[] { btnOne }, new GameObject[] { btnGameCenter, btnLeaderboard }, new GameObject[] { btnPractice }, null, "OnExitGame");
-        AddNavButton(btnGetCash, null, new GameObject[] { btnPractice }, null, new GameObject[] { btnOne }, "OnGetCash");
-        AddNavButton(btnOne, null, new GameObject[] { btnExit, btnGameCenter, btnLeaderboard }, new GameObject[] { btnGetCash, btnPractice }, null, "OnMore");
-        AddNavButton(btnLeaderboard, new GameObject[] { btnGameCenter,btnExit,btnOne }, new GameObject[] { btnOption }, new GameObject[] { btnPractice }, null, "OnLeaderBoard");
+        AddNavButton(btnGameCenter, new GameObject[] { btnExit,btnMore }, new GameObject[] { btnLeaderboard }, new GameObject[] { btnPractice }, null, "OnGameCenter");
+        AddNavButton(btnExit, new GameObject[] { btnMore }, new GameObject[] { btnGameCenter, btnLeaderboard }, new GameObject[] { btnPractice }, null, "OnExitGame");
+        AddNavButton(btnGetCash, null, new GameObject[] { btnPractice }, null, new GameObject[] { btnMore }, "OnGetCash");
+        AddNavButton(btnMore, null, new GameObject[] { btnExit, btnGameCenter, btnLeaderboard }, new GameObject[] { btnGetCash, btnPractice }, null, "OnMore");
+        AddNavButton(btnLeaderboard, new GameObject[] { btnGameCenter,btnExit,btnMore }, new GameObject[] { btnOption }, new GameObject[] { btnPractice }, null, "OnLeaderBoard");
         AddNavButton(btnOption, new GameObject[] { btnLeaderboard }, new GameObject[] { btnEtra }, new GameObject[] { btnPractice }, null, "OnOptionManu");
         AddNavButton(btnEtra, new GameObject[] { btnOption }, null, new GameObject[] { btnPractice }, null, "OnBonus");
         
@@ -372,7 +372,7 @@ public class RRMainMenuController : UIBase
     // deActivate all others
     void Update3DBackground()
     {
-        float ratio = (float)Screen.width / (float)Screen.height;
+        float ratio = (float)Screen.width / Screen.height;
 
         if (GameObject.Find("BG_960") != null)
             GameObject.Find("BG_960").SetActive((ratio == (3.0f / 2.0f)));
