@@ -143,15 +143,15 @@ public class RRMMController : UIBase
 	private void ConfigButton()
 	{
 		GameObject _obj = prefabGO.transform.FindChild("UICommonLayer/UIBotBar/UILeftArrowBtn").gameObject;
-		UIButton _leftBtn = _obj.GetComponent<UIButton>();
-		_leftBtn.scriptWithMethodToInvoke = this;
-		_leftBtn.methodToInvoke = "OnBack";
+		UIButton _button = _obj.GetComponent<UIButton>();
+		_button.scriptWithMethodToInvoke = this;
+		_button.methodToInvoke = "OnBack";
 		GameObject leftBackGo = _obj;
 		
 		_obj = prefabGO.transform.FindChild("UICommonLayer/UIBotBar/UIRightArrowBtn").gameObject;
-		_leftBtn = _obj.GetComponent<UIButton>();
-		_leftBtn.scriptWithMethodToInvoke = this;
-		_leftBtn.methodToInvoke = "OnContinue";
+		_button = _obj.GetComponent<UIButton>();
+		_button.scriptWithMethodToInvoke = this;
+		_button.methodToInvoke = "OnContinue";
 		GameObject rightNextGo = _obj;
 		
 		LAST_CONNECTION_TYPE = eMMType.online;		
@@ -180,17 +180,17 @@ public class RRMMController : UIBase
 		m_joinBtnTemp = m_joinBtn;
 		
 		_obj = prefabGO.transform.FindChild("UIGameSettingsPanel/SETTINGS/UISelCourseLeftBtn").gameObject;
-		_leftBtn = _obj.GetComponent<UIButton>();
-		_leftBtn.scriptWithMethodToInvoke = this;
-		_leftBtn.methodToInvoke = "OnCourseLeft";
-		_leftBtn.touchScaleFactor = new Vector3(2.0f, 2.0f, 1.0f);
+		_button = _obj.GetComponent<UIButton>();
+		_button.scriptWithMethodToInvoke = this;
+		_button.methodToInvoke = "OnCourseLeft";
+		_button.touchScaleFactor = new Vector3(2.0f, 2.0f, 1.0f);
 		GameObject leftCourseGo = _obj;
 		
 		_obj = prefabGO.transform.FindChild("UIGameSettingsPanel/SETTINGS/UISelCourseRightBtn").gameObject;
-		_leftBtn = _obj.GetComponent<UIButton>();
-		_leftBtn.scriptWithMethodToInvoke = this;
-		_leftBtn.methodToInvoke = "OnCourseRight";
-		_leftBtn.touchScaleFactor = new Vector3(2.0f, 2.0f, 1.0f);
+		_button = _obj.GetComponent<UIButton>();
+		_button.scriptWithMethodToInvoke = this;
+		_button.methodToInvoke = "OnCourseRight";
+		_button.touchScaleFactor = new Vector3(2.0f, 2.0f, 1.0f);
 		GameObject rightCourseGo = _obj;
 		
 		_obj = m_hostGO.transform.FindChild("UIHostModeBtn").gameObject;
@@ -212,9 +212,9 @@ public class RRMMController : UIBase
 		GameObject joinModeGo = _obj;
 		
 		_obj = m_joinGO.transform.FindChild("JOINPRIVATE/UINameBtn").gameObject;
-		_leftBtn = _obj.GetComponent<UIButton>();
-		_leftBtn.scriptWithMethodToInvoke = this;
-		_leftBtn.methodToInvoke = "OnEnterName";
+		_button = _obj.GetComponent<UIButton>();
+		_button.scriptWithMethodToInvoke = this;
+		_button.methodToInvoke = "OnEnterName";
 		m_joinPrvate = m_joinGO.transform.FindChild("JOINPRIVATE").gameObject;
 		GameObject nameGO = _obj;	
 		
@@ -288,8 +288,8 @@ public class RRMMController : UIBase
 			
 			if(_nav != null)
 			{
-				UIStateToggleBtn owner = currentNav.owner.GetComponent<UIStateToggleBtn>();
-				if(owner)
+				UIStateToggleBtn currToggle = currentNav.owner.GetComponent<UIStateToggleBtn>();
+				if(currToggle)
 				{
 				}
 				else
@@ -299,10 +299,10 @@ public class RRMMController : UIBase
 				
 				currentNav = _nav;
 								
-				UIStateToggleBtn newOwner = currentNav.owner.GetComponent<UIStateToggleBtn>();
-				if(newOwner)
+				UIStateToggleBtn newToggle = currentNav.owner.GetComponent<UIStateToggleBtn>();
+				if(newToggle)
 				{
-					if(owner)
+					if(currToggle)
 					{
 						OnItemSelect();
 					}
