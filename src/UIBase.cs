@@ -15,9 +15,7 @@ public abstract class UIBase : MonoBehaviour
 
 	public virtual void Start()
 	{
-		eUIResourceLoader c_UIResourceLoaderType = CONST.UI_LOADER_TYPE;
-
-		switch (c_UIResourceLoaderType)
+		switch (CONST.UI_LOADER_TYPE)
 		{
 			case eUIResourceLoader.LocalAssetBundleDirectory:
 				break;
@@ -275,10 +273,10 @@ public abstract class UIBase : MonoBehaviour
 		}
 	}
 
-	public void AddNavButton(GameObject ownerB, GameObject[] leftB, GameObject[] rightB, GameObject[] upB, GameObject[] downB, string func, NavigationAction action = NavigationAction.HighLightItem, NavigationAction dSction = NavigationAction.HighLightItem)
+	public void AddNavButton(GameObject ownerB, GameObject[] leftB, GameObject[] rightB, GameObject[] upB, GameObject[] downB, string func, NavigationAction selectAction = NavigationAction.HighLightItem, NavigationAction deselectAction = NavigationAction.HighLightItem)
 	{
 		// add to nav items
-		UIButtonNavigation btnNavigation = new UIButtonNavigation(ownerB, leftB, rightB, upB, downB, func, action, dSction);
+		UIButtonNavigation btnNavigation = new UIButtonNavigation(ownerB, leftB, rightB, upB, downB, func, selectAction, deselectAction);
 		navButtonList.Add(btnNavigation);
 	}
 	public void ChangeNavCallBack(GameObject navGo, string newMethod)
