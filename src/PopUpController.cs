@@ -88,7 +88,7 @@ public class PopUpController : UIBase
         }
 
         gameObject.name = this.GetType().Name;
-        minWidthRatio = PopUpController.c_blockOnBackDelay;
+        minWidthRatio = 0.3f;
         Initialize();
     }
 
@@ -901,8 +901,7 @@ public class PopUpController : UIBase
 
     protected override bool CanBeActiveNav()
     {
-        bool result = true;
-        return (IsPopupActive() == result);
+        return IsPopupActive();
     }
 
     void OnItemSelect()
@@ -945,12 +944,12 @@ public class PopUpController : UIBase
     {
         if (CanUseCaurrentNav && CanBeActiveNav())
         {
-            UIButtonNavigation newCure;
-            newCure = GetNavigationObject(currentNav.owner, direction);
-            if (newCure != null)
+            UIButtonNavigation nextNav;
+            nextNav = GetNavigationObject(currentNav.owner, direction);
+            if (nextNav != null)
             {
                 SetUIControlState(currentNav.owner, false);
-                currentNav = newCure;
+                currentNav = nextNav;
                 SetUIControlState(currentNav.owner, true);
             }
             else
