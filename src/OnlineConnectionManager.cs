@@ -284,7 +284,7 @@ Debug.Log("Session: " + smartFox.SessionToken
 		  {
 		    m_currentText = string.Format(Language.Get("text_mm_looking_popup_text"),RRMMController.HOST_NAME).ToUpper();
 		  }
-		  else if((int)CONST.SESSION_MODE == (int)GameKitSessionMode.Server && RRMMController.HOST_CONNECTION_MODE == eConnectionMode.Private)
+		  else if(CONST.SESSION_MODE == GameKitSessionMode.Server && RRMMController.HOST_CONNECTION_MODE == eConnectionMode.Private)
 		  {
 		    m_currentText = Language.Get("text_mm_waiting_host_popup_text");
 		  }
@@ -664,7 +664,7 @@ Debug.Log("OnConnectionLost");
 	ConnectionManager.INSTANCE.m_remoteUserData  = payload.hashtableFromJson();
 
 	// Only the Server answers the profile. A Client stores it and waits for loadlevel.
-	if((int)CONST.SESSION_MODE == (int)GameKitSessionMode.Server)
+	if(CONST.SESSION_MODE == GameKitSessionMode.Server)
 	{
 	    UpdatePopupState(5);
 	    SendLevelLoadingRequest();
