@@ -104,19 +104,19 @@ public class CameraFollow : CameraBase
 	
 	private Vector3 m_lastPredictPosOffset = Vector3.zero;
 	
-	private float c_minNearClip = 0.3f;
-	private float c_maxNearClip = 1f;
+	private float c_minNearClip = GAME_SETTINGS.MIN_NEAR_CLIP;
+	private float c_maxNearClip = GAME_SETTINGS.MAX_NEAR_CLIP;
 	private float m_nearClipObjective = 0.3f;
 	private float m_realClip=0.3f;
-	private float capsuleRad = 0.5f;
+	private float capsuleRad = minCapsuleRad;
 
 	/// <summary>
 	/// Awake implementation
 	/// </summary>
 	protected override void AwakeImpl() {
 		INSTANCE = this;
-		c_minNearClip = 0.3f;
-		c_maxNearClip = 1f;
+		c_minNearClip = GAME_SETTINGS.MIN_NEAR_CLIP;
+		c_maxNearClip = GAME_SETTINGS.MAX_NEAR_CLIP;
 	}
 
 	/// <summary>
@@ -430,8 +430,8 @@ public class CameraFollow : CameraBase
 	private void UpdateFOV() {
 		float wantedFOV = initFOV + maxFOVOffset*(Mathf.Max(0f,playerRef.MySpeed)/CONST.CAR_MAX_POSSIBLE_SPEED);
 		wantedFOV = Mathf.Clamp(wantedFOV,1,179);
-		float fabFOVVelocity = wantedFOV - gameObject.GetComponent<Camera>().fieldOfView;
-		realFOV = gameObject.GetComponent<Camera>().fieldOfView + Mathf.Clamp(fabFOVVelocity, -maxFOVDelta, maxFOVDelta);
+		float fovDelta = wantedFOV - gameObject.GetComponent<Camera>().fieldOfView;
+		realFOV = gameObject.GetComponent<Camera>().fieldOfView + Mathf.Clamp(fovDelta, -maxFOVDelta, maxFOVDelta);
 	}
 
 	private void OnDrawGizmos() {
@@ -457,7 +457,7 @@ public class CameraFollow : CameraBase
 		Vector3 goalPosition = GetGoalPosition();
 		Vector3 goalDir = target.parent.position - goalPosition + m_predictPosOffset;
 		float goalDist = goalDir.magnitude;
-		capsuleRad = 0.5f + 3.5f*Mathf.Clamp01(m_car.MySpeed/80f);
+		capsuleRad = minCapsuleRad + (maxCapsuleRad - minCapsuleRad)*Mathf.Clamp01(m_car.MySpeed/80f);
 
 		Vector3 posOffset = Vector3.zero;
 		if( m_car.SlideSpeed < 9 && Physics.SphereCast(target.parent.position, capsuleRad, -goalDir, out m_hitInfo, goalDist, 1 << 30) ) {
@@ -481,7 +481,7 @@ public class CameraFollow : CameraBase
 			if( Physics.SphereCast(target.parent.position + velocityDir * Mathf.Min(m_car.MySpeed*0.75f, 15f), capsuleRad, -goalDir, out m_hitInfo, goalDist, 1 << 30) ) {
 				if( Mathf.Abs( Vector3.Dot(m_hitInfo.normal, transform.up) ) > .5f ) {
 				}else{
-					speedClip = maxFOVDelta;
+					speedClip = 0.05f;
 					s = 3;					
 				}
 				objectInWay = true;
