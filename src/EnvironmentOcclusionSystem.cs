@@ -319,7 +319,7 @@ public class EnvironmentOcclusionSystem : MonoBehaviour
             // Subtracting one converts the 1-based number from the collider name into a 0-based
             // list index: ground_0005_col gives index 4. A miss returns -1 and so becomes -2,
             // which SetSectionVisible rejects as negative.
-            int nCurSection = GetSectionUnder(m_refObject) - ACTIVE_NEIGHBOURS_SECTIONS;
+            int nCurSection = GetSectionUnder(m_refObject) - 1;
 
             if (nCurSection != -1)
                 SetSectionVisible(nCurSection, false);
@@ -328,7 +328,7 @@ public class EnvironmentOcclusionSystem : MonoBehaviour
             {
                 // The rival's section is found the same way, and the index is kept so that
                 // SetSectionVisible leaves its colliders on.
-                nCurSection = GetSectionUnder(m_refObjectCol) - ACTIVE_NEIGHBOURS_COLLISIONS;
+                nCurSection = GetSectionUnder(m_refObjectCol) - 1;
 
                 if (nCurSection >= 0)
                 {
