@@ -208,7 +208,7 @@ public class RRMainMenuController : UIBase
             GameObject pLevel = Resources.Load("Prefabs/UI/Effects/road_mainmenu") as GameObject;
             if (pLevel)
             {
-                btn = Instantiate(pLevel) as GameObject;
+                btn = Instantiate(pLevel);
                 Update3DBackground();
                 CreateMainMenuCar();
                 if (RREtcetera.IsAmazonFireTV())

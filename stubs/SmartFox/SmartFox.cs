@@ -134,7 +134,7 @@ namespace Sfs2X
                         args[p.Key] = SFSObject.FromWire(p.Value.AsObject());
                         break;
                     default:
-                        args[p.Key] = p.Value.GetValueKind() == System.Text.Json.JsonValueKind.String ? (object)(string)p.Value : (bool)p.Value;
+                        args[p.Key] = p.Value.GetValueKind() == System.Text.Json.JsonValueKind.String ? (string)p.Value : (bool)p.Value;
                         break;
                 }
             }
