@@ -5,7 +5,7 @@
  */
 public class ACHIEVEMENT
 {
-	private const int ACHIEVEMENTS_PER_TRACK = 5;
+	public const int ACHIEVEMENTS_PER_TRACK = 5;
 	private const string KEY_ACHIEVEMENT = "ACHIEVEMENT_";
 
 	/// <summary>

@@ -539,7 +539,7 @@ public class HUDController : UIBase
         UIStateToggleBtn toggle;
 
         sTrackAchievementData data = TRACKS.GetTrackAchievement(CONST.TRACK_TYPE);
-        for(int i = 0;i < 5;++i)
+        for(int i = 0;i < ACHIEVEMENT.ACHIEVEMENTS_PER_TRACK;++i)
         {
             goAchievement = m_achievementLayer.transform.FindChild("UIAchievements/" + (i+1).ToString()).gameObject;
             desc = goAchievement.transform.FindChild("DESC").gameObject.GetComponent<SpriteText>();

@@ -2040,7 +2040,7 @@ public class RRGameSettingsController : UIBase {
         PlayerProfile profile = GameManager.Instance.Player;
         var carTotal = CAR_SPECS.GetProgressTotal() - 1;
         var trackTotal = TRACKS.GetProgressTotal() - 1;
-        int achievementTotal = (trackTotal + 1) * 5;
+        int achievementTotal = (trackTotal + 1) * ACHIEVEMENT.ACHIEVEMENTS_PER_TRACK;
         int upgradeTotal = 36;
         
         GameObject m_gameProgressLayer = m_profileManager.transform.FindChild("UIGameProgressLayer").gameObject;

@@ -392,7 +392,7 @@ public class RRTrackSelectionController : UIBase
 
         m_isAchievementPopupActive = true;
 		GameObject go = null;
-        for(int i = 0; i < 5; i++)
+        for(int i = 0; i < ACHIEVEMENT.ACHIEVEMENTS_PER_TRACK; i++)
         {
 			go = m_achievementLayer.transform.FindChild("UIAchievements/" + (i + 1).ToString()).gameObject;
 			
