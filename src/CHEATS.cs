@@ -186,7 +186,7 @@ public class CHEATS : MonoBehaviour
         for (int i = start; i < start + 4; i++)
         {
             eUpgrade type = (eUpgrade)i;
-            for (int j = 0; j < (int)eUpgradeStage.qty; j++)
+            for (int j = 0; j < 5; j++)
             {
                 eUpgradeStage stage = (eUpgradeStage)j;
                 UNLOCKING.UnlockUpgrade(type, stage);

@@ -57,9 +57,9 @@ public class IAPController : MonoBehaviour
         RRAdNetworkMediationManager.houseAdIAPSuccess -= HandlehouseAdIAPSuccess;
     }
 
-    void HandlehouseAdIAPSuccess(string productIdentifier)
+    void HandlehouseAdIAPSuccess(string obj)
     {
-        purchaseSuccessful(productIdentifier, 1, ePurchaseSuccessReason.IAP);
+        purchaseSuccessful(obj, 1, ePurchaseSuccessReason.IAP);
     }
 
     private void ShowPurchasedPopup(int amount) 

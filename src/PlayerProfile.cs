@@ -126,18 +126,18 @@ public class PlayerProfile
         }
     }
 
-    public static int ApplyCashBonus(int aCash)
+    public static int ApplyCashBonus(int aExp)
     {
         if (PlayerProfile.IsQuadCash == true)
         {
-            return aCash * 4;
+            return aExp * 4;
         }
         else if (PlayerProfile.IsDoubleCash == true)
         {
-            return aCash * 2;
+            return aExp * 2;
         }
         
-        return aCash;
+        return aExp;
     }
 
     public static bool IsDoubleCash
@@ -234,7 +234,7 @@ public class PlayerProfile
     {
         if (PlayerProfile.IsUnlockAllCars == true)
         {
-            for (int i = 0; i < (int)eCarType.qty; i++)
+            for (int i = 0; i < 21; i++)
             {
                 CAR_SPECS.UnlockCar(i);
             }
@@ -250,7 +250,7 @@ public class PlayerProfile
 
         if (PlayerProfile.IsUnlockAllUpgrades == true)
         {
-            for (int i = 0; i < (int)eUpgrade.qty; i++)
+            for (int i = 0; i < 12; i++)
             {
                 UNLOCKING.UnlockUpgrade((eUpgrade)i, eUpgradeStage.Stage1);
                 UNLOCKING.UnlockUpgrade((eUpgrade)i, eUpgradeStage.Stage2);
@@ -258,11 +258,11 @@ public class PlayerProfile
                 UNLOCKING.UnlockUpgrade((eUpgrade)i, eUpgradeStage.Stage4);
             }
 
-            for (int i = 0; i < (int)eCarType.qty; i++)
+            for (int i = 0; i < 21; i++)
             {
-                for (int j = 0; j < (int)eUpgrade.qty; j++)
+                for (int j = 0; j < 12; j++)
                 {
-                    for (int k = 0; k < (int)eUpgradeStage.qty; k++)
+                    for (int k = 0; k < 5; k++)
                     {
                         if (GameManager.Instance != null && GameManager.Instance.Player != null)
                         {
@@ -480,7 +480,8 @@ public class PlayerProfile
     
     public bool HasUnlockedByForce( eUpgrade upgrade )
     {
-        if( GetUnlockAllCount( UPGRADES.GetUpgradeCategory( upgrade ) ) == 63 )
+        int num = GetUnlockAllCount( UPGRADES.GetUpgradeCategory( upgrade ) );
+        if( num == 63 )
         {
             return true;
         }

@@ -1716,7 +1716,7 @@ public class RRGameSettingsController : UIBase {
         UIManager.instance.LockInput();
         CancelInvoke("EndPurchase");
         Invoke("EndPurchase", CONST.IAP_TIME_OUT);
-        RRPlugins.GetInstance().ActivityView.SetActivityViewEnabled(true, CONST.IAP_TIME_OUT);
+        RRPlugins.GetInstance().ActivityView.SetActivityViewEnabled(true, 10);
     }
 
     /// <summary>

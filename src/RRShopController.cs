@@ -255,7 +255,7 @@ public class RRShopController : UIBase
     /// </summary>
     protected override void OnEnableImpl()
     {
-        IAPController.purchaseItemDoneEvent += purchaseDone;
+        IAPController.purchaseItemDoneEvent +=new Action<string>(purchaseDone);
         RRIAP.OnProductPurchasedFailEvent += purchaseFailed;
         RRIAP.OnProductPurchasedCancelEvent += purchaseCancelled;
         RRInput.Instance.BindNavigateEvent(OnChangeNavigation);
@@ -947,7 +947,7 @@ public class RRShopController : UIBase
         CancelInvoke("EndPurchase");
         Invoke("EndPurchase", CONST.IAP_TIME_OUT);
 
-        RRPlugins.GetInstance().ActivityView.SetActivityViewEnabled(true, CONST.IAP_TIME_OUT);
+        RRPlugins.GetInstance().ActivityView.SetActivityViewEnabled(true, 10);
     }
 
     /// <summary>

@@ -123,7 +123,7 @@ public class RRUpgradeController : UIBase {
 		CancelInvoke("EndPurchase");
 		Invoke("EndPurchase", CONST.IAP_TIME_OUT);
 		
-		RRPlugin.RRPlugins.GetInstance().ActivityView.SetActivityViewEnabled(true, CONST.IAP_TIME_OUT);
+		RRPlugin.RRPlugins.GetInstance().ActivityView.SetActivityViewEnabled(true, 10);
 	}
 	
 	void EndPurchase(){

@@ -75,7 +75,7 @@ public class RRVehicleSelectController : UIBase
 	private eCarType m_carType = eCarType.car_tomahawk_600gt;
 	private CarCostume m_carCostume;
 	
-	private eItemKeys m_selectedItem = eItemKeys.none;
+	private eItemKeys m_selectedItem = 0;
 	private int m_selectedWindow     = 0;
 	
 	private SpriteText m_titleText		 = null;
@@ -1289,7 +1289,7 @@ public class RRVehicleSelectController : UIBase
 	#region Locks Getters
 	private bool IsCarLocked()
 	{
-		return UNLOCKING.IsLocked(eItemKeys.car_first + m_CarIndex); 
+		return UNLOCKING.IsLocked((eItemKeys)(1+m_CarIndex)); 
 	}
 	private bool IsSpoilerLocked()
 	{
@@ -1298,7 +1298,7 @@ public class RRVehicleSelectController : UIBase
 	
 	private bool IsWheelLocked()
 	{
-		return UNLOCKING.IsLocked(eItemKeys.wheel_first + m_WheelIndex); 
+		return UNLOCKING.IsLocked((eItemKeys)(85 + m_WheelIndex)); 
 	}
 	
 	private bool IsWindowLocked()
@@ -1484,12 +1484,12 @@ public class RRVehicleSelectController : UIBase
 						 										else
 																	m_selectedItemCost = UNLOCKING.STAGE_PRICE[m_carType][(int)eCarStage.CARSTAGE_BASIC];
                                                                 break;
-					case eVehicleSelectionState.SpoilerSelection:	m_selectedItemCost = UNLOCKING.SPOILER_PRICE[m_carType][m_SpoilerIndex];	
+					case eVehicleSelectionState.SpoilerSelection:	m_selectedItemCost = UNLOCKING.SPOILER_PRICE[m_carType][(int)m_SpoilerIndex];	
                                                                     break;
 					case eVehicleSelectionState.StageSelection: 	if(!IsCarLocked() && !IsStageLocked() && IsColorLocked())
 						 											m_selectedItemCost = UNLOCKING.BODYCOLOR_PRICE;
 																	else
-						 											m_selectedItemCost = UNLOCKING.STAGE_PRICE[m_carType][m_StageIndex];
+						 											m_selectedItemCost = UNLOCKING.STAGE_PRICE[m_carType][(int)m_StageIndex];
                                                                 break;
 					case eVehicleSelectionState.WheelSelection:     if(!IsWheelLocked() && IsWheelColorLocked())
 						 											m_selectedItemCost = UNLOCKING.WHEELCOLOR_PRICE;
@@ -1644,7 +1644,7 @@ public class RRVehicleSelectController : UIBase
 															CAR_SPECS.UnlockCar(m_CarIndex);
 															break;
 					case eVehicleSelectionState.WindowTintSelection:
-															UNLOCKING.UnlockWindow(m_carType, m_carCostume.windowColor);
+															UNLOCKING.UnlockWindow(m_carType, (int)m_carCostume.windowColor);
 															break;
 					default:
 															UNLOCKING.UnlockItem(m_selectedItem);
@@ -2244,7 +2244,7 @@ public class RRVehicleSelectController : UIBase
 		m_PurchaseGO.BroadcastMessage("Hide",!IsLocked() && !IsColorLocked(), SendMessageOptions.DontRequireReceiver);
 		m_ContinueGO.BroadcastMessage("Hide",IsLocked() || IsColorLocked()	, SendMessageOptions.DontRequireReceiver);
 		m_LockObject.BroadcastMessage("Hide",!IsLocked() && !IsColorLocked()		, SendMessageOptions.DontRequireReceiver);
-		m_upgrade.gameObject.SetActive(!UNLOCKING.IsLocked(eItemKeys.car_first + m_CarIndex));
+		m_upgrade.gameObject.SetActive(!UNLOCKING.IsLocked((eItemKeys)(1+m_CarIndex)));
 	}
 	
 	private void SyncTabState(eVehicleSelectionState state)
@@ -2567,16 +2567,16 @@ public class RRVehicleSelectController : UIBase
 		m_SpoilerIndex 		= m_carCostume.spoiler;		 
 		m_StageIndex 		= m_carCostume.bodyKit;		
 		
-		m_SpoilerItemList[0] = eItemKeys.spoiler_first + 4*m_CarIndex;
-		m_SpoilerItemList[1] = m_SpoilerItemList[0] + 1;
-		m_SpoilerItemList[2] = m_SpoilerItemList[0] + 2;
-		m_SpoilerItemList[3] = m_SpoilerItemList[0] + 3;
+		m_SpoilerItemList[0] = (eItemKeys)(127 + 4*m_CarIndex);
+		m_SpoilerItemList[1] = (eItemKeys)((int)m_SpoilerItemList[0]+1);
+		m_SpoilerItemList[2] = (eItemKeys)((int)m_SpoilerItemList[0]+2);
+		m_SpoilerItemList[3] = (eItemKeys)((int)m_SpoilerItemList[0]+3);
 		
-		eItemKeys tempKey	 = eItemKeys.bodykit_first + 3*m_CarIndex;
-		m_StageItemList[0] 	 = eItemKeys.car_first + m_CarIndex;
+		eItemKeys tempKey	 = (eItemKeys)(22 + 3*m_CarIndex);
+		m_StageItemList[0] 	 = (eItemKeys)( 1 + m_CarIndex);
 		m_StageItemList[1] 	 = tempKey;
-		m_StageItemList[2] 	 = tempKey + 1;
-		m_StageItemList[3] 	 = tempKey + 2;
+		m_StageItemList[2] 	 = (eItemKeys)((int)tempKey+1);
+		m_StageItemList[3] 	 = (eItemKeys)((int)tempKey+2);
 	}
 	
 	private void SwitchToStageSelection()
@@ -2632,7 +2632,7 @@ public class RRVehicleSelectController : UIBase
 	
 	private void SwitchToSpoilerSelection()
 	{
-		m_SpoilerIndex = m_carCostume.spoiler;
+		m_SpoilerIndex = (int)m_carCostume.spoiler;
 		m_totalItem = (int)eCarSpoiler.qty;
 		
 		AnimateUI(IsLocked());
@@ -2839,7 +2839,7 @@ public class RRVehicleSelectController : UIBase
 			UpdateItems();
 		}
 		
-		m_selectedItem = eItemKeys.car_first + m_CarIndex;
+		m_selectedItem = (eItemKeys)(1 + m_CarIndex);
 		
 		if( !IsLocked() )
 		{
@@ -3009,7 +3009,7 @@ public class RRVehicleSelectController : UIBase
 			Debug.Log("Changed Wheel Index -> "+m_WheelIndex);
 		}
 		
-		m_selectedItem = eItemKeys.wheel_first + m_WheelIndex;
+		m_selectedItem = (eItemKeys)(85 + m_WheelIndex);
 		
 		 
 		m_colorbtn.Hide(IsLocked() || !CAR_SPECS.IsWheelColorChangeable(m_selectedItem));

@@ -1512,15 +1512,15 @@ public partial class RRVehicleUpgradeController : UIBase
 
         if (m_currentState == eVehicleUpgradeState.EngineUpgrade)
         {
-            min = (int)eUpgrade.AirFilter;
+            min = 0;
         }
         else if (m_currentState == eVehicleUpgradeState.DriveTrainUpgrade)
         {
-            min = (int)eUpgrade.Clutch;
+            min = 4;
         }
         else
         {
-            min = (int)eUpgrade.Tires;
+            min = 8;
         }
 
         eUpgrade upgrade = (eUpgrade)min;
@@ -1554,7 +1554,7 @@ public partial class RRVehicleUpgradeController : UIBase
 
             if (unlock5)
             {
-                for (int j = 0;j < (int)eUpgradeStage.qty;j++) // unlock 5 stage 1-5
+                for (int j = 0;j<5;j++) // unlock 5 stage 1-5
                 {
                     eUpgradeStage st = (eUpgradeStage)j;
                     UNLOCKING.UnlockUpgrade(up, st);
@@ -2002,7 +2002,7 @@ public partial class RRVehicleUpgradeController : UIBase
         SpriteText txt;
         GameObject go; 
         int unlockedStageCount = 0;
-        for (int i = (int)eUpgradeStage.Stage1; i < (int)eUpgradeStage.qty; i++)
+        for (int i = 1; i < 5; i++)
         {
             go = panelGO.transform.FindChild("STAGE_" + i).gameObject;
             bool hideLockedText = false;
