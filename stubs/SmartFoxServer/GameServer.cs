@@ -140,6 +140,7 @@ public class GameServer
 			m_users.Remove(user);
 			m_rooms.RemoveAll(r => r.Host == user);
 			Leave(user);
+			SendRoomList();
 			m_log.WriteLine("server: " + (user.Name ?? "a connection") + " left");
 		}
 		socket.Close();
@@ -242,7 +243,8 @@ public class GameServer
 		}
 	}
 
-	// The user leaves its room (an emptied game room closes) and enters the given one.
+	// The user leaves its room (an emptied game room closes) and enters the given one; the users get
+	// the room list once, as it is after the move.
 	private void Join(User user, Room room)
 	{
 		Leave(user);
@@ -262,7 +264,6 @@ public class GameServer
 				m_rooms.Remove(user.Room);
 			}
 			user.Room = null;
-			SendRoomList();
 		}
 	}
 
